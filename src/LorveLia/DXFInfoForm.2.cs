@@ -549,7 +549,7 @@ namespace LorveLia
         /// </summary>
         private static bool IsInsideFolder(string folder, string path)
         {
-            string root = folder.EndsWith(Path.DirectorySeparatorChar) ? folder : folder + Path.DirectorySeparatorChar;
+            string root = folder.EndsWith(Path.DirectorySeparatorChar.ToString()) ? folder : folder + Path.DirectorySeparatorChar;
             return path.StartsWith(root, StringComparison.OrdinalIgnoreCase);
         }
     }

@@ -1,5 +1,6 @@
 #region using directives
 
+using LorveLia.Units;
 using LorveLia.Entities;
 using System;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+using LorveLia.Units;
 using LorveLia.Tables;
 using System;
 using System.Drawing;

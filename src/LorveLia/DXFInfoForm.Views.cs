@@ -506,7 +506,7 @@ namespace LorveLia
 					// Column 1 holds the handle in every drill-down layout, so a single lookup
 					// serves all object types.
 					string handle = dataGridObjectList.Rows[e.RowIndex].Cells[1].Value.ToString().Trim();
-					DXFObject obj = LorveLiaControl.DXF.GetObjectByHandle(handle);
+					DxfObject obj = LorveLiaControl.DXF.GetObjectByHandle(handle);
 
 					PropertiesForm frm = new PropertiesForm();
 					frm.Text = "Object Properties";
@@ -536,7 +536,7 @@ namespace LorveLia
 					// Column 10 of the layer grid must hold the layer handle; the properties
 					// window is resolved from it.
 					string handle = dataGridViewLayers.Rows[e.RowIndex].Cells[10].Value.ToString().Trim();
-					DXFObject obj = LorveLiaControl.DXF.GetObjectByHandle(handle);
+					DxfObject obj = LorveLiaControl.DXF.GetObjectByHandle(handle);
 
 					PropertiesForm frm = new PropertiesForm();
 					frm.Text = "Layer Properties";

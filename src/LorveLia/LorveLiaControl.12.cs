@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Drawing.Drawing2D;
 using System.Linq;
 using LorveLia.Entities;
-using LorveLia.Forms;
 using LorveLia.Tables;
 using paragraph = System.ValueTuple<string, System.Drawing.Font, System.Drawing.Brush>;
 using stextBox = System.ValueTuple<string, System.Drawing.RectangleF, System.Drawing.Drawing2D.Matrix>;

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.ComponentModel.Design;
 using LorveLia;
-using LorveLia.Viewer;
 using LorveLia.Entities;
 using static System.Math;
 using System.Linq;

@@ -1,3 +1,4 @@
+using VelbeRa;
 using System;
 using System.IO;
 using System.Text;
@@ -31,7 +32,7 @@ namespace LorveLia
 		/// <param name="Style">Font style.</param>
 		/// <param name="Alignment">Text alignment.</param>
 		/// <param name="Store">Requests the store the color, line, position and lentgh in Graphic.</param>
-		public void DrawText(Pen Pen, string Text, Vector2 Position, double TextHeight, double Rotation = 0, FontStyle Style = FontStyle.Regular, StringAlignment Alignment = StringAlignment.Near, bool Store = false)
+		public void DrawText(Pen Pen, string Text, Vector2 Position, double TextHeight, double Rotation = 0, System.Drawing.FontStyle Style = System.Drawing.FontStyle.Regular, StringAlignment Alignment = StringAlignment.Near, bool Store = false)
 		{
 			TextAlignment TextAlignment = TextAlignment.TopLeft;
 			// StringAlignment has only these three members, so the TopLeft starting value is
@@ -105,7 +106,7 @@ namespace LorveLia
 		/// <param name="Style">Font style.</param>
 		/// <param name="TextAlignment">Text alignment.</param>
 		/// <param name="Store">Requests the store the color, line, position and lentgh in Graphic.</param>
-		public void DrawText(Pen Pen, string Text, Vector2 Position, double TextHeight, double Rotation = 0, FontStyle Style = FontStyle.Regular, TextAlignment TextAlignment = TextAlignment.BaselineLeft, bool Store = false)
+		public void DrawText(Pen Pen, string Text, Vector2 Position, double TextHeight, double Rotation = 0, System.Drawing.FontStyle Style = System.Drawing.FontStyle.Regular, TextAlignment TextAlignment = TextAlignment.BaselineLeft, bool Store = false)
 		{
 			_Text MyLine = new() { Position = Position.ToPointF(), Text = Text, TextHeight = (float)TextHeight, Rotation = (float)Rotation, Style = Style, TextAlignment = TextAlignment, Pen = Pen };
 			if (Store == true)
@@ -354,7 +355,7 @@ namespace LorveLia
 		/// <param name="HollowBoundary">List of vertexes defining a hollow region within the clipping region.</param>
 		/// <param name="Transparency">The transparency of the image (0-100%)</param>
 		/// <param name="Store">Requests the store the color, line, position and lentgh in Graphic.</param>
-		public void DrawImage(Image Image, List<EntityObject> Boundary, List<EntityObject> HollowBoundary = null, short Transparency = 0, bool Store = false)
+		public void DrawImage(System.Drawing.Image Image, List<EntityObject> Boundary, List<EntityObject> HollowBoundary = null, short Transparency = 0, bool Store = false)
 		{
 			if (Boundary == null)
 			{
@@ -416,7 +417,7 @@ namespace LorveLia
 					}
 				}
 			}
-			Region objRegOnScreen =
+			System.Drawing.Region objRegOnScreen =
 				new(objPathOnScreen);
 
 			GraphicsPath objPath2 = new();
@@ -455,7 +456,7 @@ namespace LorveLia
 		/// Always returns a new bitmap of the source's pixel size, with alpha scaled by 1 -
 		/// opacity/100. The source image is left untouched.
 		/// </summary>
-		Bitmap ChangeImageOpacity(Image image, float opacity)
+		Bitmap ChangeImageOpacity(System.Drawing.Image image, float opacity)
 		{
 			Bitmap bmp = new(image.Width, image.Height);
 			using (Graphics gfx = Graphics.FromImage(bmp))
@@ -481,7 +482,7 @@ namespace LorveLia
 		/// <param name="Rotation">Image rotation angle in degrees, the rotation is around its base point.</param>
 		/// <param name="Transparency">The transparency of the image (0-100%)</param>
 		/// <param name="Store">Requests the store the color, line, position and lentgh in Graphic.</param>
-		public void DrawImage(Image Image, Vector2 Position, float Width, float Height, float Rotation = 0, short Transparency = 50, bool Store = false)
+		public void DrawImage(System.Drawing.Image Image, Vector2 Position, float Width, float Height, float Rotation = 0, short Transparency = 50, bool Store = false)
 		{
 			_Image MyImage = new() { Position = Position.ToPointF(), Width = Width, Height = Height, Transparency = Transparency, Rotation = Rotation, Image = Image };
 			if (Store == true)

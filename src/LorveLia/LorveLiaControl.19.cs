@@ -274,7 +274,7 @@ namespace LorveLia
                 Vector3 vertex3 = new Vector3(EndPoint.X + Math.Cos(angle) * width, EndPoint.Y - Math.Sin(angle) * width, EndPoint.Z);
                 Vector3 vertex4 = new Vector3(EndPoint.X - Math.Cos(angle) * width, EndPoint.Y + Math.Sin(angle) * width, EndPoint.Z);
 
-                Trace tr = new Trace();
+                Entities.Trace tr = new Entities.Trace();
                 tr.FirstVertex = vertex1;
                 tr.SecondVertex = vertex2;
                 // Third and fourth are crossed on purpose. This way the first and third corners

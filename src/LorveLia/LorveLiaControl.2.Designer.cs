@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System;
 using System.Windows.Forms;
 using System.Drawing;
-using Resources = LorveLia.Properties.Resources;
 
 
 namespace LorveLia

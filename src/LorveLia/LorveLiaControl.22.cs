@@ -428,7 +428,7 @@ namespace LorveLia
 
         #region "Private Functions for Drawing"
 
-        private void DrawHatchPattern(Entities.HatchPattern pattern, Region region)
+        private void DrawHatchPattern(Entities.HatchPattern pattern, System.Drawing.Region region)
         {
             // In Hatch with more than 2000 Definitions nothing is drawn
             int MaxDef = 2000;

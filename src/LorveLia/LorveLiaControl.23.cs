@@ -1,12 +1,11 @@
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Windows.Forms;
 using LorveLia.Blocks;
 using LorveLia.Entities;
-using LorveLia.HatchPatterns;
 using LorveLia.Objects;
 using LorveLia.Tables;
-using static LorveLia.Tables.LineType;
 
 
 #pragma warning disable CS8622

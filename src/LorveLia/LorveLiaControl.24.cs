@@ -1,5 +1,5 @@
+using VelbeRa;
 using LorveLia.Entities;
-using LorveLia.TablesObjects;
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;

@@ -1,3 +1,4 @@
+using VelbeRa;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -1,3 +1,4 @@
+using VelbeRa;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -285,7 +286,7 @@ namespace LorveLia
             // which maps to red. Values other than 1–7 keep the pen colour.
             if (mtext.Value.Contains("\\C"))
             {
-                colourmttext = mtext.Value.Substring(mtext.Value.IndexOf("\\C") + 2).Split(';', StringSplitOptions.None)[0];
+                colourmttext = mtext.Value.Substring(mtext.Value.IndexOf("\\C") + 2).Split(new[] { ';' }, StringSplitOptions.None)[0];
 
             }
             // The first pass skips _PointTransform so that Lenght and the extents are in drawing
@@ -360,7 +361,7 @@ namespace LorveLia
                         Ncolor = Color.Black;
 
                         break;
-                    case PlotRenderingType.Grayscale:
+                    case PlotRenderingType.GrayScale:
                         // Color.Name is "White" for named colours and "ffffffff" for ARGB white.
                         // Both print black so that white text shows on paper.
                         if (Ncolor.Name.ToLower() == "ffffffff" || Ncolor.Name.ToLower() == "white")

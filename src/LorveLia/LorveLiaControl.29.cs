@@ -67,7 +67,7 @@ namespace LorveLia
 			// Ratio of line spacing to em height for the style's font. Height is scaled by 2 /
 			// ratio². For example, a ratio of 1.15 gives a factor of about 1.51, so height 10
 			// becomes about 15.1. A zero ratio leaves the height unchanged.
-			double lineSpacing = (float)stile.fontFamily.GetLineSpacing(FontStyle.Regular) / (float)stile.fontFamily.GetEmHeight(FontStyle.Regular);
+			double lineSpacing = (float)stile.fontFamily.GetLineSpacing(System.Drawing.FontStyle.Regular) / (float)stile.fontFamily.GetEmHeight(System.Drawing.FontStyle.Regular);
 			if (lineSpacing > 0.0)
 			{
 				altezzaTesto *= 2.0 / (lineSpacing * lineSpacing);
@@ -329,7 +329,7 @@ namespace LorveLia
 			{
 				num3 = 1f;
 			}
-			double lineSpacing = (float)stile.fontFamily.GetLineSpacing(FontStyle.Regular) / (float)stile.fontFamily.GetEmHeight(FontStyle.Regular);
+			double lineSpacing = (float)stile.fontFamily.GetLineSpacing(System.Drawing.FontStyle.Regular) / (float)stile.fontFamily.GetEmHeight(System.Drawing.FontStyle.Regular);
 			if (lineSpacing > 0.0)
 			{
 				altezzaTesto *= 2.0 / (lineSpacing * lineSpacing);

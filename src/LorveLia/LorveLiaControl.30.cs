@@ -1,7 +1,6 @@
 using LorveLia;
 using LorveLia.Blocks;
 using LorveLia.Entities;
-using LorveLia.UserInterfaces;
 using Microsoft.VisualBasic;
 using System;
 using System.Drawing;
@@ -9,7 +8,6 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Text;
 using System.Drawing.Printing;
 using System.Resources;
-using System.Diagnostics.Metrics;
 using System.Windows.Forms;
 
 namespace LorveLia
@@ -477,7 +475,7 @@ namespace LorveLia
                 _AddSmallSquare((float)p2.X, (float)p2.Y, true);
             }
             // Side faces are built from the base and top rings in every mode except wireframe.
-            if (circle.Thickness != 0.0f && m_Rendering != RenderingType.Wireframe)
+            if (circle.Thickness != 0.0f && m_Rendering != RenderingType.WireFrame)
             {
                 for (int i = 0; i < l.Length - 1; i++)
                     DrawRenderedPolygon(p3[i], p3[i + 1], p4[i + 1], p4[i]);

@@ -1,3 +1,4 @@
+using LorveLia.Units;
 using System;
 using System.Drawing;
 using System.Windows.Forms;

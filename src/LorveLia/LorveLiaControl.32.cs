@@ -1,3 +1,4 @@
+using LorveLia.Units;
 using LorveLia.Entities;
 using LorveLia.Tables;
 using System;

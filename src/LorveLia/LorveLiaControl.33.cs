@@ -1,6 +1,4 @@
 using LorveLia.Entities;
-using LorveLia.Plotting;
-using LorveLia.SpatialIndexing;
 using LorveLia.Tables;
 using System;
 using System.Collections.Generic;
@@ -15,10 +13,6 @@ using System.Windows.Forms;
 
 namespace LorveLia
 {
-    [ToolboxBitmap(typeof(LorveLiaControl), "Toolbox.bmp")]
-    [DefaultProperty("FileName")]
-    [DefaultEvent("Error")]
-    [ToolboxItem(true)]
     public partial class LorveLiaControl : UserControl
     {
 
@@ -61,7 +55,7 @@ namespace LorveLia
         {
             // Raised only for a real grab point, and never while the drawing is loaded from a
             // string.
-            if ((e.GrabPointType != GrabPointType.None) && (!Global.IsFromString))
+            if ((e.GrabPointType != ObjectOsnapTypeFlags.None) && (!Global.IsFromString))
             {
                 if (this.GrabPointFound != null)
                 {

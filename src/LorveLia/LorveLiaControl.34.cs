@@ -112,7 +112,7 @@ namespace LorveLia
           case EntityType.Point:
             // && binds tighter than ||, so Node alone is enough to enter, while Nearest also needs
             // a last point.
-            if (this.m_ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Node) || this.myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Nearest) && !double.IsNaN(this.m_LastWCSpoint.X))
+            if (this.m_ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Node) || myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Nearest) && !double.IsNaN(this.m_LastWCSpoint.X))
             {
               Vector2 vector2 = ((LorveLia.Entities.Point) entityObject).Position.ToVector2();
               double val1 = Vector2.Distance(vector2, this.m_CurrentWCSpointNoSnap);
@@ -944,7 +944,7 @@ namespace LorveLia
           case EntityType.MLine:
             {
               MLine mLine = (MLine) entityObject;
-              if (this.myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Endpoint) || this.myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Midpoint) || this.myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Perpendicular) && !double.IsNaN(this.m_LastWCSpoint.X))
+              if (myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Endpoint) || myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Midpoint) || myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Perpendicular) && !double.IsNaN(this.m_LastWCSpoint.X))
               {
                 // Each segment joins two consecutive vertices. Every element of the MLine is
                 // offset from the vertex location along the miter by the first value of its
@@ -958,7 +958,7 @@ namespace LorveLia
                   {
                     Vector2 vector2 = new Vector2(mLine.Vertexes[index].Location.X + mLine.Vertexes[index].Distances[index1][0] * mLine.Vertexes[index].Miter.X, mLine.Vertexes[index].Location.Y + mLine.Vertexes[index].Distances[index1][0] * mLine.Vertexes[index].Miter.Y);
                     Vector2 vector3 = new Vector2(mLine.Vertexes[index + 1].Location.X + mLine.Vertexes[index + 1].Distances[index1][0] * mLine.Vertexes[index + 1].Miter.X, mLine.Vertexes[index + 1].Location.Y + mLine.Vertexes[index + 1].Distances[index1][0] * mLine.Vertexes[index + 1].Miter.Y);
-                    if (this.myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Endpoint))
+                    if (myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Endpoint))
                     {
                       Vector2 vector4 = vector2;
                       double val1 = Vector2.Distance(vector4, this.m_CurrentWCSpointNoSnap);
@@ -977,7 +977,7 @@ namespace LorveLia
                         pointShapeEnum = LorveLiaControl.PointShapeEnum.Square;
                       }
                     }
-                    if (this.myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Midpoint))
+                    if (myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Midpoint))
                     {
                       Vector2 vector4 = Vector2.MidPoint(vector2, vector3);
                       double val1 = Vector2.Distance(vector4, this.m_CurrentWCSpointNoSnap);
@@ -988,7 +988,7 @@ namespace LorveLia
                         pointShapeEnum = LorveLiaControl.PointShapeEnum.Triangle;
                       }
                     }
-                    if (this.myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Perpendicular))
+                    if (myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Perpendicular))
                     {
                       Vector2 vector4 = MathHelper.FootPerpendicular(vector2, vector3, this.m_LastWCSpoint);
                       double val1 = Vector2.Distance(vector4, this.m_CurrentWCSpointNoSnap);
@@ -1005,13 +1005,13 @@ namespace LorveLia
               // For a closed MLine, the closing segment from the last vertex to the first adds
               // only Midpoint and Perpendicular candidates. Its ends are already covered as
               // endpoints of the other segments.
-              if ((this.myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Midpoint) || this.myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Perpendicular) && !double.IsNaN(this.m_LastWCSpoint.X)) && mLine.IsClosed)
+              if ((myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Midpoint) || myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Perpendicular) && !double.IsNaN(this.m_LastWCSpoint.X)) && mLine.IsClosed)
               {
                 for (int index = 0; index < mLine.Vertexes[mLine.Vertexes.Count - 1].Distances.Count<List<double>>(); ++index)
                 {
                   Vector2 vector2 = new Vector2(mLine.Vertexes[mLine.Vertexes.Count - 1].Location.X + mLine.Vertexes[mLine.Vertexes.Count - 1].Distances[index][0] * mLine.Vertexes[mLine.Vertexes.Count - 1].Miter.X, mLine.Vertexes[mLine.Vertexes.Count - 1].Location.Y + mLine.Vertexes[mLine.Vertexes.Count - 1].Distances[index][0] * mLine.Vertexes[mLine.Vertexes.Count - 1].Miter.Y);
                   Vector2 vector3 = new Vector2(mLine.Vertexes[0].Location.X + mLine.Vertexes[0].Distances[index][0] * mLine.Vertexes[0].Miter.X, mLine.Vertexes[0].Location.Y + mLine.Vertexes[0].Distances[index][0] * mLine.Vertexes[0].Miter.Y);
-                  if (this.myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Midpoint))
+                  if (myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Midpoint))
                   {
                     Vector2 vector4 = Vector2.MidPoint(vector2, vector3);
                     double val1 = Vector2.Distance(vector4, this.m_CurrentWCSpointNoSnap);
@@ -1022,7 +1022,7 @@ namespace LorveLia
                       pointShapeEnum = LorveLiaControl.PointShapeEnum.Triangle;
                     }
                   }
-                  if (this.myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Perpendicular))
+                  if (myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Perpendicular))
                   {
                     Vector2 vector4 = MathHelper.FootPerpendicular(vector2, vector3, this.m_LastWCSpoint);
                     double val1 = Vector2.Distance(vector4, this.m_CurrentWCSpointNoSnap);
@@ -1040,7 +1040,7 @@ namespace LorveLia
           case EntityType.XLine:
             {
               LorveLia.Entities.Line secLine1 = new LorveLia.Entities.Line();
-              if (this.myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Perpendicular) && !double.IsNaN(this.m_LastWCSpoint.X))
+              if (myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Perpendicular) && !double.IsNaN(this.m_LastWCSpoint.X))
               {
                 // Unlike val2, this construction segment has a fixed half-length of 10000 drawing
                 // units. It is centred on the origin and runs both ways along the computed angle.
@@ -1060,7 +1060,7 @@ namespace LorveLia
               break;
             }
           case EntityType.Ray:
-            if (this.myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Perpendicular) && !double.IsNaN(this.m_LastWCSpoint.X))
+            if (myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Perpendicular) && !double.IsNaN(this.m_LastWCSpoint.X))
             {
               // The ray is modelled as a 10000-unit segment that starts at its origin and runs
               // forward only.
@@ -1136,7 +1136,7 @@ namespace LorveLia
               // points then compete on their distance from the cursor.
               Vector2 tangent1;
               Vector2 tangent2;
-              if (this.myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Tangent) && !double.IsNaN(this.m_LastWCSpoint.X) && MathHelper.FindTangents((Arc) entityObject, this.m_LastWCSpoint, out tangent1, out tangent2))
+              if (myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Tangent) && !double.IsNaN(this.m_LastWCSpoint.X) && MathHelper.FindTangents((Arc) entityObject, this.m_LastWCSpoint, out tangent1, out tangent2))
               {
                 double num10 = Vector2.Distance(tangent1, this.m_CurrentWCSpointNoSnap);
                 if (num4 > num10)
@@ -1252,7 +1252,7 @@ namespace LorveLia
             {
               Vector2 tangent1;
               Vector2 tangent2;
-              if (this.myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Tangent) && !double.IsNaN(this.m_LastWCSpoint.X) && MathHelper.FindTangents((Circle) entityObject, this.m_LastWCSpoint, out tangent1, out tangent2))
+              if (myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Tangent) && !double.IsNaN(this.m_LastWCSpoint.X) && MathHelper.FindTangents((Circle) entityObject, this.m_LastWCSpoint, out tangent1, out tangent2))
               {
                 double num15 = Vector2.Distance(tangent1, this.m_CurrentWCSpointNoSnap);
                 if (num4 > num15)
@@ -1383,7 +1383,7 @@ namespace LorveLia
               }
               Vector2 tangent1;
               Vector2 tangent2;
-              if (this.myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Tangent) && !double.IsNaN(this.m_LastWCSpoint.X) && MathHelper.FindTangents(ellipse, this.m_LastWCSpoint, out tangent1, out tangent2))
+              if (myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Tangent) && !double.IsNaN(this.m_LastWCSpoint.X) && MathHelper.FindTangents(ellipse, this.m_LastWCSpoint, out tangent1, out tangent2))
               {
                 double num8 = Vector2.Distance(tangent1, this.m_CurrentWCSpointNoSnap);
                 if (num4 > num8)
@@ -1434,7 +1434,7 @@ namespace LorveLia
               // Only closed polylines offer a geometric centre. The entity is exploded, rebuilt as
               // an LwPolyline from those parts, and PolygonCenter is taken over the rebuilt
               // vertices.
-              if (this.myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.GeometricCenter) & flag1)
+              if (myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.GeometricCenter) & flag1)
               {
                 List<EntityObject> entityObjectList = new List<EntityObject>();
                 if (entityObject.Type == EntityType.LightWeightPolyline)
@@ -1702,7 +1702,7 @@ namespace LorveLia
                   pointShapeEnum = LorveLiaControl.PointShapeEnum.Perpendicular;
                 }
               }
-              if (this.myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.GeometricCenter) & flag1)
+              if (myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.GeometricCenter) & flag1)
               {
                 List<EntityObject> entityObjectList = new List<EntityObject>();
                 if (entityObject.Type == EntityType.LightWeightPolyline)
@@ -1750,7 +1750,7 @@ namespace LorveLia
               }
               // The centre of a closed spline is taken over the vertices of
               // spline.ToPolyline(100).
-              if (this.myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.GeometricCenter) && spline.IsClosed)
+              if (myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.GeometricCenter) && spline.IsClosed)
               {
                 LorveLia.Entities.Polyline polyline = spline.ToPolyline(100);
                 Vector2[] vector = new Vector2[polyline.Vertexes.Count];
@@ -1773,7 +1773,7 @@ namespace LorveLia
         // exceeds twice the cursor selection size in world units, so a specific snap already
         // inside that radius keeps priority. Example: if CursorSelectionSize converts to 0.5
         // units, the threshold is 1.0, and an endpoint 0.8 from the cursor is kept.
-        if (this.myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Nearest) && !double.IsNaN(this.m_LastWCSpoint.X))
+        if (myDXF.ObjectOsnapMode.HasFlag((Enum) ObjectOsnapTypeFlags.Nearest) && !double.IsNaN(this.m_LastWCSpoint.X))
         {
           double num26 = Vector2.Angle(this.m_LastWCSpoint, this.m_CurrentWCSpointNoSnap);
           LorveLia.Entities.Line secLine = new LorveLia.Entities.Line(this.m_LastWCSpoint.ToVector3(), new Vector3(this.m_LastWCSpoint.X + val2 * System.Math.Cos(num26), this.m_LastWCSpoint.Y + val2 * System.Math.Sin(num26), 0.0));

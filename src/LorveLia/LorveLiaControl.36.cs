@@ -1,4 +1,4 @@
-#if NETCOREAPP
+using VelbeRa;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -676,4 +676,4 @@ namespace LorveLia
     }
 
 }
-#endif
+

@@ -425,7 +425,7 @@ namespace LorveLia
                                 if (x % (m_DXFdoc.Viewport.GridSpacing.X * 5) == 0)
                                 {
                                     PointF Point = new PointF((float)start.X, ctlGraphics.VisibleClipBounds.Bottom - fontSize);
-                                    Matrix MatrixPlus = new Matrix(1, 0, 0, -1, 0, 0);
+                                    System.Drawing.Drawing2D.Matrix MatrixPlus = new System.Drawing.Drawing2D.Matrix(1, 0, 0, -1, 0, 0);
                                     // The flip matrix with this translation mirrors each label
                                     // inside its own band, so it reads upright under the drawing's
                                     // flipped Y axis. With Point.Y = 100 and fontSize = 10, path y
@@ -447,7 +447,7 @@ namespace LorveLia
                                 if (x % (m_DXFdoc.Viewport.GridSpacing.X * 5) == 0)
                                 {
                                     PointF Point = new PointF((float)start.X, ctlGraphics.VisibleClipBounds.Bottom - fontSize);
-                                    Matrix MatrixPlus = new Matrix(1, 0, 0, -1, 0, 0);
+                                    System.Drawing.Drawing2D.Matrix MatrixPlus = new System.Drawing.Drawing2D.Matrix(1, 0, 0, -1, 0, 0);
                                     MatrixPlus.Translate(0, 0 - fontSize - ((float)Point.Y * 2));
                                     GraphicsPath path = new GraphicsPath();
                                     path.AddString(m_DXFdoc.ToFormattedUnit(x), FontFamily, FontStyle, fontSize, Point, StringFormat);
@@ -464,7 +464,7 @@ namespace LorveLia
                                 if (y % (m_DXFdoc.Viewport.GridSpacing.Y * 5) == 0)
                                 {
                                     PointF Point = new PointF((float)ctlGraphics.VisibleClipBounds.Left, (float)start.Y);
-                                    Matrix MatrixPlus = new Matrix(1, 0, 0, -1, 0, 0);
+                                    System.Drawing.Drawing2D.Matrix MatrixPlus = new System.Drawing.Drawing2D.Matrix(1, 0, 0, -1, 0, 0);
                                     MatrixPlus.Translate(0, 0 - fontSize - ((float)Point.Y * 2));
                                     GraphicsPath path = new GraphicsPath();
                                     path.AddString(m_DXFdoc.ToFormattedUnit(y), FontFamily, FontStyle, fontSize, Point, StringFormat);
@@ -482,7 +482,7 @@ namespace LorveLia
                                 if (y % (m_DXFdoc.Viewport.GridSpacing.Y * 5) == 0)
                                 {
                                     PointF Point = new PointF((float)ctlGraphics.VisibleClipBounds.Left, (float)start.Y);
-                                    Matrix MatrixPlus = new Matrix(1, 0, 0, -1, 0, 0);
+                                    System.Drawing.Drawing2D.Matrix MatrixPlus = new System.Drawing.Drawing2D.Matrix(1, 0, 0, -1, 0, 0);
                                     MatrixPlus.Translate(0, 0 - fontSize - ((float)Point.Y * 2));
                                     GraphicsPath path = new GraphicsPath();
                                     path.AddString(m_DXFdoc.ToFormattedUnit(y), FontFamily, FontStyle, fontSize, Point, StringFormat);

@@ -11,64 +11,19 @@ using LorveLia.Entities;
 
 namespace LorveLia;
 
-[DefaultEvent("Error")]
-[DefaultProperty("FileName")]
-[ToolboxBitmap(typeof(LorveLiaControl), "Toolbox.bmp")]
-[ToolboxItem(true)]
 public partial class LorveLiaControl : UserControl
 {
 
-    internal DxfDocument m_DXFdoc; // The DXF drawing in memory
-    private float m_PlotPenWidth; //Defines pen width for printing
-    private bool OnPrinting;// Indicates that the drawing will be printed when true
-    private Graphics ctlGraphics;// Graphics object for drawing
-    /// <summary>
-    /// The default printed pen width when m_PlotPenWidth is not positive.
-    /// </summary>
-    private float Pwidth; // The equivalent printing width of a pixel
 
 
     #region DXF object lists
 
-    /// <summary>
-    /// A static instance shared across the class. WriteSVG reads from it rather than from this
-    /// control.
-    /// </summary>
-    [Browsable(false)]
-    [EditorBrowsable(EditorBrowsableState.Never)]
-    internal static LorveLiaControl myDXF;
-    /// <summary>
-    /// The lists drawn by DrawNoDXF. They are readonly references, but their contents may change.
-    /// </summary>
-    private readonly List<_Point> DrawPoints;
-    private readonly List<_Line> DrawLines;
-    private readonly List<_Circle> DrawCircles;
-    private readonly List<_Arc> DrawArcs;
-    private readonly List<_Polygon> DrawPolygons;
-    private readonly List<_Text> DrawTexts;
     #endregion DXF object lists
 
     #region Drawing variables
-    private Matrix trans;
-    private Vector3 ViewDirection;
-    /// <summary>
-    /// Chooses how printed pens are coloured: Color, GrayScale or Monochrome.
-    /// </summary>
-    private PlotRenderingType m_PlotRendering;
-    private Pen myPen;
-    /// <summary>
-    /// psize is a device-unit size for dot fills. pointsize below is a drawing-unit size for marker
-    /// geometry.
-    /// </summary>
-    private float psize;
-    private double pointsize;
 
     #endregion Drawing Variables
 
-    /// <summary>
-    /// Separate from m_DXFdoc. Point modes are read from m_DXFdoc.
-    /// </summary>
-    public DxfDocument DXF { get; set; }
 
     /// <summary>
     /// Draws the six entity lists straight onto ctlGraphics and returns at once when all of them

@@ -1,3 +1,4 @@
+using LorveLia.Units;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -8,7 +9,6 @@ using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using LorveLia.ACadSupport;
 using LorveLia.Blocks;
 using LorveLia.Collections;
 using LorveLia.Entities;
@@ -17,10 +17,6 @@ using LorveLia.Tables;
 
 namespace LorveLia
 {
-	[ToolboxBitmap(typeof(LorveLiaControl), "Toolbox.bmp")]
-    [DefaultProperty("FileName")] 
-	[DefaultEvent("Error")]
-	[ToolboxItem(true)]
 	public partial class LorveLiaControl : System.Windows.Forms.UserControl
 	{
 		#region Common LineTypes
@@ -721,7 +717,7 @@ namespace LorveLia
                 bool trovato = false;
                 // If several views share the name, each is applied in turn and the last one wins.
                 // Error 200 is raised only when none matches.
-                foreach (View V in m_DXFdoc.Views)
+                foreach (Tables.View V in m_DXFdoc.Views)
                 {
                     if (V.Name == ViewName)
                     {

@@ -1,3 +1,4 @@
+using VelbeRa;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -12,7 +13,6 @@ using LorveLia.Blocks;
 using LorveLia.Objects;
 using LorveLia.Tables;
 using LorveLia.Collections;
-using LorveLia.TablesObjects;
 
 namespace LorveLia
 {
@@ -20,16 +20,11 @@ namespace LorveLia
     using Entities;
     using Tables;
     using Blocks;
-    using LorveLia.Reads;
     using DXFLinetype = Tables.Linetype;
 
     /// <summary>
     /// This control provide fast and easy approach to display, read, write, capture, manipulate DXF and MDXF files in any custom application.
     /// </summary>
-    [ToolboxBitmap(typeof(LorveLiaControl), "Toolbox.bmp")]
-    [DefaultProperty("FileName")]
-    [DefaultEvent("Error")]
-    [ToolboxItem(true)]
     public partial class LorveLiaControl : UserControl
     {
         #region Constants
@@ -312,7 +307,7 @@ namespace LorveLia
 
         private ShowRubberBandTypeEnum ShowRubberBandType;
         private Color? RubberFillColor;
-        private Point[] pPol = new Point[0];
+        private System.Drawing.Point[] pPol = new System.Drawing.Point[0];
 
         private   Bitmap myBitmap = new Bitmap(200, 100);
 

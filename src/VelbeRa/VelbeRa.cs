@@ -98,7 +98,7 @@ namespace VelbeRa
             // 
             // label1
             // 
-            this.label1.Location = new Point(12, 9);
+            this.label1.Location = new System.Drawing.Point(12, 9);
             this.label1.Name = "label1";
             this.label1.Size = new Size(753, 409);
             this.label1.TabIndex = 0;
@@ -129,7 +129,7 @@ internal class _Point
 
 internal class _Image
 {
-    public Image Image;
+    public System.Drawing.Image Image;
     public PointF Position;
     public float Width;
     public float Height;

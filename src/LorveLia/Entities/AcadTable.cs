@@ -1,3 +1,4 @@
+using LorveLia.Units;
 using System;
 using System.Collections.Generic;
 
