@@ -1,0 +1,47 @@
+namespace LorveLia.Entities
+{
+    /// <summary>Kind of an entity.</summary>
+    public enum EntityType
+    {
+        AcadProxyEntity = 0,
+        AcadTable = 1,
+        Attribute = 2,
+        AttributeDefinition = 3,
+        Body = 4,
+        Helix = 5,
+        LightWeightPolyline = 6,
+        Ole2Frame = 7,
+        OleFrame = 8,
+        Region = 9,
+        Solid3D = 10,
+        Surface = 11,
+        Table = 12,
+        Arc = 13,
+        Circle = 14,
+        Dimension = 15,
+        Ellipse = 16,
+        Face3D = 17,
+        Hatch = 18,
+        Image = 19,
+        Insert = 20,
+        Leader = 21,
+        Line = 23,
+        Mesh = 24,
+        MLine = 25,
+        MText = 26,
+        Point = 27,
+        PolyfaceMesh = 28,
+        Polyline = 29,
+        Ray = 30,
+        Shape = 31,
+        Solid = 32,
+        Spline = 33,
+        Text = 34,
+        Tolerance = 35,
+        Trace = 36,
+        Underlay = 37,
+        Viewport = 38,
+        Wipeout = 39,
+        XLine = 40
+    }
+}

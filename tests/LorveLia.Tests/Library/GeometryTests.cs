@@ -1,0 +1,208 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using LorveLia.Entities;
+using LorveLia.Objects;
+using Xunit;
+
+namespace LorveLia.Tests.Library
+{
+    public class GeometryTests
+    {
+        private const double Tol = 1e-9;
+
+        private static void Near(Vector3 e, Vector3 a, double tol = Tol) => Assert.True(Vector3.Distance(e, a) <= tol, $"expected {e}, got {a}");
+
+        private static bool Joins(Line l, Vector3 a, Vector3 b) =>
+            (Vector3.Distance(a, l.StartPoint) < 1e-9 && Vector3.Distance(b, l.EndPoint) < 1e-9) || (Vector3.Distance(b, l.StartPoint) < 1e-9 && Vector3.Distance(a, l.EndPoint) < 1e-9);
+
+        private static void SameLine(Vector3 a, Vector3 b, EntityObject e) => Assert.True(Joins(Assert.IsType<Line>(e), a, b), $"not a line {a} - {b}");
+
+        [Fact]
+        public void Arc_LengthCrossesZeroDegrees_AndCurveAreas()
+        {
+            Arc arc = new Arc(new Vector2(1, 1), 2.0, 350.0, 10.0);
+            Assert.Equal(2.0 * 20.0 * Math.PI / 180.0, arc.Lenght, 12);
+            Near(new Vector3(3, 1, 0), arc.MidPoint);
+
+            Assert.Equal(Math.PI * 6.25, new Circle(Vector2.Zero, 2.5).Area, 12);
+            Ellipse e = new Ellipse(Vector2.Zero, 6.0, 4.0);
+            Assert.Equal(Math.PI * 6.0, e.Area, 12);
+            Assert.Equal(15.86543958929, e.Lenght, 6);
+            // an elliptical arc: the region between the arc and its chord
+            e.StartAngle = 0.0;
+            e.EndAngle = Math.PI / 2;
+            Assert.Equal(3.0 * 2.0 / 2.0 * (Math.PI / 2 - 1.0), e.Area, 12);
+        }
+
+        [Fact]
+        public void LwPolyline_BulgesGiveArcLengthAreaAndExplodeIntoArcs()
+        {
+            // square 10x10 whose right side bulges outward as a half circle (bulge 1)
+            LwPolyline pl = new LwPolyline(new[]
+            {
+                new LwPolylineVertex(0, 0), new LwPolylineVertex(10, 0, 1.0), new LwPolylineVertex(10, 10), new LwPolylineVertex(0, 10)
+            }, true);
+            Assert.Equal(30.0 + 5.0 * Math.PI, pl.Lenght, 9);
+            Assert.Equal(100.0 + 12.5 * Math.PI, pl.Area, 9);
+
+            List<EntityObject> parts = pl.Explode();
+            Assert.Equal(4, parts.Count);
+            SameLine(new Vector3(0, 0, 0), new Vector3(10, 0, 0), parts[0]);
+            Arc arc = Assert.IsType<Arc>(parts[1]);
+            Near(new Vector3(10, 5, 0), arc.Center);
+            Assert.Equal(5.0, arc.Radius, 9);
+            Assert.Equal(270.0, arc.StartAngle, 9);
+            Assert.Equal(90.0, arc.EndAngle, 9);
+            SameLine(new Vector3(0, 10, 0), new Vector3(0, 0, 0), parts[3]);
+
+            // a negative bulge turns the arc inward: the half circle is cut out of the square
+            pl.Vertexes[1].Bulge = -1.0;
+            Assert.Equal(100.0 - 12.5 * Math.PI, pl.Area, 9);
+            arc = Assert.IsType<Arc>(pl.Explode()[1]);
+            Near(new Vector3(10, 5, 0), arc.Center);
+            Assert.Equal(90.0, arc.StartAngle, 9);
+            Assert.Equal(270.0, arc.EndAngle, 9);
+        }
+
+        [Fact]
+        public void Spline_RationalQuadraticIsAQuarterCircle()
+        {
+            double w = Math.Sqrt(0.5);
+            Spline s = new Spline(new[]
+            {
+                new SplineVertex(new Vector3(1, 0, 0), 1.0), new SplineVertex(new Vector3(1, 1, 0), w), new SplineVertex(new Vector3(0, 1, 0), 1.0)
+            }, new double[] { 0, 0, 0, 1, 1, 1 }, 2);
+            List<Vector3> pts = s.PolygonalVertexes(33);
+            Assert.Equal(33, pts.Count);
+            foreach (Vector3 p in pts)
+                Assert.Equal(1.0, p.Modulus(), 12);
+            Near(new Vector3(1, 0, 0), pts[0], 1e-12);
+            Near(new Vector3(w, w, 0), pts[16], 1e-12);
+            Near(new Vector3(0, 1, 0), pts[32], 1e-12);
+            // points come in order along the arc
+            for (int i = 1; i < pts.Count; i++)
+                Assert.True(Vector2.Angle(pts[i].ToVector2()) > Vector2.Angle(pts[i - 1].ToVector2()));
+        }
+
+        [Fact]
+        public void Ellipse_TransformByMapsEveryPointOfTheArc()
+        {
+            foreach (Matrix m in new[] { Matrix.RotationZ(0.5) * Matrix.Scale(new Vector3(2, 0.5, 1)), Matrix.Scale(new Vector3(-1, 1, 1)) * Matrix.RotationZ(0.3) })
+            {
+                Ellipse e = new Ellipse(new Vector2(1, 2), 4.0, 2.0) { Rotation = 30.0, StartAngle = 0.3, EndAngle = 2.0 };
+                Vector3 t = new Vector3(5, -1, 0);
+                List<Vector3> before = e.PolygonalVertexes(7).Select(p => m * (p.ToVector3() + e.Center) + t).ToList();
+                e.TransformBy(m, t);
+                Near(Vector3.UnitZ, e.Normal);
+                List<Vector2> after = e.PolygonalVertexes(7);
+                // a mirroring map reverses the direction of the arc
+                bool mirrored = m.Determinant() < 0;
+                for (int i = 0; i < 7; i++)
+                    Near(before[mirrored ? 6 - i : i], after[i].ToVector3() + e.Center, 1e-9);
+                Assert.True(e.MajorAxis >= e.MinorAxis);
+            }
+            // a full ellipse stays full and keeps its area times the determinant
+            Ellipse full = new Ellipse(Vector2.Zero, 4.0, 2.0);
+            full.TransformBy(Matrix.Scale(new Vector3(1, 3, 1)), Vector3.Zero);
+            Assert.True(full.IsFullEllipse);
+            Assert.Equal(6.0, full.MajorAxis, 9);
+            Assert.Equal(4.0, full.MinorAxis, 9);
+            Assert.Equal(90.0, full.Rotation, 9);
+        }
+
+        [Fact]
+        public void Polyline_ExplodeGivesWorldLinesAndOcsArcs()
+        {
+            // 2D polyline on the plane facing -Z at elevation 2: OCS x maps to world -x and z to -z
+            Polyline p2 = new Polyline(new[] { new PolylineVertex(0, 0, 0), new PolylineVertex(4, 0, 0) { Bulge = 1.0 }, new PolylineVertex(4, 4, 0) })
+            {
+                Elevation = 2.0,
+                Normal = new Vector3(0, 0, -1)
+            };
+            Assert.Equal(4.0 + 2.0 * Math.PI, p2.Lenght, 9);
+            List<EntityObject> parts = p2.Explode();
+            Assert.Equal(2, parts.Count);
+            SameLine(new Vector3(0, 0, -2), new Vector3(-4, 0, -2), parts[0]);
+            Arc arc = Assert.IsType<Arc>(parts[1]);
+            Near(new Vector3(4, 2, 2), arc.Center);
+            Near(new Vector3(0, 0, -1), arc.Normal);
+            Assert.Equal(2.0, arc.Radius, 9);
+            Assert.Equal(270.0, arc.StartAngle, 9);
+            Assert.Equal(90.0, arc.EndAngle, 9);
+
+            // closed 3D polyline: straight segments between world points, the last one closing the loop
+            Polyline p3 = new Polyline(new[] { new PolylineVertex(0, 0, 0), new PolylineVertex(1, 2, 3), new PolylineVertex(1, 2, 5) }, true)
+            { Flags = PolylineTypeFlags.Polyline3D | PolylineTypeFlags.ClosedPolylineOrClosedPolygonMeshInM };
+            Assert.Equal(Math.Sqrt(14) + 2.0 + Math.Sqrt(30), p3.Lenght, 9);
+            parts = p3.Explode();
+            Assert.Equal(3, parts.Count);
+            SameLine(new Vector3(1, 2, 5), Vector3.Zero, parts[2]);
+        }
+
+        [Fact]
+        public void MLine_ExplodeOffsetsTheElementsOfItsStyleAndAddsCaps()
+        {
+            MLineStyle style = new MLineStyle("Three", new[] { new MLineStyleElement(1.0), new MLineStyleElement(0.0), new MLineStyleElement(-2.0) })
+            {
+                Flags = MLineStyleFlags.StartSquareCap | MLineStyleFlags.EndSquareCap
+            };
+            MLine ml = new MLine(new[] { new Vector2(0, 0), new Vector2(10, 0), new Vector2(10, 10) }, style, 2.0, false);
+            List<EntityObject> lines = ml.Explode();
+            Assert.Equal(8, lines.Count);
+            Assert.All(lines, l => Assert.IsType<Line>(l));
+            var expected = new[]
+            {
+                // element +1 (x2): 2 to the left of the path, mitred at the corner
+                (new Vector3(0, 2, 0), new Vector3(8, 2, 0)), (new Vector3(8, 2, 0), new Vector3(8, 10, 0)),
+                (new Vector3(0, 0, 0), new Vector3(10, 0, 0)), (new Vector3(10, 0, 0), new Vector3(10, 10, 0)),
+                // element -2 (x2): 4 to the right
+                (new Vector3(0, -4, 0), new Vector3(14, -4, 0)), (new Vector3(14, -4, 0), new Vector3(14, 10, 0)),
+                // caps join the outermost elements at both ends
+                (new Vector3(0, 2, 0), new Vector3(0, -4, 0)), (new Vector3(8, 10, 0), new Vector3(14, 10, 0))
+            };
+            foreach (var (a, b) in expected)
+                Assert.True(lines.Cast<Line>().Any(l => Joins(l, a, b)), $"no line {a} - {b}");
+            Assert.Equal(20.0, ml.Lenght, 9);
+        }
+
+        [Fact]
+        public void Mesh_ExplodeGivesFacesAndHidesInnerEdges()
+        {
+            List<Vector3> v = new List<Vector3>
+            {
+                new Vector3(0, 0, 0), new Vector3(2, 0, 0), new Vector3(3, 1, 0), new Vector3(1, 3, 0), new Vector3(-1, 1, 0), new Vector3(0, 0, 5)
+            };
+            Mesh mesh = new Mesh(v, new[] { new[] { 0, 1, 2, 3, 4 }, new[] { 0, 1, 5 } });
+            List<Face3D> faces = mesh.Explode().Cast<Face3D>().ToList();
+            Assert.Equal(4, faces.Count);
+            // the pentagon as a fan of three triangles around vertex 0; the diagonals are invisible
+            Near(v[0], faces[0].FirstVertex); Near(v[1], faces[0].SecondVertex); Near(v[2], faces[0].ThirdVertex);
+            Near(v[3], faces[1].ThirdVertex); Near(v[4], faces[2].ThirdVertex);
+            Assert.Equal(Face3DEdgeFlags.Third | Face3DEdgeFlags.Fourth, faces[0].EdgeFlags);
+            Assert.Equal(Face3DEdgeFlags.First | Face3DEdgeFlags.Third | Face3DEdgeFlags.Fourth, faces[1].EdgeFlags);
+            Assert.Equal(Face3DEdgeFlags.First, faces[2].EdgeFlags);
+            // a triangle repeats its third vertex
+            Near(v[5], faces[3].ThirdVertex);
+            Near(v[5], faces[3].FourthVertex);
+            Assert.Equal(Face3DEdgeFlags.None, faces[3].EdgeFlags);
+        }
+
+        [Fact]
+        public void PolyfaceMesh_ExplodeUsesOneBasedIndexesAndNegativeOnesHideEdges()
+        {
+            Vector3[] v = { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(1, 1, 0), new Vector3(0, 1, 0), new Vector3(0, 0, 1) };
+            PolyfaceMesh pm = new PolyfaceMesh(v, new[] { new short[] { 1, 2, -3, 4 }, new short[] { 1, -2, 5 }, new short[] { 3, 5 } });
+            List<EntityObject> parts = pm.Explode();
+            Assert.Equal(3, parts.Count);
+            Face3D quad = Assert.IsType<Face3D>(parts[0]);
+            Near(v[0], quad.FirstVertex); Near(v[1], quad.SecondVertex); Near(v[2], quad.ThirdVertex); Near(v[3], quad.FourthVertex);
+            Assert.Equal(Face3DEdgeFlags.Third, quad.EdgeFlags);
+            Face3D tri = Assert.IsType<Face3D>(parts[1]);
+            Near(v[4], tri.ThirdVertex);
+            Near(v[4], tri.FourthVertex);
+            Assert.Equal(Face3DEdgeFlags.Second, tri.EdgeFlags);
+            SameLine(v[2], v[4], parts[2]);
+        }
+    }
+}
