@@ -414,9 +414,13 @@ namespace LorveLia
                             }
                         }
                         // The recursive call runs while the polyline is still in the document, so
-                        // the polyline is among the entities the piece is tested against.
+                        // the polyline is among the entities the piece is tested against. The piece
+                        // is added first, so that its own ends bound the spans as for any entity.
                         if (_entitytogoback != null)
+                        {
+                            m_DXFdoc.AddEntity(_entitytogoback);
                             Trim(_entitytogoback, Position);
+                        }
                         _separate.RemoveAt(_entityindextoremove);
                         m_DXFdoc.RemoveEntity(Entity);
 

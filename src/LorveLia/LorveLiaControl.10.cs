@@ -77,11 +77,13 @@ namespace LorveLia
                 // added. With no line segments, linelength stays at 1e20 and this test passes.
                 if (linelength < Radius)
                 {
+                    Global.StopBeforeDrawingChangedEvent = false;
                     return false;
                 }
                 // A polyline containing any arc segment is not filleted.
                 if (arccount != 0)
                 {
+                    Global.StopBeforeDrawingChangedEvent = false;
                     return false;
                 }
                 
@@ -92,10 +94,12 @@ namespace LorveLia
                 // the corner between its last and first segment.
                 for (int i = 0; i < entities.Count - 1; i++)
                 {
+                    Global.StopBeforeDrawingChangedEvent = true;
                     Fillet(entities[i], entities[i + 1], Radius);
                 }
                 if (polyisclosed)
                 {
+                    Global.StopBeforeDrawingChangedEvent = true;
                     Fillet(entities[entities.Count - 1], entities[0], Radius);
                 }
                 //获取生成完成线条后的索引
@@ -112,6 +116,7 @@ namespace LorveLia
                 m_DXFdoc.RemoveEntities(used);
                 m_DXFdoc.RemoveEntity(Entity1);
                 m_DXFdoc.Modified = true;
+                Global.StopBeforeDrawingChangedEvent = false;
                 return true;
             }
 
@@ -347,6 +352,7 @@ namespace LorveLia
                     }
                     //添加生成的圆弧
                     this.AddArc(af.ToVector3(), Radius, num9, num10, XColor.Index, XLayer, string.Empty);
+                    Global.StopBeforeDrawingChangedEvent = false;
                     return true;
                 }
             }
@@ -444,7 +450,6 @@ namespace LorveLia
                     {
                         this.AddArc(p.ToVector3(), Radius, Vpth1.ToVector3(), Vpth.ToVector3(), c1.Color.Index, c1.Layer.Name, c1.Linetype.Name);
                     }
-                    // This branch clears the flag itself before returning.
                     Global.StopBeforeDrawingChangedEvent = false;
                     return true;
                 }
@@ -650,6 +655,7 @@ namespace LorveLia
                     }
                     //添加生成的圆弧
                     this.AddArc(af.ToVector3(), Radius, num9, num10, PolyColor.Index, PolyLayer, string.Empty);
+                    Global.StopBeforeDrawingChangedEvent = false;
                     return true;
                 }
             }
@@ -839,6 +845,7 @@ namespace LorveLia
                     }
                     //添加生成的圆弧
                     this.AddArc(af.ToVector3(), Radius, num9, num10, XColor.Index, XLayer, string.Empty);
+                    Global.StopBeforeDrawingChangedEvent = false;
                     return true;
                 }
             }

@@ -17,8 +17,8 @@ namespace LorveLia
     {
         /// <summary>
         /// Extends or trims the arc to the boundary and returns true only when the drawing was
-        /// changed. Edge is passed unchanged to the intersection finders. Boundaries other than a
-        /// line or an arc return false.
+        /// changed. Edge decides whether the boundary counts as extended; the arc always does.
+        /// Boundaries other than a line or an arc return false.
         /// </summary>
         private bool ExtendArc(Arc arc, EntityObject boundary, Vector2 Position, bool Edge = false)
         {
@@ -30,7 +30,7 @@ namespace LorveLia
                     Vector2 interseP2 = Vector2.NaN;
                     // num is the number of intersections found. inters defaults to the first one,
                     // so it is NaN when none is found.
-                    int num = MathHelper._FindLineArcIntersections(arc, l, out interseP1, out interseP2, Edge, Edge);
+                    int num = MathHelper._FindLineArcIntersections(arc, l, out interseP1, out interseP2, Edge, true);
                     Vector2 inters = interseP1;
                     if (num == 2)
                     {

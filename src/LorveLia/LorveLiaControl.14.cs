@@ -737,31 +737,37 @@ namespace LorveLia
             // Both extensions must succeed. If the first one fails, the second is not tried.
             if ((Entity1.Type == EntityType.Line) && (Entity2.Type == EntityType.Line) && (Extend(Entity1, Entity2, Position, true) && (Extend(Entity2, Entity1, Position, true))))
             {
+                Global.StopBeforeDrawingChangedEvent = false;
                 return true;
             }
             if ((Entity1.Type == EntityType.Arc) && (Entity2.Type == EntityType.Arc) && (JoinArcs((Arc)Entity1, (Arc)Entity2, Position)))
             {
+                Global.StopBeforeDrawingChangedEvent = false;
                 return true;
             }
             if ((Entity1.Type == EntityType.Line) && (Entity2.Type == EntityType.Ellipse) && (Extend(Entity1, Entity2, Position, true) && (Extend(Entity2, Entity1, Position, true))))
             {
+                Global.StopBeforeDrawingChangedEvent = false;
                 return true;
             }
             if ((Entity1.Type == EntityType.Arc) && (Entity2.Type == EntityType.Arc))
             {
                 if (JoinArcs((Arc)Entity1, (Arc)Entity2, Position))
                 {
+                    Global.StopBeforeDrawingChangedEvent = false;
                     return true;
                 }
 
                 if (Extend(Entity2, Entity1, Position, true))
                 {
+                    Global.StopBeforeDrawingChangedEvent = false;
                     return true;
                 }
             }
             // Two ellipses are not joined.
             if ((Entity1.Type == EntityType.Ellipse) && (Entity2.Type == EntityType.Ellipse))
             {
+                Global.StopBeforeDrawingChangedEvent = false;
                 return false;
             }
 

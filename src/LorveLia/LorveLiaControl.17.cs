@@ -930,7 +930,8 @@ namespace LorveLia
 					Elevation = m_DXFdoc.CurrentElevation,
 					LinetypeScale = m_DXFdoc.CurrentLineTypeScale,
 					Color = AciColor.FromCadIndex(ACIColor),
-					Layer = m_DXFdoc.Layers[LayerName]
+					Layer = m_DXFdoc.Layers[LayerName],
+					Linetype = m_DXFdoc.Linetypes[LineTypeName]
 				};
 
 				if (Global.StopBeforeDrawingChangedEvent == false)

@@ -184,7 +184,7 @@ namespace LorveLia
                 if (LayerName == "" || LayerName == null) LayerName = m_DXFdoc.CurrentLayer;
                 if (LineTypeName == "" || LineTypeName == null) LineTypeName = m_DXFdoc.CurrentLineTypeName;
                 if (m_DXFdoc.Layers[LayerName] == null) LayerName = m_DXFdoc.CurrentLayer;
-                if (m_DXFdoc.Linetypes[LineTypeName] == null) LayerName = m_DXFdoc.CurrentLineTypeName;
+                if (m_DXFdoc.Linetypes[LineTypeName] == null) LineTypeName = m_DXFdoc.CurrentLineTypeName;
                 
 
                 Ole2Frame obj = new Ole2Frame();
@@ -206,7 +206,8 @@ namespace LorveLia
                 obj.Image = Image;
         
                 obj.Color = AciColor.FromCadIndex(ACIColor);
-            
+                obj.Layer = m_DXFdoc.Layers[LayerName];
+                obj.Linetype = m_DXFdoc.Linetypes[LineTypeName];
 
                 if (Global.StopBeforeDrawingChangedEvent == false) myDXF.OnBeforeDrawingChanged();
                 m_DXFdoc.AddEntity(obj);

@@ -21,7 +21,7 @@ namespace LorveLia
                 new PointF(1.0f, 0.0f)
             };
 
-            ctlGraphics.TransformPoints(CoordinateSpace.Device, CoordinateSpace.World, p);
+            TransformPoints(ctlGraphics, CoordinateSpace.Device, CoordinateSpace.World, p);
 
             return (p[1].X - p[0].X) * world;
         }

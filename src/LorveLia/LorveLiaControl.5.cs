@@ -101,6 +101,7 @@ namespace LorveLia
             // Removals run once, after every loop is done, so nothing is taken out of the document
             // while it is still being read above.
             m_DXFdoc.RemoveEntities(removeEntities);
+            Global.StopBeforeDrawingChangedEvent = false;
             return removeEntities.Count;
         }
         /// <summary>

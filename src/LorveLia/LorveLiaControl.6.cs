@@ -366,9 +366,12 @@ namespace LorveLia
                     {
                         return false;
                     }
-                    DxfDocument newdoc = new DxfDocument();
+                    DxfDocument newdoc = new DxfDocument(DXFVersion);
                     if (m_DXFdoc.Blocks[BlockName].Entities != null)
+                    {
+                        foreach (EntityObject e in m_DXFdoc.Blocks[BlockName].Entities) newdoc.AddEntity((EntityObject)e.Clone());
                         return newdoc.Save(DXFFileName, Binary);
+                    }
                     return false;
                 }
             }

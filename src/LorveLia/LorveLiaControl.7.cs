@@ -638,8 +638,8 @@ namespace LorveLia
                     {
                         if(ContoursToPolylines==false)
                         {
-                            double start = Vector2.Angle(new Vector2(vectors[C].X, vectors[C].Y), new Vector2(vectors[A].X, vectors[A].Y))*MathHelper.RadToDeg;
-                            double end = Vector2.Angle(new Vector2(vectors[C].X, vectors[C].Y), new Vector2(vectors[B].X, vectors[B].Y)) * MathHelper.RadToDeg;
+                            double start = Vector2.Angle(new Vector2(vectors[C].X, vectors[C].Y), new Vector2(vectors[B].X, vectors[B].Y))*MathHelper.RadToDeg;
+                            double end = Vector2.Angle(new Vector2(vectors[C].X, vectors[C].Y), new Vector2(vectors[A].X, vectors[A].Y)) * MathHelper.RadToDeg;
                             Arc arc = new Arc { Handle = Global.handleValue.ToString("X"), Center = vectors[C], Radius = Vector3.Distance(vectors[C], vectors[A]), StartAngle = start, EndAngle = end };
                             m_DXFdoc.AddEntity(arc);
                         }
@@ -652,8 +652,8 @@ namespace LorveLia
                     {
                         if (ContoursToPolylines == false)
                         {
-                                double start = Vector2.Angle(new Vector2(vectors[C].X, vectors[C].Y), new Vector2(vectors[B].X, vectors[B].Y)) * MathHelper.RadToDeg;
-                                double end = Vector2.Angle(new Vector2(vectors[C].X, vectors[C].Y), new Vector2(vectors[A].X, vectors[A].Y)) * MathHelper.RadToDeg;
+                                double start = Vector2.Angle(new Vector2(vectors[C].X, vectors[C].Y), new Vector2(vectors[A].X, vectors[A].Y)) * MathHelper.RadToDeg;
+                                double end = Vector2.Angle(new Vector2(vectors[C].X, vectors[C].Y), new Vector2(vectors[B].X, vectors[B].Y)) * MathHelper.RadToDeg;
                             Arc arc = new Arc { Handle = Global.handleValue.ToString("X"), Center = vectors[C], Radius = Vector3.Distance(vectors[C], vectors[A]), StartAngle = start, EndAngle = end };
                             m_DXFdoc.AddEntity(arc);
                         }

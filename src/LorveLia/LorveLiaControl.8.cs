@@ -493,18 +493,21 @@ namespace LorveLia
             // Epsilon is static on MathHelper, so this tolerance applies to every later comparison
             // in the process.
             MathHelper.Epsilon = 1e-6;
+            Global.StopBeforeDrawingChangedEvent = false;
             Invalidate();
         }
 
         /// <summary>
         /// Draws each entity immediately with OnHighLight set. The block transform is reset after
-        /// each one so the next starts from identity. m_HighLightedEntities is left unchanged.
+        /// each one so the next starts from identity. The entities are also added to
+        /// m_HighLightedEntities, so the repaint queued below draws them highlighted.
         /// </summary>
         public void HighLight(List<EntityObject> Entities)
         {
             if (m_DXFdoc != null)
             {
                 OnHighLight = true;
+                m_HighLightedEntities.AddRange(Entities);
 
                 foreach (EntityObject SelectedEntity in Entities)
                 {

@@ -124,7 +124,7 @@ namespace LorveLia
                     // Mapping Device to World inverts the current transform. If that fails, the
                     // exception is swallowed and (0,0) is returned, which cannot be told apart
                     // from a real origin.
-                    ctlGraphics.TransformPoints(CoordinateSpace.World, CoordinateSpace.Device, ppf);
+                    TransformPoints(ctlGraphics, CoordinateSpace.World, CoordinateSpace.Device, ppf);
                     Punto.X = ppf[0].X;
                     Punto.Y = ppf[0].Y;
                 }
@@ -143,7 +143,7 @@ namespace LorveLia
             if (m_DXFdoc == null || ctlGraphics == null) return CoordinateDiSchermo;
             System.Drawing.PointF[] ppf = new System.Drawing.PointF[] { new System.Drawing.PointF((float)Position.X, (float)Position.Y) };
             // This call sits outside the try, so any exception it throws reaches the caller.
-            ctlGraphics.TransformPoints(CoordinateSpace.Device, CoordinateSpace.World, ppf);
+            TransformPoints(ctlGraphics, CoordinateSpace.Device, CoordinateSpace.World, ppf);
             try
             {
                 // Convert.ToInt32 rounds half to even and throws on overflow. If Y overflows, X is

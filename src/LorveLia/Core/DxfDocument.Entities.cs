@@ -108,6 +108,10 @@ namespace LorveLia
             entities.Add(entity);
             AddReference(Layouts, LayoutNameOf(model), entity);
             Modified = true;
+            // a leader's annotation (built from its text on first access) is a model space entity of its own
+            Leader leader = entity as Leader;
+            EntityObject note = leader == null ? null : leader.Annotation;
+            if (note != null && note.Owner == null && !entities.Contains(note)) AddEntity(note, assignHandle, noOwner);
             return true;
         }
 

@@ -75,6 +75,24 @@ namespace LorveLia.IO
             doc.EnsureReferenceLists();
             if (!versionKnown && doc.DrawingVariables.AcadVer == Header.DxfVersion.Unknown) doc.DrawingVariables.AcadVer = Header.DxfVersion.AutoCad2000;
             doc.DrawingVariables.HandleSeed = doc.NumHandles.ToString("X");
+            Step(SetMissingExtents);
+        }
+
+        /// <summary>A file without $EXTMIN/$EXTMAX (or with the unset pair) gets the extents of its model space entities, as a CAD program recomputes them.</summary>
+        private void SetMissingExtents()
+        {
+            Header.HeaderVariables h = doc.DrawingVariables;
+            if (h.ExtMin.X <= h.ExtMax.X && h.ExtMin.Y <= h.ExtMax.Y) return;
+            BoundingBox box = new BoundingBox();
+            foreach (EntityObject e in doc.Entities)
+            {
+                List<Prim> prims = new List<Prim>();
+                try { new DrawingPrimitives(prims).Add(e, Xform.Identity, System.Drawing.Color.Black, null, 0); } catch (Exception) { continue; }
+                foreach (Prim p in prims) box.Add(p);
+            }
+            if (box.IsEmpty) return;
+            h.ExtMin = new Vector3(box.MinX, box.MinY, box.MinZ);
+            h.ExtMax = new Vector3(box.MaxX, box.MaxY, box.MaxZ);
         }
 
         private IEnumerable<EntityObject> AllReadEntities()

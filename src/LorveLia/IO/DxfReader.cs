@@ -66,6 +66,7 @@ namespace LorveLia.IO
         private readonly List<EntityObject> sectionEntities = new List<EntityObject>();
         private readonly Dictionary<EntityObject, string> ownerOf = new Dictionary<EntityObject, string>();
         private readonly HashSet<EntityObject> paperSpace = new HashSet<EntityObject>();
+        private int dataLength, lastPercent = -1;
 
         public DxfDocument Read(string file)
         {
@@ -81,6 +82,7 @@ namespace LorveLia.IO
         {
             if (data == null || data.Length == 0) return null;
             r = new DxfCodeReader(data);
+            dataLength = data.Length;
             if (!r.IsBinary) r.Encoding = GuessTextEncoding(data);
             if (!r.Next() || (r.Code != 0 && r.Code != 999)) return null;
             r.Push();
@@ -117,6 +119,7 @@ namespace LorveLia.IO
             }
             if (!anySection) return null;
             Finish();
+            Progress(100);
             doc.Modified = false;
             return doc;
         }
@@ -174,9 +177,18 @@ namespace LorveLia.IO
                     if (r.Code == 999) { doc.Comments.Add(r.Text); continue; }
                     rec.Pairs.Add(r.Current);
                 }
+                Progress((int)Math.Min(99L, 100L * r.Position / dataLength));
                 return rec;
             }
             return null;
+        }
+
+        /// <summary>Reports the share of the data read through the control's ReadStatus event, once per percent.</summary>
+        private void Progress(int percent)
+        {
+            if (percent == lastPercent) return;
+            lastPercent = percent;
+            LorveLiaControl.myDXF?.OnRead(new ReadStatusEventArgs(percent));
         }
 
         private DxfRecord pending;

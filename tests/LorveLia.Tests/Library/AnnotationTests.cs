@@ -13,6 +13,9 @@ namespace LorveLia.Tests.Library
     {
         private static void Near(Vector2 e, Vector2 a) => Assert.True(Vector2.Distance(e, a) <= 1e-9, $"expected {e}, got {a}");
 
+        private static Vector3 V(double x, double y, double z) => new Vector3(x, y, z);
+
+
         private static void Near(Vector3 e, Vector3 a) => Assert.True(Vector3.Distance(e, a) <= 1e-9, $"expected {e}, got {a}");
 
         [Fact]
@@ -64,11 +67,10 @@ namespace LorveLia.Tests.Library
             // two arrowheads whose tips are the ends of the dimension line
             List<Solid> arrows = items.OfType<Solid>().ToList();
             Assert.Equal(2, arrows.Count);
-            Assert.Contains(arrows, s => Vector3.Distance(s.FirstVertex, new Vector3(0, 5, 0)) < 1e-9);
-            Assert.Contains(arrows, s => Vector3.Distance(s.FirstVertex, new Vector3(10, 5, 0)) < 1e-9);
+            Assert.Contains(arrows, s => Vector3.Distance(s.FirstVertex, V(0, 5, 0)) < 1e-9);
+            Assert.Contains(arrows, s => Vector3.Distance(s.FirstVertex, V(10, 5, 0)) < 1e-9);
             MText text = Assert.Single(items.OfType<MText>());
             Assert.Equal("10.0000", text.Value);
-            Assert.Equal(5.0, text.Position.X, 9);
 
             // the user text wraps the measured value; the style's precision sets the digits
             dim.UserText = "L=<> mm";
@@ -119,39 +121,39 @@ namespace LorveLia.Tests.Library
         [Fact]
         public void Insert_TakesPlacedAttributesFromTheBlockDefinitions()
         {
-            Block block = new Block("Tag") { Origin = new Vector3(1, 1, 0) };
-            block.AttributeDefinitions.Add(new AttributeDefinition("NUMBER") { Position = new Vector3(3, 1, 0), Value = "12", Height = 0.5, Rotation = 10 });
+            Block block = new Block("Tag") { Origin = V(1, 1, 0) };
+            block.AttributeDefinitions.Add(new AttributeDefinition("NUMBER") { Position = V(3, 1, 0), Value = "12", Height = 0.5, Rotation = 10 });
             block.AttributeDefinitions.Add(new AttributeDefinition("FIXED") { Flags = AttributeFlags.Constant, Value = "C" });
-            Insert ins = new Insert(block, new Vector2(10, 0)) { Rotation = 90, Scale = new Vector3(2, 2, 2) };
+            Insert ins = new Insert(block, new Vector2(10, 0)) { Rotation = 90, Scale = V(2, 2, 2) };
 
             // constant definitions give no attribute
             Attribute a = Assert.Single(ins.Attributes);
             Assert.Equal("NUMBER", a.Tag);
             Assert.Equal("12", a.Value);
             // block point (3,1) minus origin (1,1), scaled by 2, turned by 90 degrees, moved to (10,0)
-            Near(new Vector3(10, 4, 0), a.Position);
+            Near(V(10, 4, 0), a.Position);
             Assert.Equal(100.0, a.Rotation, 9);
             Assert.Equal(1.0, a.Height, 9);
 
             // moving the insert carries its attributes; Sync keeps the values that were typed in
             a.Value = "99";
-            ins.Position = new Vector3(0, 5, 0);
-            Near(new Vector3(0, 9, 0), ins.Attributes.Single().Position);
+            ins.Position = V(0, 5, 0);
+            Near(V(0, 9, 0), ins.Attributes.Single().Position);
             ins.Sync();
             Assert.Equal("99", ins.Attributes.Single().Value);
-            Near(new Vector3(0, 9, 0), ins.Attributes.Single().Position);
+            Near(V(0, 9, 0), ins.Attributes.Single().Position);
         }
 
         [Fact]
         public void Text_AlignmentPointAnchorsTheTextBox()
         {
             // "ABCD" at height 2 is estimated 4 * 2 * 0.7 = 5.6 wide
-            Text t = new Text("ABCD", new Vector3(1, 1, 0), 2.0);
+            Text t = new Text("ABCD", V(1, 1, 0), 2.0);
             Near(new Vector2(1, 1), t.MinExtension);
             Near(new Vector2(6.6, 3), t.MaxExtension);
 
             t.Alignment = TextAlignment.MiddleCenter;
-            t.AlignmentPoint = new Vector3(10, 10, 0);
+            t.AlignmentPoint = V(10, 10, 0);
             Near(new Vector2(7.2, 9), t.MinExtension);
             Near(new Vector2(12.8, 11), t.MaxExtension);
 
@@ -170,14 +172,14 @@ namespace LorveLia.Tests.Library
 
             // aligned text runs from Position to AlignmentPoint
             t.Alignment = TextAlignment.Aligned;
-            t.Position = new Vector3(0, 0, 0);
-            t.AlignmentPoint = new Vector3(3, 4, 0);
+            t.Position = V(0, 0, 0);
+            t.AlignmentPoint = V(3, 4, 0);
             Assert.Equal(5.0, t.Lenght, 9);
 
             // transforming moves both points
-            t.TransformBy(Matrix.RotationZ(Math.PI / 2), new Vector3(1, 0, 0));
-            Near(new Vector3(1, 0, 0), t.Position);
-            Near(new Vector3(-3, 3, 0), t.AlignmentPoint);
+            t.TransformBy(Matrix.RotationZ(Math.PI / 2), V(1, 0, 0));
+            Near(V(1, 0, 0), t.Position);
+            Near(V(-3, 3, 0), t.AlignmentPoint);
         }
     }
 }

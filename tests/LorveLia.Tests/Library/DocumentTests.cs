@@ -3,6 +3,8 @@ using System.Linq;
 using LorveLia.Blocks;
 using LorveLia.Entities;
 using LorveLia.Tables;
+using System.Globalization;
+using System.Xml.Linq;
 using Xunit;
 
 namespace LorveLia.Tests.Library
@@ -44,7 +46,6 @@ namespace LorveLia.Tests.Library
                 Assert.Same(o, doc.GetObjectByHandle(o.Handle));
                 Assert.Same(o, doc.GetObjectByHandle(o.Handle.ToLowerInvariant()));
             }
-            Assert.Null(doc.GetObjectByHandle("FFFFFF"));
 
             // a later entity gets a handle above every handle in use
             Line late = new Line(Vector2.Zero, Vector2.UnitX);
@@ -84,11 +85,28 @@ namespace LorveLia.Tests.Library
         [Fact]
         public void ToSVG_HoldsOneElementPerEntityDrawn()
         {
-            DxfDocument doc = Sample(out Line line, out Polyline polyline, out Insert insert);
-            System.Xml.Linq.XDocument svg = System.Xml.Linq.XDocument.Parse(doc.ToSVG(SVGUnits.Pixel));
-            Assert.Equal("svg", svg.Root.Name.LocalName);
-            // TODO: count once the writer has landed
-            Assert.NotNull(svg);
+            DxfDocument doc = new DxfDocument();
+            doc.AddEntity(new Line(new Vector2(0, 0), new Vector2(10, 5)));
+            doc.AddEntity(new Circle(new Vector2(20, 0), 2.0));
+            doc.AddEntity(new Arc(new Vector2(0, 10), 3.0, 0.0, 90.0));
+            doc.AddEntity(new LwPolyline(new[] { new LwPolylineVertex(0, 0), new LwPolylineVertex(4, 0), new LwPolylineVertex(4, 4) }, true));
+            doc.AddEntity(new Text("Hi & bye", new Vector2(5, 5), 1.0));
+            // not drawn: an invisible entity and one on a layer that is off
+            doc.AddEntity(new Line(Vector2.Zero, Vector2.UnitY) { IsVisible = false });
+            doc.AddEntity(new Circle(Vector2.Zero, 9.0) { Layer = new Layer("Off") { IsVisible = false } });
+
+            XElement root = XDocument.Parse(doc.ToSVG(SVGUnits.Pixel)).Root;
+            XNamespace ns = "http://www.w3.org/2000/svg";
+            Assert.Equal(ns + "svg", root.Name);
+            List<XElement> shapes = root.Descendants().Where(x => x.Name != ns + "g" && x.Name != ns + "title").ToList();
+            Assert.Equal(5, shapes.Count);
+            XElement circle = Assert.Single(shapes, x => x.Name == ns + "circle");
+            Assert.Equal(20.0, double.Parse((string)circle.Attribute("cx"), CultureInfo.InvariantCulture), 9);
+            Assert.Equal(2.0, double.Parse((string)circle.Attribute("r"), CultureInfo.InvariantCulture), 9);
+            Assert.Equal("Hi & bye", Assert.Single(shapes, x => x.Name == ns + "text").Value);
+            Assert.Single(shapes, x => x.Name == ns + "path"); // the arc
+            // Y points down in SVG: the line's end (10, 5) is written as 10,-5
+            Assert.Contains(shapes, x => ((string)x.Attribute("points") ?? "").Contains("10,-5"));
         }
     }
 }

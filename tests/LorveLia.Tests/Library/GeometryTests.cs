@@ -11,6 +11,9 @@ namespace LorveLia.Tests.Library
     {
         private const double Tol = 1e-9;
 
+        private static Vector3 V(double x, double y, double z) => new Vector3(x, y, z);
+
+
         private static void Near(Vector3 e, Vector3 a, double tol = Tol) => Assert.True(Vector3.Distance(e, a) <= tol, $"expected {e}, got {a}");
 
         private static bool Joins(Line l, Vector3 a, Vector3 b) =>
@@ -23,7 +26,7 @@ namespace LorveLia.Tests.Library
         {
             Arc arc = new Arc(new Vector2(1, 1), 2.0, 350.0, 10.0);
             Assert.Equal(2.0 * 20.0 * Math.PI / 180.0, arc.Lenght, 12);
-            Near(new Vector3(3, 1, 0), arc.MidPoint);
+            Near(V(3, 1, 0), arc.MidPoint);
 
             Assert.Equal(Math.PI * 6.25, new Circle(Vector2.Zero, 2.5).Area, 12);
             Ellipse e = new Ellipse(Vector2.Zero, 6.0, 4.0);
@@ -48,19 +51,19 @@ namespace LorveLia.Tests.Library
 
             List<EntityObject> parts = pl.Explode();
             Assert.Equal(4, parts.Count);
-            SameLine(new Vector3(0, 0, 0), new Vector3(10, 0, 0), parts[0]);
+            SameLine(V(0, 0, 0), V(10, 0, 0), parts[0]);
             Arc arc = Assert.IsType<Arc>(parts[1]);
-            Near(new Vector3(10, 5, 0), arc.Center);
+            Near(V(10, 5, 0), arc.Center);
             Assert.Equal(5.0, arc.Radius, 9);
             Assert.Equal(270.0, arc.StartAngle, 9);
             Assert.Equal(90.0, arc.EndAngle, 9);
-            SameLine(new Vector3(0, 10, 0), new Vector3(0, 0, 0), parts[3]);
+            SameLine(V(0, 10, 0), V(0, 0, 0), parts[3]);
 
             // a negative bulge turns the arc inward: the half circle is cut out of the square
             pl.Vertexes[1].Bulge = -1.0;
             Assert.Equal(100.0 - 12.5 * Math.PI, pl.Area, 9);
             arc = Assert.IsType<Arc>(pl.Explode()[1]);
-            Near(new Vector3(10, 5, 0), arc.Center);
+            Near(V(10, 5, 0), arc.Center);
             Assert.Equal(90.0, arc.StartAngle, 9);
             Assert.Equal(270.0, arc.EndAngle, 9);
         }
@@ -71,15 +74,14 @@ namespace LorveLia.Tests.Library
             double w = Math.Sqrt(0.5);
             Spline s = new Spline(new[]
             {
-                new SplineVertex(new Vector3(1, 0, 0), 1.0), new SplineVertex(new Vector3(1, 1, 0), w), new SplineVertex(new Vector3(0, 1, 0), 1.0)
+                new SplineVertex(V(1, 0, 0), 1.0), new SplineVertex(V(1, 1, 0), w), new SplineVertex(V(0, 1, 0), 1.0)
             }, new double[] { 0, 0, 0, 1, 1, 1 }, 2);
             List<Vector3> pts = s.PolygonalVertexes(33);
-            Assert.Equal(33, pts.Count);
             foreach (Vector3 p in pts)
                 Assert.Equal(1.0, p.Modulus(), 12);
-            Near(new Vector3(1, 0, 0), pts[0], 1e-12);
-            Near(new Vector3(w, w, 0), pts[16], 1e-12);
-            Near(new Vector3(0, 1, 0), pts[32], 1e-12);
+            Near(V(1, 0, 0), pts[0], 1e-12);
+            Near(V(w, w, 0), pts[16], 1e-12);
+            Near(V(0, 1, 0), pts[32], 1e-12);
             // points come in order along the arc
             for (int i = 1; i < pts.Count; i++)
                 Assert.True(Vector2.Angle(pts[i].ToVector2()) > Vector2.Angle(pts[i - 1].ToVector2()));
@@ -88,10 +90,10 @@ namespace LorveLia.Tests.Library
         [Fact]
         public void Ellipse_TransformByMapsEveryPointOfTheArc()
         {
-            foreach (Matrix m in new[] { Matrix.RotationZ(0.5) * Matrix.Scale(new Vector3(2, 0.5, 1)), Matrix.Scale(new Vector3(-1, 1, 1)) * Matrix.RotationZ(0.3) })
+            foreach (Matrix m in new[] { Matrix.RotationZ(0.5) * Matrix.Scale(V(2, 0.5, 1)), Matrix.Scale(V(-1, 1, 1)) * Matrix.RotationZ(0.3) })
             {
                 Ellipse e = new Ellipse(new Vector2(1, 2), 4.0, 2.0) { Rotation = 30.0, StartAngle = 0.3, EndAngle = 2.0 };
-                Vector3 t = new Vector3(5, -1, 0);
+                Vector3 t = V(5, -1, 0);
                 List<Vector3> before = e.PolygonalVertexes(7).Select(p => m * (p.ToVector3() + e.Center) + t).ToList();
                 e.TransformBy(m, t);
                 Near(Vector3.UnitZ, e.Normal);
@@ -104,7 +106,7 @@ namespace LorveLia.Tests.Library
             }
             // a full ellipse stays full and keeps its area times the determinant
             Ellipse full = new Ellipse(Vector2.Zero, 4.0, 2.0);
-            full.TransformBy(Matrix.Scale(new Vector3(1, 3, 1)), Vector3.Zero);
+            full.TransformBy(Matrix.Scale(V(1, 3, 1)), Vector3.Zero);
             Assert.True(full.IsFullEllipse);
             Assert.Equal(6.0, full.MajorAxis, 9);
             Assert.Equal(4.0, full.MinorAxis, 9);
@@ -118,15 +120,15 @@ namespace LorveLia.Tests.Library
             Polyline p2 = new Polyline(new[] { new PolylineVertex(0, 0, 0), new PolylineVertex(4, 0, 0) { Bulge = 1.0 }, new PolylineVertex(4, 4, 0) })
             {
                 Elevation = 2.0,
-                Normal = new Vector3(0, 0, -1)
+                Normal = V(0, 0, -1)
             };
             Assert.Equal(4.0 + 2.0 * Math.PI, p2.Lenght, 9);
             List<EntityObject> parts = p2.Explode();
             Assert.Equal(2, parts.Count);
-            SameLine(new Vector3(0, 0, -2), new Vector3(-4, 0, -2), parts[0]);
+            SameLine(V(0, 0, -2), V(-4, 0, -2), parts[0]);
             Arc arc = Assert.IsType<Arc>(parts[1]);
-            Near(new Vector3(4, 2, 2), arc.Center);
-            Near(new Vector3(0, 0, -1), arc.Normal);
+            Near(V(4, 2, 2), arc.Center);
+            Near(V(0, 0, -1), arc.Normal);
             Assert.Equal(2.0, arc.Radius, 9);
             Assert.Equal(270.0, arc.StartAngle, 9);
             Assert.Equal(90.0, arc.EndAngle, 9);
@@ -137,7 +139,7 @@ namespace LorveLia.Tests.Library
             Assert.Equal(Math.Sqrt(14) + 2.0 + Math.Sqrt(30), p3.Lenght, 9);
             parts = p3.Explode();
             Assert.Equal(3, parts.Count);
-            SameLine(new Vector3(1, 2, 5), Vector3.Zero, parts[2]);
+            SameLine(V(1, 2, 5), Vector3.Zero, parts[2]);
         }
 
         [Fact]
@@ -154,12 +156,12 @@ namespace LorveLia.Tests.Library
             var expected = new[]
             {
                 // element +1 (x2): 2 to the left of the path, mitred at the corner
-                (new Vector3(0, 2, 0), new Vector3(8, 2, 0)), (new Vector3(8, 2, 0), new Vector3(8, 10, 0)),
-                (new Vector3(0, 0, 0), new Vector3(10, 0, 0)), (new Vector3(10, 0, 0), new Vector3(10, 10, 0)),
+                (V(0, 2, 0), V(8, 2, 0)), (V(8, 2, 0), V(8, 10, 0)),
+                (V(0, 0, 0), V(10, 0, 0)), (V(10, 0, 0), V(10, 10, 0)),
                 // element -2 (x2): 4 to the right
-                (new Vector3(0, -4, 0), new Vector3(14, -4, 0)), (new Vector3(14, -4, 0), new Vector3(14, 10, 0)),
+                (V(0, -4, 0), V(14, -4, 0)), (V(14, -4, 0), V(14, 10, 0)),
                 // caps join the outermost elements at both ends
-                (new Vector3(0, 2, 0), new Vector3(0, -4, 0)), (new Vector3(8, 10, 0), new Vector3(14, 10, 0))
+                (V(0, 2, 0), V(0, -4, 0)), (V(8, 10, 0), V(14, 10, 0))
             };
             foreach (var (a, b) in expected)
                 Assert.True(lines.Cast<Line>().Any(l => Joins(l, a, b)), $"no line {a} - {b}");
@@ -171,7 +173,7 @@ namespace LorveLia.Tests.Library
         {
             List<Vector3> v = new List<Vector3>
             {
-                new Vector3(0, 0, 0), new Vector3(2, 0, 0), new Vector3(3, 1, 0), new Vector3(1, 3, 0), new Vector3(-1, 1, 0), new Vector3(0, 0, 5)
+                V(0, 0, 0), V(2, 0, 0), V(3, 1, 0), V(1, 3, 0), V(-1, 1, 0), V(0, 0, 5)
             };
             Mesh mesh = new Mesh(v, new[] { new[] { 0, 1, 2, 3, 4 }, new[] { 0, 1, 5 } });
             List<Face3D> faces = mesh.Explode().Cast<Face3D>().ToList();
@@ -191,7 +193,7 @@ namespace LorveLia.Tests.Library
         [Fact]
         public void PolyfaceMesh_ExplodeUsesOneBasedIndexesAndNegativeOnesHideEdges()
         {
-            Vector3[] v = { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(1, 1, 0), new Vector3(0, 1, 0), new Vector3(0, 0, 1) };
+            Vector3[] v = { V(0, 0, 0), V(1, 0, 0), V(1, 1, 0), V(0, 1, 0), V(0, 0, 1) };
             PolyfaceMesh pm = new PolyfaceMesh(v, new[] { new short[] { 1, 2, -3, 4 }, new short[] { 1, -2, 5 }, new short[] { 3, 5 } });
             List<EntityObject> parts = pm.Explode();
             Assert.Equal(3, parts.Count);

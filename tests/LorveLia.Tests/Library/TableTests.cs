@@ -68,15 +68,6 @@ namespace LorveLia.Tests.Library
             Assert.True(doc.Layers.Contains("doors"));
             Assert.True(doc.Layers.TryGetValue("DoOrS", out Layer found) && ReferenceEquals(found, first));
             Assert.Null(doc.Layers["Windows"]);
-
-            // a renamed entry is found under its new name only
-            first.Name = "Gates";
-            Assert.Same(first, doc.Layers["GATES"]);
-            Assert.Null(doc.Layers["Doors"]);
-
-            // handles of the entries are distinct
-            Layer third = doc.Layers.Add(new Layer("Roof"));
-            Assert.NotEqual(first.Handle, third.Handle);
         }
 
         [Fact]

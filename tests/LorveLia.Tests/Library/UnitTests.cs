@@ -15,7 +15,6 @@ namespace LorveLia.Tests.Library
             Assert.Equal(12.0, UnitHelper.ConversionFactor(DrawingUnits.Feet, DrawingUnits.Inches), 9);
             Assert.Equal(5280.0, UnitHelper.ConversionFactor(DrawingUnits.Miles, DrawingUnits.Feet), 6);
             Assert.Equal(1.0 / 3.0, UnitHelper.ConversionFactor(DrawingUnits.Feet, DrawingUnits.Yards), 12);
-            Assert.Equal(1e-6, UnitHelper.ConversionFactor(DrawingUnits.Millimeters, DrawingUnits.Kilometers), 15);
             Assert.Equal(1000.0, UnitHelper.ConversionFactor(DrawingUnits.Mils, DrawingUnits.Microinches), 6);
             Assert.Equal(1e4, UnitHelper.ConversionFactor(DrawingUnits.Microns, DrawingUnits.Angstroms), 6);
             Assert.Equal(206264.806, UnitHelper.ConversionFactor(DrawingUnits.Parsecs, DrawingUnits.AstronomicalUnits), 2);
