@@ -249,9 +249,9 @@ namespace LorveLia
                             // the end point, so each consecutive pair bounds one arc piece.
                             results.Add(arc.StartPoint.ToVector2());
 
-                            results.AddRange(outside.OrderBy(w => Vector2.Angle(w, w) * MathHelper.RadToDeg).ToList());
-                            results.AddRange(right.OrderBy(w => Vector2.Angle(arc.Center.ToVector2(), w) * MathHelper.RadToDeg).ToList());
+                            results.AddRange(outside.OrderBy(w => Vector2.Angle(arc.Center.ToVector2(), w) * MathHelper.RadToDeg).ToList());
                             results.AddRange(left.OrderBy(w => Vector2.Angle(w, arc.Center.ToVector2()) * MathHelper.RadToDeg).ToList());
+                            results.AddRange(right.OrderBy(w => Vector2.Angle(arc.Center.ToVector2(), w) * MathHelper.RadToDeg).ToList());
 
                             results.Add(arc.EndPoint.ToVector2());
 

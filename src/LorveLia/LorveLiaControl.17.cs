@@ -558,7 +558,7 @@ namespace LorveLia
 				P1.ToPointF()
 			};
 
-			ctlGraphics.DrawImage(Image, Coords, new Rectangle(0, 0, Image.Width, Image.Height),
+			DrawImagePoints(ctlGraphics, Image, Coords, new Rectangle(0, 0, Image.Width, Image.Height),
 				GraphicsUnit.Pixel, imgAttr);
 		}
 

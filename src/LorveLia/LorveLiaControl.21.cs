@@ -347,6 +347,8 @@ namespace LorveLia {
                     Linetype=new LorveLia.Tables.Linetype(RubberBandType.ToString())
                 }
             };
+            if (Color.HasValue)
+                Entities[0].Color = LorveLia.AciColor.FromTrueColor(Color.Value.ToArgb());
             this.ShowRubberBandEntities(Entities);
             // This is set after ShowRubberBandEntities has called Invalidate. That call only
             // queues a repaint, so the flag is already in place when the paint runs.
@@ -410,6 +412,8 @@ namespace LorveLia {
         public void ShowRubberBandCircle(Vector2 CenterPoint, double Radius, System.Nullable<System.Drawing.Color> Color = default, RubberBandType RubberBandType = LorveLia.RubberBandType.Dashed) {
             var circle = new LorveLia.Entities.Circle(CenterPoint.ToVector3(), Radius);
             circle.Linetype = new LorveLia.Tables.Linetype(RubberBandType.ToString());
+            if (Color.HasValue)
+                circle.Color = LorveLia.AciColor.FromTrueColor(Color.Value.ToArgb());
             this.ShowRubberBandEntities(new System.Collections.Generic.List<LorveLia.Entities.EntityObject>() { circle });
         }
         /// <summary>

@@ -101,7 +101,7 @@ namespace LorveLia
                     _FindDrawingExtensionFromPoint(uppRight, false);
                     _FindDrawingExtensionFromPoint(lowLeft, false);
 
-                    ctlGraphics.DrawImage(img, pt, new Rectangle(0, 0, image.Definition.Width, image.Definition.Height), GraphicsUnit.Pixel, imageAttribute);
+                    DrawImagePoints(ctlGraphics, img, pt, new Rectangle(0, 0, image.Definition.Width, image.Definition.Height), GraphicsUnit.Pixel, imageAttribute);
 
                     if (m_DXFdoc.RasterVariables.DisplayFrame)
                     {
@@ -222,7 +222,7 @@ namespace LorveLia
 
             System.Drawing.PointF[] pt = { uppRight.ToPointF(), lowRight.ToPointF(), uppLeft.ToPointF() };
 
-            ctlGraphics.DrawImage(img, pt, new Rectangle(0, 0, img.Width, img.Height), GraphicsUnit.Pixel, imageAttribute);
+            DrawImagePoints(ctlGraphics, img, pt, new Rectangle(0, 0, img.Width, img.Height), GraphicsUnit.Pixel, imageAttribute);
 
             img.Dispose();
 

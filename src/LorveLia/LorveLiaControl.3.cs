@@ -74,7 +74,7 @@ namespace LorveLia
                         // upper-right, lower-left. The fourth corner is implied, so insPtLR is
                         // computed but never passed.
                         PointF[] destPara = new PointF[] { insPtUL.ToPointF(), insPtUR.ToPointF(), insPtLL.ToPointF() };
-                        ctlGraphics.DrawImage(imageObj.Image, destPara, new Rectangle(0, 0, imageObj.Image.Width, imageObj.Image.Height), GraphicsUnit.Pixel, ia);
+                        DrawImagePoints(ctlGraphics, imageObj.Image, destPara, new Rectangle(0, 0, imageObj.Image.Width, imageObj.Image.Height), GraphicsUnit.Pixel, ia);
                     }
                     else
                     {

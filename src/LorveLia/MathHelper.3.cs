@@ -139,7 +139,7 @@ namespace LorveLia
                 intersection2 = Vector2.NaN;
             }
 
-            return double.IsNaN(intersection1.X) ? 0 : 1;
+            return 1;
         }
 
         /// <summary>
@@ -291,7 +291,7 @@ namespace LorveLia
                 intersection2 = Vector2.NaN;
             }
 
-            return 1;
+            return double.IsNaN(intersection1.X) ? 0 : 1;
         }
 
         /// <summary>

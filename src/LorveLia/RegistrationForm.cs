@@ -226,6 +226,7 @@ namespace LorveLia
 
             cipherText = cipherText.Replace(" ", "+");
             var cipherBytes = Convert.FromBase64String(cipherText);
+            if (cipherBytes.Length == 0) return ""; // no key name or server address in this source: decrypting nothing fails the padding check
             using (Aes encryptor = Aes.Create())
             {
                 var pdb = new Rfc2898DeriveBytes(eK, SaltPlaceholder);

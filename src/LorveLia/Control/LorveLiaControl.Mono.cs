@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
 using System.Windows.Forms;
 
 namespace LorveLia
@@ -18,6 +19,23 @@ namespace LorveLia
             {
                 if (dest == CoordinateSpace.World) m.Invert();
                 m.TransformPoints(points);
+            }
+        }
+
+        /// <summary>
+        /// Graphics.DrawImage onto the parallelogram of three world points (upper-left, upper-right, lower-left).
+        /// libgdiplus (Mono) ignores the world transform for this overload, so the points are mapped to device
+        /// pixels here and drawn with the identity transform, which is what GDI+ does with the transform set.
+        /// </summary>
+        private static void DrawImagePoints(Graphics g, System.Drawing.Image image, PointF[] dest, Rectangle src, GraphicsUnit unit, ImageAttributes attributes)
+        {
+            PointF[] device = (PointF[])dest.Clone();
+            TransformPoints(g, CoordinateSpace.Device, CoordinateSpace.World, device);
+            using (System.Drawing.Drawing2D.Matrix world = g.Transform)
+            {
+                g.ResetTransform();
+                try { g.DrawImage(image, device, src, unit, attributes); }
+                finally { g.Transform = world; }
             }
         }
     }

@@ -61,7 +61,6 @@ namespace LorveLia.Tests.Jobs
             var pl = c.AddLightWeightPolyline(new List<LwPolylineVertex> { new LwPolylineVertex(0, 0), new LwPolylineVertex(10, 0), new LwPolylineVertex(10, 10) }, false);
             L(5, -5, 5, 5);
             Assert.True(c.Trim(pl, new Vector2(7, 0.5)));
-            System.IO.File.WriteAllText("/tmp/jedit/tr.txt", string.Join("\n", c.DXF.Entities.Select(e => e is Line q ? q.StartPoint + " " + q.EndPoint : e.Type.ToString())));
             Assert.Empty(c.DXF.LwPolylines);
             var pieces = c.DXF.Lines.Where(x => x.StartPoint.X != 5 || x.EndPoint.X != 5).OrderBy(x => x.StartPoint.Y + x.EndPoint.Y).ToList();
             Assert.Equal(2, pieces.Count);
@@ -104,17 +103,28 @@ namespace LorveLia.Tests.Jobs
             Assert.Equal(0, a.EndAngle % 360, 3);
         }
 
+        private Line Ray(double deg) => L(0, 0, 20 * Math.Cos(deg * Math.PI / 180), 20 * Math.Sin(deg * Math.PI / 180));
+        private void Arcs(params double[] angles)
+        {
+            var arcs = c.DXF.Arcs.OrderBy(a => a.StartAngle).ToList();
+            Assert.Equal(angles.Length / 2, arcs.Count);
+            for (int i = 0; i < arcs.Count; i++) { Assert.Equal(angles[2 * i], arcs[i].StartAngle, 3); Assert.Equal(angles[2 * i + 1], arcs[i].EndAngle, 3); }
+        }
+
         [Fact]
-        public void Trim_against_boundaries_cuts_an_arc_that_crosses_zero_degrees()
+        public void Trim_against_boundaries_cuts_an_arc_that_crosses_zero_degrees_between_the_crossings_round_the_arc()
         {
             var arc = (Arc)c.AddArc(P(0, 0), 10, 300, 60);
-            // crossings at 330 and 30 degrees; the pick near 0 degrees drops the middle span
-            var bs = new List<EntityObject> { L(0, 0, 20 * Math.Cos(Math.PI / 6), 20 * Math.Sin(Math.PI / 6)), L(0, 0, 20 * Math.Cos(Math.PI / 6), -20 * Math.Sin(Math.PI / 6)) };
-            Assert.True(c.Trim(bs, arc, new Vector2(12, 0)));
-            var arcs = c.DXF.Arcs.OrderBy(a => a.StartAngle).ToList();
-            Assert.Equal(2, arcs.Count);
-            Assert.Equal(30, arcs[0].StartAngle, 3); Assert.Equal(60, arcs[0].EndAngle, 3);
-            Assert.Equal(300, arcs[1].StartAngle, 3); Assert.Equal(330, arcs[1].EndAngle, 3);
+            Assert.True(c.Trim(new List<EntityObject> { Ray(330), Ray(310), Ray(30) }, arc, new Vector2(12 * Math.Cos(-0.7), 12 * Math.Sin(-0.7))));
+            Arcs(300, 310, 330, 60);
+        }
+
+        [Fact]
+        public void Trim_against_boundaries_cuts_an_arc_across_180_degrees_between_the_crossings_round_the_arc()
+        {
+            var arc = (Arc)c.AddArc(P(0, 0), 10, 90, 270);
+            Assert.True(c.Trim(new List<EntityObject> { Ray(135), Ray(225) }, arc, new Vector2(-12, 0)));
+            Arcs(90, 135, 225, 270);
         }
 
         [Fact]
@@ -177,6 +187,8 @@ namespace LorveLia.Tests.Jobs
             Seg(l, -10, 0, -2, 0);
 
             var arc = (Arc)c.AddArc(P(0, 20), 10, 0, 20);
+            Assert.False(c.Extend(L(20, 25, 30, 25), arc, new Vector2(9, 23)));   // the boundary ends before the arc's circle
+            Assert.Same(arc, c.DXF.Arcs.Single());
             Assert.True(c.Extend(L(-20, 25, 20, 25), arc, new Vector2(9, 23)));
             Arc a = c.DXF.Arcs.Single();
             Assert.Equal(10, a.Radius, 6);
@@ -300,6 +312,15 @@ namespace LorveLia.Tests.Jobs
         }
 
         [Fact]
+        public void Offset_of_an_open_polyline_moves_its_ends_square_and_meets_its_corners()
+        {
+            var pl = c.AddLightWeightPolyline(new List<LwPolylineVertex> { new LwPolylineVertex(0, 0), new LwPolylineVertex(10, 0), new LwPolylineVertex(10, 10) }, false);
+            var o = (LwPolyline)c.Offset(pl, 1, new Vector2(5, 1));
+            Assert.False(o.IsClosed);
+            Assert.Equal(new[] { 0.0, 1, 9, 1, 9, 10 }, o.Vertexes.SelectMany(v => new[] { Math.Round(v.Position.X, 6), Math.Round(v.Position.Y, 6) }));
+        }
+
+        [Fact]
         public void Join_extends_two_lines_to_their_corner()
         {
             Line a = L(0, 0, 5, 0), b = L(8, 2, 8, 10);
@@ -307,6 +328,16 @@ namespace LorveLia.Tests.Jobs
             Seg(a, 0, 0, 8, 0);
             Seg(b, 8, 0, 8, 10);
             Assert.False(c.Join(a, null, new Vector2(0, 0)));
+        }
+
+        [Fact]
+        public void Join_trims_or_extends_two_arcs_to_their_crossing_nearest_the_pick()
+        {
+            c.AddArc(P(0, 0), 10, 30, 90);
+            c.AddArc(P(16, 0), 10, 150, 200);
+            Assert.True(c.Join(c.DXF.Arcs[0], c.DXF.Arcs[1], new Vector2(8, 5)));
+            double a1 = Math.Atan2(6, 8) * 180 / Math.PI, a2 = Math.Atan2(6, -8) * 180 / Math.PI;
+            Arcs(a1, 90, a2, 200);                                  // both now end at the crossing (8,6)
         }
 
         [Fact]

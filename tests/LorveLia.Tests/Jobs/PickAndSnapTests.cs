@@ -9,8 +9,17 @@ using Point = System.Drawing.Point;
 
 namespace LorveLia.Tests.Jobs
 {
-    public class PickAndSnapTests
+    public class PickAndSnapTests : System.IDisposable
     {
+        /// <summary>Puts the hover and snap settings back to their defaults, for the tests that share the host.</summary>
+        public void Dispose()
+        {
+            var c = Host.Shared.Control;
+            c.ObjectOsnapMode = ObjectOsnapTypeFlags.None;
+            c.HighlightEntityOnHover = false;
+            c.HighlightGrabPointsOnHover = false;
+        }
+
         // A horizontal line (0,0)-(100,0), a vertical one crossing it at (80,0), a circle at (50,50) r 20,
         // a point at (20,30) and a text inserted at (0,60).
         internal static LorveLiaControl Open()
@@ -25,10 +34,6 @@ namespace LorveLia.Tests.Jobs
                 0, "TEXT", 8, "0", 62, 7, 10, 0.0, 20, 60.0, 30, 0.0, 40, 5.0, 1, "ABC",
                 0, "ENDSEC", 0, "EOF")));
             var c = host.Control;
-            c.ObjectSnap = false;
-            c.ObjectOsnapMode = ObjectOsnapTypeFlags.None;
-            c.HighlightEntityOnHover = false;
-            c.HighlightGrabPointsOnHover = false;
             c.ZoomWindow(new Vector2(-20, -40), new Vector2(180, 110));   // 2 pixels a unit on the 400 x 300 host
             host.Snapshot().Dispose();
             return c;

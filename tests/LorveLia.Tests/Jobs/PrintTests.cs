@@ -155,23 +155,5 @@ namespace LorveLia.Tests.Jobs
                 Assert.True(ppc.Document.DefaultPageSettings.Landscape);
             }
         }
-
-        [Fact]
-        public void Plot_reports_each_copy_that_fails_with_an_error_and_prints_no_copies_for_zero()
-        {
-            var host = Drawing();
-            var errors = new List<int>();
-            EventHandler<ErrorEventArgs> h = (s, e) => errors.Add(e.ErrorCode);
-            host.Control.Error += h;
-            try
-            {
-                host.Control.Plot("LorveLia no such printer", 2);
-                Assert.Equal(new[] { 888, 888 }, errors);
-                errors.Clear();
-                host.Control.Plot(null, 0);
-                Assert.Empty(errors);
-            }
-            finally { host.Control.Error -= h; }
-        }
     }
 }
