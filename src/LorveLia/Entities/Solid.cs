@@ -4,21 +4,19 @@ using System.Collections.Generic;
 namespace LorveLia.Entities
 {
     /// <summary>
-    /// SOLID entity: a filled triangle or quadrilateral. Vertices are in OCS (Normal), their Z is the elevation; as in DXF the outline runs
-    /// first, second, fourth, third (the third and fourth vertices are crossed).
+    /// The four-vertex filled entities (SOLID, TRACE). Vertices are in OCS (Normal), their Z is the elevation; as in DXF the outline
+    /// runs first, second, fourth, third (the third and fourth vertices are crossed).
     /// </summary>
-    public partial class Solid : EntityObject
+    public abstract partial class QuadrilateralEntity : EntityObject
     {
-        private Vector3 firstVertex;
-        private Vector3 secondVertex;
-        private Vector3 thirdVertex;
-        private Vector3 fourthVertex;
+        protected Vector3 firstVertex;
+        protected Vector3 secondVertex;
+        protected Vector3 thirdVertex;
+        protected Vector3 fourthVertex;
         private double thickness;
 
-        public Solid() : this(Vector3.Zero, Vector3.Zero, Vector3.Zero, Vector3.Zero) { }
-
-        public Solid(Vector3 firstVertex, Vector3 secondVertex, Vector3 thirdVertex, Vector3 fourthVertex)
-            : base(EntityType.Solid, "SOLID")
+        protected QuadrilateralEntity(EntityType type, string dxfCode, Vector3 firstVertex, Vector3 secondVertex, Vector3 thirdVertex, Vector3 fourthVertex)
+            : base(type, dxfCode)
         {
             this.firstVertex = firstVertex;
             this.secondVertex = secondVertex;
@@ -51,6 +49,33 @@ namespace LorveLia.Entities
             }
         }
 
+        public override void TransformBy(Matrix transformation, Vector3 translation)
+        {
+            EntityGeometry.PlanarMap map = EntityGeometry.Planar(transformation, translation, Normal);
+            firstVertex = map.Point(firstVertex);
+            secondVertex = map.Point(secondVertex);
+            thirdVertex = map.Point(thirdVertex);
+            fourthVertex = map.Point(fourthVertex);
+            Normal = map.NewNormal;
+        }
+
+        /// <summary>Completes a copy made with the same vertexes: thickness and the common entity properties.</summary>
+        protected object CloneQuad(QuadrilateralEntity e)
+        {
+            e.Thickness = thickness;
+            EntityGeometry.CopyCommon(this, e, true);
+            return e;
+        }
+    }
+
+    /// <summary>SOLID entity: a filled triangle or quadrilateral.</summary>
+    public partial class Solid : QuadrilateralEntity
+    {
+        public Solid() : this(Vector3.Zero, Vector3.Zero, Vector3.Zero, Vector3.Zero) { }
+
+        public Solid(Vector3 firstVertex, Vector3 secondVertex, Vector3 thirdVertex, Vector3 fourthVertex)
+            : base(EntityType.Solid, "SOLID", firstVertex, secondVertex, thirdVertex, fourthVertex) { }
+
         /// <summary>Perimeter of the outline.</summary>
         public double Lenght
         {
@@ -63,21 +88,6 @@ namespace LorveLia.Entities
             }
         }
 
-        public override void TransformBy(Matrix transformation, Vector3 translation)
-        {
-            EntityGeometry.PlanarMap map = EntityGeometry.Planar(transformation, translation, Normal);
-            firstVertex = map.Point(firstVertex);
-            secondVertex = map.Point(secondVertex);
-            thirdVertex = map.Point(thirdVertex);
-            fourthVertex = map.Point(fourthVertex);
-            Normal = map.NewNormal;
-        }
-
-        public override object Clone()
-        {
-            Solid e = new Solid(firstVertex, secondVertex, thirdVertex, fourthVertex) { Thickness = thickness };
-            EntityGeometry.CopyCommon(this, e, true);
-            return e;
-        }
+        public override object Clone() { return CloneQuad(new Solid(firstVertex, secondVertex, thirdVertex, fourthVertex)); }
     }
 }
