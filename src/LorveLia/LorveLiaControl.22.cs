@@ -212,15 +212,15 @@ namespace LorveLia
 
 
 
-        private void InitGraphicsPrinter()
+        private void InitGraphicsPrinter(System.Drawing.Printing.PrintPageEventArgs e)
         {
 
             // In GDI+ the Y Axis is inverted
             System.Drawing.Drawing2D.Matrix mTrans = new System.Drawing.Drawing2D.Matrix(1.0f, 0, 0, -1.0f, 0, 0);
             // These locals hide the control's Width and Height and hold the page bounds. For
             // landscape they are swapped so that width is the longer side.
-            float Width = ctlGraphics.VisibleClipBounds.Width;
-            float Height = ctlGraphics.VisibleClipBounds.Height;
+            float Width = PrintableArea(e).Width;
+            float Height = PrintableArea(e).Height;
 
             if (m_PlotOrientation == PlotOrientationType.Landscape)
             {

@@ -488,7 +488,7 @@ namespace LorveLia
             ctlGraphics = e.Graphics;
             bool aa = m_AntiAlias;
             m_AntiAlias = false;
-            InitGraphicsPrinter();
+            InitGraphicsPrinter(e);
             DrawNoDXFImages();
             DrawDXF();
             DrawNoDXF();

@@ -38,5 +38,16 @@ namespace LorveLia
                 finally { g.Transform = world; }
             }
         }
+
+        /// <summary>
+        /// The printable area of the page in 1/100 inch, which Windows gives as the VisibleClipBounds of the PrintPage
+        /// Graphics. Under Mono that Graphics has no visible bounds (0x0, whatever the clip) and PrintableArea is empty
+        /// too, with no hard margins: the page bounds are the printable area then.
+        /// </summary>
+        private static RectangleF PrintableArea(System.Drawing.Printing.PrintPageEventArgs e)
+        {
+            RectangleF visible = e.Graphics.VisibleClipBounds;
+            return visible.Width > 0 && visible.Height > 0 ? visible : e.PageBounds;
+        }
     }
 }

@@ -9,16 +9,7 @@ namespace LorveLia.Entities
         /// <summary>Copies the common entity properties and the extended data from source to target.</summary>
         internal static T CopyCommon<T>(EntityObject source, T target) where T : EntityObject
         {
-            target.Layer = source.Layer;
-            target.Linetype = source.Linetype;
-            target.Color = (AciColor)source.Color.Clone();
-            target.Lineweight = source.Lineweight;
-            target.Transparency = (Transparency)source.Transparency.Clone();
-            target.LinetypeScale = source.LinetypeScale;
-            target.IsVisible = source.IsVisible;
-            target.Normal = source.Normal;
-            foreach (XData data in source.XData.Values)
-                target.XData.Add((XData)data.Clone());
+            EntityGeometry.CopyCommon(source, target, true);
             return target;
         }
 

@@ -26,6 +26,7 @@ namespace LorveLia.Tests.Jobs
             bool pressed = false;
             Host.WithDialogs(() => Host.Shared.Control.RegisterComponent(), f =>
             {
+                System.IO.File.AppendAllText("/tmp/jlic/msgs.txt", "form " + f.GetType().FullName + " " + f.Text + "\n");
                 if (f.GetType().Name != "RegistrationForm") { messages.Add(f.GetType().Name + ":" + f.Text); if (!Ok(f)) f.Close(); return true; }
                 if (!pressed)
                 {
@@ -57,6 +58,14 @@ namespace LorveLia.Tests.Jobs
             Assert.False(string.IsNullOrEmpty(Host.Shared.Control.Version));
             Assert.StartsWith("This is an unlicensed version", message);
             Assert.True(register);
+        }
+
+        [Fact]
+        public void RegisterComponent_with_a_well_formed_code_is_refused_as_a_connection_failure()
+        {
+            var messages = new List<string>();
+            Assert.Equal("Internet connection failure", Register("ABCDE12345FGHIJ67890KLMNO", messages));
+            System.IO.File.AppendAllText("/tmp/jlic/msgs.txt", string.Join("|", messages) + "\n");
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Drawing.Printing;
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -38,18 +39,20 @@ namespace LorveLia.Tests.Jobs
                 var pc = new PreviewPrintController();
                 document.PrintController = pc;
                 document.Print();
-                using (var bmp = new Bitmap(pc.GetPreviewPageInfo()[0].Image))
-                {
-                    BitmapData d = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
-                    var raw = new int[bmp.Width * bmp.Height];
-                    System.Runtime.InteropServices.Marshal.Copy(d.Scan0, raw, 0, raw.Length);
-                    bmp.UnlockBits(d);
-                    var px = new int[bmp.Width, bmp.Height];
-                    for (int y = 0; y < bmp.Height; y++)
-                        for (int x = 0; x < bmp.Width; x++) px[x, y] = raw[y * bmp.Width + x];
-                    return px;
-                }
+                using (var bmp = new Bitmap(pc.GetPreviewPageInfo()[0].Image)) return Pixels(bmp);
             }
+        }
+
+        static int[,] Pixels(Bitmap bmp)
+        {
+            BitmapData d = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+            var raw = new int[bmp.Width * bmp.Height];
+            System.Runtime.InteropServices.Marshal.Copy(d.Scan0, raw, 0, raw.Length);
+            bmp.UnlockBits(d);
+            var px = new int[bmp.Width, bmp.Height];
+            for (int y = 0; y < bmp.Height; y++)
+                for (int x = 0; x < bmp.Width; x++) px[x, y] = raw[y * bmp.Width + x];
+            return px;
         }
 
         static int[,] Page(Host host) => Page(host, out _);
@@ -94,6 +97,55 @@ namespace LorveLia.Tests.Jobs
             Assert.Equal("start", events[0]);
             Assert.Contains("status 100", events);
             Assert.Equal("end", events[events.Count - 1]);
+        }
+
+        /// <summary>The newest complete PDF that cups-pdf wrote since the given time (its Out folder, see /etc/cups/cups-pdf.conf), waiting up to 9 s.</summary>
+        static string PrintedPdf(DateTime since)
+        {
+            string home = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), conf = "/etc/cups/cups-pdf.conf";
+            string output = System.IO.File.Exists(conf) ? System.IO.File.ReadAllLines(conf).Select(l => l.Trim()).Where(l => l.StartsWith("Out ")).Select(l => l.Substring(4).Trim()).FirstOrDefault() : null;
+            var folders = new[] { (output ?? "${HOME}/PDF").Replace("${HOME}", home).Replace("${USER}", Environment.UserName), home + "/PDF", "/var/spool/cups-pdf/ANONYMOUS" };
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (watch.ElapsedMilliseconds < 9000)
+            {
+                var pdf = folders.Where(System.IO.Directory.Exists).SelectMany(d => new System.IO.DirectoryInfo(d).GetFiles("*.pdf"))
+                    .Where(f => f.LastWriteTimeUtc >= since).OrderByDescending(f => f.LastWriteTimeUtc).FirstOrDefault();
+                if (pdf != null && System.IO.File.ReadAllText(pdf.FullName).TrimEnd().EndsWith("%%EOF")) return pdf.FullName;
+                System.Threading.Thread.Sleep(100);
+            }
+            throw new TimeoutException("no PDF from the cups-pdf printer in " + string.Join(", ", folders));
+        }
+
+        [Fact]
+        public void Plot_prints_the_drawing_on_the_default_printer_where_the_settings_put_it()
+        {
+            var host = Drawing();
+            var c = host.Control;
+            c.PlotMarginLeft = c.PlotMarginTop = c.PlotMarginRight = c.PlotMarginBottom = 25.4f;
+            var events = new List<string>();
+            EventHandler<StartPlotEventArgs> start = (s, e) => events.Add("start");
+            EventHandler<PlotStatusEventArgs> status = (s, e) => events.Add("status " + e.Progress);
+            EventHandler<EndPlotEventArgs> end = (s, e) => events.Add("end");
+            EventHandler<ErrorEventArgs> error = (s, e) => events.Add("error " + e.ErrorCode);
+            c.StartPlot += start; c.PlotStatus += status; c.EndPlot += end; c.Error += error;
+            DateTime since = DateTime.UtcNow.AddSeconds(-1);
+            try { c.Plot(); }
+            finally { c.StartPlot -= start; c.PlotStatus -= status; c.EndPlot -= end; c.Error -= error; }
+            Assert.Equal("start", events[0]);
+            Assert.Contains("status 100", events);
+            Assert.Equal(new[] { "end", "error 0" }, events.Skip(events.Count - 2)); // one copy, printed: Error 0 "Ok", no 888
+            Assert.Single(events, "error 0");
+
+            string png = Files.Temp(""), pdf = PrintedPdf(since);
+            using (var p = System.Diagnostics.Process.Start("pdftoppm", "-png -r 100 -singlefile \"" + pdf + "\" \"" + png + "\""))
+                Assert.True(p.WaitForExit(5000) && p.ExitCode == 0);
+            System.IO.File.Delete(pdf);
+            using (var bmp = new Bitmap(png + ".png"))
+            {
+                Assert.Equal(new Size(827, 1169), bmp.Size); // A4 portrait at 100 dpi: a pixel is 1/100 inch, as in the preview
+                Near(new Rectangle(101, 100, 621, 311), Ink(Pixels(bmp), k => k.R > 150 && k.G < 100 && k.B < 100)); // inside the 1 inch margins
+            }
+            System.IO.File.Delete(png + ".png");
         }
 
         [Fact]
