@@ -279,7 +279,6 @@ namespace LorveLia
         private void buttonByLayer_Click(object sender, EventArgs e)
         {
             this.textColorBox.Text = "ByLayer";
-            this.selectedColor.IsByLayer = true;
             this.selectedColor = AciColor.ByLayer;
             this.PaintPanel1();
             this.PaintPanel2();
@@ -299,7 +298,6 @@ namespace LorveLia
         private void buttonByBlock_Click(object sender, EventArgs e)
         {
             this.textColorBox.Text = "ByBlock";
-            this.selectedColor.IsByBlock = true;
             this.selectedColor = AciColor.ByBlock;
             this.PaintPanel1();
             this.PaintPanel2();

@@ -26,16 +26,20 @@ namespace LorveLia.Tests.Jobs
             bool pressed = false;
             Host.WithDialogs(() => Host.Shared.Control.RegisterComponent(), f =>
             {
-                System.IO.File.AppendAllText("/tmp/jlic/msgs.txt", "form " + f.GetType().FullName + " " + f.Text + "\n");
                 if (f.GetType().Name != "RegistrationForm") { messages.Add(f.GetType().Name + ":" + f.Text); if (!Ok(f)) f.Close(); return true; }
                 if (!pressed)
                 {
                     pressed = true;
                     for (int i = 0; i < 5; i++)
                         Find<TextBox>(f, "textBox" + (i + 1)).Text = code.Length > i * 5 ? code.Substring(i * 5, System.Math.Min(5, code.Length - i * 5)) : "";
-                    Find<Button>(f, "RegisterButton").PerformClick();
-                    warning = Find<Label>(f, "labelWarning").Text;
-                    f.Close();
+                    // clicked as a user's click arrives, after this timer tick: Mono fires no tick of a timer within its own
+                    // tick, so a message box that the click opens would not be answered
+                    f.BeginInvoke((MethodInvoker)(() =>
+                    {
+                        Find<Button>(f, "RegisterButton").PerformClick();
+                        warning = Find<Label>(f, "labelWarning").Text;
+                        f.Close();
+                    }));
                 }
                 return true;
             });
@@ -61,11 +65,29 @@ namespace LorveLia.Tests.Jobs
         }
 
         [Fact]
+        public void NewDrawing_now_and_then_shows_the_reminder_and_still_makes_the_drawing()
+        {
+            var host = Host.Shared;
+            host.NewDrawing();
+            var c = host.Control;
+            var shown = new List<string>();
+            for (int i = 0; i < 200 && shown.Count == 0; i++) // 1 in 9: missed 200 times in a row with odds of 6e-11
+            {
+                c.AddLine(new Vector3(0, 0, 0), new Vector3(10, 5, 0), 1);
+                var before = c.DXF;
+                Host.WithDialogs(() => c.NewDrawing(), f => { shown.Add(f.GetType().Name); return Host.PressOk(f); });
+                Assert.NotSame(before, c.DXF);
+                Assert.Empty(c.DXF.Entities);
+            }
+            Assert.Equal(new[] { "AboutBox" }, shown);
+        }
+
+        [Fact]
         public void RegisterComponent_with_a_well_formed_code_is_refused_as_a_connection_failure()
         {
             var messages = new List<string>();
             Assert.Equal("Internet connection failure", Register("ABCDE12345FGHIJ67890KLMNO", messages));
-            System.IO.File.AppendAllText("/tmp/jlic/msgs.txt", string.Join("|", messages) + "\n");
+            Assert.Single(messages, m => m.EndsWith(":LorveLia Component")); // the message box, answered OK
         }
 
         [Fact]
