@@ -144,9 +144,14 @@ namespace LorveLia.IO
         {
             HashSet<string> seen = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             List<DxfObject> again = new List<DxfObject>();
+            // the objects read with a handle keep it; one that took the same number from the counter gets a new one
+            foreach (KeyValuePair<string, DxfObject> kv in byHandle)
+                if (kv.Value != null && string.Equals(kv.Value.Handle, kv.Key, StringComparison.OrdinalIgnoreCase)) seen.Add(kv.Key);
             foreach (DxfObject o in doc.AllObjects())
             {
                 if (o == null || ReferenceEquals(o, doc)) continue;
+                DxfObject read;
+                if (!string.IsNullOrEmpty(o.Handle) && byHandle.TryGetValue(o.Handle, out read) && ReferenceEquals(read, o)) continue;
                 if (string.IsNullOrEmpty(o.Handle) || !seen.Add(o.Handle)) again.Add(o);
             }
             foreach (DxfObject o in again)

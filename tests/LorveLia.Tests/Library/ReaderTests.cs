@@ -98,6 +98,7 @@ namespace LorveLia.Tests.Library
             Assert.Equal(new Vector3(1, 2, 0), b.Origin);
             Circle c = Assert.IsType<Circle>(Assert.Single(b.Entities));
             Assert.Equal(4.0, c.Radius);
+            Assert.Equal("41", c.Handle);
             AttributeDefinition def = b.AttributeDefinitions["NUM"];
             Assert.Equal("X-1", def.Value);
             Assert.Equal("Number?", def.Prompt);
