@@ -25,14 +25,7 @@ namespace LorveLia.Entities
         }
 
         /// <summary>Angle in degrees brought into [0, 360).</summary>
-        internal static double NormalizeDeg(double angle)
-        {
-            if (double.IsNaN(angle) || double.IsInfinity(angle)) return angle;
-            double a = angle % 360.0;
-            if (a < 0) a += 360.0;
-            if (a >= 360.0 - 1e-12) a = 0.0;
-            return a;
-        }
+        internal static double NormalizeDeg(double angle) { return MathHelper.NormalizeAngle(angle); }
 
         /// <summary>Angle in radians brought into [0, 2PI).</summary>
         internal static double NormalizeRad(double angle)
