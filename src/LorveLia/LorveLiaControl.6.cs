@@ -210,8 +210,11 @@ namespace LorveLia
             string sn = KeyDecoder.GetWindowsProductKeyFromRegistry().Trim().Replace("-", string.Empty);
             RegistrationForm rf = new RegistrationForm();
             string sRootRegistry = rf.Decrypt("");
-            Microsoft.Win32.Registry.SetValue(sRootRegistry, "sc", "");
-            Microsoft.Win32.Registry.SetValue(sRootRegistry, "ac", "");
+            if (sRootRegistry != "")
+            {
+                Microsoft.Win32.Registry.SetValue(sRootRegistry, "sc", "");
+                Microsoft.Win32.Registry.SetValue(sRootRegistry, "ac", "");
+            }
             IsRegistered = false;
         }
 

@@ -429,10 +429,15 @@ namespace LorveLia
         #endregion
 
         /// <summary>
-        /// ButtonOk has DialogResult.OK, so the form closes without code here.
+        /// ButtonOk has DialogResult.OK, so the form closes after this. An index typed in the box
+        /// (1 to 255, as textColorBox_KeyUp accepts) becomes the selected colour; an unchanged box
+        /// keeps the selected colour itself, which ShowLayers compares by reference.
         /// </summary>
         private void ButtonOk_Click(object sender, EventArgs e)
         {
+            short index;
+            if (this.textColorBox.Text != this.selectedColor.ToString() && short.TryParse(this.textColorBox.Text, out index) && index >= 1 && index <= 255)
+                this.selectedColor = AciColor.FromCadIndex(index);
         }
 
         private void panel3_MouseDoubleClick(object sender, MouseEventArgs e)

@@ -59,6 +59,14 @@ namespace LorveLia.Tests.Jobs
             Raise(panel, "OnMouseUp", e);
         }
 
+        /// <summary>Types an index into the PaletteForm's colour index box: the text, then the last key's KeyUp.</summary>
+        static void TypeColorIndex(Form palette, string index)
+        {
+            var box = Find<TextBox>(palette, "textColorBox");
+            box.Text = index;
+            Raise(box, "OnKeyUp", new KeyEventArgs(Keys.D0));
+        }
+
         static Host Drawing()
         {
             var host = Host.Shared;
@@ -77,6 +85,7 @@ namespace LorveLia.Tests.Jobs
             var c = Drawing().Control;
             c.LayersDialogText = "Layer manager";
             string title = null; var names = new List<string>(); var opened = new List<string>();
+            int palettes = 0;
             Drive(() => c.ShowLayers(), f =>
             {
                 opened.Add(f.GetType().Name);
@@ -92,9 +101,11 @@ namespace LorveLia.Tests.Jobs
                         ClickCell(grid, 7, walls);      // linetype -> LinetypeForm
                         ClickCell(grid, 2, walls);      // switch off
                         ClickCell(grid, 0, walls);      // make current
+                        ClickCell(grid, 6, Row(grid, 1, "Doors"));  // colour -> PaletteForm, index typed
                         return Host.PressOk(f);
                     case "PaletteForm":
-                        PickBasicColor(f, 3);
+                        if (palettes++ == 0) PickBasicColor(f, 3);
+                        else TypeColorIndex(f, "140");
                         return Host.PressOk(f);
                     case "LinetypeForm":
                         Find<ComboBox>(f).SelectedItem = "DASHED";
@@ -106,7 +117,7 @@ namespace LorveLia.Tests.Jobs
                 }
                 return false;
             });
-            Assert.Equal(new[] { "LayersForm", "InputDialog", "PaletteForm", "LinetypeForm" }, opened);
+            Assert.Equal(new[] { "LayersForm", "InputDialog", "PaletteForm", "LinetypeForm", "PaletteForm" }, opened);
             Assert.Equal("Layer manager", title);
             Assert.Equal(new[] { "0", "Walls" }, names.OrderBy(n => n));
             Layer l = c.DXF.Layers["Walls"];
@@ -115,6 +126,7 @@ namespace LorveLia.Tests.Jobs
             Assert.False(l.IsVisible);
             Assert.Equal("Walls", c.DXF.CurrentLayer);
             Assert.NotNull(c.DXF.Layers["Doors"]);
+            Assert.Equal(140, c.DXF.Layers["Doors"].Color.Index);
             Assert.True(c.DXF.Modified);
         }
 

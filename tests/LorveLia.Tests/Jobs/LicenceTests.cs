@@ -47,10 +47,11 @@ namespace LorveLia.Tests.Jobs
         }
 
         [Fact]
-        public void About_shows_the_version_and_the_unlicensed_message()
+        public void UnRegisterComponent_then_About_shows_the_version_and_the_unlicensed_message()
         {
             string version = null, message = null;
             bool register = false;
+            Host.Shared.Control.UnRegisterComponent();
             Host.WithDialogs(() => Host.Shared.Control.About(), f =>
             {
                 version = Find<Label>(f, "labelVersion").Text;
