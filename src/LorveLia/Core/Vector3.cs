@@ -51,14 +51,8 @@ namespace LorveLia
         public static Vector3 MidPoint(Vector3 u, Vector3 v) { return new Vector3((u.x + v.x) * 0.5, (u.y + v.y) * 0.5, (u.z + v.z) * 0.5); }
         public static Vector3 Round(Vector3 u, int numDigits) { return new Vector3(Math.Round(u.x, numDigits), Math.Round(u.y, numDigits), Math.Round(u.z, numDigits)); }
 
-        /// <summary>Unsigned angle in radians between two vectors, in [0, PI].</summary>
-        public static double AngleBetween(Vector3 u, Vector3 v)
-        {
-            double m = u.Modulus() * v.Modulus();
-            if (m <= 0) return 0;
-            double c = DotProduct(u, v) / m;
-            return Math.Acos(c > 1 ? 1 : (c < -1 ? -1 : c));
-        }
+        /// <summary>Angle in radians, in [0, 2PI), of the direction from u to v in the XY plane.</summary>
+        public static double AngleBetween(Vector3 u, Vector3 v) { return Vector2.Angle(u.ToVector2(), v.ToVector2()); }
 
         public static bool AreParallel(Vector3 u, Vector3 v) { return AreParallel(u, v, MathHelper.Epsilon); }
         public static bool AreParallel(Vector3 u, Vector3 v, double threshold)

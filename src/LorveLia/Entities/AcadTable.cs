@@ -577,7 +577,7 @@ namespace LorveLia.Entities
 
                 // The bulge keeps its value unless the test below flips its sign.
                 double sign = 1.0;
-                if (Vector3.AngleBetween(trans * point, point) > Math.PI)
+                if (Vector2.AngleBetween((trans * point).ToVector2(), point.ToVector2()) > Math.PI)
                     sign *= -1.0;
                 entity.Vertexes[i].Bulge = lwpolyline.Vertexes[i].Bulge * sign;
             }
@@ -606,7 +606,7 @@ namespace LorveLia.Entities
                 entity.Vertexes[i].Position = vertex;
 
                 double sign = 1.0;
-                if (Vector3.AngleBetween(trans * point, point) > Math.PI)
+                if (Vector2.AngleBetween((trans * point).ToVector2(), point.ToVector2()) > Math.PI)
                     sign *= -1.0;
                 entity.Vertexes[i].Bulge = polyline.Vertexes[i].Bulge * sign;
             }

@@ -179,6 +179,20 @@ namespace LorveLia.Tests.Jobs
         }
 
         [Fact]
+        public void Extend_reaches_an_xline_and_a_ray_along_their_direction()
+        {
+            var xline = c.AddXLine(P(0, 0), P(1, 1));
+            Line l = L(0, 20, 5, 20);
+            Assert.True(c.Extend(xline, l, new Vector2(4, 20)));
+            Seg(l, 0, 20, 20, 20);
+
+            var ray = c.AddRay(P(50, 0), P(0, 1));
+            l = L(60, 10, 70, 10);
+            Assert.True(c.Extend(ray, l, new Vector2(61, 10)));
+            Seg(l, 50, 10, 70, 10);
+        }
+
+        [Fact]
         public void Extend_takes_a_line_to_a_circle_and_an_arc_to_a_line()
         {
             Line l = L(-10, 0, -5, 0);

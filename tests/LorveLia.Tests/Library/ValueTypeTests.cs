@@ -44,8 +44,8 @@ namespace LorveLia.Tests.Library
 
             Near(Vector3.UnitZ, Vector3.CrossProduct(Vector3.UnitX, Vector3.UnitY));
             Near(-Vector3.UnitX, Vector3.CrossProduct(Vector3.UnitZ, Vector3.UnitY));
-            Assert.Equal(Math.PI / 3, Vector3.AngleBetween(V(1, 0, 0), new Vector3(1, Math.Sqrt(3), 0)), 12);
-            Assert.Equal(Math.PI, Vector3.AngleBetween(V(0, 0, 2), V(0, 0, -5)), 12);
+            Assert.Equal(Math.PI / 3, Vector3.AngleBetween(V(1, 0, 0), new Vector3(2, Math.Sqrt(3), 4)), 12);
+            Assert.Equal(1.5 * Math.PI, Vector3.AngleBetween(V(0, 2, 0), V(0, -5, 0)), 12);
         }
 
         [Fact]
