@@ -35,6 +35,10 @@ namespace LorveLia
             double minX = box.MinX - pad, maxY = box.MaxY + pad;
             w += 2 * pad;
             h += 2 * pad;
+            // rays and xlines again, now reaching across the extents
+            prims.Clear();
+            builder.InfiniteLength = Math.Sqrt(w * w + h * h);
+            foreach (EntityObject e in list) builder.Add(e, Xform.Identity, Color.Black, null, 0);
             double stroke = size / 1000.0;
 
             double factor = SvgFactor(DrawingVariables.InsUnits, units);

@@ -107,6 +107,9 @@ namespace LorveLia.IO
         /// <summary>Skip invisible entities and those on hidden or frozen layers.</summary>
         public bool OnlyVisible = true;
 
+        /// <summary>How far rays and xlines reach from their origin.</summary>
+        public double InfiniteLength = 1.0;
+
         /// <summary>Adds the primitives of an entity. byBlock is the colour ByBlock entities take; blockLayer the layer of the insert (for entities on layer "0").</summary>
         public void Add(EntityObject e, Xform t, Color byBlock, Layer blockLayer, int depth)
         {
@@ -210,8 +213,8 @@ namespace LorveLia.IO
                         Conic(Wcs(el.Center, n), Wcs(u, n) - o, Wcs(v, n) - o, s, end, full, color, t);
                         break;
                     }
-                case Ray r: Poly(new List<Vector3> { r.Origin, r.Origin + Unit(r.Direction) }, false, false, color, t); break;
-                case XLine x: Poly(new List<Vector3> { x.Origin - Unit(x.Direction), x.Origin + Unit(x.Direction) }, false, false, color, t); break;
+                case Ray r: Poly(new List<Vector3> { r.Origin, r.Origin + Unit(r.Direction) * InfiniteLength }, false, false, color, t); break;
+                case XLine x: Poly(new List<Vector3> { x.Origin - Unit(x.Direction) * InfiniteLength, x.Origin + Unit(x.Direction) * InfiniteLength }, false, false, color, t); break;
                 case LwPolyline lw:
                     {
                         List<Vector3> pts = new List<Vector3>();

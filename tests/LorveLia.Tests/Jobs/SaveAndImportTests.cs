@@ -118,6 +118,18 @@ namespace LorveLia.Tests.Jobs
             Assert.Contains(svg.Descendants(ns + "polyline"), e => (string)e.Attribute("points") == "0,0 100,0" && (string)e.Attribute("stroke") == "#FF0000");
             Assert.Contains(svg.Descendants(ns + "circle"), e => (string)e.Attribute("cx") == "50" && (string)e.Attribute("cy") == "-50" && (string)e.Attribute("r") == "20");
             Assert.Equal(2, svg.Descendants(ns + "circle").Count());   // the block's circle through the insert
+
+            // an xline and a ray are drawn across the extents, which they do not widen
+            c.AddXLine(new Vector3(50, 20, 0), new Vector3(1, 1, 0));
+            c.AddRay(new Vector3(50, 0, 0), new Vector3(0, 1, 0));
+            Assert.True(c.WriteSVG(mm, SVGUnits.Millimeter));
+            svg = XDocument.Load(mm).Root;
+            Assert.Equal("102mm", (string)svg.Attribute("width"));
+            Assert.Equal("72mm", (string)svg.Attribute("height"));
+            var lines = svg.Descendants(ns + "polyline").Select(e => ((string)e.Attribute("points")).Split(' ', ',')
+                .Select(n => double.Parse(n, System.Globalization.CultureInfo.InvariantCulture)).ToArray()).ToList();
+            Assert.Contains(lines, p => p[0] <= -1 && p[2] >= 101 && Math.Abs((p[1] - p[3]) - (p[2] - p[0])) < 1e-6);   // through (50,20) at 45 degrees
+            Assert.Contains(lines, p => p[0] == 50 && p[1] == 0 && p[2] == 50 && p[3] <= -71);   // up from (50,0)
         }
 
         internal static string Nc1File() => Write(".nc1",
