@@ -217,10 +217,9 @@ namespace LorveLia
                             tipoEntity = _line;
                             vertex += 2;
 
-                            // Per-entity values start fresh here. colorN, FlagLW and nX, nY, nZ
-                            // are not reset, so an entity without groups 62, 70 or 210 to 230
-                            // takes the last value read. FlagLW may still hold the value from the
-                            // table scan, and colorN starts at 256.
+                            // Per-entity values start fresh here. FlagLW and nX, nY, nZ are not
+                            // reset, so an entity without groups 70 or 210 to 230 takes the last
+                            // value read. FlagLW may still hold the value from the table scan.
                             listX = new List<double>();
                             listY = new List<double>();
                             listZ = new List<double>();
@@ -248,6 +247,7 @@ namespace LorveLia
                             hEndAngle = 0.0;
                             bulge = 0.0;
                             layerName = "0";
+                            colorN = 256;
                             textValue = "";
                             styleName = "STANDARD";
                             startParameter = 0.0;

@@ -202,6 +202,7 @@ namespace LorveLia.Tests.Jobs
                 0, "SECTION", 2, "ENTITIES",
                 0, "LINE", 8, "Walls", 62, 1, 10, 0.0, 20, 0.0, 30, 0.0, 11, 100.0, 21, 0.0, 31, 0.0,
                 0, "CIRCLE", 8, "0", 62, 3, 10, 50.0, 20, 50.0, 30, 0.0, 40, 20.0,
+                0, "LWPOLYLINE", 8, "0", 90, 2, 70, 0, 10, 0.0, 20, 10.0, 10, 100.0, 20, 10.0,
                 0, "ARC", 8, "0", 10, 5.0, 20, 6.0, 30, 0.0, 40, 3.0, 50, 0.0, 51, 90.0,
                 0, "ENDSEC", 0, "EOF"));
             string cut = Files.Temp(".dxf");
@@ -221,6 +222,7 @@ namespace LorveLia.Tests.Jobs
                 Assert.Equal("Walls", line.Layer.Name);
                 Assert.Equal(new Vector3(100, 0, 0), line.EndPoint);
                 Assert.Equal(new Vector3(50, 50, 0), Assert.Single(c.DXF.Circles).Center);
+                Assert.True(Assert.Single(c.DXF.LwPolylines).Color.IsByLayer);
                 Assert.True(NearShown(host, 50, 0, Red) && NearShown(host, 50, 70, Green));
 
                 codes.Clear();
