@@ -133,11 +133,13 @@ public partial class LorveLiaControl : UserControl
                                     hatch.Elevation);
                                 _FindDrawingExtensionHeader(vert);
                                 point = _PointTransform(vert, hatch.Normal);
+                                _FindDrawingExtensionFromPoint(point, false);
                                 vert1 = point.ToPointF();
                                 vert = new Vector3(polyline2.Vertexes[num].Position.X, polyline2.Vertexes[num].Position.Y,
                                     hatch.Elevation);
                                 _FindDrawingExtensionHeader(vert);
                                 point = _PointTransform(vert, hatch.Normal);
+                                _FindDrawingExtensionFromPoint(point, false);
                                 vert2 = point.ToPointF();
                                 _MinMaxHatch(vert1);
                                 _MinMaxHatch(vert2);
@@ -214,10 +216,12 @@ public partial class LorveLiaControl : UserControl
                             vert = new Vector3(line.StartPoint.X, line.StartPoint.Y, hatch.Elevation);
                             _FindDrawingExtensionHeader(vert);
                             point = _PointTransform(vert, hatch.Normal);
+                            _FindDrawingExtensionFromPoint(point, false);
                             vert1 = point.ToPointF();
                             vert = new Vector3(line.EndPoint.X, line.EndPoint.Y, hatch.Elevation);
                             _FindDrawingExtensionHeader(vert);
                             point = _PointTransform(vert, hatch.Normal);
+                            _FindDrawingExtensionFromPoint(point, false);
                             vert2 = point.ToPointF();
 
                             if (vert1 != vert2)
@@ -281,6 +285,7 @@ public partial class LorveLiaControl : UserControl
                                     hatch.Elevation);
                                 _FindDrawingExtensionHeader(vert);
                                 point = _PointTransform(vert, hatch.Normal);
+                                _FindDrawingExtensionFromPoint(point, true);
                                 arrayIP2[j].X = (float)point.X;
                                 arrayIP2[j].Y = (float)point.Y;
                                 _MinMaxHatch(arrayIP2[j]);
@@ -361,6 +366,7 @@ public partial class LorveLiaControl : UserControl
                                 // Ellipse points are transformed with UnitZ rather than the hatch
                                 // normal.
                                 point = _PointTransform(arcArbitraryAxis + new Vector3(ellipse.Center.X, ellipse.Center.Y, 0), Vector3.UnitZ);
+                                _FindDrawingExtensionFromPoint(point, true);
                                 arrayIP[k] = point.ToPointF();
                                 _MinMaxHatch(arrayIP[k]);
                                 if (k > 0)

@@ -260,6 +260,22 @@ namespace LorveLia.Tests.Jobs
         }
 
         [Fact]
+        public void ZoomExtents_after_a_paint_keeps_a_hatch_beside_the_other_entities_in_view()
+        {
+            var doc = new DxfDocument();
+            doc.AddEntity(new Line(new Vector3(0, 0, 0), new Vector3(100, 40, 0)) { Color = AciColor.Red });
+            var square = new LwPolyline(new List<LwPolylineVertex> { new LwPolylineVertex(200, 0), new LwPolylineVertex(240, 0), new LwPolylineVertex(240, 40), new LwPolylineVertex(200, 40) }) { IsClosed = true };
+            doc.AddEntity(new Hatch(HatchPattern.Solid, new[] { new HatchBoundaryPath(new List<EntityObject> { square }) }, false) { Color = AciColor.Green });
+            string file = Files.Temp(".dxf");
+            Assert.True(doc.Save(file, false));
+
+            Host host = Shown(file);
+            Assert.True(NearShown(host, 220, 20, Green), "first ZoomExtents");
+            host.Control.ZoomExtents();
+            Assert.True(NearShown(host, 220, 20, Green), "second ZoomExtents");
+        }
+
+        [Fact]
         public void SetLimits_ZoomLimits_ZoomCenter_and_DisplayView_show_their_areas()
         {
             string file = Files.Dxf(
