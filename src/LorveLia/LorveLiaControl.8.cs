@@ -553,6 +553,7 @@ namespace LorveLia
                 BlockRotation = 0;
                 BlockNormal = Matrix.Identity;
                 OnAddEntity = true;
+                InitGraphics();
                 _DrawEntity(Entity, null);
                 OnAddEntity = false;
             }

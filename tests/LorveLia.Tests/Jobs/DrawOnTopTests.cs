@@ -33,6 +33,17 @@ namespace LorveLia.Tests.Jobs
             using (Bitmap bmp = Host.Shared.Snapshot()) return Count(bmp, col, area);
         }
 
+        static int OnScreen(Color col, Rectangle area)
+        {
+            var c = Host.Shared.Control;
+            using (var bmp = new Bitmap(c.Width, c.Height))
+            {
+                using (var g = Graphics.FromImage(bmp))
+                    g.CopyFromScreen(c.PointToScreen(Point.Empty), Point.Empty, bmp.Size);
+                return Count(bmp, col, area);
+            }
+        }
+
         static Bitmap Solid(Color col)
         {
             var bmp = new Bitmap(8, 8);
@@ -90,7 +101,7 @@ namespace LorveLia.Tests.Jobs
             c.DrawLine(new Pen(Orange, 0), new Vector2(0, 10), new Vector2(60, 10));
             c.DrawEntity(new Line(new Vector2(0, 30), new Vector2(60, 30)) { Color = AciColor.FromColor(Orange) });
             Assert.True(Count(c.Image, Orange, Box(10, 9, 50, 11)) > 0);
-            Assert.True(Count(c.Image, Orange, Box(10, 29, 50, 31)) > 0);
+            Assert.True(OnScreen(Orange, Box(10, 29, 50, 31)) > 0);
             Assert.Equal(0, Shown(Orange, Box(0, 0, 60, 40)));
         }
 
