@@ -127,15 +127,17 @@ namespace LorveLia
                     if (pPol.Length > 1)
                     {
                         // A null fill color means outline only. Otherwise the fill goes first so
-                        // the outline stays visible on top.
-                        if (RubberFillColor == null)
-                            e.Graphics.DrawPolygon(this.RubberPen, pPol);
-                        else
+                        // the outline stays visible on top. An open polygon's outline has no
+                        // closing edge.
+                        if (RubberFillColor != null)
                         {
                             System.Drawing.SolidBrush redBrush = new System.Drawing.SolidBrush(RubberFillColor.Value);
                             e.Graphics.FillPolygon(redBrush, pPol);
-                            e.Graphics.DrawPolygon(RubberPen, pPol);
                         }
+                        if (RubberClosed)
+                            e.Graphics.DrawPolygon(this.RubberPen, pPol);
+                        else
+                            e.Graphics.DrawLines(this.RubberPen, pPol);
                     }
                     break;
                 case ShowRubberBandTypeEnum.Entities:

@@ -284,6 +284,7 @@ namespace LorveLia {
                 this.RubberFillColor = FillColor.Value;
             this.ShowRubberBandType = LorveLiaControl.ShowRubberBandTypeEnum.Polygon;
             this.RubberPen = this.CreateRubberPen(Color, RubberBandType);
+            this.RubberClosed = Closed;
             // An empty Points list gives an empty pPol. A null list throws on Count.
             this.pPol = new System.Drawing.Point[Points.Count];
             for (var i = 0; i < Points.Count; i++)

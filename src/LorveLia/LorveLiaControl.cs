@@ -308,6 +308,7 @@ namespace LorveLia
         private ShowRubberBandTypeEnum ShowRubberBandType;
         private Color? RubberFillColor;
         private System.Drawing.Point[] pPol = new System.Drawing.Point[0];
+        private bool RubberClosed;
 
         private   Bitmap myBitmap = new Bitmap(200, 100);
 

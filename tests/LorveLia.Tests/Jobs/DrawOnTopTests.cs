@@ -109,6 +109,7 @@ namespace LorveLia.Tests.Jobs
         [InlineData("Line")]
         [InlineData("Box")]
         [InlineData("Polygon")]
+        [InlineData("OpenPolygon")]
         [InlineData("Circle")]
         [InlineData("Arc")]
         [InlineData("Entities")]
@@ -126,6 +127,7 @@ namespace LorveLia.Tests.Jobs
                     case "Line": c.ShowRubberBandLine(new Vector2(0, 10), new Vector2(60, 10), col); at = Box(0, 9, 60, 11); break;
                     case "Box": c.ShowRubberBandBox(new Vector2(0, 0), new Vector2(60, 30), col); at = Box(0, 29, 60, 31); empty = Box(10, 5, 50, 25); break;
                     case "Polygon": c.ShowRubberBandPolygon(new List<Vector2> { new Vector2(0, 0), new Vector2(60, 0), new Vector2(60, 30) }, true, col); at = Box(59, 2, 61, 28); empty = Box(40, 2, 55, 8); break;
+                    case "OpenPolygon": c.ShowRubberBandPolygon(new List<Vector2> { new Vector2(0, 0), new Vector2(60, 0), new Vector2(60, 30) }, false, col); at = Box(59, 2, 61, 28); empty = Box(20, 8, 40, 22); break;
                     case "Circle": c.ShowRubberBandCircle(new Vector2(120, 60), 15, col); at = Box(133, 50, 137, 70); empty = Box(115, 55, 125, 65); break;
                     case "Arc": c.ShowRubberBandArc(new Vector2(120, 60), 15, 0, 90, col); at = Box(120, 60, 136, 76); empty = Box(104, 44, 119, 59); break;
                     case "Entities":
