@@ -33,6 +33,17 @@ namespace LorveLia.Tests.Jobs
             using (Bitmap bmp = Host.Shared.Snapshot()) return Count(bmp, col, area);
         }
 
+        static int OnScreen(Color col, Rectangle area)
+        {
+            var c = Host.Shared.Control;
+            using (var bmp = new Bitmap(c.Width, c.Height))
+            {
+                using (var g = Graphics.FromImage(bmp))
+                    g.CopyFromScreen(c.PointToScreen(Point.Empty), Point.Empty, bmp.Size);
+                return Count(bmp, col, area);
+            }
+        }
+
         static Bitmap Solid(Color col)
         {
             var bmp = new Bitmap(8, 8);
@@ -90,7 +101,7 @@ namespace LorveLia.Tests.Jobs
             c.DrawLine(new Pen(Orange, 0), new Vector2(0, 10), new Vector2(60, 10));
             c.DrawEntity(new Line(new Vector2(0, 30), new Vector2(60, 30)) { Color = AciColor.FromColor(Orange) });
             Assert.True(Count(c.Image, Orange, Box(10, 9, 50, 11)) > 0);
-            Assert.True(Count(c.Image, Orange, Box(10, 29, 50, 31)) > 0);
+            Assert.True(OnScreen(Orange, Box(10, 29, 50, 31)) > 0);
             Assert.Equal(0, Shown(Orange, Box(0, 0, 60, 40)));
         }
 
@@ -98,6 +109,7 @@ namespace LorveLia.Tests.Jobs
         [InlineData("Line")]
         [InlineData("Box")]
         [InlineData("Polygon")]
+        [InlineData("OpenPolygon")]
         [InlineData("Circle")]
         [InlineData("Arc")]
         [InlineData("Entities")]
@@ -115,6 +127,7 @@ namespace LorveLia.Tests.Jobs
                     case "Line": c.ShowRubberBandLine(new Vector2(0, 10), new Vector2(60, 10), col); at = Box(0, 9, 60, 11); break;
                     case "Box": c.ShowRubberBandBox(new Vector2(0, 0), new Vector2(60, 30), col); at = Box(0, 29, 60, 31); empty = Box(10, 5, 50, 25); break;
                     case "Polygon": c.ShowRubberBandPolygon(new List<Vector2> { new Vector2(0, 0), new Vector2(60, 0), new Vector2(60, 30) }, true, col); at = Box(59, 2, 61, 28); empty = Box(40, 2, 55, 8); break;
+                    case "OpenPolygon": c.ShowRubberBandPolygon(new List<Vector2> { new Vector2(0, 0), new Vector2(60, 0), new Vector2(60, 30) }, false, col); at = Box(59, 2, 61, 28); empty = Box(20, 8, 40, 22); break;
                     case "Circle": c.ShowRubberBandCircle(new Vector2(120, 60), 15, col); at = Box(133, 50, 137, 70); empty = Box(115, 55, 125, 65); break;
                     case "Arc": c.ShowRubberBandArc(new Vector2(120, 60), 15, 0, 90, col); at = Box(120, 60, 136, 76); empty = Box(104, 44, 119, 59); break;
                     case "Entities":

@@ -202,6 +202,7 @@ namespace LorveLia.Tests.Jobs
                 0, "SECTION", 2, "ENTITIES",
                 0, "LINE", 8, "Walls", 62, 1, 10, 0.0, 20, 0.0, 30, 0.0, 11, 100.0, 21, 0.0, 31, 0.0,
                 0, "CIRCLE", 8, "0", 62, 3, 10, 50.0, 20, 50.0, 30, 0.0, 40, 20.0,
+                0, "LWPOLYLINE", 8, "0", 90, 2, 70, 0, 10, 0.0, 20, 10.0, 10, 100.0, 20, 10.0,
                 0, "ARC", 8, "0", 10, 5.0, 20, 6.0, 30, 0.0, 40, 3.0, 50, 0.0, 51, 90.0,
                 0, "ENDSEC", 0, "EOF"));
             string cut = Files.Temp(".dxf");
@@ -221,6 +222,7 @@ namespace LorveLia.Tests.Jobs
                 Assert.Equal("Walls", line.Layer.Name);
                 Assert.Equal(new Vector3(100, 0, 0), line.EndPoint);
                 Assert.Equal(new Vector3(50, 50, 0), Assert.Single(c.DXF.Circles).Center);
+                Assert.True(Assert.Single(c.DXF.LwPolylines).Color.IsByLayer);
                 Assert.True(NearShown(host, 50, 0, Red) && NearShown(host, 50, 70, Green));
 
                 codes.Clear();
@@ -255,6 +257,22 @@ namespace LorveLia.Tests.Jobs
             Close(fit, Scale(host));
             c.ZoomNext();
             Close(window, Scale(host));
+        }
+
+        [Fact]
+        public void ZoomExtents_after_a_paint_keeps_a_hatch_beside_the_other_entities_in_view()
+        {
+            var doc = new DxfDocument();
+            doc.AddEntity(new Line(new Vector3(0, 0, 0), new Vector3(100, 40, 0)) { Color = AciColor.Red });
+            var square = new LwPolyline(new List<LwPolylineVertex> { new LwPolylineVertex(200, 0), new LwPolylineVertex(240, 0), new LwPolylineVertex(240, 40), new LwPolylineVertex(200, 40) }) { IsClosed = true };
+            doc.AddEntity(new Hatch(HatchPattern.Solid, new[] { new HatchBoundaryPath(new List<EntityObject> { square }) }, false) { Color = AciColor.Green });
+            string file = Files.Temp(".dxf");
+            Assert.True(doc.Save(file, false));
+
+            Host host = Shown(file);
+            Assert.True(NearShown(host, 220, 20, Green), "first ZoomExtents");
+            host.Control.ZoomExtents();
+            Assert.True(NearShown(host, 220, 20, Green), "second ZoomExtents");
         }
 
         [Fact]
