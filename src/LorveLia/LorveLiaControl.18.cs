@@ -656,6 +656,7 @@ namespace LorveLia
                 {
                     Value = Text,
                     Position = Position,
+                    RectangleWidth = RectangleWidth,
                     AttachmentPoint = AttachmentPoint,
                     Height = Height,
                     Rotation = Rotation,

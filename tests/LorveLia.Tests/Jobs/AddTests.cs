@@ -183,6 +183,7 @@ namespace LorveLia.Tests.Jobs
             var mtext = (MText)c.AddMText("Line one\\PLine two", V(5, 5, 0), 20, MTextAttachmentPoint.MiddleCenter, 2, 0, "NOTES", 3, "WALLS");
             Placed(c, mtext, null);
             Assert.Equal(MTextAttachmentPoint.MiddleCenter, mtext.AttachmentPoint); Assert.Same(style, mtext.Style); Near(2, mtext.Height);
+            Near(20, mtext.RectangleWidth);
 
             var leader = (Leader)c.AddLeader(V(0, 0), V(10, 10), V(20, 10), "Note", "", 3, "WALLS", "DASHED");
             Placed(c, leader);
