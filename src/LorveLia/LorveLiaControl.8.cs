@@ -408,14 +408,14 @@ namespace LorveLia
                     _ControlloNumeroEsecuzioni();
                 }
             }
-            myNewDrawing();
+            myNewDrawing(DXFVersion);
         }
 
         /// <summary>
         /// Resets all view, block and timing state, then builds an empty document with default
         /// settings.
         /// </summary>
-        internal void myNewDrawing()
+        internal void myNewDrawing(DxfVersion DXFVersion)
         {
             // Next's upper bound is exclusive, so the value lies in 10000..99999.
             Global.handleValue = (new Random()).Next(10000, 100000);
@@ -447,7 +447,7 @@ namespace LorveLia
             m_ObjectSnap = true;
             // NaN marks that no point has been picked yet.
             m_LastWCSpoint = new Vector2(Double.NaN, Double.NaN);
-            m_DXFdoc = new DxfDocument(DxfVersion.AutoCad2018);
+            m_DXFdoc = new DxfDocument(DXFVersion);
 
             m_DXFdoc.Entities.Clear();
             m_DXFdoc.ActiveLayout = "Model";

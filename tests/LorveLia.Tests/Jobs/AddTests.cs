@@ -43,6 +43,8 @@ namespace LorveLia.Tests.Jobs
         public void NewDrawing_starts_empty_and_an_add_raises_BeforeDrawingChanged_then_DrawingChanged()
         {
             LorveLiaControl c = Host.Shared.Control;
+            Host.WithDialogs(() => c.NewDrawing(Header.DxfVersion.AutoCad2000));
+            Assert.Equal(Header.DxfVersion.AutoCad2000, c.DXF.DrawingVariables.AcadVer);
             Host.Shared.NewDrawing();
             Assert.Empty(c.DXF.Entities);
             Assert.Equal(V(500, 300), c.DXF.DrawingVariables.LimMax);
