@@ -754,7 +754,7 @@ namespace LorveLia
 				m_DXFdoc.AddEntity(Underlay);
 				this.OnDrawingChanged();
 				// The temporary PNG name includes the underlay handle, so each underlay writes its
-				// own file in the temp folder. It is rendered at 1 dpi.
+				// own file in the temp folder. It shows page 1 at the PDF page's size.
 				var filePath = Path.GetTempPath() + "tmppdfpng" + Underlay.Handle + ".png";
 				int dpi = 1;
 				Pdf2Image.Convert(Underlay.Definition.FileName, filePath, dpi);

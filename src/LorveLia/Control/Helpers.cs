@@ -110,11 +110,12 @@ namespace LorveLia
         }
     }
 
-    /// <summary>Renders the first page of a PDF file to a PNG image with poppler's pdftoppm.</summary>
+    /// <summary>Renders a page of a PDF file to a PNG image with poppler's pdftoppm.</summary>
     internal static class Pdf2Image
     {
-        /// <summary>Writes imageFile (PNG) at the given resolution; false when pdftoppm is missing or fails.</summary>
-        internal static bool Convert(string pdfFile, string imageFile, int dpi)
+        /// <summary>Writes the given page (1 = first) to imageFile (PNG) at 72 dpi, so that its pixels are the page's size in
+        /// PDF points; false when pdftoppm is missing or fails.</summary>
+        internal static bool Convert(string pdfFile, string imageFile, int page)
         {
             try
             {
@@ -124,7 +125,7 @@ namespace LorveLia
                 var psi = new ProcessStartInfo
                 {
                     FileName = "pdftoppm",
-                    Arguments = string.Format("-png -r {0} -singlefile \"{1}\" \"{2}\"", Math.Max(1, dpi), pdfFile, root),
+                    Arguments = string.Format("-png -r 72 -f {0} -singlefile \"{1}\" \"{2}\"", Math.Max(1, page), pdfFile, root),
                     UseShellExecute = false,
                     CreateNoWindow = true,
                     RedirectStandardError = true,

@@ -221,6 +221,7 @@ namespace LorveLia.Tests.Jobs
             Assert.Equal(40, under.Transparency.Value);
             string preview = Path.GetTempPath() + "tmppdfpng" + under.Handle + ".png";
             Assert.True(File.Exists(preview));
+            using (var page = new Bitmap(preview)) { Assert.Equal(new Size(100, 100), page.Size); }
             File.Delete(preview); File.Delete(pdf); File.Delete(png);
 
             var ole = (Ole2Frame)c.AddOle2Frame(new Bitmap(2, 2), V(0, 0, 0), V(10, 5, 0), 3, "WALLS", "DASHED");
