@@ -639,9 +639,8 @@ namespace LorveLia
         {
             double offset;
 
-            offset = Position.Y - Vector2.MidPoint(StartPoint.ToVector2(), EndPoint.ToVector2()).Y;
-            if (Rotation == 90)
-                offset = Vector2.MidPoint(StartPoint.ToVector2(), EndPoint.ToVector2()).X - Position.X;
+            Vector2 mid = Vector2.MidPoint(StartPoint.ToVector2(), EndPoint.ToVector2());
+            offset = (Position.Y - mid.Y) * Math.Cos(Rotation * (Math.PI / 180)) - (Position.X - mid.X) * Math.Sin(Rotation * (Math.PI / 180));
 
             return AddLinearDimension(StartPoint, EndPoint, offset, Rotation, DimensionStyleName, ACIColor, LayerName, LineTypeName, AddToDrawing);
 

@@ -53,6 +53,10 @@ namespace LorveLia.Tests.Jobs
             var o = Check<LinearDimension>(c, c.AddLinearDimension(line, 7.0, 90, "", 3, "WALLS"), 5, "5", "ISO-25");
             Assert.Equal(7, o.Offset, 6);
             Assert.Equal(4, c.DXF.Dimensions.Select(x => x.Block.Name).Distinct().Count());
+
+            // rotated 30: the dimension line still passes through Position
+            var r = Check<LinearDimension>(c, c.AddLinearDimension(V(0, 0, 0), V(30, 40, 0), V(15, 50, 0), 30, "BIG", 3, "WALLS"), 15 * Math.Sqrt(3) + 20, "46.0");
+            Assert.Equal(0, Vector2.CrossProduct(V(Math.Sqrt(3) / 2, 0.5), V(15, 50) - r.DefinitionPoint.ToVector2()), 6);
         }
 
         [Fact]
