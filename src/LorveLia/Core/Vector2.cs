@@ -89,13 +89,13 @@ namespace LorveLia
             return Math.Abs(DotProduct(a, b)) <= threshold;
         }
 
-        /// <summary>Distance from point p to the (infinite) line through lineStart and lineEnd.</summary>
+        /// <summary>Signed distance from point p to the (infinite) line through lineStart and lineEnd, positive on the left of lineStart to lineEnd.</summary>
         public static double PointDistance(Vector2 p, Vector2 lineStart, Vector2 lineEnd)
         {
             Vector2 d = lineEnd - lineStart;
             double len = d.Modulus();
             if (len <= 0) return Distance(p, lineStart);
-            return Math.Abs(CrossProduct(d, p - lineStart)) / len;
+            return CrossProduct(d, p - lineStart) / len;
         }
 
         public static bool Equals(Vector2 a, Vector2 b, double threshold) { return a.Equals(b, threshold); }

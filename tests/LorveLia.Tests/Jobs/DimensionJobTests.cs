@@ -68,6 +68,9 @@ namespace LorveLia.Tests.Jobs
             Assert.Equal(5, a.Offset, 6);
             var p = Check<AlignedDimension>(c, c.AddAlignedDimension(line, V(-8, 6, 0), "BIG", 3, "WALLS"), 50, "50.0");
             Assert.Equal(10, Math.Abs(p.Offset), 6);
+            // a Position on the right of start to end puts the dimension line there
+            var q = Check<AlignedDimension>(c, c.AddAlignedDimension(line, V(8, -6, 0), "BIG", 3, "WALLS"), 50, "50.0");
+            Assert.Equal(-10, q.Offset, 6);
             Check<AlignedDimension>(c, c.AddAlignedDimension(V(1, 1, 0), V(4, 5, 0), 2.0, "BIG", 3, "WALLS"), 5, "5.0");
             Check<AlignedDimension>(c, c.AddAlignedDimension(V(1, 1, 0), V(4, 5, 0), V(0, 10, 0), "BIG", 3, "WALLS"), 5, "5.0");
             Assert.Null(c.AddAlignedDimension(V(1, 1, 0), V(1, 1, 0), 2.0));
