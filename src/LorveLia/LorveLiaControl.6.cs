@@ -349,6 +349,7 @@ namespace LorveLia
         {
             if ((m_FileName != "") && (m_DXFdoc != null))
             {
+                if (DXFFileName == "ReadFileName") DXFFileName = m_FileName;
                 if (BlockName == "")            // Save all
                 {
                     m_DXFdoc.DrawingVariables.AcadVer = DXFVersion;

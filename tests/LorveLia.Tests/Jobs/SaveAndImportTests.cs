@@ -67,6 +67,14 @@ namespace LorveLia.Tests.Jobs
                 Assert.Equal(new Vector3(10, 10, 0), c.DXF.Inserts.Single().Position);
                 Assert.Equal(2, c.DXF.Inserts.Single().Block.Entities.Count);
             }
+
+            // the word ReadFileName writes to the file that was read
+            string read = files.Last().Item1;
+            c.AddCircle(new Vector3(0, 0, 0), 7, 3);
+            Assert.True(c.WriteDXF("ReadFileName"));
+            Assert.Equal(read, c.FileName);
+            Assert.True(Host.Shared.Read(read));
+            Assert.Equal(2, c.DXF.Circles.Count());
         }
 
         [Fact]
