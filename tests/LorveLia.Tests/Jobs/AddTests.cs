@@ -43,6 +43,8 @@ namespace LorveLia.Tests.Jobs
         public void NewDrawing_starts_empty_and_an_add_raises_BeforeDrawingChanged_then_DrawingChanged()
         {
             LorveLiaControl c = Host.Shared.Control;
+            Host.WithDialogs(() => c.NewDrawing(Header.DxfVersion.AutoCad2000));
+            Assert.Equal(Header.DxfVersion.AutoCad2000, c.DXF.DrawingVariables.AcadVer);
             Host.Shared.NewDrawing();
             Assert.Empty(c.DXF.Entities);
             Assert.Equal(V(500, 300), c.DXF.DrawingVariables.LimMax);
@@ -183,6 +185,7 @@ namespace LorveLia.Tests.Jobs
             var mtext = (MText)c.AddMText("Line one\\PLine two", V(5, 5, 0), 20, MTextAttachmentPoint.MiddleCenter, 2, 0, "NOTES", 3, "WALLS");
             Placed(c, mtext, null);
             Assert.Equal(MTextAttachmentPoint.MiddleCenter, mtext.AttachmentPoint); Assert.Same(style, mtext.Style); Near(2, mtext.Height);
+            Near(20, mtext.RectangleWidth);
 
             var leader = (Leader)c.AddLeader(V(0, 0), V(10, 10), V(20, 10), "Note", "", 3, "WALLS", "DASHED");
             Placed(c, leader);
@@ -218,6 +221,7 @@ namespace LorveLia.Tests.Jobs
             Assert.Equal(40, under.Transparency.Value);
             string preview = Path.GetTempPath() + "tmppdfpng" + under.Handle + ".png";
             Assert.True(File.Exists(preview));
+            using (var page = new Bitmap(preview)) { Assert.Equal(new Size(100, 100), page.Size); }
             File.Delete(preview); File.Delete(pdf); File.Delete(png);
 
             var ole = (Ole2Frame)c.AddOle2Frame(new Bitmap(2, 2), V(0, 0, 0), V(10, 5, 0), 3, "WALLS", "DASHED");

@@ -53,6 +53,10 @@ namespace LorveLia.Tests.Jobs
             var o = Check<LinearDimension>(c, c.AddLinearDimension(line, 7.0, 90, "", 3, "WALLS"), 5, "5", "ISO-25");
             Assert.Equal(7, o.Offset, 6);
             Assert.Equal(4, c.DXF.Dimensions.Select(x => x.Block.Name).Distinct().Count());
+
+            // rotated 30: the dimension line still passes through Position
+            var r = Check<LinearDimension>(c, c.AddLinearDimension(V(0, 0, 0), V(30, 40, 0), V(15, 50, 0), 30, "BIG", 3, "WALLS"), 15 * Math.Sqrt(3) + 20, "46.0");
+            Assert.Equal(0, Vector2.CrossProduct(V(Math.Sqrt(3) / 2, 0.5), V(15, 50) - r.DefinitionPoint.ToVector2()), 6);
         }
 
         [Fact]
@@ -64,6 +68,9 @@ namespace LorveLia.Tests.Jobs
             Assert.Equal(5, a.Offset, 6);
             var p = Check<AlignedDimension>(c, c.AddAlignedDimension(line, V(-8, 6, 0), "BIG", 3, "WALLS"), 50, "50.0");
             Assert.Equal(10, Math.Abs(p.Offset), 6);
+            // a Position on the right of start to end puts the dimension line there
+            var q = Check<AlignedDimension>(c, c.AddAlignedDimension(line, V(8, -6, 0), "BIG", 3, "WALLS"), 50, "50.0");
+            Assert.Equal(-10, q.Offset, 6);
             Check<AlignedDimension>(c, c.AddAlignedDimension(V(1, 1, 0), V(4, 5, 0), 2.0, "BIG", 3, "WALLS"), 5, "5.0");
             Check<AlignedDimension>(c, c.AddAlignedDimension(V(1, 1, 0), V(4, 5, 0), V(0, 10, 0), "BIG", 3, "WALLS"), 5, "5.0");
             Assert.Null(c.AddAlignedDimension(V(1, 1, 0), V(1, 1, 0), 2.0));
