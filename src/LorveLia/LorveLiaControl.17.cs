@@ -603,7 +603,7 @@ namespace LorveLia
 				float P = Pen.Width;
 				Pen.Width = P;
 
-				ctlGraphics.DrawClosedCurve(Pen, PolygonPointF);
+				DrawClosedCurve(ctlGraphics, Pen, PolygonPointF);
 			}
 		}
 
@@ -664,7 +664,7 @@ namespace LorveLia
 
 			float P = Pen.Width;
 			Pen.Width = P;
-			ctlGraphics.DrawCurve(Pen, PolygonPointF);
+			DrawCurve(ctlGraphics, Pen, PolygonPointF);
 		}
 
 		#endregion

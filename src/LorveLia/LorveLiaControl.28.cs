@@ -185,11 +185,11 @@ namespace LorveLia
             // cardinal spline through the points.
             if (spline.IsClosed)
             {
-                ctlGraphics.DrawClosedCurve(myPen, points);
+                DrawClosedCurve(ctlGraphics, myPen, points);
             }
             else
             {
-                ctlGraphics.DrawCurve(myPen, points);
+                DrawCurve(ctlGraphics, myPen, points);
             }
 
             // Control-point squares are added only while highlighting.

@@ -598,10 +598,10 @@ namespace LorveLia
 				}
 			}
 			// DrawCurve draws a cardinal spline through the sampled points.
-			ctlGraphics.DrawCurve(myPen, array);
+			DrawCurve(ctlGraphics, myPen, array);
 			if (arc.Thickness != 0.0)
 			{
-				ctlGraphics.DrawCurve(myPen, array2);
+				DrawCurve(ctlGraphics, myPen, array2);
 			}
 			if (OnHighLight || m_HighlightSquares)
 			{

@@ -467,8 +467,8 @@ namespace LorveLia
             }
             // Any exception from drawing the base outline is swallowed so painting continues. Only
             // this outline is guarded.
-            try { ctlGraphics.DrawClosedCurve(myPen, l); } catch { }
-            if (circle.Thickness != 0.0f) { ctlGraphics.DrawClosedCurve(myPen, l2); }
+            try { DrawClosedCurve(ctlGraphics, myPen, l); } catch { }
+            if (circle.Thickness != 0.0f) { DrawClosedCurve(ctlGraphics, myPen, l2); }
             if (OnHighLight || m_HighlightSquares)
             {
                 Vector3 p2 = _PointTransform(circle.Center, circle.Normal);

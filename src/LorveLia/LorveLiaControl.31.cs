@@ -367,9 +367,9 @@ namespace LorveLia
 			}
 
 			if (ellipse.IsFullEllipse)
-				ctlGraphics.DrawClosedCurve(myPen, pts);
+				DrawClosedCurve(ctlGraphics, myPen, pts);
 			else
-				ctlGraphics.DrawCurve(myPen, pts);
+				DrawCurve(ctlGraphics, myPen, pts);
 
 			if (OnHighLight || m_HighlightSquares)
 			{

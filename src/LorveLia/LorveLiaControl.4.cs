@@ -194,7 +194,7 @@ public partial class LorveLiaControl : UserControl
 
                                 // The closed spline through 8 points at 45 degree steps
                                 // approximates a circle of radius pointsize.
-                                ctlGraphics.DrawClosedCurve(MyLayerPen, P);
+                                DrawClosedCurve(ctlGraphics, MyLayerPen, P);
                                 if (m_DXFdoc.DrawingVariables.PdMode == Header.PointShape.CircleDot)
                                 {
                                     var c = new Vector3(pt.Position.X, pt.Position.Y, 0);
@@ -375,7 +375,7 @@ public partial class LorveLiaControl : UserControl
                                     P2[i] = p.ToPointF();
                                 }
 
-                                ctlGraphics.DrawClosedCurve(MyLayerPen, P2);
+                                DrawClosedCurve(ctlGraphics, MyLayerPen, P2);
 
                                 var a = new Vector3(pt.Position.X, pt.Position.Y, 0);
                                 var p1 = new Vector3(a.X - pointsize, a.Y - pointsize, a.Z);
@@ -511,7 +511,7 @@ public partial class LorveLiaControl : UserControl
                     ctlGraphics.FillClosedCurve(hatch, V);
                 }
                 else
-                    ctlGraphics.DrawClosedCurve(MyLayerPen, V);
+                    DrawClosedCurve(ctlGraphics, MyLayerPen, V);
             }
 
             // ********************************************************
@@ -560,7 +560,7 @@ public partial class LorveLiaControl : UserControl
                     MyLayerPen = arc.Pen;
 
                 // DrawCurve is an open spline, so the arc is not closed back to its start.
-                ctlGraphics.DrawCurve(MyLayerPen, V);
+                DrawCurve(ctlGraphics, MyLayerPen, V);
             }
 
             // ********************************************************

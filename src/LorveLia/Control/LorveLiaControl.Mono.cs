@@ -49,5 +49,29 @@ namespace LorveLia
             RectangleF visible = e.Graphics.VisibleClipBounds;
             return visible.Width > 0 && visible.Height > 0 ? visible : e.PageBounds;
         }
+
+        /// <summary>
+        /// Graphics.DrawCurve, the cardinal spline through the points. libgdiplus (Mono) draws it without the page
+        /// unit scale of the printer page (100/72: 1/100 inch to points), so printed curves came out 1.39 times too
+        /// big and shifted; the same curve drawn through a GraphicsPath is scaled as GDI+ does.
+        /// </summary>
+        private static void DrawCurve(Graphics g, Pen pen, PointF[] points)
+        {
+            using (GraphicsPath path = new GraphicsPath())
+            {
+                path.AddCurve(points);
+                g.DrawPath(pen, path);
+            }
+        }
+
+        /// <summary>Graphics.DrawClosedCurve through a GraphicsPath, for the same reason as DrawCurve.</summary>
+        private static void DrawClosedCurve(Graphics g, Pen pen, PointF[] points)
+        {
+            using (GraphicsPath path = new GraphicsPath())
+            {
+                path.AddClosedCurve(points);
+                g.DrawPath(pen, path);
+            }
+        }
     }
 }

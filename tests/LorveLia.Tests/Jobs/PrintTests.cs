@@ -149,6 +149,33 @@ namespace LorveLia.Tests.Jobs
         }
 
         [Fact]
+        public void Plot_prints_curves_at_their_size_as_the_lines_around_them()
+        {
+            var host = Drawing();
+            var c = host.Control;
+            c.AddRectangle(new Vector2(0, 0), new Vector2(100, 100), 0, 1); // red square around the red line
+            c.AddCircle(new Vector3(50, 50, 0), 25, 5); // blue circle inside it, half its width
+            c.ZoomExtents();
+            host.Snapshot().Dispose();
+            c.PlotMarginLeft = c.PlotMarginTop = c.PlotMarginRight = c.PlotMarginBottom = 25.4f;
+            DateTime since = DateTime.UtcNow.AddSeconds(-1);
+            c.Plot();
+
+            string png = Files.Temp(""), pdf = PrintedPdf(since);
+            using (var p = System.Diagnostics.Process.Start("pdftoppm", "-png -r 100 -singlefile \"" + pdf + "\" \"" + png + "\""))
+                Assert.True(p.WaitForExit(5000) && p.ExitCode == 0);
+            System.IO.File.Delete(pdf);
+            using (var bmp = new Bitmap(png + ".png"))
+            {
+                int[,] page = Pixels(bmp);
+                Rectangle square = Ink(page, k => k.R > 150 && k.G < 100 && k.B < 100), circle = Ink(page, k => k.B > 150 && k.R < 100 && k.G < 100);
+                Assert.True(square.Width > 600, "square " + square);
+                Near(Rectangle.FromLTRB(square.Left + square.Width / 4, square.Top + square.Height / 4, square.Right - square.Width / 4, square.Bottom - square.Height / 4), circle);
+            }
+            System.IO.File.Delete(png + ".png");
+        }
+
+        [Fact]
         public void PlotRendering_prints_monochrome_in_black_grayscale_in_grey_and_white_in_black()
         {
             var host = Drawing();
