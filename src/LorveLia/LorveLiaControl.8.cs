@@ -386,6 +386,7 @@ namespace LorveLia
                 if (m_PlotOrientation == PlotOrientationType.Landscape)
                     pd.DefaultPageSettings.Landscape = true;
                 pd.PrintPage += new PrintPageEventHandler(_Doc_PrintPage);
+                pd.QueryPageSettings += new QueryPageSettingsEventHandler(LandscapePreviewPage);
                 printPreviewControl.Document = pd; ;
             }
         }

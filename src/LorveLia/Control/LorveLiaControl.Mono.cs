@@ -73,5 +73,18 @@ namespace LorveLia
                 g.DrawPath(pen, path);
             }
         }
+
+        /// <summary>
+        /// The page of a landscape preview. Windows turns the preview page and PageBounds for Landscape (1169 x 827 for
+        /// A4); Mono's PrintDocument.Print and PreviewPrintController take both from the PaperSize alone (827 x 1169), so
+        /// the landscape layout of InitGraphicsPrinter was cut off on a portrait page. Under Mono the paper of each
+        /// preview page is turned here; a printer job is landscape under Mono already and is left alone.
+        /// </summary>
+        private static void LandscapePreviewPage(object sender, System.Drawing.Printing.QueryPageSettingsEventArgs e)
+        {
+            System.Drawing.Printing.PaperSize paper = e.PageSettings.PaperSize;
+            if (System.Type.GetType("Mono.Runtime") != null && e.PageSettings.Landscape && ((System.Drawing.Printing.PrintDocument)sender).PrintController.IsPreview)
+                e.PageSettings.PaperSize = new System.Drawing.Printing.PaperSize(paper.PaperName, paper.Height, paper.Width);
+        }
     }
 }

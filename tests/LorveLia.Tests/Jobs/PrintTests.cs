@@ -233,6 +233,11 @@ namespace LorveLia.Tests.Jobs
                 host.Control.PlotPreview(ppc);
                 Assert.True(ppc.Document.DefaultPageSettings.Landscape);
             }
+            int[,] page = Page(host);
+            Assert.Equal(1169, page.GetLength(0)); // A4 landscape, 1/100 inch
+            Assert.Equal(827, page.GetLength(1));
+            // the whole line, fitted to the 1169 wide page: 11.57 a unit
+            Near(new Rectangle(1, 0, 1157, 579), Ink(page));
         }
     }
 }
