@@ -348,14 +348,14 @@ namespace LorveLia
                 PrintDocument pd = new PrintDocument();
                 if (m_PlotOrientation == PlotOrientationType.Landscape)
                     pd.DefaultPageSettings.Landscape = true;
-                // A null name keeps the system default printer.
-                if (PrinterName != null)
-                    pd.PrinterSettings.PrinterName = PrinterName;
                 pd.PrintPage += new PrintPageEventHandler(_Doc_PrintPage);
                 for (int i = 0; i < Copies; i++)
                 {
                     try
                     {
+                        // A null name keeps the system default printer.
+                        if (PrinterName != null)
+                            pd.PrinterSettings.PrinterName = PrinterName;
                         // StandardPrintController prints without the progress dialog of the
                         // default controller.
                         StandardPrintController standardPrintController = new StandardPrintController();

@@ -129,11 +129,16 @@ namespace LorveLia.Tests.Jobs
             EventHandler<ErrorEventArgs> error = (s, e) => events.Add("error " + e.ErrorCode);
             c.StartPlot += start; c.PlotStatus += status; c.EndPlot += end; c.Error += error;
             DateTime since = DateTime.UtcNow.AddSeconds(-1);
-            try { c.Plot(); }
+            try
+            {
+                c.Plot();
+                events.Add("wrong printer");
+                c.Plot("NoSuchPrinter");
+            }
             finally { c.StartPlot -= start; c.PlotStatus -= status; c.EndPlot -= end; c.Error -= error; }
             Assert.Equal("start", events[0]);
             Assert.Contains("status 100", events);
-            Assert.Equal(new[] { "end", "error 0" }, events.Skip(events.Count - 2)); // one copy, printed: Error 0 "Ok", no 888
+            Assert.Equal(new[] { "end", "error 0", "wrong printer", "error 888" }, events.Skip(events.Count - 4)); // printed: Error 0 "Ok"; a wrong name: 888 "Plot error"
             Assert.Single(events, "error 0");
 
             string png = Files.Temp(""), pdf = PrintedPdf(since);
