@@ -495,7 +495,6 @@ namespace LorveLia
             ctlGraphics = null;
             OnPrinting = false;
             m_AntiAlias = aa;
-            OnEndPlot(new EndPlotEventArgs());
         }
         private Color _GetGrayValue(Color color)
         {

@@ -97,6 +97,7 @@ namespace LorveLia.Tests.Jobs
             Assert.Equal("start", events[0]);
             Assert.Contains("status 100", events);
             Assert.Equal("end", events[events.Count - 1]);
+            Assert.Single(events, "end"); // once a page
         }
 
         /// <summary>The newest complete PDF that cups-pdf wrote since the given time (its Out folder, see /etc/cups/cups-pdf.conf), waiting up to 9 s.</summary>
@@ -140,6 +141,7 @@ namespace LorveLia.Tests.Jobs
             Assert.Contains("status 100", events);
             Assert.Equal(new[] { "end", "error 0", "wrong printer", "error 888" }, events.Skip(events.Count - 4)); // printed: Error 0 "Ok"; a wrong name: 888 "Plot error"
             Assert.Single(events, "error 0");
+            Assert.Single(events, "end"); // once a page
 
             string png = Files.Temp(""), pdf = PrintedPdf(since);
             using (var p = System.Diagnostics.Process.Start("pdftoppm", "-png -r 100 -singlefile \"" + pdf + "\" \"" + png + "\""))
