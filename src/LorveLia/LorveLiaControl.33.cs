@@ -180,7 +180,6 @@ namespace LorveLia
         public event EventHandler<PlotStatusEventArgs> PlotStatus;
         internal void OnPlot(PlotStatusEventArgs e)
         {
-            m_DrawTime = EndTime - StartTime;
             if (e.Progress > 100) e.Progress = 100;
             PlotStatus?.Invoke(this, e);
         }

@@ -130,9 +130,11 @@ namespace LorveLia.Tests.Jobs
             EventHandler<ErrorEventArgs> error = (s, e) => events.Add("error " + e.ErrorCode);
             c.StartPlot += start; c.PlotStatus += status; c.EndPlot += end; c.Error += error;
             DateTime since = DateTime.UtcNow.AddSeconds(-1);
+            TimeSpan drawTime = c.DrawTime;
             try
             {
                 c.Plot();
+                Assert.Equal(drawTime, c.DrawTime); // printing is timed by PlotTime, not DrawTime
                 events.Add("wrong printer");
                 c.Plot("NoSuchPrinter");
             }
