@@ -49,5 +49,42 @@ namespace LorveLia
             RectangleF visible = e.Graphics.VisibleClipBounds;
             return visible.Width > 0 && visible.Height > 0 ? visible : e.PageBounds;
         }
+
+        /// <summary>
+        /// Graphics.DrawCurve, the cardinal spline through the points. libgdiplus (Mono) draws it without the page
+        /// unit scale of the printer page (100/72: 1/100 inch to points), so printed curves came out 1.39 times too
+        /// big and shifted; the same curve drawn through a GraphicsPath is scaled as GDI+ does.
+        /// </summary>
+        private static void DrawCurve(Graphics g, Pen pen, PointF[] points)
+        {
+            using (GraphicsPath path = new GraphicsPath())
+            {
+                path.AddCurve(points);
+                g.DrawPath(pen, path);
+            }
+        }
+
+        /// <summary>Graphics.DrawClosedCurve through a GraphicsPath, for the same reason as DrawCurve.</summary>
+        private static void DrawClosedCurve(Graphics g, Pen pen, PointF[] points)
+        {
+            using (GraphicsPath path = new GraphicsPath())
+            {
+                path.AddClosedCurve(points);
+                g.DrawPath(pen, path);
+            }
+        }
+
+        /// <summary>
+        /// The page of a landscape preview. Windows turns the preview page and PageBounds for Landscape (1169 x 827 for
+        /// A4); Mono's PrintDocument.Print and PreviewPrintController take both from the PaperSize alone (827 x 1169), so
+        /// the landscape layout of InitGraphicsPrinter was cut off on a portrait page. Under Mono the paper of each
+        /// preview page is turned here; a printer job is landscape under Mono already and is left alone.
+        /// </summary>
+        private static void LandscapePreviewPage(object sender, System.Drawing.Printing.QueryPageSettingsEventArgs e)
+        {
+            System.Drawing.Printing.PaperSize paper = e.PageSettings.PaperSize;
+            if (System.Type.GetType("Mono.Runtime") != null && e.PageSettings.Landscape && ((System.Drawing.Printing.PrintDocument)sender).PrintController.IsPreview)
+                e.PageSettings.PaperSize = new System.Drawing.Printing.PaperSize(paper.PaperName, paper.Height, paper.Width);
+        }
     }
 }

@@ -97,6 +97,7 @@ namespace LorveLia.Tests.Jobs
             Assert.Equal("start", events[0]);
             Assert.Contains("status 100", events);
             Assert.Equal("end", events[events.Count - 1]);
+            Assert.Single(events, "end"); // once a page
         }
 
         /// <summary>The newest complete PDF that cups-pdf wrote since the given time (its Out folder, see /etc/cups/cups-pdf.conf), waiting up to 9 s.</summary>
@@ -129,12 +130,20 @@ namespace LorveLia.Tests.Jobs
             EventHandler<ErrorEventArgs> error = (s, e) => events.Add("error " + e.ErrorCode);
             c.StartPlot += start; c.PlotStatus += status; c.EndPlot += end; c.Error += error;
             DateTime since = DateTime.UtcNow.AddSeconds(-1);
-            try { c.Plot(); }
+            TimeSpan drawTime = c.DrawTime;
+            try
+            {
+                c.Plot();
+                Assert.Equal(drawTime, c.DrawTime); // printing is timed by PlotTime, not DrawTime
+                events.Add("wrong printer");
+                c.Plot("NoSuchPrinter");
+            }
             finally { c.StartPlot -= start; c.PlotStatus -= status; c.EndPlot -= end; c.Error -= error; }
             Assert.Equal("start", events[0]);
             Assert.Contains("status 100", events);
-            Assert.Equal(new[] { "end", "error 0" }, events.Skip(events.Count - 2)); // one copy, printed: Error 0 "Ok", no 888
+            Assert.Equal(new[] { "end", "error 0", "wrong printer", "error 888" }, events.Skip(events.Count - 4)); // printed: Error 0 "Ok"; a wrong name: 888 "Plot error"
             Assert.Single(events, "error 0");
+            Assert.Single(events, "end"); // once a page
 
             string png = Files.Temp(""), pdf = PrintedPdf(since);
             using (var p = System.Diagnostics.Process.Start("pdftoppm", "-png -r 100 -singlefile \"" + pdf + "\" \"" + png + "\""))
@@ -144,6 +153,33 @@ namespace LorveLia.Tests.Jobs
             {
                 Assert.Equal(new Size(827, 1169), bmp.Size); // A4 portrait at 100 dpi: a pixel is 1/100 inch, as in the preview
                 Near(new Rectangle(101, 100, 621, 311), Ink(Pixels(bmp), k => k.R > 150 && k.G < 100 && k.B < 100)); // inside the 1 inch margins
+            }
+            System.IO.File.Delete(png + ".png");
+        }
+
+        [Fact]
+        public void Plot_prints_curves_at_their_size_as_the_lines_around_them()
+        {
+            var host = Drawing();
+            var c = host.Control;
+            c.AddRectangle(new Vector2(0, 0), new Vector2(100, 100), 0, 1); // red square around the red line
+            c.AddCircle(new Vector3(50, 50, 0), 25, 5); // blue circle inside it, half its width
+            c.ZoomExtents();
+            host.Snapshot().Dispose();
+            c.PlotMarginLeft = c.PlotMarginTop = c.PlotMarginRight = c.PlotMarginBottom = 25.4f;
+            DateTime since = DateTime.UtcNow.AddSeconds(-1);
+            c.Plot();
+
+            string png = Files.Temp(""), pdf = PrintedPdf(since);
+            using (var p = System.Diagnostics.Process.Start("pdftoppm", "-png -r 100 -singlefile \"" + pdf + "\" \"" + png + "\""))
+                Assert.True(p.WaitForExit(5000) && p.ExitCode == 0);
+            System.IO.File.Delete(pdf);
+            using (var bmp = new Bitmap(png + ".png"))
+            {
+                int[,] page = Pixels(bmp);
+                Rectangle square = Ink(page, k => k.R > 150 && k.G < 100 && k.B < 100), circle = Ink(page, k => k.B > 150 && k.R < 100 && k.G < 100);
+                Assert.True(square.Width > 600, "square " + square);
+                Near(Rectangle.FromLTRB(square.Left + square.Width / 4, square.Top + square.Height / 4, square.Right - square.Width / 4, square.Bottom - square.Height / 4), circle);
             }
             System.IO.File.Delete(png + ".png");
         }
@@ -206,6 +242,11 @@ namespace LorveLia.Tests.Jobs
                 host.Control.PlotPreview(ppc);
                 Assert.True(ppc.Document.DefaultPageSettings.Landscape);
             }
+            int[,] page = Page(host);
+            Assert.Equal(1169, page.GetLength(0)); // A4 landscape, 1/100 inch
+            Assert.Equal(827, page.GetLength(1));
+            // the whole line, fitted to the 1169 wide page: 11.57 a unit
+            Near(new Rectangle(1, 0, 1157, 579), Ink(page));
         }
     }
 }
