@@ -120,7 +120,7 @@ namespace LorveLia
                             _FindDrawingExtensionFromPoint(offsetPoints, false);
                             pointlist[i] = offsetPoints.ToPointF();
                         }
-                        ctlGraphics.DrawClosedCurve(myPen, pointlist);
+                        DrawClosedCurve(ctlGraphics, myPen, pointlist);
                         if (m_DXFdoc.DrawingVariables.PdMode == Header.PointShape.CircleDot)
                         {
                             Vector3 c1 = new Vector3(point.Position.X, point.Position.Y, point.Position.Z);
@@ -301,7 +301,7 @@ namespace LorveLia
                             offsetPoints = _PointTransform(offsetPoints, Vector3.UnitZ);
                             pointlist[i] = offsetPoints.ToPointF();
                         }
-                        ctlGraphics.DrawClosedCurve(myPen, pointlist);
+                        DrawClosedCurve(ctlGraphics, myPen, pointlist);
                         Vector3 b1 = new Vector3(point.Position.X, point.Position.Y, point.Position.Z);
                         Vector3 b2 = new Vector3(b1.X - pointsize, b1.Y - pointsize, b1.Z);
                         Vector3 b3 = new Vector3(b1.X + pointsize, b1.Y - pointsize, b1.Z);
