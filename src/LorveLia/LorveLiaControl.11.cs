@@ -650,7 +650,7 @@ namespace LorveLia
                         Polyline pl1 = (Polyline)Boundary;
 
                         List<LwPolylineVertex> list = new List<LwPolylineVertex>();
-                        for (int i = 0; i < pl1.Vertexes.Count - 1; i++)
+                        for (int i = 0; i < pl1.Vertexes.Count; i++)
                             list.Add(new LwPolylineVertex(pl1.Vertexes[i].Position.X, pl1.Vertexes[i].Position.Y));
 
                         bp = new LwPolyline(list);

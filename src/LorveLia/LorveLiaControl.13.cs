@@ -434,7 +434,7 @@ namespace LorveLia
                     {
                         var polyl = (Polyline)Entity;
                         List<LwPolylineVertex> vals = new List<LwPolylineVertex>();
-                        for (int i = 0; i < polyl.Vertexes.Count - 1; i++)
+                        for (int i = 0; i < polyl.Vertexes.Count; i++)
                         {
                             vals.Add(new LwPolylineVertex(polyl.Vertexes[i].Position.X, polyl.Vertexes[i].Position.Y));
                         }

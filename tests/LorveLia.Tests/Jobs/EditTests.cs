@@ -149,6 +149,20 @@ namespace LorveLia.Tests.Jobs
         }
 
         [Fact]
+        public void Trim_and_Extend_use_every_segment_of_a_heavy_polyline()
+        {
+            var pl = c.AddPolyline(new List<PolylineVertex> { new PolylineVertex(0, 0, 0), new PolylineVertex(10, 0, 0), new PolylineVertex(10, 5, 0), new PolylineVertex(0, 5, 0) }, false);
+            Assert.True(c.Trim(new List<EntityObject> { L(5, 4, 5, 6) }, pl, new Vector2(3, 5.5)));
+            LwPolyline piece = Assert.Single(c.DXF.LwPolylines);
+            Assert.Equal(new[] { 0.0, 0, 10, 0, 10, 5, 5, 5 }, piece.Vertexes.SelectMany(v => new[] { v.Position.X, v.Position.Y }));
+
+            var boundary = c.AddPolyline(new List<PolylineVertex> { new PolylineVertex(20, 0, 0), new PolylineVertex(30, 0, 0), new PolylineVertex(30, 5, 0), new PolylineVertex(20, 5, 0) }, false);
+            Line l = L(23, 1, 23, 3);
+            Assert.True(c.Extend(boundary, l, new Vector2(23, 3.5)));
+            Seg(l, 23, 1, 23, 5);
+        }
+
+        [Fact]
         public void Extend_moves_the_nearer_end_of_a_line_to_the_boundary()
         {
             Line l = L(0, 0, 5, 0);
