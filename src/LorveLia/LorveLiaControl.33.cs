@@ -459,8 +459,9 @@ namespace LorveLia
         }
 
         /// <summary>
-        /// Returns true whenever pl is open and false when it is closed. The other entity's ends
-        /// are taken only for the types listed, and only when that entity is open.
+        /// Moves one end of an open polyline onto the entity's endpoint that is nearest Position,
+        /// as JoinLwPolylineEntity does. A closed polyline is left unchanged and returns false. The
+        /// other entity's ends are taken only for the types listed, and only when that entity is open.
         /// </summary>
         private bool JoinPolylineEntity(Polyline pl, EntityObject entity, Vector2 Position)
         {
@@ -519,18 +520,22 @@ namespace LorveLia
                 }
 
                 distanza = 1e20;
+                Vector3 pto = new Vector3();
 
-                if (Vector3.Distance(startLINE, v3Point) < distanza) { distanza = Vector3.Distance(startLINE, v3Point); }
-                if (Vector3.Distance(endLINE, v3Point) < distanza) { distanza = Vector3.Distance(endLINE, v3Point); }
+                if (Vector3.Distance(startLINE, v3Point) < distanza) { distanza = Vector3.Distance(startLINE, v3Point); pto = startLINE; }
+                if (Vector3.Distance(endLINE, v3Point) < distanza) { distanza = Vector3.Distance(endLINE, v3Point); pto = endLINE; }
 
                 distanza = 1e20;
-                if (Vector3.Distance(start, v3Point) < distanza)
+                int vtxNearestIndex = 0;
+                if (Vector3.Distance(start, pto) < distanza)
                 {
-                    distanza = Vector3.Distance(start, v3Point);
+                    distanza = Vector3.Distance(start, pto);
                 }
-                if (Vector3.Distance(end, v3Point) < distanza)
+                if (Vector3.Distance(end, pto) < distanza)
                 {
+                    vtxNearestIndex = pl.Vertexes.Count - 1;
                 }
+                pl.Vertexes[vtxNearestIndex].Position = pto;
                 connectionOK = true;
             }
             return connectionOK;

@@ -149,7 +149,7 @@ namespace LorveLia.Tests.Jobs
         }
 
         [Fact]
-        public void Trim_and_Extend_use_every_segment_of_a_heavy_polyline()
+        public void Trim_Extend_and_Join_work_on_a_heavy_polyline_as_on_a_light_one()
         {
             var pl = c.AddPolyline(new List<PolylineVertex> { new PolylineVertex(0, 0, 0), new PolylineVertex(10, 0, 0), new PolylineVertex(10, 5, 0), new PolylineVertex(0, 5, 0) }, false);
             Assert.True(c.Trim(new List<EntityObject> { L(5, 4, 5, 6) }, pl, new Vector2(3, 5.5)));
@@ -160,6 +160,10 @@ namespace LorveLia.Tests.Jobs
             Line l = L(23, 1, 23, 3);
             Assert.True(c.Extend(boundary, l, new Vector2(23, 3.5)));
             Seg(l, 23, 1, 23, 5);
+
+            var open = (Polyline)c.AddPolyline(new List<PolylineVertex> { new PolylineVertex(0, 20, 0), new PolylineVertex(10, 20, 0) }, false);
+            Assert.True(c.Join(open, L(11, 21, 11, 30), new Vector2(11, 21.5)));
+            Near(11, 21, open.Vertexes[1].Position);
         }
 
         [Fact]
