@@ -86,13 +86,13 @@ namespace LorveLia
                     m_DXFdoc.AddEntity(polyline);
                 }
             }
-            // Every loop member that belongs to the input is queued for removal, since the loop
-            // now stands in for it.
+            // Every member of a loop of several entities that belongs to the input is queued for
+            // removal, since the loop's polyline now stands in for it; a loop of one stays as it is.
             foreach (var l in _Loop)
             {
                 foreach (var e in l)
                 {
-                    if (entities.Contains(e))
+                    if (l.Count > 1 && entities.Contains(e))
                     {
                         removeEntities.Add(e);
                     }

@@ -35,6 +35,18 @@ namespace LorveLia.Tests.Jobs
         }
 
         [Fact]
+        public void OptimizeEntities_keeps_the_entities_it_does_not_convert()
+        {
+            var ci = c.AddCircle(P(50, 0), 3);
+            var tri = c.AddLightWeightPolyline(new List<LwPolylineVertex> { V(20, 0), V(30, 0), V(25, 5) }, true);
+            Assert.Equal(4, c.OptimizeEntities(Square(0, 0, 10).Concat(new[] { ci, tri }).ToList()));
+            Assert.Same(ci, c.DXF.Circles.Single());
+            Assert.Contains(tri, c.DXF.LwPolylines);
+            Assert.Equal(2, c.DXF.LwPolylines.Count);
+            Assert.Empty(c.DXF.Lines);
+        }
+
+        [Fact]
         public void NormalizeEntities_brings_entities_with_a_tilted_normal_into_world_coordinates()
         {
             var ci = c.AddCircle(P(5, 0, 0), 2);
