@@ -61,9 +61,9 @@ namespace LorveLia
                         break;
                     case EntityType.Arc:
                         var a = (Arc)entity;
-                        // Only a span of exactly 360 degrees counts as a full arc; a span that
-                        // misses by rounding stays an arc.
-                        if (Math.Abs(a.StartAngle - a.EndAngle) == 360D)
+                        // An Arc keeps its angles in [0, 360), so a full arc has equal start and
+                        // end angles; angles that differ by rounding leave it an arc.
+                        if (a.StartAngle == a.EndAngle)
                         {
                             Global.StopBeforeDrawingChangedEvent = true;
                             myDXF.AddCircle(a.Center, a.Radius, a.Color.Index, a.Layer.Name, a.Linetype.Name);

@@ -35,7 +35,7 @@ namespace LorveLia.Tests.Jobs
         }
 
         [Fact]
-        public void OptimizeEntities_keeps_the_entities_it_does_not_convert()
+        public void OptimizeEntities_keeps_the_entities_it_does_not_convert_and_turns_a_full_arc_into_a_circle()
         {
             var ci = c.AddCircle(P(50, 0), 3);
             var tri = c.AddLightWeightPolyline(new List<LwPolylineVertex> { V(20, 0), V(30, 0), V(25, 5) }, true);
@@ -44,6 +44,14 @@ namespace LorveLia.Tests.Jobs
             Assert.Contains(tri, c.DXF.LwPolylines);
             Assert.Equal(2, c.DXF.LwPolylines.Count);
             Assert.Empty(c.DXF.Lines);
+
+            var full = new Arc(P(80, 0), 4, 0, 360);
+            c.DXF.AddEntity(full);
+            Assert.Equal(1, c.OptimizeEntities(new List<EntityObject> { full }));
+            Assert.Empty(c.DXF.Arcs);
+            Circle round = c.DXF.Circles.Single(x => x != ci);
+            EditTests.Near(80, 0, round.Center);
+            Assert.Equal(4, round.Radius);
         }
 
         [Fact]
