@@ -306,7 +306,7 @@ namespace LorveLia
                             vertexes = new List<LwPolylineVertex>();
                             foreach (var p in ellipseVertexes)
                             {
-                                var newPos = MathHelper.Transform(p.ToVector3() + center, ent.Normal, CoordinateSystem.Object, CoordinateSystem.World);
+                                var newPos = MathHelper.Transform(p.ToVector3() + ((Ellipse)ent).Center, ent.Normal, CoordinateSystem.Object, CoordinateSystem.World);
                                 vertexes.Add(new LwPolylineVertex(newPos.X, newPos.Y));
                             }
 
@@ -324,12 +324,12 @@ namespace LorveLia
                                 // vertices.
                                 var Width = Vector2.Distance(vertexes[0].ToVector2(), vertexes[18].ToVector2());
                                 var Height = Vector2.Distance(vertexes[9].ToVector2(), vertexes[27].ToVector2());
-                                // The rotation is the angle between the centre vector and the
+                                // The rotation is the angle of the line from the centre to the
                                 // first sample, converted from radians to degrees.
-                                var rot = Vector2.Angle(((Ellipse)ent).Center.ToVector2(), vertexes[0].ToVector2()) * MathHelper.RadToDeg;
+                                var rot = Vector2.Angle(center.ToVector2(), vertexes[0].ToVector2()) * MathHelper.RadToDeg;
                                 var start = ((Ellipse)ent).StartAngle;
                                 var end = ((Ellipse)ent).EndAngle;
-                                AddEllipse(((Ellipse)ent).Center, Width, Height, rot, start, end, ent.Color.Index, ent.Layer.Name);
+                                AddEllipse(center, Width, Height, rot, start, end, ent.Color.Index, ent.Layer.Name);
                             }
                             count++;
 

@@ -68,6 +68,15 @@ namespace LorveLia.Tests.Jobs
             EditTests.Near(-5, 0, n.Center);
             Assert.Equal(2, n.Radius, 6);
             Assert.Equal(Vector3.UnitZ, line.Normal);
+
+            var el = c.AddEllipse(P(10, 0), 6, 2, 30);
+            el.Normal = new Vector3(0, 0, -1);
+            Assert.Equal(1, c.NormalizeEntities(new List<EntityObject> { el }));
+            Ellipse m = c.DXF.Ellipses.Single();
+            EditTests.Near(-10, 0, m.Center);
+            Assert.Equal(6, m.MajorAxis, 6);
+            Assert.Equal(2, m.MinorAxis, 6);
+            Assert.Equal(150, m.Rotation % 180, 6);
         }
 
         [Fact]
