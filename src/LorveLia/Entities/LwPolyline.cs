@@ -26,16 +26,18 @@ namespace LorveLia.Entities
 
         /// <summary>
         /// Joins lines, arcs, circles, polylines, ellipses and splines into one polyline (curves that have no bulge form
-        /// are split into precision points). The pieces are chained end to end in the order they connect; a chain that
-        /// returns to its start is closed, otherwise isClosed decides. Layer, colour and linetype come from the first entity.
+        /// are split into precision points). The pieces are sorted: chained end to end in the order they connect, whatever
+        /// order they come in (the callers pass sort true for several pieces and false for a single one, which needs no
+        /// sorting). A chain that returns to its start is closed, any other stays open. Layer, colour and linetype come
+        /// from the first entity.
         /// </summary>
-        public LwPolyline(List<EntityObject> entities, bool isClosed, int precision)
+        public LwPolyline(List<EntityObject> entities, bool sort, int precision)
             : this(null, false)
         {
             EntityGeometry.Path chain = EntityGeometry.Chain(entities, precision, out bool closed);
             for (int i = 0; i < chain.Points.Count; i++)
                 vertexes.Add(new LwPolylineVertex(chain.Points[i], chain.Bulges[i]));
-            this.isClosed = closed || isClosed;
+            this.isClosed = closed;
             elevation = chain.Z;
             if (entities != null && entities.Count > 0 && entities[0] != null)
             {

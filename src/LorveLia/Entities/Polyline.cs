@@ -37,13 +37,13 @@ namespace LorveLia.Entities
         /// Joins lines, arcs, circles, polylines, ellipses and splines into one 2D polyline in the XY plane (see the
         /// LwPolyline constructor of the same shape).
         /// </summary>
-        public Polyline(List<EntityObject> entities, bool isClosed, int precision)
+        public Polyline(List<EntityObject> entities, bool sort, int precision)
             : this((IEnumerable<PolylineVertex>)null, false)
         {
             EntityGeometry.Path chain = EntityGeometry.Chain(entities, precision, out bool closed);
             for (int i = 0; i < chain.Points.Count; i++)
                 vertexes.Add(new PolylineVertex(chain.Points[i].X, chain.Points[i].Y, chain.Z) { Bulge = chain.Bulges[i] });
-            IsClosed = closed || isClosed;
+            IsClosed = closed;
             elevation = chain.Z;
             if (entities != null && entities.Count > 0 && entities[0] != null)
             {

@@ -141,6 +141,11 @@ namespace LorveLia.Tests.Jobs
             LwPolyline round = res.Single(p => p != box);
             Assert.Equal(12, round.Vertexes.Count);
             Assert.All(round.Vertexes, v => Assert.Equal(5, Vector2.Distance(v.Position, new Vector2(50, 50)), 6));
+
+            var chain = new List<EntityObject> { c.AddLine(P(0, 20), P(10, 20)), c.AddLine(P(10, 20), P(10, 30)), c.AddLine(P(10, 30), P(20, 30)) };
+            LwPolyline open = c.EntitiesToLwPolylines(chain, 12).Single();
+            Assert.False(open.IsClosed);
+            Assert.Equal(30, open.Lenght, 6);
         }
     }
 }

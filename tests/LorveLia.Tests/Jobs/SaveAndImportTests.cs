@@ -222,6 +222,17 @@ namespace LorveLia.Tests.Jobs
 
             Assert.False(c.ReadGEO(Write(".geo", "#~2")));
             Assert.False(c.ReadGEO(Write(".geo")));
+
+            // two open contours, 2 apart at both ends: they stay open and the gaps are bridged by lines
+            string gaps = Write(".geo", "#~1",
+                "P", "1", "0 0 0", "P", "2", "100 0 0", "P", "3", "100 50 0", "P", "4", "100 52 0", "P", "5", "0 52 0", "P", "6", "0 2 0",
+                "#~331", "LIN", "1", "1 2", "LIN", "1", "2 3", "#~KONT_END",
+                "#~331", "LIN", "1", "4 5", "LIN", "1", "5 6", "#~KONT_END");
+            Assert.True(Host.WithDialogs(() => c.ReadGEO(gaps)));
+            Assert.Equal(2, c.DXF.LwPolylines.Count);
+            Assert.All(c.DXF.LwPolylines, p => Assert.False(p.IsClosed));
+            Assert.Equal(2, c.DXF.Lines.Count);
+            Assert.All(c.DXF.Lines, l => Assert.Equal(2, Vector3.Distance(l.StartPoint, l.EndPoint), 6));
         }
 
         [Fact]
