@@ -61,9 +61,9 @@ namespace LorveLia
                         break;
                     case EntityType.Arc:
                         var a = (Arc)entity;
-                        // Only a span of exactly 360 degrees counts as a full arc; a span that
-                        // misses by rounding stays an arc.
-                        if (Math.Abs(a.StartAngle - a.EndAngle) == 360D)
+                        // An Arc keeps its angles in [0, 360), so a full arc has equal start and
+                        // end angles; angles that differ by rounding leave it an arc.
+                        if (a.StartAngle == a.EndAngle)
                         {
                             Global.StopBeforeDrawingChangedEvent = true;
                             myDXF.AddCircle(a.Center, a.Radius, a.Color.Index, a.Layer.Name, a.Linetype.Name);
@@ -86,13 +86,13 @@ namespace LorveLia
                     m_DXFdoc.AddEntity(polyline);
                 }
             }
-            // Every loop member that belongs to the input is queued for removal, since the loop
-            // now stands in for it.
+            // Every member of a loop of several entities that belongs to the input is queued for
+            // removal, since the loop's polyline now stands in for it; a loop of one stays as it is.
             foreach (var l in _Loop)
             {
                 foreach (var e in l)
                 {
-                    if (entities.Contains(e))
+                    if (l.Count > 1 && entities.Contains(e))
                     {
                         removeEntities.Add(e);
                     }
@@ -306,7 +306,7 @@ namespace LorveLia
                             vertexes = new List<LwPolylineVertex>();
                             foreach (var p in ellipseVertexes)
                             {
-                                var newPos = MathHelper.Transform(p.ToVector3() + center, ent.Normal, CoordinateSystem.Object, CoordinateSystem.World);
+                                var newPos = MathHelper.Transform(p.ToVector3() + ((Ellipse)ent).Center, ent.Normal, CoordinateSystem.Object, CoordinateSystem.World);
                                 vertexes.Add(new LwPolylineVertex(newPos.X, newPos.Y));
                             }
 
@@ -324,12 +324,12 @@ namespace LorveLia
                                 // vertices.
                                 var Width = Vector2.Distance(vertexes[0].ToVector2(), vertexes[18].ToVector2());
                                 var Height = Vector2.Distance(vertexes[9].ToVector2(), vertexes[27].ToVector2());
-                                // The rotation is the angle between the centre vector and the
+                                // The rotation is the angle of the line from the centre to the
                                 // first sample, converted from radians to degrees.
-                                var rot = Vector2.Angle(((Ellipse)ent).Center.ToVector2(), vertexes[0].ToVector2()) * MathHelper.RadToDeg;
+                                var rot = Vector2.Angle(center.ToVector2(), vertexes[0].ToVector2()) * MathHelper.RadToDeg;
                                 var start = ((Ellipse)ent).StartAngle;
                                 var end = ((Ellipse)ent).EndAngle;
-                                AddEllipse(((Ellipse)ent).Center, Width, Height, rot, start, end, ent.Color.Index, ent.Layer.Name);
+                                AddEllipse(center, Width, Height, rot, start, end, ent.Color.Index, ent.Layer.Name);
                             }
                             count++;
 

@@ -35,6 +35,26 @@ namespace LorveLia.Tests.Jobs
         }
 
         [Fact]
+        public void OptimizeEntities_keeps_the_entities_it_does_not_convert_and_turns_a_full_arc_into_a_circle()
+        {
+            var ci = c.AddCircle(P(50, 0), 3);
+            var tri = c.AddLightWeightPolyline(new List<LwPolylineVertex> { V(20, 0), V(30, 0), V(25, 5) }, true);
+            Assert.Equal(4, c.OptimizeEntities(Square(0, 0, 10).Concat(new[] { ci, tri }).ToList()));
+            Assert.Same(ci, c.DXF.Circles.Single());
+            Assert.Contains(tri, c.DXF.LwPolylines);
+            Assert.Equal(2, c.DXF.LwPolylines.Count);
+            Assert.Empty(c.DXF.Lines);
+
+            var full = new Arc(P(80, 0), 4, 0, 360);
+            c.DXF.AddEntity(full);
+            Assert.Equal(1, c.OptimizeEntities(new List<EntityObject> { full }));
+            Assert.Empty(c.DXF.Arcs);
+            Circle round = c.DXF.Circles.Single(x => x != ci);
+            EditTests.Near(80, 0, round.Center);
+            Assert.Equal(4, round.Radius);
+        }
+
+        [Fact]
         public void NormalizeEntities_brings_entities_with_a_tilted_normal_into_world_coordinates()
         {
             var ci = c.AddCircle(P(5, 0, 0), 2);
@@ -48,6 +68,15 @@ namespace LorveLia.Tests.Jobs
             EditTests.Near(-5, 0, n.Center);
             Assert.Equal(2, n.Radius, 6);
             Assert.Equal(Vector3.UnitZ, line.Normal);
+
+            var el = c.AddEllipse(P(10, 0), 6, 2, 30);
+            el.Normal = new Vector3(0, 0, -1);
+            Assert.Equal(1, c.NormalizeEntities(new List<EntityObject> { el }));
+            Ellipse m = c.DXF.Ellipses.Single();
+            EditTests.Near(-10, 0, m.Center);
+            Assert.Equal(6, m.MajorAxis, 6);
+            Assert.Equal(2, m.MinorAxis, 6);
+            Assert.Equal(150, m.Rotation % 180, 6);
         }
 
         [Fact]
@@ -112,6 +141,11 @@ namespace LorveLia.Tests.Jobs
             LwPolyline round = res.Single(p => p != box);
             Assert.Equal(12, round.Vertexes.Count);
             Assert.All(round.Vertexes, v => Assert.Equal(5, Vector2.Distance(v.Position, new Vector2(50, 50)), 6));
+
+            var chain = new List<EntityObject> { c.AddLine(P(0, 20), P(10, 20)), c.AddLine(P(10, 20), P(10, 30)), c.AddLine(P(10, 30), P(20, 30)) };
+            LwPolyline open = c.EntitiesToLwPolylines(chain, 12).Single();
+            Assert.False(open.IsClosed);
+            Assert.Equal(30, open.Lenght, 6);
         }
     }
 }
