@@ -572,8 +572,9 @@ namespace LorveLia
             
             // A pixel-unit font is measured on ctlGraphics, and the measured width replaces the
             // rough height × length estimate.
+            var fmHeightFix = 1.1F;
             var mFont = new Font(fmFamily, fmHeight, System.Drawing.FontStyle.Regular, GraphicsUnit.Pixel);
-            rectwidth = ctlGraphics.MeasureString(text, mFont).Width;
+            rectwidth = MeasureString(ctlGraphics, text, mFont, fmHeight * fmHeightFix).Width;
             if (rectwidth * height < mtext.RectangleWidth)
             {
                 rectwidth = mtext.RectangleWidth;
@@ -581,7 +582,6 @@ namespace LorveLia
 
             var ptStart = new PointF(point.X, point.Y);
 
-            var fmHeightFix = 1.1F;
             // Inside a block, the X scale widens the box and the Y scale sets both line height and
             // font size.
             if (isBlockEntity)
@@ -870,8 +870,9 @@ namespace LorveLia
                 fmHeight = (float)mtext.Height;
             }
            
+            var fmHeightFix = 1.1F;
             var mFont = new Font(fmFamily, fmHeight, System.Drawing.FontStyle.Regular, GraphicsUnit.Pixel);
-            rectwidth = ctlGraphics.MeasureString(text, mFont).Width;
+            rectwidth = MeasureString(ctlGraphics, text, mFont, fmHeight * fmHeightFix).Width;
             if (rectwidth * height < mtext.RectangleWidth)
             {
                 rectwidth = mtext.RectangleWidth;
@@ -879,7 +880,6 @@ namespace LorveLia
 
             var ptStart = new PointF(ptPos.X, ptPos.Y);
 
-            var fmHeightFix = 1.1F;
             if (isBlockEntity)
             {
 

@@ -49,5 +49,22 @@ namespace LorveLia
             RectangleF visible = e.Graphics.VisibleClipBounds;
             return visible.Width > 0 && visible.Height > 0 ? visible : e.PageBounds;
         }
+
+        /// <summary>
+        /// Graphics.MeasureString of text that GraphicsPath.AddString then lays out at emSize (the control adds its glyphs at
+        /// 1.1 times the font size), so that each line fits its box as on Windows. libgdiplus (Mono) rounds the measured
+        /// width to whole world units and adds no padding, and AddString breaks its lines at the width that MeasureString
+        /// gives at emSize without the world transform: the text is measured so here.
+        /// </summary>
+        private static SizeF MeasureString(Graphics g, string text, Font font, float emSize)
+        {
+            using (Font laid = new Font(font.FontFamily, emSize, font.Style, font.Unit))
+            using (System.Drawing.Drawing2D.Matrix world = g.Transform)
+            {
+                g.ResetTransform();
+                try { return g.MeasureString(text, laid); }
+                finally { g.Transform = world; }
+            }
+        }
     }
 }

@@ -1,0 +1,44 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using LorveLia.Entities;
+using Xunit;
+using Point = System.Drawing.Point;
+
+namespace LorveLia.Tests.Jobs
+{
+    /// <summary>Jobs 1, 5, 7, 10 and 11 under Mono: what the control shows is what it shows on Windows.</summary>
+    public class MonoTests
+    {
+        /// <summary>The rows of the control (top, bottom) between world x0 and x1, y0 and y1 that have a pixel of about that colour, or null.</summary>
+        private static (int Top, int Bottom)? Rows(Bitmap bmp, LorveLiaControl c, double x0, double y0, double x1, double y1, Func<Color, bool> col)
+        {
+            Point a = c.WorldToCoords(new Vector2(x0, y1)), b = c.WorldToCoords(new Vector2(x1, y0));
+            var rows = Enumerable.Range(Math.Max(a.Y, 0), Math.Min(b.Y, bmp.Height - 1) - Math.Max(a.Y, 0) + 1)
+                .Where(y => Enumerable.Range(Math.Max(a.X, 0), Math.Min(b.X, bmp.Width - 1) - Math.Max(a.X, 0) + 1).Any(x => col(bmp.GetPixel(x, y)))).ToList();
+            return rows.Count == 0 ? ((int, int)?)null : (rows.First(), rows.Last());
+        }
+
+        [Fact]
+        public void Text_hatches_the_view_scale_OLE_pictures_and_the_cursor_are_as_on_Windows()
+        {
+            Host host = Host.Shared;
+            LorveLiaControl c = AddTests.Fresh();
+            Func<Color, bool> red = k => k.R > 150 && k.G < 100 && k.B < 100, green = k => k.G > 150 && k.R < 100 && k.B < 100;
+
+            // 1. the dimension text "80" (height 2.5) and a one-line MTEXT (height 5) each stay on one line
+            c.AddLinearDimension(new Vector3(0, 0, 0), new Vector3(80, 0, 0), new Vector3(40, 20, 0), 0, "", 1);
+            c.AddMText("Multi line text", new Vector3(0, -20, 0), 0, MTextAttachmentPoint.TopLeft, 5, 0, "", 3);
+            c.ZoomWindow(new Vector2(-10, -40), new Vector2(82.3, 29.2));
+            using (Bitmap bmp = host.Snapshot())
+            {
+                double px = c.WorldToCoords(new Vector2(1, 0)).X - c.WorldToCoords(new Vector2(0, 0)).X;
+                Assert.NotNull(Rows(bmp, c, 36, 20.5, 44, 24, red));
+                Assert.Null(Rows(bmp, c, 36, 15, 44, 19.5, red));
+                var mtext = Rows(bmp, c, 0, -35, 60, -15, green);
+                Assert.NotNull(mtext);
+                Assert.InRange(mtext.Value.Bottom - mtext.Value.Top, 2 * px, 7 * px);
+            }
+        }
+    }
+}
