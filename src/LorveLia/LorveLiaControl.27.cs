@@ -815,13 +815,13 @@ public partial class LorveLiaControl : UserControl
 
         // Fill area = union of all non-Outermost paths, minus every Outermost path. Empty paths
         // are left out of both steps.
-        Region rgn = new Region(PathAreaInner[0]);
+        Region rgn = PathRegion(PathAreaInner[0]);
         for (areaInner = 1; areaInner < PathAreaInner.Length; areaInner++)
             if (PathAreaInner[areaInner].PointCount != 0)
-                rgn.Union(PathAreaInner[areaInner]);
+                rgn.Union(PathRegion(PathAreaInner[areaInner]));
         for (int i = 0; i < PathAreaOuter.Length; i++)
             if (PathAreaOuter[i].PointCount != 0)
-                rgn.Exclude(PathAreaOuter[i]);
+                rgn.Exclude(PathRegion(PathAreaOuter[i]));
 
         // Gradient patterns are also named SOLID, so the type check below tells them apart from a
         // plain fill.
@@ -1024,12 +1024,12 @@ public partial class LorveLiaControl : UserControl
         // above, so it is filled again on its own.
         for (areaInner = 0; areaInner < PathAreaInner.Length; areaInner++)
         {
-            Region rgn2 = new Region(PathAreaInner[areaInner]);
+            Region rgn2 = PathRegion(PathAreaInner[areaInner]);
             bool Empty = false;
 
             for (int i = 0; i < PathAreaOuter.Length; i++)
             {
-                Region rgn3 = new Region(PathAreaOuter[i]);
+                Region rgn3 = PathRegion(PathAreaOuter[i]);
                 Region rgn4 = rgn3.Clone();
                 rgn4.Union(rgn2);
                 // If joining the inner region to the outer region leaves the outer region

@@ -66,5 +66,18 @@ namespace LorveLia
                 finally { g.Transform = world; }
             }
         }
+
+        /// <summary>
+        /// new Region(path) as GDI+ makes it: GDI+ closes each open figure of the path for the region, as a fill does.
+        /// libgdiplus (Mono) keeps them open, and such a region is empty as a clip and in Union, Exclude and Equals.
+        /// </summary>
+        private static Region PathRegion(GraphicsPath path)
+        {
+            using (GraphicsPath closed = (GraphicsPath)path.Clone())
+            {
+                closed.CloseAllFigures();
+                return new Region(closed);
+            }
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using LorveLia.Entities;
@@ -38,6 +39,21 @@ namespace LorveLia.Tests.Jobs
                 var mtext = Rows(bmp, c, 0, -35, 60, -15, green);
                 Assert.NotNull(mtext);
                 Assert.InRange(mtext.Value.Bottom - mtext.Value.Top, 2 * px, 7 * px);
+            }
+
+            // 2. an ANSI31 hatch with a round hole paints its lines inside its boundary and nowhere else
+            var square = new LwPolyline(new List<LwPolylineVertex> { new LwPolylineVertex(100, 0), new LwPolylineVertex(140, 0), new LwPolylineVertex(140, 40), new LwPolylineVertex(100, 40) }) { IsClosed = true };
+            Assert.NotNull(c.AddHatch("ANSI31", new List<EntityObject> { square }, new List<EntityObject> { new Circle(new Vector3(120, 20, 0), 8) }, 0, 16, 6));
+            c.ZoomWindow(new Vector2(90, -10), new Vector2(150, 50));
+            using (Bitmap bmp = host.Snapshot())
+            {
+                Func<Color, bool> magenta = k => k.R > 150 && k.B > 150 && k.G < 100;
+                Assert.NotNull(Rows(bmp, c, 101, 1, 139, 10, magenta));
+                Assert.NotNull(Rows(bmp, c, 101, 30, 139, 39, magenta));
+                Assert.Null(Rows(bmp, c, 115, 15, 125, 25, magenta));
+                Assert.Null(Rows(bmp, c, 90, -10, 99, 50, magenta));
+                Assert.Null(Rows(bmp, c, 141, -10, 150, 50, magenta));
+                Assert.Null(Rows(bmp, c, 90, 41, 150, 50, magenta));
             }
         }
     }
