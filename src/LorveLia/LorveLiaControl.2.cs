@@ -45,7 +45,7 @@ namespace LorveLia
                 if (ShowRubberBandType == ShowRubberBandTypeEnum.None || OnZoomPan)
                 {
                     InitGraphics();
-                    myWidth = ctlGraphics.VisibleClipBounds.Width;
+                    myWidth = VisibleClipBounds(ctlGraphics).Width;
 
                     // Images not from the DXF go down first, so the drawing is painted over them.
                     if (DrawImages.Count > 0)

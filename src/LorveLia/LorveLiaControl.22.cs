@@ -187,12 +187,12 @@ namespace LorveLia
             // rounding does not make it drift on every redraw.
             if (m_DXFdoc.VPorts.Count > 0)
             {
-                float w = (float)Math.Round(ctlGraphics.VisibleClipBounds.Width, 4);
-                float h = (float)Math.Round(ctlGraphics.VisibleClipBounds.Height, 4);
+                float w = (float)Math.Round(VisibleClipBounds(ctlGraphics).Width, 4);
+                float h = (float)Math.Round(VisibleClipBounds(ctlGraphics).Height, 4);
 
                 if (w > 0 & h > 0)
                 {
-                    Vector2 tmpvCenter = new Vector2(ctlGraphics.VisibleClipBounds.Left + w / 2f, ctlGraphics.VisibleClipBounds.Top + h / 2f);
+                    Vector2 tmpvCenter = new Vector2(VisibleClipBounds(ctlGraphics).Left + w / 2f, VisibleClipBounds(ctlGraphics).Top + h / 2f);
 
                     double d = Math.Round(Vector2.Distance(m_DXFdoc.VPorts["*Active"].ViewCenter, tmpvCenter), 4);
                     if (w != 0 & d / w > 0.005)

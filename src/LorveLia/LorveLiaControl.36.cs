@@ -622,12 +622,12 @@ namespace LorveLia
         private void _StoreView()
         {
             Vector3 start = Vector3.Zero;
-            start.X = ctlGraphics.VisibleClipBounds.Left;
-            start.Y = ctlGraphics.VisibleClipBounds.Top;
+            start.X = VisibleClipBounds(ctlGraphics).Left;
+            start.Y = VisibleClipBounds(ctlGraphics).Top;
             start.Z = 0;
             Vector3 end = Vector3.Zero;
-            end.X = ctlGraphics.VisibleClipBounds.Left + ctlGraphics.VisibleClipBounds.Width;
-            end.Y = ctlGraphics.VisibleClipBounds.Top + ctlGraphics.VisibleClipBounds.Height;
+            end.X = VisibleClipBounds(ctlGraphics).Left + VisibleClipBounds(ctlGraphics).Width;
+            end.Y = VisibleClipBounds(ctlGraphics).Top + VisibleClipBounds(ctlGraphics).Height;
             end.Z = 0;
 
             if (viste.Count > 0)

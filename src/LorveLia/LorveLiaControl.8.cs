@@ -883,7 +883,7 @@ namespace LorveLia
                     m_DXFdoc.VPorts["*Active"].ViewCenter = Vector3.MidPoint(MinPoint, MaxPoint).ToVector2();
                     // Moves the centre down by half the gap between the graphics clip bottom and
                     // the box top. For example, Bottom 600 with MaxPoint.Y 400 moves it 100 down.
-                    m_DXFdoc.VPorts["*Active"].ViewCenter -= new Vector2(0, (ctlGraphics.VisibleClipBounds.Bottom - MaxPoint.Y) / 2);
+                    m_DXFdoc.VPorts["*Active"].ViewCenter -= new Vector2(0, (VisibleClipBounds(ctlGraphics).Bottom - MaxPoint.Y) / 2);
                     if (MaxPoint.Y - MinPoint.Y+ d.Y != 0)
                         if ((MaxPoint.X - MinPoint.X + d.X) / (MaxPoint.Y - MinPoint.Y + d.Y) >= m_DXFdoc.VPorts["*Active"].ViewAspectRatio)
                         {

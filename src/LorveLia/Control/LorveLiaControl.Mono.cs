@@ -79,5 +79,25 @@ namespace LorveLia
                 return new Region(closed);
             }
         }
+
+        /// <summary>
+        /// Graphics.VisibleClipBounds in world units as GDI+ gives it: the visible device area mapped back through the world
+        /// transform. libgdiplus (Mono) rounds it to whole world units (322.58 wide comes back as 323), which the view then
+        /// takes over. The device area is read without the transform, in whole pixels, and mapped here.
+        /// </summary>
+        private static RectangleF VisibleClipBounds(Graphics g)
+        {
+            PointF[] corners;
+            using (System.Drawing.Drawing2D.Matrix world = g.Transform)
+            {
+                g.ResetTransform();
+                RectangleF device = g.VisibleClipBounds;
+                g.Transform = world;
+                corners = new[] { device.Location, new PointF(device.Right, device.Bottom) };
+            }
+            TransformPoints(g, CoordinateSpace.World, CoordinateSpace.Device, corners);
+            return RectangleF.FromLTRB(System.Math.Min(corners[0].X, corners[1].X), System.Math.Min(corners[0].Y, corners[1].Y),
+                System.Math.Max(corners[0].X, corners[1].X), System.Math.Max(corners[0].Y, corners[1].Y));
+        }
     }
 }

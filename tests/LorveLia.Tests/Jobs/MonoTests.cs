@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using LorveLia.Entities;
 using Xunit;
 using Point = System.Drawing.Point;
@@ -55,6 +57,20 @@ namespace LorveLia.Tests.Jobs
                 Assert.Null(Rows(bmp, c, 141, -10, 150, 50, magenta));
                 Assert.Null(Rows(bmp, c, 90, 41, 150, 50, magenta));
             }
+
+            // 3. a ZoomWindow of 1.6 x 1.2 on the 400 x 300 control keeps its 250 pixels a unit through repaints and spot zooms
+            c.ZoomWindow(new Vector2(100, 0), new Vector2(101.6, 1.2));
+            host.Snapshot().Dispose();
+            c.Refresh();
+            host.Snapshot().Dispose();
+            Assert.Equal(250, c.WorldToCoords(new Vector2(101, 0)).X - c.WorldToCoords(new Vector2(100, 0)).X);
+            Assert.Equal(1.0, c.PixelToWorld(250), 2);
+            Point spot = c.WorldToCoords(new Vector2(100.5, 0.4));
+            for (int i = 0; i < 10; i++) { c.ZoomSpotIn(new Vector2(100.5, 0.4)); host.Snapshot().Dispose(); }
+            Assert.InRange(c.WorldToCoords(new Vector2(100.5, 0.4)).X - spot.X, -2, 2);
+            Assert.InRange(c.WorldToCoords(new Vector2(100.5, 0.4)).Y - spot.Y, -2, 2);
+            // the middle button's release ends the zoom and pan, as for the mouse wheel
+            typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { new MouseEventArgs(MouseButtons.Middle, 1, 0, 0, 0) });
         }
     }
 }

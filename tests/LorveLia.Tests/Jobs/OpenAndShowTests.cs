@@ -330,8 +330,9 @@ namespace LorveLia.Tests.Jobs
             c.Pan(new Vector2(0, 0), new Vector2(10, 5));
             host.Snapshot().Dispose();
             Point after = c.WorldToCoords(new Vector2(50, 50));
-            Assert.Equal(-10 * s1 / 100, after.X - before.X, 0);
-            Assert.Equal(5 * s1 / 100, after.Y - before.Y, 0);
+            // WorldToCoords gives whole pixels: the shift is the drag within one pixel
+            Assert.InRange<double>(after.X - before.X, -10 * s1 / 100 - 1, -10 * s1 / 100 + 1);
+            Assert.InRange<double>(after.Y - before.Y, 5 * s1 / 100 - 1, 5 * s1 / 100 + 1);
             Mouse(c, "OnMouseUp", MouseButtons.Middle, after);
             Close(s1, Scale(host));
         }
