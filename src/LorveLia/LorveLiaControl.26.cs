@@ -310,7 +310,7 @@ namespace LorveLia
             }
 
             if (ole2frame.Image != null)
-                ctlGraphics.DrawImage(ole2frame.Image, pt);
+                DrawImagePoints(ctlGraphics, ole2frame.Image, pt, new Rectangle(0, 0, ole2frame.Image.Width, ole2frame.Image.Height), GraphicsUnit.Pixel, null);
 
             myPen.Width = 0.0f;
             if (OnPrinting)

@@ -71,6 +71,21 @@ namespace LorveLia.Tests.Jobs
             Assert.InRange(c.WorldToCoords(new Vector2(100.5, 0.4)).Y - spot.Y, -2, 2);
             // the middle button's release ends the zoom and pan, as for the mouse wheel
             typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { new MouseEventArgs(MouseButtons.Middle, 1, 0, 0, 0) });
+
+            // 4. an OLE2FRAME's picture fills its frame (yellow top-left quarter, blue elsewhere), under the world transform
+            var picture = new Bitmap(40, 20);
+            using (Graphics g = Graphics.FromImage(picture)) { g.Clear(Color.Blue); g.FillRectangle(Brushes.Yellow, 0, 0, 20, 10); }
+            Assert.NotNull(c.AddOle2Frame(picture, new Vector3(200, 100, 0), new Vector3(240, 120, 0)));
+            c.ZoomWindow(new Vector2(190, 90), new Vector2(250, 130));
+            using (Bitmap bmp = host.Snapshot())
+            {
+                Func<Color, bool> blue = k => k.B > 200 && k.R < 60 && k.G < 60, yellow = k => k.R > 200 && k.G > 200 && k.B < 60;
+                Assert.NotNull(Rows(bmp, c, 201, 116, 203, 119, yellow));
+                Assert.NotNull(Rows(bmp, c, 237, 101, 239, 103, blue));
+                Assert.Null(Rows(bmp, c, 237, 101, 239, 103, yellow));
+                Assert.Null(Rows(bmp, c, 190, 90, 199, 130, k => blue(k) || yellow(k)));
+                Assert.Null(Rows(bmp, c, 241, 90, 250, 130, k => blue(k) || yellow(k)));
+            }
         }
     }
 }
