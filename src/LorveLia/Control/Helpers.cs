@@ -100,13 +100,38 @@ namespace LorveLia
                     if (info.hbmColor != IntPtr.Zero) DeleteObject(info.hbmColor);
                     return hCursor != IntPtr.Zero ? new Cursor(hCursor) : Cursors.Cross;
                 }
-                // Mono: the hot spot is the bitmap's centre, which is where the callers put it.
-                return new Cursor(bmp.GetHicon());
+                // Mono makes X cursors from .cur images; a handle from GetHicon is none.
+                return new Cursor(new MemoryStream(CursorFile(bmp, xHotSpot, yHotSpot)));
             }
             catch
             {
                 return Cursors.Cross;
             }
+        }
+
+        // A .cur file of one 32-bit image with its hot spot: the colour rows bottom-up, then the AND mask (set where
+        // transparent). Mono's X11 cursors pack each row into whole bytes, so the width is padded to a multiple of 8.
+        private static byte[] CursorFile(Bitmap bmp, int xHotSpot, int yHotSpot)
+        {
+            int w = (bmp.Width + 7) / 8 * 8, h = bmp.Height, maskStride = (w + 31) / 32 * 4;
+            var ms = new MemoryStream();
+            var bw = new BinaryWriter(ms);
+            bw.Write((short)0); bw.Write((short)2); bw.Write((short)1);
+            bw.Write((byte)w); bw.Write((byte)h); bw.Write((byte)0); bw.Write((byte)0);
+            bw.Write((short)xHotSpot); bw.Write((short)yHotSpot); bw.Write(40 + (w * 4 + maskStride) * h); bw.Write(22);
+            bw.Write(40); bw.Write(w); bw.Write(h * 2); bw.Write((short)1); bw.Write((short)32);
+            bw.Write(0); bw.Write((w * 4 + maskStride) * h); bw.Write(0); bw.Write(0); bw.Write(0); bw.Write(0);
+            for (int y = h - 1; y >= 0; y--)
+                for (int x = 0; x < w; x++)
+                    bw.Write(x < bmp.Width ? bmp.GetPixel(x, y).ToArgb() : 0);
+            for (int y = h - 1; y >= 0; y--)
+            {
+                var row = new byte[maskStride];
+                for (int x = 0; x < w; x++)
+                    if (x >= bmp.Width || bmp.GetPixel(x, y).A == 0) row[x / 8] |= (byte)(0x80 >> (x % 8));
+                bw.Write(row);
+            }
+            return ms.ToArray();
         }
     }
 

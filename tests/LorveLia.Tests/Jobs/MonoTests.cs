@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using LorveLia.Entities;
 using Xunit;
@@ -21,6 +22,18 @@ namespace LorveLia.Tests.Jobs
                 .Where(y => Enumerable.Range(Math.Max(a.X, 0), Math.Min(b.X, bmp.Width - 1) - Math.Max(a.X, 0) + 1).Any(x => col(bmp.GetPixel(x, y)))).ToList();
             return rows.Count == 0 ? ((int, int)?)null : (rows.First(), rows.Last());
         }
+
+        [DllImport("libX11.so.6")] private static extern IntPtr XOpenDisplay(IntPtr name);
+        [DllImport("libX11.so.6")] private static extern int XCloseDisplay(IntPtr display);
+        [DllImport("libX11.so.6")] private static extern IntPtr XDefaultRootWindow(IntPtr display);
+        [DllImport("libX11.so.6")] private static extern int XWarpPointer(IntPtr display, IntPtr src, IntPtr dest, int srcX, int srcY, uint srcWidth, uint srcHeight, int destX, int destY);
+        [DllImport("libX11.so.6")] private static extern bool XQueryPointer(IntPtr display, IntPtr window, out IntPtr root, out IntPtr child, out int rootX, out int rootY, out int x, out int y, out uint mask);
+        [DllImport("libX11.so.6")] private static extern int XSync(IntPtr display, bool discard);
+        [DllImport("libX11.so.6")] private static extern int XFree(IntPtr data);
+        [DllImport("libXfixes.so.3")] private static extern IntPtr XFixesGetCursorImage(IntPtr display);
+
+        [StructLayout(LayoutKind.Sequential)]
+        private struct XFixesCursorImage { public short x, y; public ushort width, height, xhot, yhot; public IntPtr serial, pixels; }
 
         [Fact]
         public void Text_hatches_the_view_scale_OLE_pictures_and_the_cursor_are_as_on_Windows()
@@ -85,6 +98,39 @@ namespace LorveLia.Tests.Jobs
                 Assert.Null(Rows(bmp, c, 237, 101, 239, 103, yellow));
                 Assert.Null(Rows(bmp, c, 190, 90, 199, 130, k => blue(k) || yellow(k)));
                 Assert.Null(Rows(bmp, c, 241, 90, 250, 130, k => blue(k) || yellow(k)));
+            }
+
+            // 5. each CustomCursor is the X pointer over the control: the cross hair's image with its hot spot at its centre (40, 40)
+            IntPtr display = XOpenDisplay(IntPtr.Zero);
+            XQueryPointer(display, XDefaultRootWindow(display), out _, out _, out int x0, out int y0, out _, out _, out _);
+            try
+            {
+                Point middle = c.PointToScreen(new Point(c.Width / 2, c.Height / 2));
+                XWarpPointer(display, IntPtr.Zero, XDefaultRootWindow(display), 0, 0, 0, 0, middle.X, middle.Y);
+                XSync(display, false);
+                foreach (CustomCursorType t in Enum.GetValues(typeof(CustomCursorType)))
+                {
+                    if (t == CustomCursorType.None) continue;
+                    c.CustomCursor = t;
+                    Application.DoEvents();
+                    IntPtr shown = XFixesGetCursorImage(display);
+                    var image = (XFixesCursorImage)Marshal.PtrToStructure(shown, typeof(XFixesCursorImage));
+                    Assert.Equal(new[] { 40, 40 }, new int[] { image.xhot, image.yhot });
+                    Assert.True(image.width >= 80 && image.height == 80, t + ": " + image.width + " x " + image.height);
+                    // ARGB pixels: the horizontal arm of the cross at (70, 40) shows, the point (70, 70) below it is clear
+                    Func<int, int, long> alpha = (x, y) => Marshal.ReadIntPtr(image.pixels, (y * image.width + x) * IntPtr.Size).ToInt64() >> 24 & 0xFF;
+                    Assert.Equal(new long[] { 255, 0 }, new[] { alpha(70, 40), alpha(70, 70) });
+                    XFree(shown);
+                }
+            }
+            finally
+            {
+                // the pointer goes back where it was, off the control
+                XWarpPointer(display, IntPtr.Zero, XDefaultRootWindow(display), 0, 0, 0, 0, x0, y0);
+                XSync(display, false);
+                XCloseDisplay(display);
+                c.CustomCursor = CustomCursorType.None;
+                c.Cursor = Cursors.Default;
             }
         }
     }
