@@ -86,5 +86,55 @@ namespace LorveLia
             if (System.Type.GetType("Mono.Runtime") != null && e.PageSettings.Landscape && ((System.Drawing.Printing.PrintDocument)sender).PrintController.IsPreview)
                 e.PageSettings.PaperSize = new System.Drawing.Printing.PaperSize(paper.PaperName, paper.Height, paper.Width);
         }
+
+        /// <summary>
+        /// Graphics.MeasureString of text that GraphicsPath.AddString then lays out at emSize (the control adds its glyphs at
+        /// 1.1 times the font size), so that each line fits its box as on Windows. libgdiplus (Mono) rounds the measured
+        /// width to whole world units and adds no padding, and AddString breaks its lines at the width that MeasureString
+        /// gives at emSize without the world transform: the text is measured so here.
+        /// </summary>
+        private static SizeF MeasureString(Graphics g, string text, Font font, float emSize)
+        {
+            using (Font laid = new Font(font.FontFamily, emSize, font.Style, font.Unit))
+            using (System.Drawing.Drawing2D.Matrix world = g.Transform)
+            {
+                g.ResetTransform();
+                try { return g.MeasureString(text, laid); }
+                finally { g.Transform = world; }
+            }
+        }
+
+        /// <summary>
+        /// new Region(path) as GDI+ makes it: GDI+ closes each open figure of the path for the region, as a fill does.
+        /// libgdiplus (Mono) keeps them open, and such a region is empty as a clip and in Union, Exclude and Equals.
+        /// </summary>
+        private static Region PathRegion(GraphicsPath path)
+        {
+            using (GraphicsPath closed = (GraphicsPath)path.Clone())
+            {
+                closed.CloseAllFigures();
+                return new Region(closed);
+            }
+        }
+
+        /// <summary>
+        /// Graphics.VisibleClipBounds in world units as GDI+ gives it: the visible device area mapped back through the world
+        /// transform. libgdiplus (Mono) rounds it to whole world units (322.58 wide comes back as 323), which the view then
+        /// takes over. The device area is read without the transform, in whole pixels, and mapped here.
+        /// </summary>
+        private static RectangleF VisibleClipBounds(Graphics g)
+        {
+            PointF[] corners;
+            using (System.Drawing.Drawing2D.Matrix world = g.Transform)
+            {
+                g.ResetTransform();
+                RectangleF device = g.VisibleClipBounds;
+                g.Transform = world;
+                corners = new[] { device.Location, new PointF(device.Right, device.Bottom) };
+            }
+            TransformPoints(g, CoordinateSpace.World, CoordinateSpace.Device, corners);
+            return RectangleF.FromLTRB(System.Math.Min(corners[0].X, corners[1].X), System.Math.Min(corners[0].Y, corners[1].Y),
+                System.Math.Max(corners[0].X, corners[1].X), System.Math.Max(corners[0].Y, corners[1].Y));
+        }
     }
 }
