@@ -187,12 +187,13 @@ namespace LorveLia
             // rounding does not make it drift on every redraw.
             if (m_DXFdoc.VPorts.Count > 0)
             {
-                float w = (float)Math.Round(VisibleClipBounds(ctlGraphics).Width, 4);
-                float h = (float)Math.Round(VisibleClipBounds(ctlGraphics).Height, 4);
+                RectangleF visible = VisibleClipBounds(ctlGraphics);
+                float w = (float)Math.Round(visible.Width, 4);
+                float h = (float)Math.Round(visible.Height, 4);
 
                 if (w > 0 & h > 0)
                 {
-                    Vector2 tmpvCenter = new Vector2(VisibleClipBounds(ctlGraphics).Left + w / 2f, VisibleClipBounds(ctlGraphics).Top + h / 2f);
+                    Vector2 tmpvCenter = new Vector2(visible.Left + w / 2f, visible.Top + h / 2f);
 
                     double d = Math.Round(Vector2.Distance(m_DXFdoc.VPorts["*Active"].ViewCenter, tmpvCenter), 4);
                     if (w != 0 & d / w > 0.005)

@@ -620,13 +620,14 @@ namespace LorveLia
         }
         private void _StoreView()
         {
+            RectangleF visible = VisibleClipBounds(ctlGraphics);
             Vector3 start = Vector3.Zero;
-            start.X = VisibleClipBounds(ctlGraphics).Left;
-            start.Y = VisibleClipBounds(ctlGraphics).Top;
+            start.X = visible.Left;
+            start.Y = visible.Top;
             start.Z = 0;
             Vector3 end = Vector3.Zero;
-            end.X = VisibleClipBounds(ctlGraphics).Left + VisibleClipBounds(ctlGraphics).Width;
-            end.Y = VisibleClipBounds(ctlGraphics).Top + VisibleClipBounds(ctlGraphics).Height;
+            end.X = visible.Left + visible.Width;
+            end.Y = visible.Top + visible.Height;
             end.Z = 0;
 
             if (viste.Count > 0)
