@@ -213,18 +213,8 @@ namespace LorveLia
             List<PolylineVertex> vertexes = new List<PolylineVertex>();
             for (int i = 0; i < n; i++)
                 if (keep[i]) vertexes.Add((PolylineVertex)polyline.Vertexes[i].Clone());
-            Polyline result = new Polyline(vertexes)
-            {
-                Layer = polyline.Layer,
-                Linetype = polyline.Linetype,
-                Color = (AciColor)polyline.Color.Clone(),
-                Lineweight = polyline.Lineweight,
-                Transparency = (Transparency)polyline.Transparency.Clone(),
-                LinetypeScale = polyline.LinetypeScale,
-                Normal = polyline.Normal,
-                IsVisible = polyline.IsVisible,
-                IsClosed = polyline.IsClosed
-            };
+            Polyline result = new Polyline(vertexes) { IsClosed = polyline.IsClosed };
+            EntityGeometry.CopyCommon(polyline, result, false);
             return result;
         }
 

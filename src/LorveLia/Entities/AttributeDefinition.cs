@@ -109,14 +109,6 @@ namespace LorveLia.Entities
         {
             AttributeDefinition entity = new AttributeDefinition(tag, Height, style)
             {
-                Layer = this.Layer,
-                Linetype = this.Linetype,
-                Color = (AciColor)this.Color.Clone(),
-                Lineweight = this.Lineweight,
-                Transparency = (Transparency)this.Transparency.Clone(),
-                LinetypeScale = this.LinetypeScale,
-                Normal = this.Normal,
-                IsVisible = this.IsVisible,
                 Prompt = this.prompt,
                 Value = this.value is ICloneable ? ((ICloneable)this.value).Clone() : this.value,
                 Position = this.Position,
@@ -127,8 +119,7 @@ namespace LorveLia.Entities
                 Alignment = this.Alignment,
                 Flags = this.Flags
             };
-            foreach (XData data in this.XData.Values)
-                entity.XData.Add((XData)data.Clone());
+            EntityGeometry.CopyCommon(this, entity, true);
             return entity;
         }
     }

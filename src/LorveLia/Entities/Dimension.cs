@@ -148,14 +148,7 @@ namespace LorveLia.Entities
         /// <summary>Copies the properties every dimension has (the copy gets no block: a drawing builds its own).</summary>
         protected T CopyBase<T>(T d) where T : Dimension
         {
-            d.Layer = Layer;
-            d.Linetype = Linetype;
-            d.Color = (AciColor)Color.Clone();
-            d.Lineweight = Lineweight;
-            d.Transparency = (Transparency)Transparency.Clone();
-            d.LinetypeScale = LinetypeScale;
-            d.Normal = Normal;
-            d.IsVisible = IsVisible;
+            EntityGeometry.CopyCommon(this, d, true);
             d.style = style;
             d.TextReferencePoint = TextReferencePoint;
             d.InsertionPoint = InsertionPoint;
@@ -165,8 +158,6 @@ namespace LorveLia.Entities
             d.AttachmentPoint = AttachmentPoint;
             d.LineSpacingStyle = LineSpacingStyle;
             d.LineSpacingFactor = LineSpacingFactor;
-            foreach (XData data in XData.Values)
-                d.XData.Add((XData)data.Clone());
             return d;
         }
     }

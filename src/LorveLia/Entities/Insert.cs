@@ -200,14 +200,6 @@ namespace LorveLia.Entities
         {
             Insert entity = new Insert
             {
-                Layer = this.Layer,
-                Linetype = this.Linetype,
-                Color = (AciColor)this.Color.Clone(),
-                Lineweight = this.Lineweight,
-                Transparency = (Transparency)this.Transparency.Clone(),
-                LinetypeScale = this.LinetypeScale,
-                Normal = this.Normal,
-                IsVisible = this.IsVisible,
                 Position = this.Position,
                 Scale = this.scale,
                 Rotation = this.rotation,
@@ -218,8 +210,7 @@ namespace LorveLia.Entities
             };
             entity.block = this.block;
             foreach (Attribute a in attributes) entity.AddAttribute((Attribute)a.Clone());
-            foreach (XData data in this.XData.Values)
-                entity.XData.Add((XData)data.Clone());
+            EntityGeometry.CopyCommon(this, entity, true);
             return entity;
         }
     }

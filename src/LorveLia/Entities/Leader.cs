@@ -142,14 +142,6 @@ namespace LorveLia.Entities
         {
             Leader entity = new Leader(null, vertexes, style)
             {
-                Layer = this.Layer,
-                Linetype = this.Linetype,
-                Color = (AciColor)this.Color.Clone(),
-                Lineweight = this.Lineweight,
-                Transparency = (Transparency)this.Transparency.Clone(),
-                LinetypeScale = this.LinetypeScale,
-                Normal = this.Normal,
-                IsVisible = this.IsVisible,
                 ShowArrowhead = this.ShowArrowhead,
                 PathType = this.PathType,
                 HasHookline = this.HasHookline,
@@ -159,8 +151,7 @@ namespace LorveLia.Entities
             };
             if (pendingText != null) { entity.pendingText = pendingText; entity.HasHookline = HasHookline; }
             else if (annotation != null) entity.annotation = (EntityObject)annotation.Clone();
-            foreach (XData data in this.XData.Values)
-                entity.XData.Add((XData)data.Clone());
+            EntityGeometry.CopyCommon(this, entity, true);
             return entity;
         }
     }

@@ -240,22 +240,13 @@ namespace LorveLia.Entities
         {
             MText entity = new MText(value, Position, Height, RectangleWidth, style)
             {
-                Layer = this.Layer,
-                Linetype = this.Linetype,
-                Color = (AciColor)this.Color.Clone(),
-                Lineweight = this.Lineweight,
-                Transparency = (Transparency)this.Transparency.Clone(),
-                LinetypeScale = this.LinetypeScale,
-                Normal = this.Normal,
-                IsVisible = this.IsVisible,
                 Rotation = this.Rotation,
                 AttachmentPoint = this.AttachmentPoint,
                 LineSpacingStyle = this.LineSpacingStyle,
                 LineSpacingFactor = this.LineSpacingFactor,
                 DrawingDirection = this.DrawingDirection
             };
-            foreach (XData data in this.XData.Values)
-                entity.XData.Add((XData)data.Clone());
+            EntityGeometry.CopyCommon(this, entity, true);
             return entity;
         }
     }

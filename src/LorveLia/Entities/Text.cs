@@ -126,14 +126,6 @@ namespace LorveLia.Entities
         {
             Text entity = new Text(value, Position, Height, style)
             {
-                Layer = this.Layer,
-                Linetype = this.Linetype,
-                Color = (AciColor)this.Color.Clone(),
-                Lineweight = this.Lineweight,
-                Transparency = (Transparency)this.Transparency.Clone(),
-                LinetypeScale = this.LinetypeScale,
-                Normal = this.Normal,
-                IsVisible = this.IsVisible,
                 AlignmentPoint = this.AlignmentPoint,
                 WidthFactor = this.WidthFactor,
                 ObliqueAngle = this.ObliqueAngle,
@@ -143,8 +135,7 @@ namespace LorveLia.Entities
                 IsBackward = this.IsBackward,
                 IsUpsideDown = this.IsUpsideDown
             };
-            foreach (XData data in this.XData.Values)
-                entity.XData.Add((XData)data.Clone());
+            EntityGeometry.CopyCommon(this, entity, true);
             return entity;
         }
     }

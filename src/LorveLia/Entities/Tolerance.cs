@@ -308,14 +308,6 @@ namespace LorveLia.Entities
         {
             Tolerance entity = new Tolerance((ToleranceEntry)Entry1?.Clone(), Position)
             {
-                Layer = this.Layer,
-                Linetype = this.Linetype,
-                Color = (AciColor)this.Color.Clone(),
-                Lineweight = this.Lineweight,
-                Transparency = (Transparency)this.Transparency.Clone(),
-                LinetypeScale = this.LinetypeScale,
-                Normal = this.Normal,
-                IsVisible = this.IsVisible,
                 Entry2 = (ToleranceEntry)Entry2?.Clone(),
                 Height = this.Height,
                 ShowProjectedToleranceZoneSymbol = this.ShowProjectedToleranceZoneSymbol,
@@ -324,8 +316,7 @@ namespace LorveLia.Entities
                 Style = this.style,
                 Rotation = this.Rotation
             };
-            foreach (XData data in this.XData.Values)
-                entity.XData.Add((XData)data.Clone());
+            EntityGeometry.CopyCommon(this, entity, true);
             return entity;
         }
     }
