@@ -220,8 +220,9 @@ namespace LorveLia
             System.Drawing.Drawing2D.Matrix mTrans = new System.Drawing.Drawing2D.Matrix(1.0f, 0, 0, -1.0f, 0, 0);
             // These locals hide the control's Width and Height and hold the page bounds. For
             // landscape they are swapped so that width is the longer side.
-            float Width = PrintableArea(e).Width;
-            float Height = PrintableArea(e).Height;
+            RectangleF area = PrintableArea(e);
+            float Width = area.Width;
+            float Height = area.Height;
 
             if (m_PlotOrientation == PlotOrientationType.Landscape)
             {
