@@ -47,6 +47,10 @@ namespace LorveLia
                     InitGraphics();
                     myWidth = VisibleClipBounds(ctlGraphics).Width;
 
+                    // The corners are in pixels of the visible clip area, not in world units.
+                    m_LowerLeftCorner = new Vector2(ctlGraphics.VisibleClipBounds.X, ctlGraphics.VisibleClipBounds.Y);
+                    m_UpperRightCorner = new Vector2(ctlGraphics.VisibleClipBounds.Right, ctlGraphics.VisibleClipBounds.Bottom);
+
                     // Images not from the DXF go down first, so the drawing is painted over them.
                     if (DrawImages.Count > 0)
                         this.DrawNoDXFImages();
@@ -74,10 +78,6 @@ namespace LorveLia
 
                 // m_Image refers to the same Bitmap object that was just shown.
                 this.m_Image = myBitmap;
-
-                // The corners are in pixels of the visible clip area, not in world units.
-                m_LowerLeftCorner = new Vector2(ctlGraphics.VisibleClipBounds.X, ctlGraphics.VisibleClipBounds.Y);
-                m_UpperRightCorner = new Vector2(ctlGraphics.VisibleClipBounds.Right, ctlGraphics.VisibleClipBounds.Bottom);
 
                 // Highlights last for one paint only and must be set again before the next.
                 m_HighLightedEntities.Clear();

@@ -173,11 +173,21 @@ namespace LorveLia.Tests.Jobs
                 0, "ELLIPSE", 8, "0", 62, 4, 10, 65.0, 20, 5.0, 30, 0.0, 11, 5.0, 21, 0.0, 31, 0.0, 40, 0.5, 41, 0.0, 42, 6.283185307179586,
                 0, "INSERT", 8, "0", 62, 2, 2, "POST", 10, 80.0, 20, 0.0, 30, 0.0,
                 0, "TEXT", 8, "0", 62, 6, 10, 0.0, 20, 20.0, 30, 0.0, 40, 8.0, 1, "HH",
+                0, "XLINE", 8, "0", 62, 1, 10, 58.5, 20, 23.5, 30, 0.0, 11, 0.7071067811865476, 21, 0.7071067811865476, 31, 0.0,
+                0, "RAY", 8, "0", 62, 3, 10, 10.0, 20, 40.0, 30, 0.0, 11, 1.0, 21, 0.0, 31, 0.0,
                 0, "ENDSEC", 0, "EOF");
-            Host host = Shown(file);
-            using (Bitmap bmp = host.Snapshot())
+            Host host = Host.Shared;
+            var c = host.Control;
+            // the paint before shows a 0.5 x 0.5 window: the first paint below must not reuse its view
+            c.ZoomWindow(new Vector2(0, 0), new Vector2(0.5, 0.5));
+            host.Snapshot().Dispose();
+            Assert.True(host.Read(file));
+            c.ZoomExtents();
+            using (Bitmap bmp = new Bitmap(c.Width, c.Height))
             {
-                var c = host.Control;
+                c.DrawToBitmap(bmp, new Rectangle(0, 0, bmp.Width, bmp.Height));   // the first paint
+                Assert.True(Near(bmp, c, 36, 1, Red) && Near(bmp, c, 81, 46, Red), "xline across the view");
+                Assert.True(Near(bmp, c, 80, 40, Green), "ray to the view's edge");
                 Assert.True(Near(bmp, c, 7.071, 7.071, Red), "arc");
                 Assert.False(Near(bmp, c, -7.071, -7.071, Red), "arc is only the first quadrant");
                 Assert.True(Near(bmp, c, 30, 5, Green), "polyline");
