@@ -47,7 +47,7 @@ namespace LorveLia
                     InitGraphics();
                     myWidth = VisibleClipBounds(ctlGraphics).Width;
 
-                    // The corners are in pixels of the visible clip area, not in world units.
+                    // The corners are the visible clip area in world units, as the view transform is set.
                     m_LowerLeftCorner = new Vector2(ctlGraphics.VisibleClipBounds.X, ctlGraphics.VisibleClipBounds.Y);
                     m_UpperRightCorner = new Vector2(ctlGraphics.VisibleClipBounds.Right, ctlGraphics.VisibleClipBounds.Bottom);
 
