@@ -88,7 +88,7 @@ namespace LorveLia
 			int FontStyle = (int)Style;
 			// The em size is TextH, in the same units as Position, so the text scales with the
 			// drawing. The family is taken from the control's own Font.
-			objPath.AddString(Text, objFontFamily, FontStyle, TextH, sPoint, stringFormat);
+			AddString(objPath, Text, objFontFamily, FontStyle, TextH, sPoint, stringFormat);
 			objPath.Transform(objMatrix);
 
 			SolidBrush SolidBrush = new(Pen.Color);
@@ -227,7 +227,7 @@ namespace LorveLia
 				case TextAlignment.Aligned:
 				case TextAlignment.Fit:
 					VerticalOffset = -(float)sPoint.Y * 2 - TextH;
-					ctlGraphics.MeasureString(Text, new Font(objFontFamily, TextH));
+					MeasureString(ctlGraphics, Text, new Font(objFontFamily, TextH), TextH);
 					break;
 				default:
 					VerticalOffset = -(float)(sPoint.Y * 2) - (float)TextH;
@@ -243,7 +243,7 @@ namespace LorveLia
 
 			objMatrix.Translate(HorizontalOffset, VerticalOffset);
 
-			objPath.AddString(Text, objFontFamily, FontStyle, TextH, sPoint, stringFormat);
+			AddString(objPath, Text, objFontFamily, FontStyle, TextH, sPoint, stringFormat);
 			objPath.Transform(objMatrix);
 
 			// Unlike the other overload, this rotation runs after the mirror, so the angle keeps

@@ -48,8 +48,8 @@ namespace LorveLia
                     myWidth = VisibleClipBounds(ctlGraphics).Width;
 
                     // The corners are the visible clip area in world units, as the view transform is set.
-                    m_LowerLeftCorner = new Vector2(ctlGraphics.VisibleClipBounds.X, ctlGraphics.VisibleClipBounds.Y);
-                    m_UpperRightCorner = new Vector2(ctlGraphics.VisibleClipBounds.Right, ctlGraphics.VisibleClipBounds.Bottom);
+                    m_LowerLeftCorner = new Vector2(VisibleClipBounds(ctlGraphics).X, VisibleClipBounds(ctlGraphics).Y);
+                    m_UpperRightCorner = new Vector2(VisibleClipBounds(ctlGraphics).Right, VisibleClipBounds(ctlGraphics).Bottom);
 
                     // Images not from the DXF go down first, so the drawing is painted over them.
                     if (DrawImages.Count > 0)

@@ -157,8 +157,8 @@ namespace LorveLia
             // The world transform is already set, so VisibleClipBounds is in drawing units and
             // psize is drawing units per pixel. The default point size is 1.25% of the visible
             // height, e.g. 5 units when 400 are visible.
-            psize = (ctlGraphics.VisibleClipBounds.Width) / Width;
-            pointsize = ctlGraphics.VisibleClipBounds.Height * 0.0125f;
+            psize = (VisibleClipBounds(ctlGraphics).Width) / Width;
+            pointsize = VisibleClipBounds(ctlGraphics).Height * 0.0125f;
             // A PdSize above zero is an absolute size, of which half is used. Below zero it scales
             // the extents diagonal. Zero keeps the default.
             if (m_DXFdoc.DrawingVariables.PdSize > 0)
@@ -179,7 +179,7 @@ namespace LorveLia
             // size cut-off uses it.
             if (OnPrinting == false)
             {
-                diagVideo = Math.Sqrt(ctlGraphics.VisibleClipBounds.Width * ctlGraphics.VisibleClipBounds.Width + ctlGraphics.VisibleClipBounds.Height * ctlGraphics.VisibleClipBounds.Height);
+                diagVideo = Math.Sqrt(VisibleClipBounds(ctlGraphics).Width * VisibleClipBounds(ctlGraphics).Width + VisibleClipBounds(ctlGraphics).Height * VisibleClipBounds(ctlGraphics).Height);
             }
 
             // The visible area is written back to the active viewport. The center moves only when
@@ -207,7 +207,7 @@ namespace LorveLia
             }
 
 
-            VisibleClipBoundsWidth = ctlGraphics.VisibleClipBounds.Width;
+            VisibleClipBoundsWidth = VisibleClipBounds(ctlGraphics).Width;
 
         }
 

@@ -614,7 +614,7 @@ namespace LorveLia
             {
                 scaleWidth = scaleWidth * (float)mtext.Style.WidthFactor;
             }
-            path2.AddString(text, fmFamily, fmStyle, scaleWidth, rect, fmFormat);
+            AddString(path2, text, fmFamily, fmStyle, scaleWidth, rect, fmFormat);
             
             // Matrix (1,0,0,-1) mirrors Y so glyphs laid out y-down come out upright in y-up
             // drawing space. Translate prepends, so it acts before the mirror: y becomes
@@ -907,7 +907,7 @@ namespace LorveLia
             {
                 scaleWidth = scaleWidth * (float)mtext.Style.WidthFactor;
             }
-            path2.AddString(text, fmFamily, fmStyle, scaleWidth, rect, fmFormat);
+            AddString(path2, text, fmFamily, fmStyle, scaleWidth, rect, fmFormat);
 
             var mx2 = new System.Drawing.Drawing2D.Matrix(1, 0, 0, -1, 0, 0);
 

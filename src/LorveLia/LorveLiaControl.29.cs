@@ -224,7 +224,7 @@ namespace LorveLia
 			case TextAlignment.Fit:
 			{
 				dy = 0f - pointF.Y * 2f - num6;
-				SizeF sizeF = ctlGraphics.MeasureString(testo, new Font(fontFamily, num6));
+				SizeF sizeF = MeasureString(ctlGraphics, testo, new Font(fontFamily, num6), num6);
 				// Stretches the text so its measured width, times 1.4, spans the distance between
 				// the two points. num was divided by the width factor and num7 was multiplied by
 				// it, so the factor cancels. For example, distance 50, factor 1 and measured width
@@ -242,7 +242,7 @@ namespace LorveLia
 				matrix.Translate(0f - pointF.X, pointF.Y);
 			}
 			matrix.Translate(dx, dy);
-			graphicsPath.AddString(text, fontFamily, num2, num6, pointF, stringFormat);
+			AddString(graphicsPath, text, fontFamily, num2, num6, pointF, stringFormat);
 			graphicsPath.Transform(matrix);
 			// Aligned text is never rotated. Middle turns about the alignment point, the rest
 			// about the anchor. RotateAt takes degrees and acts after the mirror.
@@ -464,7 +464,7 @@ namespace LorveLia
 			case TextAlignment.Fit:
 			{
 				num7 = 0f - empty.Y * 2f - num6;
-				SizeF sizeF = ctlGraphics.MeasureString(testo, new Font(fontFamily, num6));
+				SizeF sizeF = MeasureString(ctlGraphics, testo, new Font(fontFamily, num6), num6);
 				num9 *= (float)(num * 1.4 / (double)sizeF.Width);
 				break;
 			}
@@ -482,7 +482,7 @@ namespace LorveLia
 			matrix.Scale(1f, -1f);
 			matrix.Translate(0f - empty.X, empty.Y);
 			matrix.Translate(num8, num7);
-			graphicsPath.AddString(text, fontFamily, num2, num6, empty, stringFormat);
+			AddString(graphicsPath, text, fontFamily, num2, num6, empty, stringFormat);
 			graphicsPath.Transform(matrix);
 			if (rotazioneTesto != 0.0 && allineamento != TextAlignment.Aligned)
 			{

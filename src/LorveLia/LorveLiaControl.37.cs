@@ -33,8 +33,8 @@ namespace LorveLia
                 float n = 2;
                 // Each axis is drawn twice as long as the far edge of the visible bounds. The Z
                 // axis uses the Y length.
-                float Xmax = ctlGraphics.VisibleClipBounds.Right * n;
-                float Ymax = ctlGraphics.VisibleClipBounds.Bottom * n;
+                float Xmax = VisibleClipBounds(ctlGraphics).Right * n;
+                float Ymax = VisibleClipBounds(ctlGraphics).Bottom * n;
                 Vector3 origin = Vector3.Zero;
                 origin = _PointTransform(origin, Vector3.UnitZ);
                 Vector3 Xxoord = new Vector3(Xmax, 0, 0);
@@ -257,10 +257,10 @@ namespace LorveLia
                 return;
 
             double x; double y;
-            double xmin = ctlGraphics.VisibleClipBounds.X;
-            double ymin = ctlGraphics.VisibleClipBounds.Y;
-            double xmax = ctlGraphics.VisibleClipBounds.Right;
-            double ymax = ctlGraphics.VisibleClipBounds.Bottom;
+            double xmin = VisibleClipBounds(ctlGraphics).X;
+            double ymin = VisibleClipBounds(ctlGraphics).Y;
+            double xmax = VisibleClipBounds(ctlGraphics).Right;
+            double ymax = VisibleClipBounds(ctlGraphics).Bottom;
             float darknessCoeff = 1.2f;
             // Multiplying by 1.2 makes each channel lighter. The clamps are required because
             // Color.FromArgb throws above 255: R = 220 gives 264, which is clamped to 255.
@@ -326,9 +326,9 @@ namespace LorveLia
                 // If there would be 200 or more divisions across the view, no lines or labels are
                 // drawn, because that many would be too dense to read. The limits outline below is
                 // still drawn.
-                if (ctlGraphics.VisibleClipBounds.Width / m_DXFdoc.Viewport.GridSpacing.X < DivisionNumberMax)
+                if (VisibleClipBounds(ctlGraphics).Width / m_DXFdoc.Viewport.GridSpacing.X < DivisionNumberMax)
                 {
-                    if (ctlGraphics.VisibleClipBounds.Height / m_DXFdoc.Viewport.GridSpacing.Y < DivisionNumberMax)
+                    if (VisibleClipBounds(ctlGraphics).Height / m_DXFdoc.Viewport.GridSpacing.Y < DivisionNumberMax)
                     {
                         // The upward and downward sweeps both start at the start coordinate, so
                         // that line is drawn twice.
@@ -413,7 +413,7 @@ namespace LorveLia
                         {
                             // The label height tracks the view height: a height of 550 gives a
                             // size of 10.
-                            float fontSize = (((float)ctlGraphics.VisibleClipBounds.Height) / 55);
+                            float fontSize = (((float)VisibleClipBounds(ctlGraphics).Height) / 55);
                             StringFormat StringFormat = StringFormat.GenericTypographic;
                             FontFamily FontFamily = null;
                             FontFamily = new FontFamily("Arial");
@@ -424,7 +424,7 @@ namespace LorveLia
                                 start = _PointTransformGrid(new Vector3(x, ymin, 0));
                                 if (x % (m_DXFdoc.Viewport.GridSpacing.X * 5) == 0)
                                 {
-                                    PointF Point = new PointF((float)start.X, ctlGraphics.VisibleClipBounds.Bottom - fontSize);
+                                    PointF Point = new PointF((float)start.X, VisibleClipBounds(ctlGraphics).Bottom - fontSize);
                                     System.Drawing.Drawing2D.Matrix MatrixPlus = new System.Drawing.Drawing2D.Matrix(1, 0, 0, -1, 0, 0);
                                     // The flip matrix with this translation mirrors each label
                                     // inside its own band, so it reads upright under the drawing's
@@ -432,7 +432,7 @@ namespace LorveLia
                                     // = 100 maps to 110 and y = 110 maps to 100.
                                     MatrixPlus.Translate(0, 0 - fontSize - ((float)Point.Y * 2));
                                     GraphicsPath path = new GraphicsPath();
-                                    path.AddString(m_DXFdoc.ToFormattedUnit(x), FontFamily, FontStyle, fontSize, Point, StringFormat);
+                                    AddString(path, m_DXFdoc.ToFormattedUnit(x), FontFamily, FontStyle, fontSize, Point, StringFormat);
                                     path.Transform(MatrixPlus);
                                     SolidBrush solidBrush = new SolidBrush(System.Drawing.Color.White);
                                     ctlGraphics.FillPath(solidBrush, path);
@@ -446,11 +446,11 @@ namespace LorveLia
                                 start = _PointTransformGrid(new Vector3(x, ymin, 0));
                                 if (x % (m_DXFdoc.Viewport.GridSpacing.X * 5) == 0)
                                 {
-                                    PointF Point = new PointF((float)start.X, ctlGraphics.VisibleClipBounds.Bottom - fontSize);
+                                    PointF Point = new PointF((float)start.X, VisibleClipBounds(ctlGraphics).Bottom - fontSize);
                                     System.Drawing.Drawing2D.Matrix MatrixPlus = new System.Drawing.Drawing2D.Matrix(1, 0, 0, -1, 0, 0);
                                     MatrixPlus.Translate(0, 0 - fontSize - ((float)Point.Y * 2));
                                     GraphicsPath path = new GraphicsPath();
-                                    path.AddString(m_DXFdoc.ToFormattedUnit(x), FontFamily, FontStyle, fontSize, Point, StringFormat);
+                                    AddString(path, m_DXFdoc.ToFormattedUnit(x), FontFamily, FontStyle, fontSize, Point, StringFormat);
                                     path.Transform(MatrixPlus);
                                     SolidBrush solidBrush = new SolidBrush(System.Drawing.Color.White);
                                     ctlGraphics.FillPath(solidBrush, path);
@@ -463,11 +463,11 @@ namespace LorveLia
                                 start = _PointTransformGrid(new Vector3(xmin, y, 0));
                                 if (y % (m_DXFdoc.Viewport.GridSpacing.Y * 5) == 0)
                                 {
-                                    PointF Point = new PointF((float)ctlGraphics.VisibleClipBounds.Left, (float)start.Y);
+                                    PointF Point = new PointF((float)VisibleClipBounds(ctlGraphics).Left, (float)start.Y);
                                     System.Drawing.Drawing2D.Matrix MatrixPlus = new System.Drawing.Drawing2D.Matrix(1, 0, 0, -1, 0, 0);
                                     MatrixPlus.Translate(0, 0 - fontSize - ((float)Point.Y * 2));
                                     GraphicsPath path = new GraphicsPath();
-                                    path.AddString(m_DXFdoc.ToFormattedUnit(y), FontFamily, FontStyle, fontSize, Point, StringFormat);
+                                    AddString(path, m_DXFdoc.ToFormattedUnit(y), FontFamily, FontStyle, fontSize, Point, StringFormat);
                                     path.Transform(MatrixPlus);
                                     SolidBrush solidBrush = new SolidBrush(System.Drawing.Color.White);
                                     ctlGraphics.FillPath(solidBrush, path);
@@ -481,11 +481,11 @@ namespace LorveLia
                                 start = _PointTransformGrid(new Vector3(xmin, y, 0));
                                 if (y % (m_DXFdoc.Viewport.GridSpacing.Y * 5) == 0)
                                 {
-                                    PointF Point = new PointF((float)ctlGraphics.VisibleClipBounds.Left, (float)start.Y);
+                                    PointF Point = new PointF((float)VisibleClipBounds(ctlGraphics).Left, (float)start.Y);
                                     System.Drawing.Drawing2D.Matrix MatrixPlus = new System.Drawing.Drawing2D.Matrix(1, 0, 0, -1, 0, 0);
                                     MatrixPlus.Translate(0, 0 - fontSize - ((float)Point.Y * 2));
                                     GraphicsPath path = new GraphicsPath();
-                                    path.AddString(m_DXFdoc.ToFormattedUnit(y), FontFamily, FontStyle, fontSize, Point, StringFormat);
+                                    AddString(path, m_DXFdoc.ToFormattedUnit(y), FontFamily, FontStyle, fontSize, Point, StringFormat);
                                     path.Transform(MatrixPlus);
                                     SolidBrush solidBrush = new SolidBrush(System.Drawing.Color.White);
                                     ctlGraphics.FillPath(solidBrush, path);

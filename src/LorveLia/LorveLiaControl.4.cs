@@ -661,7 +661,7 @@ public partial class LorveLiaControl : UserControl
 
                 // The em size is in drawing units, because the path is built before any view
                 // transform.
-                gp.AddString(txt.Text, ft, fontStyle, size, P, strFormat);
+                AddString(gp, txt.Text, ft, fontStyle, size, P, strFormat);
                 gp.Transform(pm);
 
                 // transform the graphics path according to graphic dimensions

@@ -91,16 +91,60 @@ namespace LorveLia
         /// Graphics.MeasureString of text that GraphicsPath.AddString then lays out at emSize (the control adds its glyphs at
         /// 1.1 times the font size), so that each line fits its box as on Windows. libgdiplus (Mono) rounds the measured
         /// width to whole world units and adds no padding, and AddString breaks its lines at the width that MeasureString
-        /// gives at emSize without the world transform: the text is measured so here.
+        /// gives at the layout em size without the world transform: the text is measured so here, at LayoutEmSize as the
+        /// AddString helper lays it out, and scaled to emSize.
         /// </summary>
         private static SizeF MeasureString(Graphics g, string text, Font font, float emSize)
         {
-            using (Font laid = new Font(font.FontFamily, emSize, font.Style, font.Unit))
+            using (Font laid = new Font(font.FontFamily, LayoutEmSize, font.Style, font.Unit))
             using (System.Drawing.Drawing2D.Matrix world = g.Transform)
             {
                 g.ResetTransform();
-                try { return g.MeasureString(text, laid); }
+                try { SizeF size = g.MeasureString(text, laid); return new SizeF(size.Width * emSize / LayoutEmSize, size.Height * emSize / LayoutEmSize); }
                 finally { g.Transform = world; }
+            }
+        }
+
+        /// <summary>The em size at which the AddString helpers lay text out before scaling it to the em size asked for.</summary>
+        private const float LayoutEmSize = 1000f;
+
+        /// <summary>
+        /// GraphicsPath.AddString at any em size as GDI+ gives it: GDI+ scales the outline with the em size. libgdiplus (Mono)
+        /// lays the glyphs out on a whole-unit grid of the em size, so text a few units high comes out unevenly spaced, too
+        /// wide and low, and text under a unit high not at all. The text is laid out here at LayoutEmSize from the origin and
+        /// scaled and moved into place.
+        /// </summary>
+        private static void AddString(GraphicsPath path, string s, FontFamily family, int style, float emSize, PointF origin, StringFormat format)
+        {
+            using (GraphicsPath laid = new GraphicsPath())
+            {
+                laid.AddString(s, family, style, LayoutEmSize, PointF.Empty, format);
+                AddLaidOut(path, laid, emSize, origin);
+            }
+        }
+
+        /// <summary>
+        /// GraphicsPath.AddString into a layout box, as the PointF form. The box is scaled with the text, and its width put on
+        /// the whole-unit grid of the layout, so that a box that the MeasureString helper sized still holds its line.
+        /// </summary>
+        private static void AddString(GraphicsPath path, string s, FontFamily family, int style, float emSize, RectangleF layout, StringFormat format)
+        {
+            float k = LayoutEmSize / emSize;
+            using (GraphicsPath laid = new GraphicsPath())
+            {
+                laid.AddString(s, family, style, LayoutEmSize, new RectangleF(0, 0, (float)System.Math.Round(layout.Width * k), layout.Height * k), format);
+                AddLaidOut(path, laid, emSize, layout.Location);
+            }
+        }
+
+        /// <summary>Scales the laid-out text to emSize and adds it at origin. Text with no glyphs (spaces) adds nothing, as in
+        /// GDI+; libgdiplus fails on an empty path in AddPath.</summary>
+        private static void AddLaidOut(GraphicsPath path, GraphicsPath laid, float emSize, PointF origin)
+        {
+            using (System.Drawing.Drawing2D.Matrix place = new System.Drawing.Drawing2D.Matrix(emSize / LayoutEmSize, 0, 0, emSize / LayoutEmSize, origin.X, origin.Y))
+            {
+                laid.Transform(place);
+                if (laid.PointCount > 0) path.AddPath(laid, false);
             }
         }
 

@@ -108,6 +108,40 @@ namespace LorveLia.Tests.Jobs
                 }
                 Assert.True(drawStart > 0 && drawEnd > 0);
                 Assert.Equal(100, lastDraw);
+
+                // the same TEXT, aligned TEXT and MTEXT at two scales a hundred times apart: the drawn length and extents scale by 100
+                Func<double, (Text, Text, MText)> read = k =>
+                {
+                    Assert.True(host.Read(Files.Dxf(0, "SECTION", 2, "ENTITIES",
+                        0, "TEXT", 8, "0", 10, 0.0, 20, 0.0, 30, 0.0, 40, 2.5 * k, 1, "Hello viewer",
+                        0, "TEXT", 8, "0", 10, 0.0, 20, -10 * k, 30, 0.0, 40, 2.5 * k, 1, "Aligned", 72, 3, 11, 30 * k, 21, -10 * k, 31, 0.0,
+                        0, "MTEXT", 8, "0", 10, 0.0, 20, 20 * k, 30, 0.0, 40, 3.5 * k, 71, 1, 1, "MTEXT line one\\Pline two",
+                        0, "ENDSEC", 0, "EOF")));
+                    c.ZoomExtents();
+                    host.Snapshot().Dispose();
+                    return (c.DXF.Texts[0], c.DXF.Texts[1], c.DXF.MTexts.Single());
+                };
+                var (text, aligned, mtext) = read(0.1);
+                var (text100, aligned100, mtext100) = read(10);
+                Action<double, double, double> scaled = (small, big, size) => Assert.InRange(big, 100 * small - size / 50, 100 * small + size / 50);
+                foreach (var (small, big, size) in new[] { (text.Lenght, text100.Lenght, text100.Lenght), (aligned.Lenght, aligned100.Lenght, aligned100.Lenght), (mtext.Lenght, mtext100.Lenght, mtext100.Lenght),
+                    (text.MinExtension.X, text100.MinExtension.X, text100.Lenght), (text.MinExtension.Y, text100.MinExtension.Y, text100.Lenght),
+                    (text.MaxExtension.X, text100.MaxExtension.X, text100.Lenght), (text.MaxExtension.Y, text100.MaxExtension.Y, text100.Lenght),
+                    (mtext.MinExtension.X, mtext100.MinExtension.X, mtext100.Lenght), (mtext.MinExtension.Y, mtext100.MinExtension.Y, mtext100.Lenght),
+                    (mtext.MaxExtension.X, mtext100.MaxExtension.X, mtext100.Lenght), (mtext.MaxExtension.Y, mtext100.MaxExtension.Y, mtext100.Lenght) })
+                    scaled(small, big, size);
+
+                // a drawing 0.25 wide: the view corners span the view as it is shown
+                Assert.True(host.Read(Files.Dxf(0, "SECTION", 2, "ENTITIES",
+                    0, "LINE", 8, "0", 10, 0.0, 20, 0.0, 30, 0.0, 11, 0.25, 21, 0.15, 31, 0.0, 0, "ENDSEC", 0, "EOF")));
+                c.ZoomExtents();
+                host.Snapshot().Dispose();
+                Vector2 lowerLeft = c.CoordsToWorld(0, c.Height), upperRight = c.CoordsToWorld(c.Width, 0);
+                double pixel = c.PixelToWorld(1) * 2;
+                Assert.InRange(c.LowerLeftCorner.X, lowerLeft.X - pixel, lowerLeft.X + pixel);
+                Assert.InRange(c.LowerLeftCorner.Y, lowerLeft.Y - pixel, lowerLeft.Y + pixel);
+                Assert.InRange(c.UpperRightCorner.X, upperRight.X - pixel, upperRight.X + pixel);
+                Assert.InRange(c.UpperRightCorner.Y, upperRight.Y - pixel, upperRight.Y + pixel);
             }
             finally
             {
