@@ -45,11 +45,12 @@ namespace LorveLia
                 if (ShowRubberBandType == ShowRubberBandTypeEnum.None || OnZoomPan)
                 {
                     InitGraphics();
-                    myWidth = VisibleClipBounds(ctlGraphics).Width;
+                    RectangleF visible = VisibleClipBounds(ctlGraphics);
+                    myWidth = visible.Width;
 
                     // The corners are the visible clip area in world units, as the view transform is set.
-                    m_LowerLeftCorner = new Vector2(VisibleClipBounds(ctlGraphics).X, VisibleClipBounds(ctlGraphics).Y);
-                    m_UpperRightCorner = new Vector2(VisibleClipBounds(ctlGraphics).Right, VisibleClipBounds(ctlGraphics).Bottom);
+                    m_LowerLeftCorner = new Vector2(visible.X, visible.Y);
+                    m_UpperRightCorner = new Vector2(visible.Right, visible.Bottom);
 
                     // Images not from the DXF go down first, so the drawing is painted over them.
                     if (DrawImages.Count > 0)

@@ -157,8 +157,9 @@ namespace LorveLia
             // The world transform is already set, so VisibleClipBounds is in drawing units and
             // psize is drawing units per pixel. The default point size is 1.25% of the visible
             // height, e.g. 5 units when 400 are visible.
-            psize = (VisibleClipBounds(ctlGraphics).Width) / Width;
-            pointsize = VisibleClipBounds(ctlGraphics).Height * 0.0125f;
+            RectangleF visible = VisibleClipBounds(ctlGraphics);
+            psize = (visible.Width) / Width;
+            pointsize = visible.Height * 0.0125f;
             // A PdSize above zero is an absolute size, of which half is used. Below zero it scales
             // the extents diagonal. Zero keeps the default.
             if (m_DXFdoc.DrawingVariables.PdSize > 0)
@@ -179,7 +180,7 @@ namespace LorveLia
             // size cut-off uses it.
             if (OnPrinting == false)
             {
-                diagVideo = Math.Sqrt(VisibleClipBounds(ctlGraphics).Width * VisibleClipBounds(ctlGraphics).Width + VisibleClipBounds(ctlGraphics).Height * VisibleClipBounds(ctlGraphics).Height);
+                diagVideo = Math.Sqrt(visible.Width * visible.Width + visible.Height * visible.Height);
             }
 
             // The visible area is written back to the active viewport. The center moves only when
@@ -187,7 +188,6 @@ namespace LorveLia
             // rounding does not make it drift on every redraw.
             if (m_DXFdoc.VPorts.Count > 0)
             {
-                RectangleF visible = VisibleClipBounds(ctlGraphics);
                 float w = (float)Math.Round(visible.Width, 4);
                 float h = (float)Math.Round(visible.Height, 4);
 
@@ -207,7 +207,7 @@ namespace LorveLia
             }
 
 
-            VisibleClipBoundsWidth = VisibleClipBounds(ctlGraphics).Width;
+            VisibleClipBoundsWidth = visible.Width;
 
         }
 

@@ -33,8 +33,9 @@ namespace LorveLia
                 float n = 2;
                 // Each axis is drawn twice as long as the far edge of the visible bounds. The Z
                 // axis uses the Y length.
-                float Xmax = VisibleClipBounds(ctlGraphics).Right * n;
-                float Ymax = VisibleClipBounds(ctlGraphics).Bottom * n;
+                RectangleF visible = VisibleClipBounds(ctlGraphics);
+                float Xmax = visible.Right * n;
+                float Ymax = visible.Bottom * n;
                 Vector3 origin = Vector3.Zero;
                 origin = _PointTransform(origin, Vector3.UnitZ);
                 Vector3 Xxoord = new Vector3(Xmax, 0, 0);
@@ -257,10 +258,11 @@ namespace LorveLia
                 return;
 
             double x; double y;
-            double xmin = VisibleClipBounds(ctlGraphics).X;
-            double ymin = VisibleClipBounds(ctlGraphics).Y;
-            double xmax = VisibleClipBounds(ctlGraphics).Right;
-            double ymax = VisibleClipBounds(ctlGraphics).Bottom;
+            RectangleF visible = VisibleClipBounds(ctlGraphics);
+            double xmin = visible.X;
+            double ymin = visible.Y;
+            double xmax = visible.Right;
+            double ymax = visible.Bottom;
             float darknessCoeff = 1.2f;
             // Multiplying by 1.2 makes each channel lighter. The clamps are required because
             // Color.FromArgb throws above 255: R = 220 gives 264, which is clamped to 255.
@@ -326,9 +328,9 @@ namespace LorveLia
                 // If there would be 200 or more divisions across the view, no lines or labels are
                 // drawn, because that many would be too dense to read. The limits outline below is
                 // still drawn.
-                if (VisibleClipBounds(ctlGraphics).Width / m_DXFdoc.Viewport.GridSpacing.X < DivisionNumberMax)
+                if (visible.Width / m_DXFdoc.Viewport.GridSpacing.X < DivisionNumberMax)
                 {
-                    if (VisibleClipBounds(ctlGraphics).Height / m_DXFdoc.Viewport.GridSpacing.Y < DivisionNumberMax)
+                    if (visible.Height / m_DXFdoc.Viewport.GridSpacing.Y < DivisionNumberMax)
                     {
                         // The upward and downward sweeps both start at the start coordinate, so
                         // that line is drawn twice.
@@ -413,7 +415,7 @@ namespace LorveLia
                         {
                             // The label height tracks the view height: a height of 550 gives a
                             // size of 10.
-                            float fontSize = (((float)VisibleClipBounds(ctlGraphics).Height) / 55);
+                            float fontSize = (((float)visible.Height) / 55);
                             StringFormat StringFormat = StringFormat.GenericTypographic;
                             FontFamily FontFamily = null;
                             FontFamily = new FontFamily("Arial");
@@ -424,7 +426,7 @@ namespace LorveLia
                                 start = _PointTransformGrid(new Vector3(x, ymin, 0));
                                 if (x % (m_DXFdoc.Viewport.GridSpacing.X * 5) == 0)
                                 {
-                                    PointF Point = new PointF((float)start.X, VisibleClipBounds(ctlGraphics).Bottom - fontSize);
+                                    PointF Point = new PointF((float)start.X, visible.Bottom - fontSize);
                                     System.Drawing.Drawing2D.Matrix MatrixPlus = new System.Drawing.Drawing2D.Matrix(1, 0, 0, -1, 0, 0);
                                     // The flip matrix with this translation mirrors each label
                                     // inside its own band, so it reads upright under the drawing's
@@ -446,7 +448,7 @@ namespace LorveLia
                                 start = _PointTransformGrid(new Vector3(x, ymin, 0));
                                 if (x % (m_DXFdoc.Viewport.GridSpacing.X * 5) == 0)
                                 {
-                                    PointF Point = new PointF((float)start.X, VisibleClipBounds(ctlGraphics).Bottom - fontSize);
+                                    PointF Point = new PointF((float)start.X, visible.Bottom - fontSize);
                                     System.Drawing.Drawing2D.Matrix MatrixPlus = new System.Drawing.Drawing2D.Matrix(1, 0, 0, -1, 0, 0);
                                     MatrixPlus.Translate(0, 0 - fontSize - ((float)Point.Y * 2));
                                     GraphicsPath path = new GraphicsPath();
@@ -463,7 +465,7 @@ namespace LorveLia
                                 start = _PointTransformGrid(new Vector3(xmin, y, 0));
                                 if (y % (m_DXFdoc.Viewport.GridSpacing.Y * 5) == 0)
                                 {
-                                    PointF Point = new PointF((float)VisibleClipBounds(ctlGraphics).Left, (float)start.Y);
+                                    PointF Point = new PointF((float)visible.Left, (float)start.Y);
                                     System.Drawing.Drawing2D.Matrix MatrixPlus = new System.Drawing.Drawing2D.Matrix(1, 0, 0, -1, 0, 0);
                                     MatrixPlus.Translate(0, 0 - fontSize - ((float)Point.Y * 2));
                                     GraphicsPath path = new GraphicsPath();
@@ -481,7 +483,7 @@ namespace LorveLia
                                 start = _PointTransformGrid(new Vector3(xmin, y, 0));
                                 if (y % (m_DXFdoc.Viewport.GridSpacing.Y * 5) == 0)
                                 {
-                                    PointF Point = new PointF((float)VisibleClipBounds(ctlGraphics).Left, (float)start.Y);
+                                    PointF Point = new PointF((float)visible.Left, (float)start.Y);
                                     System.Drawing.Drawing2D.Matrix MatrixPlus = new System.Drawing.Drawing2D.Matrix(1, 0, 0, -1, 0, 0);
                                     MatrixPlus.Translate(0, 0 - fontSize - ((float)Point.Y * 2));
                                     GraphicsPath path = new GraphicsPath();
