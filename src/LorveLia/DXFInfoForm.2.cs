@@ -456,15 +456,15 @@ namespace LorveLia
                 foreach (EntityObject item in LorveLiaControl.DXF.Blocks[dataGridViewBlocks.Rows[e.RowIndex].Cells[0].Value.ToString()].Entities)
                 {
                     // A ByBlock colour has no insert to inherit from here, so it is set to ACI
-                    // index 7. The assignment changes the block's own entity in the loaded
-                    // drawing.
-                    if (item.Color.IsByBlock)
+                    // index 7. The assignment changes only the clone, not the block's own entity
+                    // in the loaded drawing.
+                    EntityObject ent = (EntityObject)item.Clone();
+                    if (ent.Color.IsByBlock)
                     {
-                        item.Color=AciColor.FromCadIndex(7);
+                        ent.Color=AciColor.FromCadIndex(7);
                     }
                     // The preview drawing receives a clone. The block's own entity object is not
                     // added to the second drawing.
-                    EntityObject ent = (EntityObject)item.Clone();
                     lorveLiaControlBlock.DXF.AddEntity(ent, false, true);
                 }
 
@@ -514,8 +514,9 @@ namespace LorveLia
                            // A fresh drawing for each block keeps one block's entities out of the
                            // next block's file.
                            lorveLiaControlBlock.NewDrawing(DxfVersion.AutoCad2018);
-                            foreach (EntityObject enty in item.Entities)
+                            foreach (EntityObject sourceEnty in item.Entities)
                                 {
+                                   EntityObject enty = (EntityObject)sourceEnty.Clone();
                                    if (enty.Color.IsByBlock)
                                     {
                                         enty.Color = AciColor.FromCadIndex(7);
