@@ -1366,7 +1366,7 @@ namespace LorveLia
                             myGrid2.Columns.Add(gridviewcolimgsel);
                             foreach (EntityObject cp in xEntt)
                             {
-                                if (cp.CodeName == s)
+                                if (cp.CodeName == s && cp is Polyline)
                                 {
                                     Polyline p = (Polyline)cp;
                                     if (p.Owner == null) p.Owner = selectedLayout.AssociatedBlock;
@@ -1536,8 +1536,9 @@ namespace LorveLia
                                 // The summary row for polyface meshes is labelled "POLYLINE
                                 // (Polyface Meshes)", which no entity carries as its code name.
                                 // That is why this test uses the literal "POLYLINE" and not s.
-                                // Every entity with that code name is cast to PolyfaceMesh here.
-                                if (cp.CodeName == "POLYLINE")
+                                // Only entities with that code name that are polyface meshes
+                                // are cast to PolyfaceMesh here.
+                                if (cp.CodeName == "POLYLINE" && cp is PolyfaceMesh)
                                 {
                                     PolyfaceMesh p = (PolyfaceMesh)cp;
                                     if (p.Owner == null) p.Owner = selectedLayout.AssociatedBlock;
