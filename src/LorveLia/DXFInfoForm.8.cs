@@ -83,16 +83,21 @@ namespace LorveLia
           prntdoc.PrintController = printController;
 
           // Print the document
+          _printStartRow = 0;
           prntdoc.Print();
         }
       }
     }
+
+    // Index of the first row (drawing rows, then header rows) to print on the next page.
+    private int _printStartRow = 0;
 
     internal void _PrintDrawingInfo(object sender, System.Drawing.Printing.PrintPageEventArgs e)
     {
       // Clear the print area
       e.Graphics.Clear(Color.White);
       string Row = "";
+      int printRow = 0;
 
       SolidBrush brush = new SolidBrush(Color.FromArgb(240, 240, 240));
 
@@ -115,6 +120,17 @@ namespace LorveLia
       bool addBackGround = true;
       foreach (DataGridViewRow rw in dataGridViewDrawing.Rows)
       {
+        if (printRow++ < _printStartRow)
+        {
+          addBackGround = !addBackGround;
+          continue;
+        }
+        if (l + 2 * yPos > e.MarginBounds.Bottom && printRow - 1 > _printStartRow)
+        {
+          _printStartRow = printRow - 1;
+          e.HasMorePages = true;
+          return;
+        }
         Row = rw.Cells[0].Value.ToString();
         Row += "\t";
         Row += rw.Cells[1].Value.ToString();
@@ -145,6 +161,17 @@ namespace LorveLia
       addBackGround = true;
       foreach (DataGridViewRow rw in dataGridViewHeader.Rows)
       {
+        if (printRow++ < _printStartRow)
+        {
+          addBackGround = !addBackGround;
+          continue;
+        }
+        if (l + 2 * yPos > e.MarginBounds.Bottom && printRow - 1 > _printStartRow)
+        {
+          _printStartRow = printRow - 1;
+          e.HasMorePages = true;
+          return;
+        }
         Row = rw.Cells[0].Value.ToString();
         Row += "\t";
         Row += rw.Cells[1].Value.ToString();
@@ -162,6 +189,7 @@ namespace LorveLia
 
         e.Graphics.DrawString(Row, ll, Brushes.Black, yPos, l, drawFormat);
       }
+      _printStartRow = 0;
     }
 
     private void DXFInfoForm_FormClosed(object sender, FormClosedEventArgs e)
