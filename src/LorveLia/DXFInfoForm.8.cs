@@ -131,9 +131,9 @@ namespace LorveLia
           e.HasMorePages = true;
           return;
         }
-        Row = rw.Cells[0].Value.ToString();
+        Row = Convert.ToString(rw.Cells[0].Value);
         Row += "\t";
-        Row += rw.Cells[1].Value.ToString();
+        Row += Convert.ToString(rw.Cells[1].Value);
 
         // Each row advances by yPos (12), so the title sits at y=12, the first row at 24 and the
         // second at 36. With n drawing rows the last one ends at 12+12n.
@@ -172,9 +172,9 @@ namespace LorveLia
           e.HasMorePages = true;
           return;
         }
-        Row = rw.Cells[0].Value.ToString();
+        Row = Convert.ToString(rw.Cells[0].Value);
         Row += "\t";
-        Row += rw.Cells[1].Value.ToString();
+        Row += Convert.ToString(rw.Cells[1].Value);
 
         l += yPos;
 
@@ -204,9 +204,12 @@ namespace LorveLia
 
     private void dataGridViewHeader_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
     {
-      // Uses the sender, so any grid wired to this handler copies its current row as "name:
-      // value".
-      Clipboard.SetText(((DataGridView)sender).CurrentRow.Cells[0].Value.ToString() + ": " + ((DataGridView)sender).CurrentRow.Cells[1].Value.ToString());
+      // Uses the sender, so any grid wired to this handler copies the double-clicked row as
+      // "name: value".
+      if (e.RowIndex < 0)
+        return;
+      DataGridViewRow row = ((DataGridView)sender).Rows[e.RowIndex];
+      Clipboard.SetText(Convert.ToString(row.Cells[0].Value) + ": " + Convert.ToString(row.Cells[1].Value));
       ShowToolTip("Data copied to clipoard");
     }
     private void TabControl1_SelectedIndexChanged(object sender, EventArgs e)

@@ -575,9 +575,12 @@ namespace LorveLia
 		private void dataGridViewDrawing_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
 		{
 			// The sender is cast to the grid, so this handler can be shared by any grid that shows
-			// a name in column 0 and a value in column 1. It copies from the current row, which
-			// the double-click has just made current.
-			Clipboard.SetText(((DataGridView)sender).CurrentRow.Cells[0].Value.ToString() + ": " + ((DataGridView)sender).CurrentRow.Cells[1].Value.ToString());
+			// a name in column 0 and a value in column 1. It copies from the row that was
+			// double-clicked.
+			if (e.RowIndex < 0)
+				return;
+			DataGridViewRow row = ((DataGridView)sender).Rows[e.RowIndex];
+			Clipboard.SetText(Convert.ToString(row.Cells[0].Value) + ": " + Convert.ToString(row.Cells[1].Value));
 			ShowToolTip("Data copied to clipoard");
 		}
 	}
