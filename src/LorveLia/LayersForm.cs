@@ -556,9 +556,38 @@ namespace LorveLia
                         Layer tempUcs = new Layer(thisAction.textBox1.Text.Trim());
                         thisDXF.Layers.Add(tempUcs);
                     }
+                    Dictionary<string, object[]> pending = new Dictionary<string, object[]>();
+                    foreach (DataGridViewRow r in dataGridView1.Rows)
+                    {
+                        object[] state = new object[r.Cells.Count * 3];
+                        for (int k = 0; k < r.Cells.Count; k++)
+                        {
+                            state[3 * k] = r.Cells[k].Tag;
+                            state[3 * k + 1] = r.Cells[k].Value;
+                            state[3 * k + 2] = new DataGridViewCellStyle(r.Cells[k].Style);
+                        }
+                        pending[(string)r.Cells[1].Value] = state;
+                    }
                     // DisplayLayers rebuilds every row from the layer objects, so it must run
                     // before redisplayGrid.
                     DisplayLayers();
+                    foreach (DataGridViewRow r in dataGridView1.Rows)
+                    {
+                        object[] state;
+                        if (pending.TryGetValue((string)r.Cells[1].Value, out state))
+                        {
+                            for (int k = 0; k < r.Cells.Count; k++)
+                            {
+                                r.Cells[k].Tag = state[3 * k];
+                                r.Cells[k].Value = state[3 * k + 1];
+                                r.Cells[k].Style = (DataGridViewCellStyle)state[3 * k + 2];
+                            }
+                        }
+                        else
+                        {
+                            r.Cells[0].Tag = false;
+                        }
+                    }
                     redisplayGrid();
                     bufferModified = true;
                 }
