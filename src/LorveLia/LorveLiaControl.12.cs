@@ -104,11 +104,19 @@ namespace LorveLia
                         }
                         if (epA < spA)
                         {
-                            if (Angle > spA && Angle <= mid)
+                            // For a wrapping arc, the click is measured as an offset from the start
+                            // angle, and the sweep runs through 360.
+                            double wOff = Angle - spA;
+                            if (wOff < 0)
+                            {
+                                wOff += 360;
+                            }
+                            double wHalf = (360 - spA + epA) / 2;
+                            if (wOff > 0 && wOff <= wHalf)
                             {
                                 AddArc(arc.Center, arc.Radius, inters.ToVector3(), arc.EndPoint, arc.Color.Index, arc.Layer.Name, arc.Linetype.Name);
                             }
-                            if (Angle < epA && Angle < mid)
+                            if (wOff > wHalf && wOff < 2 * wHalf)
                             {
                                 AddArc(arc.Center, arc.Radius, arc.StartPoint, inters.ToVector3(), arc.Color.Index, arc.Layer.Name, arc.Linetype.Name);
                             }
