@@ -425,19 +425,19 @@ namespace LorveLia
 
 			// Width and Height record the control's size at the moment of storing, not the image's
 			// size.
-			_Image MyImage = new() { Width = this.Width, Height = this.Height, Transparency = Transparency, Image = Image, Boundary = Vertexes, HollowBoundary = HollowVertexes };
+			// RotateFlip changes only a copy, so the passed Image stays as it is. The flipped copy
+			// is kept in DrawImages, which a repaint draws as it is.
+			System.Drawing.Image Flipped = (System.Drawing.Image)Image.Clone();
+			Flipped.RotateFlip(RotateFlipType.RotateNoneFlipY);
+			_Image MyImage = new() { Width = this.Width, Height = this.Height, Transparency = Transparency, Image = Flipped, Boundary = Vertexes, HollowBoundary = HollowVertexes };
 			if (Store == true)
 			{
 				DrawImages.Add(MyImage);
 			}
 
-			// RotateFlip changes the passed Image object itself, not a copy. That includes the
-			// instance just kept in DrawImages.
-			Image.RotateFlip(RotateFlipType.RotateNoneFlipY);
-
 			// Transparency is a percentage: 30 gives an alpha scale of 0.7, and 100 makes the copy
 			// fully transparent.
-			Bitmap img = ChangeImageOpacity(Image, Transparency);
+			using Bitmap img = ChangeImageOpacity(Flipped, Transparency);
 
 			// Save the graphics state.			
 			GraphicsState gState = ctlGraphics.Save();
@@ -449,7 +449,10 @@ namespace LorveLia
 
 			// restore the state!
 			ctlGraphics.Restore(gState);
-
+			if (Store == false)
+			{
+				Flipped.Dispose();
+			}
 		}
 
 		/// <summary>
@@ -739,10 +742,10 @@ namespace LorveLia
 				Underlay.Transparency.Value = Transparency;
 
 				Underlay.DisplayOptions = UnderlayDisplayFlags.ShowUnderlay;
-				// This assignment replaces ShowUnderlay rather than combining the two flags.
+				// This assignment combines Monochrome with ShowUnderlay rather than replacing it.
 				if (Monochrome == true)
 				{
-					Underlay.DisplayOptions = UnderlayDisplayFlags.Monochrome;
+					Underlay.DisplayOptions |= UnderlayDisplayFlags.Monochrome;
 				}
 
 				// The before-change event fires ahead of AddEntity, and OnDrawingChanged fires
@@ -961,6 +964,10 @@ namespace LorveLia
 		public EntityObject AddAngularDimension(Line ReferenceLine1, Line ReferenceLine2, double Offset, string DimensionStyleName = "", short ACIColor = 256, string LayerName = "", string LineTypeName = "", bool AddToDrawing = true)
 		{
 			EntityObject tmpAng = null;
+			if (m_DXFdoc == null)
+			{
+				return tmpAng;
+			}
 			if ((LayerName == "") || (LayerName == null))
 			{
 				LayerName = m_DXFdoc.CurrentLayer;
@@ -1050,6 +1057,10 @@ namespace LorveLia
 		public EntityObject AddAngularDimension(Line ReferenceLine1, Line ReferenceLine2, Vector3 Position, string DimensionStyleName = "", short ACIColor = 256, string LayerName = "", string LineTypeName = "", bool AddToDrawing = true)
 		{
 			EntityObject tmpAng = null;
+			if (m_DXFdoc == null)
+			{
+				return tmpAng;
+			}
 			if ((LayerName == "") || (LayerName == null))
 			{
 				LayerName = m_DXFdoc.CurrentLayer;

@@ -23,6 +23,7 @@ namespace LorveLia
             if (Radius <= 0.0)
                 return null;
             EntityObject t_2 = null;
+            if (m_DXFdoc == null) return null;
             if (LayerName == "" || LayerName == null) LayerName = m_DXFdoc.CurrentLayer;
             if (LineTypeName == "" || LineTypeName == null) LineTypeName = m_DXFdoc.CurrentLineTypeName;
             // A name missing from the table also falls back, so a misspelt layer lands on the
@@ -99,6 +100,7 @@ namespace LorveLia
             if (Sides <= 2)
                 return null;
             EntityObject t_2 = null;
+            if (m_DXFdoc == null) return null;
             if (LayerName == "" || LayerName == null) LayerName = m_DXFdoc.CurrentLayer;
             if (LineTypeName == "" || LineTypeName == null) LineTypeName = m_DXFdoc.CurrentLineTypeName;
             if (m_DXFdoc.Layers[LayerName] == null)
@@ -217,6 +219,7 @@ namespace LorveLia
             Block t_bloque = null;
             if (Entities == null)
                 return null;
+            if (m_DXFdoc == null) return null;
             if (LayerName == "" || LayerName == null) LayerName = m_DXFdoc.CurrentLayer;
             if (m_DXFdoc.Layers[LayerName] == null)
             {
@@ -277,6 +280,7 @@ namespace LorveLia
         public EntityObject AddPoint(Vector3 Position, short ACIColor = 256, string LayerName = "")
         {
             EntityObject t_1_1 = null;
+            if (m_DXFdoc == null) return null;
             if (LayerName == "" || LayerName == null) LayerName = m_DXFdoc.CurrentLayer;
             if (m_DXFdoc.Layers[LayerName] == null)
             {
@@ -302,6 +306,7 @@ namespace LorveLia
         public EntityObject AddSlot(Vector2 StartPoint, Vector2 EndPoint, short ACIColor = 256, string LayerName = "", string LineTypeName = "", bool AddToDrawing = true)
         {
             EntityObject t_ranura = null;
+            if (m_DXFdoc == null) return null;
             if (LayerName == "" || LayerName == null) LayerName = m_DXFdoc.CurrentLayer;
             if (LineTypeName == "" || LineTypeName == null) LineTypeName = m_DXFdoc.CurrentLineTypeName;
             if (m_DXFdoc.Layers[LayerName] == null)
@@ -402,6 +407,7 @@ namespace LorveLia
         public EntityObject AddRectangle(Vector2 StartPoint, Vector2 EndPoint, double FilletRadius = 0, short ACIColor = 256, string LayerName = "", string LineTypeName = "", bool AddToDrawing = true)
         {
             EntityObject t_2 = null;
+            if (m_DXFdoc == null) return null;
             if (LayerName == "" || LayerName == null) LayerName = m_DXFdoc.CurrentLayer;
             if (LineTypeName == "" || LineTypeName == null) LineTypeName = m_DXFdoc.CurrentLineTypeName;
             if (m_DXFdoc.Layers[LayerName] == null)
@@ -789,6 +795,7 @@ namespace LorveLia
         public EntityObject AddMline(List<Vector2> Vertexes, bool Closed = true, double Scale = 20.0, short ACIColor = 256, string LayerName = "", string LineTypeName = "")
         {
             EntityObject t_2 = null;
+            if (m_DXFdoc == null) return null;
             if (LayerName == "" || LayerName == null) LayerName = m_DXFdoc.CurrentLayer;
             if (LineTypeName == "" || LineTypeName == null) LineTypeName = m_DXFdoc.CurrentLineTypeName;
             if (m_DXFdoc.Layers[LayerName] == null)

@@ -365,6 +365,7 @@ namespace LorveLia
             EntityObject entity = null;
             // A zero or negative radius returns null before the document is used.
             if (Radius <= 0) return null;
+            if (m_DXFdoc == null) return null;
             if (LayerName == "" || LayerName == null) LayerName = m_DXFdoc.CurrentLayer;
             if (LineTypeName == "" || LineTypeName == null) LineTypeName = m_DXFdoc.CurrentLineTypeName;
             if (m_DXFdoc.Layers[LayerName] == null) LayerName = m_DXFdoc.CurrentLayer;
@@ -427,6 +428,7 @@ namespace LorveLia
         {
             EntityObject entity = null;
             
+            if (m_DXFdoc == null) return null;
             if (LayerName == "" || LayerName == null) LayerName = m_DXFdoc.CurrentLayer;
             if (LineTypeName == "" || LineTypeName == null) LineTypeName = m_DXFdoc.CurrentLineTypeName;
             if (m_DXFdoc.Layers[LayerName] == null) LayerName = m_DXFdoc.CurrentLayer;
@@ -473,6 +475,7 @@ namespace LorveLia
             if (Math.Round(StartAngle - EndAngle, 8) == 0) return null;
 
             EntityObject entity = null;
+            if (m_DXFdoc == null) return null;
             if (LayerName == "" || LayerName == null) LayerName = m_DXFdoc.CurrentLayer;
             if (LineTypeName == "" || LineTypeName == null) LineTypeName = m_DXFdoc.CurrentLineTypeName;
             if (m_DXFdoc.Layers[LayerName] == null) LayerName = m_DXFdoc.CurrentLayer;
@@ -532,6 +535,7 @@ namespace LorveLia
         public EntityObject AddArc(Vector3 StartPoint, Vector3 MiddlePoint, Vector3 EndPoint, short ACIColor = AciColor.ByLayerColor, string LayerName = "", string LineTypeName = "")
         {
             EntityObject entity = null;
+            if (m_DXFdoc == null) return null;
             if (LayerName == "" || LayerName == null) LayerName = m_DXFdoc.CurrentLayer;
             if (LineTypeName == "" || LineTypeName == null) LineTypeName = m_DXFdoc.CurrentLineTypeName;
             if (m_DXFdoc.Layers[LayerName] == null) LayerName = m_DXFdoc.CurrentLayer;
@@ -578,6 +582,7 @@ namespace LorveLia
             // Fewer than two vertices return null. A null list throws here.
             if (Vertexes.Count <= 1) return entity;
 
+            if (m_DXFdoc == null) return null;
             if (LayerName == "" || LayerName == null) LayerName = m_DXFdoc.CurrentLayer;
             if (LineTypeName == "" || LineTypeName == null) LineTypeName = m_DXFdoc.CurrentLineTypeName;
             if (m_DXFdoc.Layers[LayerName] == null) LayerName = m_DXFdoc.CurrentLayer;
@@ -616,6 +621,7 @@ namespace LorveLia
 
             EntityObject entity = null;
 
+            if (m_DXFdoc == null) return null;
             if (LayerName == "" || LayerName == null) LayerName = m_DXFdoc.CurrentLayer;
             if (LineTypeName == "" || LineTypeName == null) LineTypeName = m_DXFdoc.CurrentLineTypeName;
             if (m_DXFdoc.Layers[LayerName] == null) LayerName = m_DXFdoc.CurrentLayer;
@@ -649,6 +655,7 @@ namespace LorveLia
         {
             EntityObject entity = null;
 
+            if (m_DXFdoc == null) return null;
             if (LayerName == "" || LayerName == null) LayerName = m_DXFdoc.CurrentLayer;
             if (LineTypeName == "" || LineTypeName == null) LineTypeName = m_DXFdoc.CurrentLineTypeName;
             if (m_DXFdoc.Layers[LayerName] == null) LayerName = m_DXFdoc.CurrentLayer;

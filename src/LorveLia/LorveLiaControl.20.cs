@@ -334,6 +334,10 @@ namespace LorveLia
             {
                 return AddHatchRet;
             }
+            if (m_DXFdoc == null)
+            {
+                return AddHatchRet;
+            }
             if (LayerName == "" || LayerName == null)
             {
                 LayerName = m_DXFdoc.CurrentLayer;

@@ -135,7 +135,7 @@ namespace LorveLia
             img = new System.Drawing.Bitmap(underlayimagepath);
 
             ColorMatrix colorMatrix = new ColorMatrix();
-            if (underlay.DisplayOptions == UnderlayDisplayFlags.Monochrome)
+            if (underlay.DisplayOptions.HasFlag(UnderlayDisplayFlags.Monochrome))
             {
                 colorMatrix = new ColorMatrix(new[]
                 {

@@ -109,7 +109,6 @@ namespace LorveLia
                             rgn.Exclude(holepth);
                         }
 
-                        Image.RotateFlip(System.Drawing.RotateFlipType.RotateNoneFlipY);
                         // Saving the graphics state before SetClip lets Restore put back the
                         // previous clip, so later drawing is not confined to this region.
                         System.Drawing.Drawing2D.GraphicsState gs = ctlGraphics.Save();

@@ -35,6 +35,7 @@ namespace LorveLia
             LorveLia.Entities.EntityObject workEntity = null;
             if (ReferenceArc.Lenght == 0) { return workEntity; }
 
+            if (m_DXFdoc == null) { return workEntity; }
             if (LayerName == "" || LayerName == null) { LayerName = m_DXFdoc.CurrentLayer; }
             if (LineTypeName == "" || LineTypeName == null) { LineTypeName = m_DXFdoc.CurrentLineTypeName; }
             if (m_DXFdoc.Layers[LayerName] == null) { LayerName = m_DXFdoc.CurrentLayer; }
@@ -106,6 +107,7 @@ namespace LorveLia
         public LorveLia.Entities.EntityObject AddAngularDimension(Vector3 CenterPoint, Vector3 StartPoint, Vector3 EndPoint, double Offset, string DimensionStyleName = "", short ACIColor = 256, string LayerName = "", string LineTypeName = "", bool AddToDrawing = true)
         {
             LorveLia.Entities.EntityObject workEntity = null;
+            if (m_DXFdoc == null) { return workEntity; }
             if (LayerName == "" || LayerName == null) { LayerName = m_DXFdoc.CurrentLayer; }
             if (LineTypeName == "" || LineTypeName == null) { LineTypeName = m_DXFdoc.CurrentLineTypeName; }
             if (m_DXFdoc.Layers[LayerName] == null) { LayerName = m_DXFdoc.CurrentLayer; }
@@ -211,6 +213,7 @@ namespace LorveLia
             LorveLia.Entities.EntityObject workEntity = null;
             if (ReferenceArc.Lenght == 0) { return workEntity; }
 
+            if (m_DXFdoc == null) { return workEntity; }
             if (LayerName == "" || LayerName == null) { LayerName = m_DXFdoc.CurrentLayer; }
             if (LineTypeName == "" || LineTypeName == null) { LineTypeName = m_DXFdoc.CurrentLineTypeName; }
             if (m_DXFdoc.Layers[LayerName] == null) { LayerName = m_DXFdoc.CurrentLayer; }
@@ -281,6 +284,7 @@ namespace LorveLia
         {
             LorveLia.Entities.EntityObject workEntity = null;
 
+            if (m_DXFdoc == null) { return workEntity; }
             if (LayerName == "" || LayerName == null) { LayerName = m_DXFdoc.CurrentLayer; }
             if (LineTypeName == "" || LineTypeName == null) { LineTypeName = m_DXFdoc.CurrentLineTypeName; }
             if (m_DXFdoc.Layers[LayerName] == null) { LayerName = m_DXFdoc.CurrentLayer; }
@@ -339,6 +343,7 @@ namespace LorveLia
         {
             LorveLia.Entities.EntityObject workEntity = null;
 
+            if (m_DXFdoc == null) { return workEntity; }
             if (LayerName == "" || LayerName == null) { LayerName = m_DXFdoc.CurrentLayer; }
             if (LineTypeName == "" || LineTypeName == null) { LineTypeName = m_DXFdoc.CurrentLineTypeName; }
             if (m_DXFdoc.Layers[LayerName] == null) { LayerName = m_DXFdoc.CurrentLayer; }
@@ -417,6 +422,7 @@ namespace LorveLia
         {
             LorveLia.Entities.EntityObject workEntity = null;
 
+            if (m_DXFdoc == null) { return workEntity; }
             if (LayerName == "" || LayerName == null) { LayerName = m_DXFdoc.CurrentLayer; }
             if (LineTypeName == "" || LineTypeName == null) { LineTypeName = m_DXFdoc.CurrentLineTypeName; }
             if (m_DXFdoc.Layers[LayerName] == null) { LayerName = m_DXFdoc.CurrentLayer; }
@@ -474,6 +480,7 @@ namespace LorveLia
         {
             LorveLia.Entities.EntityObject workEntity = null;
 
+            if (m_DXFdoc == null) { return workEntity; }
             if (LayerName == "" || LayerName == null) { LayerName = m_DXFdoc.CurrentLayer; }
             if (LineTypeName == "" || LineTypeName == null) { LineTypeName = m_DXFdoc.CurrentLineTypeName; }
             if (m_DXFdoc.Layers[LayerName] == null) { LayerName = m_DXFdoc.CurrentLayer; }
@@ -560,6 +567,7 @@ namespace LorveLia
             LorveLia.Entities.EntityObject workEntity = null;
             if ((Vector3.Distance(StartPoint, EndPoint) == 0)) { return workEntity; }
 
+            if (m_DXFdoc == null) { return workEntity; }
             if (LayerName == "" || LayerName == null) { LayerName = m_DXFdoc.CurrentLayer; }
             if (LineTypeName == "" || LineTypeName == null) { LineTypeName = m_DXFdoc.CurrentLineTypeName; }
             if (m_DXFdoc.Layers[LayerName] == null) { LayerName = m_DXFdoc.CurrentLayer; }
@@ -676,6 +684,7 @@ namespace LorveLia
         {
             LorveLia.Entities.EntityObject workEntity = null;
 
+            if (m_DXFdoc == null) { return workEntity; }
             if (LayerName == "" || LayerName == null) { LayerName = m_DXFdoc.CurrentLayer; }
             if (LineTypeName == "" || LineTypeName == null) { LineTypeName = m_DXFdoc.CurrentLineTypeName; }
             if (m_DXFdoc.Layers[LayerName] == null) { LayerName = m_DXFdoc.CurrentLayer; }
