@@ -163,6 +163,7 @@ namespace LorveLia
                             }
                         }
 
+                        int myOriginalCount = RubberEntities.Count;
                         RubberEntities.AddRange(myBlockEntities);
 
                         for (int j = 0; j < RubberEntities.Count; j++)
@@ -312,14 +313,14 @@ namespace LorveLia
                                         }
                                     case EntityType.Face3D:
                                         {
-                                            // Index 2 gets the fourth vertex and index 3 the
-                                            // third, so the polygon runs first, second, fourth,
-                                            // third around the outline.
+                                            // The vertices are taken in stored order, so the
+                                            // polygon runs first, second, third, fourth around
+                                            // the outline.
                                             Point[] Pnt = new Point[4];
                                             Pnt[0] = WorldToCoords(((Face3D)RubberEntities[j]).FirstVertex.ToVector2() + RubberPosition);
                                             Pnt[1] = WorldToCoords(((Face3D)RubberEntities[j]).SecondVertex.ToVector2() + RubberPosition);
-                                            Pnt[3] = WorldToCoords(((Face3D)RubberEntities[j]).ThirdVertex.ToVector2() + RubberPosition);
-                                            Pnt[2] = WorldToCoords(((Face3D)RubberEntities[j]).FourthVertex.ToVector2() + RubberPosition);
+                                            Pnt[2] = WorldToCoords(((Face3D)RubberEntities[j]).ThirdVertex.ToVector2() + RubberPosition);
+                                            Pnt[3] = WorldToCoords(((Face3D)RubberEntities[j]).FourthVertex.ToVector2() + RubberPosition);
                                             System.Drawing.SolidBrush myBrush = new System.Drawing.SolidBrush(RubberPen.Color);
                                             e.Graphics.DrawPolygon(RubberPen, Pnt);
                                             break;
@@ -416,6 +417,9 @@ namespace LorveLia
                                                 GraphicsUnit.Pixel, 
                                                 imageAttributes);
 
+                                            imageAttributes.Dispose();
+                                            myImage.Dispose();
+
                                             break;
                                         }
                                     case EntityType.Insert:
@@ -509,8 +513,8 @@ namespace LorveLia
                                     case EntityType.Solid:
                                         {
                                             Point[] Pnt = new Point[4];
-                                            // The third and fourth vertices are swapped as for
-                                            // Face3D. In DXF Solid and Trace entities, taking the
+                                            // The third and fourth vertices are swapped. In DXF
+                                            // Solid and Trace entities, taking the
                                             // vertices in stored order would draw a crossed
                                             // bow-tie.
                                             Pnt[0] = WorldToCoords(((Solid)RubberEntities[j]).FirstVertex.ToVector2() + RubberPosition);
@@ -597,6 +601,8 @@ namespace LorveLia
                                 }
                             }
                         }
+
+                        RubberEntities.RemoveRange(myOriginalCount, myBlockEntities.Count);
                     }
 
                     break;
