@@ -222,7 +222,10 @@ namespace LorveLia
                             if (polyline.Flags.HasFlag(PolylineTypeFlags.ClosedPolygonMeshInN))
                                 ctlGraphics.DrawPolygon(myPen, tmp);
                             else
+                            {
+                                path.StartFigure();
                                 path.AddLines(tmp);
+                            }
                         }
                     }
                 }
@@ -239,8 +242,12 @@ namespace LorveLia
                     if (polyline.Flags.HasFlag(PolylineTypeFlags.ClosedPolylineOrClosedPolygonMeshInM))
                         ctlGraphics.DrawPolygon(myPen, tmp2);
                     else
+                    {
+                        path.StartFigure();
                         path.AddLines(tmp2);
+                    }
                 }
+                ctlGraphics.DrawPath(myPen, path);
             }
 
             if (!meshDrawn)
