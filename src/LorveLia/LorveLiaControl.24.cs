@@ -541,7 +541,7 @@ namespace LorveLia
                 {
                     if (values.Length > 8)
                     {
-                        if (values[12] != "unknown")
+                        if (values.Length <= 12 || values[12] != "unknown")
                         {
                             if (Convert.ToInt32(values[5].Replace("$", "")) == index)
                             {
