@@ -296,13 +296,11 @@ public partial class LorveLiaControl : UserControl
                                     _AddHatchBoundaryLine(arrayIP2[j - 1], arrayIP2[j]);
                                     if (isOuter)
                                     {
-                                        PathAreaOuter[areaOuter].AddCurve(arrayIP2);
                                         if (PrintFlag)
                                             ctlGraphics.DrawLine(shpen2, arrayIP2[j - 1], arrayIP2[j]);
                                     }
                                     else
                                     {
-                                        PathAreaInner[areaInner].AddCurve(arrayIP2);
                                         if (PrintFlag)
                                             ctlGraphics.DrawLine(shpen2, arrayIP2[j - 1], arrayIP2[j]);
                                     }
@@ -855,12 +853,12 @@ public partial class LorveLiaControl : UserControl
                     Color c1 = ((Entities.HatchGradientPattern)hatch.Pattern).Color1.ToColor();
                     Color c2 = ((Entities.HatchGradientPattern)hatch.Pattern).Color2.ToColor();
 
-                    // A transparency of 0 to 100 becomes an alpha of 0 to 255. For example, 50
+                    // A transparency of 0 to 100 becomes an alpha of 255 to 0. For example, 50
                     // gives 127. It is not applied while printing.
                     if (hatch.Transparency.Value > 0 && !OnPrinting)
                     {
-                        c1 = Color.FromArgb((int)(hatch.Transparency.Value / 100.0 * 255), c1.R, c1.G, c1.B);
-                        c2 = Color.FromArgb((int)(hatch.Transparency.Value / 100.0 * 255), c2.R, c2.G, c2.B);
+                        c1 = Color.FromArgb((int)((100 - hatch.Transparency.Value) / 100.0 * 255), c1.R, c1.G, c1.B);
+                        c2 = Color.FromArgb((int)((100 - hatch.Transparency.Value) / 100.0 * 255), c2.R, c2.G, c2.B);
                     }
 
                     switch (type)
