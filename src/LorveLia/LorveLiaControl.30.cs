@@ -545,9 +545,11 @@ namespace LorveLia
                         // layer from the block, it takes its own layer's colour instead.
                         if (ent.Color.IsByLayer)
                         {
+                            var oldColor = ent.Color;
                             ent.Color = RootBlockColor;
                             if (ent.Layer.Name != block.Layer.Name) ent.Color = ent.Layer.Color;
                             this._DrawEntity(ent);
+                            ent.Color = oldColor;
                         }
                         else { this._DrawEntity(ent); }
 
@@ -570,9 +572,11 @@ namespace LorveLia
                                     trans = trans * MathHelper.ArbitraryAxis(insert.Normal);
                                 if (entity.Color.IsByLayer)
                                 {
+                                    var oldDefColor = entity.Color;
                                     entity.Color = RootBlockColor;
                                     if (entity.Layer.Name != block.Layer.Name) entity.Color = entity.Layer.Color;
                                     this._DrawEntity(entity);
+                                    entity.Color = oldDefColor;
                                 }
                                 else { this._DrawEntity(entity); }
                                 trans = oldTr;
