@@ -258,9 +258,10 @@ namespace LorveLia
 					trans *= MathHelper.ArbitraryAxis(table.Normal);
 
 
-				// This writes entity.Color on the block's entities, so the chosen colour stays on
-				// them after drawing. ByLayer entities take the root block colour, or their own
+				// This writes entity.Color on the block's entities for drawing, and the original
+				// colour is put back afterwards. ByLayer entities take the root block colour, or their own
 				// layer colour when their layer differs from the block's.
+				var oldColor = entity.Color;
 				if (entity.Color.IsByLayer)
 				{
 					entity.Color = RootBlockColor;
@@ -273,6 +274,7 @@ namespace LorveLia
 					entity.Color = table.Color;
 					_DrawEntity(entity, null);
 				}
+				entity.Color = oldColor;
 
 				trans = oldMatrix;
 				isBlockEntity = false;
@@ -329,7 +331,8 @@ namespace LorveLia
 				_FindDrawingExtensionFromPoint(point, true);
 			}
 
-			ctlGraphics.DrawLines(myPen, pts);
+			if (pts.Length >= 2)
+				ctlGraphics.DrawLines(myPen, pts);
 		}
 
 		/// <summary>
