@@ -479,6 +479,8 @@ namespace LorveLia
             {
                 start = pl.Vertexes[0].Position;
                 end = pl.Vertexes[pl.Vertexes.Count - 1].Position;
+                startLINE = new Vector3(double.NaN, double.NaN, double.NaN);
+                endLINE = startLINE;
 
                 switch (entity.Type)
                 {
@@ -534,6 +536,7 @@ namespace LorveLia
                 {
                     vtxNearestIndex = pl.Vertexes.Count - 1;
                 }
+                if (double.IsNaN(startLINE.X)) return false;
                 pl.Vertexes[vtxNearestIndex].Position = pto;
                 connectionOK = true;
             }
@@ -561,9 +564,11 @@ namespace LorveLia
             {
                 start = pl.Vertexes[0].Position.ToVector3();
                 end = pl.Vertexes[pl.Vertexes.Count - 1].Position.ToVector3();
+                startLINE = new Vector3(double.NaN, double.NaN, double.NaN);
+                endLINE = startLINE;
 
                 // Entity types not listed here, and closed entities, leave startLINE and endLINE
-                // at their default value.
+                // at NaN, and the polyline is left unchanged.
                 switch (entity.Type)
                 {
                     case EntityType.Line:
@@ -635,6 +640,7 @@ namespace LorveLia
                     ptoMod = pto;
                 }
                 // modify polyline to intersect the entity
+                if (double.IsNaN(startLINE.X)) return false;
 
                 pl.Vertexes[vtxNearestIndex].Position = ptoMod.ToVector2();
                 connectionOK = true;
@@ -663,6 +669,8 @@ namespace LorveLia
             {
                 start = spl.ControlPoints[0].Position;
                 end = spl.ControlPoints[spl.ControlPoints.Count - 1].Position;
+                startLINE = new Vector3(double.NaN, double.NaN, double.NaN);
+                endLINE = startLINE;
 
                 switch (entity.Type)
                 {
@@ -733,6 +741,7 @@ namespace LorveLia
                     ptoMod = pto;
                 }
                 // modify polyline to intersect the entity
+                if (double.IsNaN(startLINE.X)) return false;
 
                 spl.ControlPoints[vtxNearestIndex].Position = ptoMod;
                 connectionOK = true;
