@@ -1546,11 +1546,14 @@ namespace LorveLia
                     if (MathHelper.IsZero(doubleList1[index1]))
                     {
                       Vector2 vector2 = MathHelper.FootPerpendicular(vector2List1[index1], vector2List1[0], Global.LastClick);
-                      double val1 = Vector2.Distance(Global.LastClick, vector2);
-                      if (num4 > val1)
+                      if (MathHelper.IsInsideLine(new Line(vector2List1[index1], vector2List1[0]), vector2.X, vector2.Y))
                       {
-                        num4 = val1;
-                        vector6 = MathHelper.FootPerpendicular(vector2List1[index1], vector2List1[0], this.m_LastWCSpoint);
+                        double val1 = Vector2.Distance(Global.LastClick, vector2);
+                        if (num4 > val1)
+                        {
+                          num4 = val1;
+                          vector6 = MathHelper.FootPerpendicular(vector2List1[index1], vector2List1[0], this.m_LastWCSpoint);
+                        }
                       }
                     }
                     else
