@@ -503,10 +503,9 @@ public partial class LorveLiaControl : UserControl
                     {
                         var p1 = i11;
                         var p2 = i11 + 1;
-                        // The wrap check compares against ControlPoints.Count rather than the
-                        // number of sampled points. Since the loop stops one short of the end, p2
-                        // normally stays at i11 + 1.
-                        if (p2 >= spline.ControlPoints.Count) p2 = 0;
+                        // The wrap check compares against the number of sampled points. Since the
+                        // loop stops one short of the end, p2 normally stays at i11 + 1.
+                        if (p2 >= splinePoints.Count()) p2 = 0;
                         if (spline.IsClosed == false && p2 == 0) p2 = 1;
 
                         P3 = splinePoints[p1] + InsertPosition;
@@ -685,11 +684,11 @@ public partial class LorveLiaControl : UserControl
                 case LorveLia.Entities.EntityType.Viewport:
                 {
                     var vp = (Entities.Viewport)entity1;
-                    // The corners are listed as min, max, then the two mixed corners. This order
-                    // decides the polygon that PointInPolygon receives.
+                    // The corners are listed in order around the rectangle, starting at the min
+                    // corner. This order decides the polygon that PointInPolygon receives.
                     var p1 = new Vector3(vp.Center.X - vp.Width / 2, vp.Center.Y - vp.Height / 2, 0);
-                    var p2 = new Vector3(vp.Width / 2 + vp.Center.X, vp.Height / 2 + vp.Center.Y, 0);
-                    var p3 = new Vector3(vp.Center.X + vp.Width / 2, vp.Center.Y - vp.Height / 2, 0);
+                    var p2 = new Vector3(vp.Center.X + vp.Width / 2, vp.Center.Y - vp.Height / 2, 0);
+                    var p3 = new Vector3(vp.Width / 2 + vp.Center.X, vp.Height / 2 + vp.Center.Y, 0);
                     var p4 = new Vector3(vp.Center.X - vp.Width / 2, vp.Center.Y + vp.Height / 2, 0);
                     p1 = _PointTransform(p1, Vector3.UnitZ);
                     p2 = _PointTransform(p2, Vector3.UnitZ);
@@ -1182,10 +1181,9 @@ public partial class LorveLiaControl : UserControl
                                     break;
                                 case LorveLia.Entities.HatchBoundaryPath.EdgeType.Arc:
                                     var tmpvert = ((Entities.Arc)edge.ConvertTo()).ToPolyline(10).Vertexes;
-                                    // One extra slot is reserved for each arc. Since the arc
-                                    // points fill the tail of the array, that unused slot sits
-                                    // before them and stays at its default value.
-                                    Array.Resize(ref vertices, vertices.Length + tmpvert.Count + 1);
+                                    // The array grows by the arc's point count, and the arc
+                                    // points fill its tail.
+                                    Array.Resize(ref vertices, vertices.Length + tmpvert.Count);
                                     for (var i18 = 0; i18 < tmpvert.Count; i18++)
                                         vertices[vertices.Length - tmpvert.Count + i18] =
                                             new Vector2(tmpvert[i18].Position.X, tmpvert[i18].Position.Y);
