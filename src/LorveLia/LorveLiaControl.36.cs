@@ -301,7 +301,7 @@ namespace LorveLia
                 return 1;
             }
 
-            return 0;
+            return double.IsNaN(intersection1.X) ? 0 : 1;
         }
         private void _ControlloNumeroEsecuzioni()
         {
