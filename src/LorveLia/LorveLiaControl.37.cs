@@ -247,6 +247,12 @@ namespace LorveLia
             SquaresHighLight.Add(new PointF(x, y));
         }
 
+        private static bool _IsMajorGridValue(double value, double spacing)
+        {
+            double major = spacing * 5;
+            return Math.Abs(value - Math.Round(value / major) * major) <= Math.Abs(spacing) * 1e-6;
+        }
+
         private void _DrawGrid()
         {
             // A zero spacing would make the stepping loops below never end, so the grid is skipped
@@ -341,9 +347,9 @@ namespace LorveLia
                             System.Drawing.Pen GridPen = new Pen(m_GridColor, 0);
                             GridPen.Width = 0;
                             Pen = GridPen;
-                            // Only coordinates that are exact multiples of five spacings get the
+                            // Only coordinates that are multiples of five spacings get the
                             // major colour and, further down, a ruler label.
-                            if (x % (m_DXFdoc.Viewport.GridSpacing.X * 5) == 0)
+                            if (_IsMajorGridValue(x, m_DXFdoc.Viewport.GridSpacing.X))
                             {
                                 GridPen = new Pen(SecondaryDivisionDarkness, 0);
                                 GridPen.Width = 0;
@@ -362,7 +368,7 @@ namespace LorveLia
                             System.Drawing.Pen GridPen = new Pen(m_GridColor, 0);
                             GridPen.Width = 0;
                             Pen = GridPen;
-                            if (x % (m_DXFdoc.Viewport.GridSpacing.X * 5) == 0)
+                            if (_IsMajorGridValue(x, m_DXFdoc.Viewport.GridSpacing.X))
                             {
                                 GridPen = new Pen(SecondaryDivisionDarkness, 0);
                                 GridPen.Width = 0;
@@ -381,7 +387,7 @@ namespace LorveLia
                             System.Drawing.Pen GridPen = new Pen(m_GridColor, 0);
                             GridPen.Width = 0;
                             Pen = GridPen;
-                            if (y % (m_DXFdoc.Viewport.GridSpacing.Y * 5) == 0)
+                            if (_IsMajorGridValue(y, m_DXFdoc.Viewport.GridSpacing.Y))
                             {
                                 GridPen = new Pen(SecondaryDivisionDarkness, 0);
                                 GridPen.Width = 0;
@@ -400,7 +406,7 @@ namespace LorveLia
                             System.Drawing.Pen GridPen = new Pen(m_GridColor, 0);
                             GridPen.Width = 0;
                             Pen = GridPen;
-                            if (y % (m_DXFdoc.Viewport.GridSpacing.Y * 5) == 0)
+                            if (_IsMajorGridValue(y, m_DXFdoc.Viewport.GridSpacing.Y))
                             {
                                 GridPen = new Pen(SecondaryDivisionDarkness, 0);
                                 GridPen.Width = 0;
@@ -424,7 +430,7 @@ namespace LorveLia
                             while (x <= xmax)
                             {
                                 start = _PointTransformGrid(new Vector3(x, ymin, 0));
-                                if (x % (m_DXFdoc.Viewport.GridSpacing.X * 5) == 0)
+                                if (_IsMajorGridValue(x, m_DXFdoc.Viewport.GridSpacing.X))
                                 {
                                     PointF Point = new PointF((float)start.X, visible.Bottom - fontSize);
                                     System.Drawing.Drawing2D.Matrix MatrixPlus = new System.Drawing.Drawing2D.Matrix(1, 0, 0, -1, 0, 0);
@@ -446,7 +452,7 @@ namespace LorveLia
                             while (x >= xmin)
                             {
                                 start = _PointTransformGrid(new Vector3(x, ymin, 0));
-                                if (x % (m_DXFdoc.Viewport.GridSpacing.X * 5) == 0)
+                                if (_IsMajorGridValue(x, m_DXFdoc.Viewport.GridSpacing.X))
                                 {
                                     PointF Point = new PointF((float)start.X, visible.Bottom - fontSize);
                                     System.Drawing.Drawing2D.Matrix MatrixPlus = new System.Drawing.Drawing2D.Matrix(1, 0, 0, -1, 0, 0);
@@ -463,7 +469,7 @@ namespace LorveLia
                             while (y <= ymax)
                             {
                                 start = _PointTransformGrid(new Vector3(xmin, y, 0));
-                                if (y % (m_DXFdoc.Viewport.GridSpacing.Y * 5) == 0)
+                                if (_IsMajorGridValue(y, m_DXFdoc.Viewport.GridSpacing.Y))
                                 {
                                     PointF Point = new PointF((float)visible.Left, (float)start.Y);
                                     System.Drawing.Drawing2D.Matrix MatrixPlus = new System.Drawing.Drawing2D.Matrix(1, 0, 0, -1, 0, 0);
@@ -481,7 +487,7 @@ namespace LorveLia
                             while (y >= ymin)
                             {
                                 start = _PointTransformGrid(new Vector3(xmin, y, 0));
-                                if (y % (m_DXFdoc.Viewport.GridSpacing.Y * 5) == 0)
+                                if (_IsMajorGridValue(y, m_DXFdoc.Viewport.GridSpacing.Y))
                                 {
                                     PointF Point = new PointF((float)visible.Left, (float)start.Y);
                                     System.Drawing.Drawing2D.Matrix MatrixPlus = new System.Drawing.Drawing2D.Matrix(1, 0, 0, -1, 0, 0);
