@@ -61,18 +61,15 @@ public partial class LorveLiaControl : UserControl
                 // known colour. A named colour reports its name instead.
                 case PlotRenderingType.GrayScale:
                 {
-                    // In Grayscale the color is mapped to gray, white is plotted black
-                    if(myPenToPlot.Color.Name == "ffffffff")
-                        myPenToPlot = new Pen(Color.Black, width);
-                    else
-                        myPenToPlot = new Pen(_GetGrayValue(myPen.Color), width);
+                    // In Grayscale the color is mapped to gray, white is plotted black.
+                    // The colour is taken from each arc's own pen below.
+                    myPenToPlot = new Pen(Color.Black, width);
                     break;
                 }
                 case PlotRenderingType.Color:
                 {
-                    // White is plotted black
-                    if (myPenToPlot.Color.Name == "ffffffff")
-                        myPenToPlot = new Pen(Color.Black, width);
+                    // White is plotted black. The colour is taken from each arc's own pen below.
+                    myPenToPlot = new Pen(Color.Black, width);
                     break;
                 }
             }
@@ -555,7 +552,18 @@ public partial class LorveLiaControl : UserControl
                 // When printing, only arcs take the plot pen from the rendering mode. Every other
                 // entity keeps its own pen.
                 if (OnPrinting)
+                {
                     MyLayerPen = myPenToPlot;
+                    if (m_PlotRendering == PlotRenderingType.GrayScale || m_PlotRendering == PlotRenderingType.Color)
+                    {
+                        var plotColor = arc.Pen.Color;
+                        if (plotColor.Name.ToLower() == "ffffffff" || plotColor.Name.ToLower() == "white")
+                            plotColor = Color.Black;
+                        else if (m_PlotRendering == PlotRenderingType.GrayScale)
+                            plotColor = _GetGrayValue(plotColor);
+                        MyLayerPen = new Pen(plotColor, myPenToPlot.Width);
+                    }
+                }
                 else
                     MyLayerPen = arc.Pen;
 
