@@ -195,9 +195,9 @@ namespace LorveLia
             if (m_DXFdoc.Polylines.Count > 0)
             {
                 double MINX = 1e20;
-                double MAXX = 1e-20;
+                double MAXX = -1e20;
                 double MINY = 1e20;
-                double MAXY = 1e-20;
+                double MAXY = -1e20;
                 // The first polyline is the default. If any are on layer "FILLEDAREAS", the last
                 // of those is used instead.
                 Polyline PL = m_DXFdoc.Polylines[0];
@@ -265,12 +265,12 @@ namespace LorveLia
                             {
                                 p710 = p79;
                             }
-                            // Arc segments (non-zero bulge) get their offset point multiplied by
-                            // 1.2 about the drawing origin, not about the edge.
+                            // Arc segments (non-zero bulge) get their offset point moved 1.2 times
+                            // as far from the edge midpoint.
                             if (PL.Vertexes[i1].Bulge == 0)
                                 myDXF.AddAlignedDimension(v1.ToVector3(), v2.ToVector3(), p710.ToVector3(), "DimNC", AciColor.ByLayer.Index, "DIMENSION", "",true);
                             else
-                                myDXF.AddAlignedDimension(v1.ToVector3(), v2.ToVector3(), (p710 * 1.2).ToVector3(), "DimNC", AciColor.ByLayer.Index, "DIMENSION", "", true);
+                                myDXF.AddAlignedDimension(v1.ToVector3(), v2.ToVector3(), (vm + (p710 - vm) * 1.2).ToVector3(), "DimNC", AciColor.ByLayer.Index, "DIMENSION", "", true);
                        }
                     }
                     
