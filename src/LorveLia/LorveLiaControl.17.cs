@@ -991,7 +991,8 @@ namespace LorveLia
 					Elevation = ReferenceLine1.StartPoint.Z,
 					LinetypeScale = m_DXFdoc.CurrentLineTypeScale,
 					Color = AciColor.FromCadIndex(ACIColor),
-					Layer = m_DXFdoc.Layers[LayerName]
+					Layer = m_DXFdoc.Layers[LayerName],
+					Linetype = m_DXFdoc.Linetypes[LineTypeName]
 				};
 				if ((DimensionStyleName == "") || (DimensionStyleName == null))
 				{
@@ -1087,7 +1088,8 @@ namespace LorveLia
 				{
 					Elevation = ReferenceLine1.StartPoint.Z,
 					Color = AciColor.FromCadIndex(ACIColor),
-					Layer = m_DXFdoc.Layers[LayerName]
+					Layer = m_DXFdoc.Layers[LayerName],
+					Linetype = m_DXFdoc.Linetypes[LineTypeName]
 				};
 				if ((DimensionStyleName == "") || (DimensionStyleName == null))
 				{

@@ -45,6 +45,7 @@ namespace LorveLia
             {
 
                 LorveLia.Entities.Angular3PointDimension dim = new LorveLia.Entities.Angular3PointDimension(ReferenceArc, Offset);
+                dim.Linetype = m_DXFdoc.Linetypes[LineTypeName];
 
                 dim.Elevation = ReferenceArc.StartPoint.Z;
                 dim.LinetypeScale = m_DXFdoc.CurrentLineTypeScale;
@@ -117,6 +118,7 @@ namespace LorveLia
             {
 
                 LorveLia.Entities.Angular3PointDimension dim = new LorveLia.Entities.Angular3PointDimension(CenterPoint.ToVector2(), StartPoint.ToVector2(), EndPoint.ToVector2(), Offset);
+                dim.Linetype = m_DXFdoc.Linetypes[LineTypeName];
 
                 dim.Elevation = CenterPoint.Z;
                 dim.LinetypeScale = m_DXFdoc.CurrentLineTypeScale;
@@ -223,6 +225,7 @@ namespace LorveLia
             {
 
                 LorveLia.Entities.ArcLengthDimension dim = new LorveLia.Entities.ArcLengthDimension(ReferenceArc, Offset);
+                dim.Linetype = m_DXFdoc.Linetypes[LineTypeName];
 
                 dim.Elevation = ReferenceArc.StartPoint.Z;
                 dim.LinetypeScale = m_DXFdoc.CurrentLineTypeScale;
@@ -294,6 +297,7 @@ namespace LorveLia
             {
 
                 LorveLia.Entities.RadialDimension dim = new LorveLia.Entities.RadialDimension(ReferenceCircle, Rotation, Offset);
+                dim.Linetype = m_DXFdoc.Linetypes[LineTypeName];
 
                 dim.Elevation = ReferenceCircle.Center.Z;
                 dim.LinetypeScale = m_DXFdoc.CurrentLineTypeScale;
@@ -353,6 +357,7 @@ namespace LorveLia
             {
 
                 LorveLia.Entities.RadialDimension dim = new LorveLia.Entities.RadialDimension(ReferenceArc, Rotation, Offset);
+                dim.Linetype = m_DXFdoc.Linetypes[LineTypeName];
 
                 dim.Elevation = ReferenceArc.Center.Z;
                 dim.LinetypeScale = m_DXFdoc.CurrentLineTypeScale;
@@ -431,6 +436,7 @@ namespace LorveLia
             if (m_DXFdoc != null)
             {
                 LorveLia.Entities.DiametricDimension dim = new LorveLia.Entities.DiametricDimension(ReferenceCircle, Rotation, Offset);
+                dim.Linetype = m_DXFdoc.Linetypes[LineTypeName];
 
                 dim.Elevation = ReferenceCircle.Center.Z;
                 dim.LinetypeScale = m_DXFdoc.CurrentLineTypeScale;
@@ -489,6 +495,7 @@ namespace LorveLia
             if (m_DXFdoc != null)
             {
                 LorveLia.Entities.DiametricDimension dim = new LorveLia.Entities.DiametricDimension(ReferenceArc, Rotation, Offset);
+                dim.Linetype = m_DXFdoc.Linetypes[LineTypeName];
 
                 dim.Elevation = ReferenceArc.Center.Z;
                 dim.LinetypeScale = m_DXFdoc.CurrentLineTypeScale;
@@ -693,6 +700,7 @@ namespace LorveLia
             if (m_DXFdoc != null)
             {
                 LorveLia.Entities.LinearDimension dim = new LorveLia.Entities.LinearDimension();
+                dim.Linetype = m_DXFdoc.Linetypes[LineTypeName];
                 dim.Offset = Offset;
                 dim.FirstReferencePoint = StartPoint.ToVector2();
                 dim.SecondReferencePoint = EndPoint.ToVector2();
