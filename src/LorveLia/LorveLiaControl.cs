@@ -509,6 +509,7 @@ namespace LorveLia
         /// </summary>
         protected override void OnResize(System.EventArgs e)
         {
+            base.OnResize(e);
             if (this.m_DXFdoc != null)
             {
                 Invalidate();
