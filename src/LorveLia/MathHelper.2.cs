@@ -34,6 +34,7 @@ namespace LorveLia{
 					var center = CircleCenterFrom3Points(st.ToVector2(), mp.ToVector2(), (en).ToVector2()).ToVector3();
 					var radius = Vector3.Distance(center, st);
 					ArcAnglesFrom3Points(st.ToVector2(), mp.ToVector2(), (en).ToVector2(), out var StartAngle, out var EndAngle);
+					Global.handleValue++;
 					var arc = new Arc(){
 						Handle = Global.handleValue.ToString("X"),
 						Center = center,
@@ -276,17 +277,21 @@ namespace LorveLia{
 			Epsilon = Math.Pow(10, -LorveLiaControl.myDXF.DXF.DrawingVariables.LUprec);
 			if(ent1.Type != EntityType.Arc || ent2.Type != EntityType.Arc){
 				if(start1 == start2 && end1 == end2){
+					Epsilon = 1E-6;
 					return true;
 				}
 				else if(start1 == end2 && start2 == end1){
+					Epsilon = 1E-6;
 					return true;
 				}
 			}
 			else{
 				if(start1 == start2 && end1 == end2 && startAngle1 == startAngle2 && endAngle1 == endAngle2){
+					Epsilon = 1E-6;
 					return true;
 				}
 				else if(start1 == end2 && start2 == end1 && startAngle1 == startAngle2 && endAngle1 == endAngle2){
+					Epsilon = 1E-6;
 					return true;
 				}
 			}
@@ -587,7 +592,7 @@ namespace LorveLia{
 		///<returns>Distance from the curve.</returns>
 		internal static double PointOnEllipse2D(Vector2 p, Vector2 center, double majorAxis, double minorAxis, double rotation, double startAngle, double endAngle){
 			// Approximated by a 360-vertex polyline, including the pair from the last vertex back
-			// to the first. Stays 1E+20 if there are no vertexes.
+			// to the first for a full ellipse. Stays 1E+20 if there are no vertexes.
 			var dist = (double)1E+20;
 			var Ellipse = new Ellipse(center, majorAxis, minorAxis);
 			Ellipse.Rotation = rotation;
@@ -600,6 +605,7 @@ namespace LorveLia{
 				int p1 = i + 1;
 				
 				if (i == segments.Count() - 1){
+					if(!Ellipse.IsFullEllipse) break;
 					p0 = segments.Count() - 1;
 					p1 = 0;
 				}
