@@ -727,7 +727,7 @@ namespace LorveLia
             {
                 List<Vector2> list = new List<Vector2>();
                 LwPolyline lwPolyline = (LwPolyline)Polyline;
-                for (int i = 1; i < lwPolyline.Vertexes.Count(); i++)
+                for (int i = 0; i < lwPolyline.Vertexes.Count(); i++)
                 {
                     list.Add(lwPolyline.Vertexes[i].Position);
                 }
@@ -744,7 +744,7 @@ namespace LorveLia
             {
                 Polyline polyline = (Polyline)Polyline;
                 List<Vector2> list2 = new List<Vector2>();
-                for (int j = 1; j < polyline.Vertexes.Count(); j++)
+                for (int j = 0; j < polyline.Vertexes.Count(); j++)
                 {
                     list2.Add(polyline.Vertexes[j].Position.ToVector2());
                 }
