@@ -212,7 +212,7 @@ namespace LorveLia
             {
                 if (Math.Abs(Vector2.Distance(center, point) - radius) == 0)
                 {
-                    return false;
+                    continue;
                 }
                 // Each deviation is rounded to the full LUprec digits, not to the reduced
                 // LUprecTemp.
