@@ -212,8 +212,8 @@ namespace LorveLia
                                             // an arc to a polyline segment.
                                             if (precision > 0)
                                             {
-                                                if (pt0 == pt2 && pt1 == pt3 ||
-                                                    pt0 == pt3 && pt1 == pt2)
+                                                if (pt0 == pt2 && pt1 == pt3 && otherPolyline.Vertexes[i1].Bulge > 0 ||
+                                                    pt0 == pt3 && pt1 == pt2 && otherPolyline.Vertexes[i1].Bulge < 0)
                                                 {
                                                     // The radius is rounded one digit coarser than the
                                                     // endpoints, so drawing precision 4 compares to 3
@@ -249,8 +249,8 @@ namespace LorveLia
                                             BulgeParam(pt0, pt1, (double)otherPolyline.Vertexes[i1].Bulge, out Vector2 c, out double r, out double start, out double end);
                                             if (precision > 0)
                                             {
-                                                if (pt0 == pt2 && pt1 == pt3 ||
-                                                    pt0 == pt3 && pt1 == pt2)
+                                                if (pt0 == pt2 && pt1 == pt3 && otherPolyline.Vertexes[i1].Bulge > 0 ||
+                                                    pt0 == pt3 && pt1 == pt2 && otherPolyline.Vertexes[i1].Bulge < 0)
                                                 {
                                                     if (Math.Round(arc.Radius, precision - 1) == Math.Round(r, precision - 1) &&
                                                         !coincidentEntities.Contains(otherPolyline) && arc.Handle != otherPolyline.Handle)
@@ -337,7 +337,7 @@ namespace LorveLia
 
                                 // Polylines with a different vertex count are never compared
                                 // further, even if they trace the same shape.
-                                if (lwPolyline.Vertexes.Count == otherPolyline.Vertexes.Count)
+                                if (lwPolyline.Vertexes.Count == otherPolyline.Vertexes.Count && lwPolyline.IsClosed == otherPolyline.IsClosed)
                                 {
                                     bool b = true;
                                     List<LwPolylineVertex> combinedList = [.. lwPolyline.Vertexes];
@@ -365,7 +365,8 @@ namespace LorveLia
                                     int count = 0;
                                     for (int i = 0; i < lwPolyline.Vertexes.Count; i++)
                                     {
-                                        if (Vector2.Round(lwPolyline.Vertexes[i].Position, precision) == Vector2.Round(otherPolyline.Vertexes[i].Position, precision))
+                                        if (Vector2.Round(lwPolyline.Vertexes[i].Position, precision) == Vector2.Round(otherPolyline.Vertexes[i].Position, precision) &&
+                                            (lwPolyline.Vertexes[i].Bulge == otherPolyline.Vertexes[i].Bulge || !lwPolyline.IsClosed && i == lwPolyline.Vertexes.Count - 1))
                                             count += 1;
                                     }
 
@@ -377,7 +378,8 @@ namespace LorveLia
                                         count = 0;
                                         for (int i = 0; i < lwPolyline.Vertexes.Count; i++)
                                         {
-                                            if (Vector2.Round(lwPolyline.Vertexes[i].Position, precision) == Vector2.Round(otherPolyline.Vertexes[otherPolyline.Vertexes.Count - 1 - i].Position, precision))
+                                            if (Vector2.Round(lwPolyline.Vertexes[i].Position, precision) == Vector2.Round(otherPolyline.Vertexes[otherPolyline.Vertexes.Count - 1 - i].Position, precision) &&
+                                                (lwPolyline.Vertexes[i].Bulge == -otherPolyline.Vertexes[(2 * otherPolyline.Vertexes.Count - 2 - i) % otherPolyline.Vertexes.Count].Bulge || !lwPolyline.IsClosed && i == lwPolyline.Vertexes.Count - 1))
                                                 count += 1;
                                         }
 
@@ -394,12 +396,14 @@ namespace LorveLia
                                     {
                                         // The fallback catches the same outline listed from
                                         // another start vertex. It needs equal rounded area and
-                                        // length and the same rounded points in any order.
+                                        // length and the same rounded points, with the same bulges,
+                                        // in any order.
                                         if (Math.Round(lwPolyline.Area, precision) == Math.Round(otherPolyline.Area, precision) &&
                                             Math.Round(lwPolyline.Lenght, precision) == Math.Round(otherPolyline.Lenght, precision) &&
                                             !coincidentEntities.Contains(otherPolyline) && lwPolyline.Handle != otherPolyline.Handle &&
                                             ArePointGroupsEqual(ConvertLwPolylineVertexListToVector2List(lwPolyline.Vertexes, precision),
-                                            ConvertLwPolylineVertexListToVector2List(otherPolyline.Vertexes, precision)))
+                                            ConvertLwPolylineVertexListToVector2List(otherPolyline.Vertexes, precision)) &&
+                                            lwPolyline.Vertexes.All(v => otherPolyline.Vertexes.Any(o => Vector2.Round(o.Position, precision) == Vector2.Round(v.Position, precision) && o.Bulge == v.Bulge)))
                                         {
                                             coincidentEntities.Add(lwPolyline);
                                         }
