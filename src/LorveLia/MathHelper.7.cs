@@ -29,10 +29,10 @@ namespace LorveLia
                 return;
             }
             Vector3 vectori = new Vector3();
-            // Holds the normal used for every exploded piece in the second pass. Each polyline or
-            // spline case overwrites it, so after the first loop it holds only the normal of the
-            // last such entity met. Pieces from earlier polylines and splines are transformed with
-            // that same normal. With no polyline or spline it stays UnitZ and mEs stays empty.
+            // Holds the normal of the polyline or spline being collected, and in the second pass
+            // the normal of the piece being measured. Each polyline or spline case overwrites it
+            // and records it in mNs once for every piece it adds. With no polyline or spline it
+            // stays UnitZ and mEs stays empty.
             Vector3 vector3 = Vector3.UnitZ;
             // These are sentinels. Any coordinate strictly between -1.0E+20 and 1.0E+20 replaces
             // them on first sight, so the first point measured sets both the min and the max on
@@ -49,6 +49,7 @@ namespace LorveLia
             // Holds the pieces exploded from polylines and splines. They are measured only after
             // the first loop, in the second foreach.
             List<LorveLia.Entities.EntityObject> mEs = new List<LorveLia.Entities.EntityObject>();
+            List<Vector3> mNs = new List<Vector3>();
             List<LorveLia.Entities.LwPolylineVertex> vertexes;
             // These locals are shared by the Ole2Frame and Image cases, and each case assigns all
             // four corners before reading them.
@@ -573,11 +574,12 @@ namespace LorveLia
                             }
                         case LorveLia.Entities.EntityType.LightWeightPolyline:
                             {
-                                // Only the normal is kept here. The pieces from Explode are
-                                // measured in the second pass with whatever normal vector3 holds
-                                // once the first loop has ended.
+                                // Only the normal is kept here, once for each piece in mNs. The
+                                // pieces from Explode are measured in the second pass with that
+                                // normal.
                                 vector3 = ((LorveLia.Entities.LwPolyline)Entitie).Normal;
                                 mEs.AddRange(((LorveLia.Entities.LwPolyline)Entitie).Explode());
+                                while (mNs.Count < mEs.Count) mNs.Add(vector3);
                                 break;
                             }
                         case LorveLia.Entities.EntityType.Polyline:
@@ -586,6 +588,7 @@ namespace LorveLia
                                 // vector3 and its exploded pieces go to mEs.
                                 vector3 = ((LorveLia.Entities.Polyline)Entitie).Normal;
                                 mEs.AddRange(((LorveLia.Entities.Polyline)Entitie).Explode());
+                                while (mNs.Count < mEs.Count) mNs.Add(vector3);
                                 break;
                             }
                         case LorveLia.Entities.EntityType.Spline:
@@ -593,8 +596,9 @@ namespace LorveLia
                                 vector3 = ((LorveLia.Entities.Spline)Entitie).Normal;
                                 // The spline is first turned into a polyline with Precision, and
                                 // that polyline is then exploded. Its pieces go to mEs like
-                                // polyline pieces and are measured with the last stored normal.
+                                // polyline pieces and are measured with the spline's normal.
                                 mEs.AddRange(((LorveLia.Entities.Spline)Entitie).ToPolyline(Precision).Explode());
+                                while (mNs.Count < mEs.Count) mNs.Add(vector3);
                                 break;
                             }
                         case LorveLia.Entities.EntityType.Ole2Frame:
@@ -1325,12 +1329,14 @@ namespace LorveLia
                 }
             }
             // This second pass measures the pieces collected from polylines and splines. It runs
-            // only after the first loop has ended, so vector3 is then the normal of the last
-            // polyline or spline seen, not of each piece's source. Only Arc and Line pieces add
+            // only after the first loop has ended, and vector3 is set from mNs to the normal of
+            // each piece's source. Only Arc and Line pieces add
             // points, and a piece of any other type is passed over. No visibility check is made
             // here, since each piece came from an entity that already passed one.
+            int pieceIndex = 0;
             foreach (LorveLia.Entities.EntityObject entity in mEs)
             {
+                vector3 = mNs[pieceIndex++];
                 switch (entity.Type)
                 {
                     case LorveLia.Entities.EntityType.Arc:
@@ -1374,10 +1380,9 @@ namespace LorveLia
                         }
                     case LorveLia.Entities.EntityType.Line:
                         {
-                            // Exploded lines add both endpoints, taken to world coordinates with
-                            // vector3.
+                            // Exploded lines add both endpoints, which Explode already gives in
+                            // world coordinates.
                             vectori = ((LorveLia.Entities.Line)entity).StartPoint;
-                            vectori = Transform(vectori, vector3, CoordinateSystem.Object, CoordinateSystem.World);
                             if (vectori.X < X_min)
                             {
                                 X_min = vectori.X;
@@ -1403,7 +1408,6 @@ namespace LorveLia
                                 Z_max = vectori.Z;
                             }
                             vectori = ((LorveLia.Entities.Line)entity).EndPoint;
-                            vectori = Transform(vectori, vector3, CoordinateSystem.Object, CoordinateSystem.World);
                             if (vectori.X < X_min)
                             {
                                 X_min = vectori.X;
