@@ -82,7 +82,7 @@ namespace LorveLia
             double num = (Arc0.Radius * Arc0.Radius - Arc1.Radius * Arc1.Radius + d * d) / (2.0 * d);
             // Only Arc0's radius is rounded to LUprec before the half-chord root.
             double a = System.Math.Round(Arc0.Radius, (int)myDXF.DXF.DrawingVariables.LUprec);
-            double num2 = System.Math.Sqrt(a * a - num * num);
+            double num2 = System.Math.Sqrt(System.Math.Max(0.0, a * a - num * num));
             double x = Arc0.Center.X + num * (Arc1.Center.X - Arc0.Center.X) / d;
             double y = Arc0.Center.Y + num * (Arc1.Center.Y - Arc0.Center.Y) / d;
             Intersection1 = new Vector2(x + num2 * (Arc1.Center.Y - Arc0.Center.Y) / d, y - num2 * (Arc1.Center.X - Arc0.Center.X) / d);

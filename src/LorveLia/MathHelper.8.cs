@@ -750,11 +750,11 @@ namespace LorveLia
 							Arc1.Radius * Arc1.Radius + dist * dist) / (2 * dist);
 				
 				// Only this radius is rounded, to LUprec decimals, before h is taken. For example,
-				// with LUprec 4, 2.00000001 becomes 2.0. If |a| then exceeds it, Math.Sqrt returns
-				// NaN and both points come out NaN.
+				// with LUprec 4, 2.00000001 becomes 2.0. If |a| then exceeds it, h is taken as 0,
+				// giving a single touching point.
 				double arc0Radius = Math.Round(Arc0.Radius, (int)LorveLiaControl.myDXF.DXF.DrawingVariables.LUprec);
 
-				double h = Math.Sqrt(arc0Radius * arc0Radius - a * a);
+				double h = Math.Sqrt(Math.Max(0, arc0Radius * arc0Radius - a * a));
 
 				// Find P2.
 				double cx2 = Arc0.Center.X + a * (Arc1.Center.X - Arc0.Center.X) / dist;
@@ -770,12 +770,11 @@ namespace LorveLia
 					(cx2 - h * (Arc1.Center.Y - Arc0.Center.Y) / dist),
 					(cy2 + h * (Arc1.Center.X - Arc0.Center.X) / dist));
 
-				// Equal points mean the circles touch at one point. This returns before the
-				// arc-range checks below, so that point is reported without testing either arc's
-				// sweep.
+				// Equal points mean the circles touch at one point. Only the first copy is kept,
+				// and it still goes through the arc-range checks below.
 				if (Intersection1 == Intersection2)
 				{
-					return 1;
+					Intersection2 = Vector2.NaN;
 				}
 
 				// A point is kept only if it lies on Arc0 and Arc1 alike, within 0.01 of zero as
