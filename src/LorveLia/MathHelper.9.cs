@@ -100,6 +100,7 @@ namespace LorveLia
             if (!IsZero(PointOnLine2D(intersection2.ToVector3(), line.StartPoint, line.EndPoint), 0.001))
                 intersection2 = Vector2.NaN;
             if (!double.IsNaN(intersection1.X) && !double.IsNaN(intersection2.X)) return 2;
+            if (double.IsNaN(intersection1.X) && double.IsNaN(intersection2.X)) return 0;
 
             // After filtering, a single remaining hit is always moved into intersection1, and
             // intersection2 is left as NaN.
