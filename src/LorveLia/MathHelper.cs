@@ -275,7 +275,7 @@ namespace LorveLia
             if (islist.Count > 0)
             {
                 newstart = Vector2.Angle(center, islist[0]);
-                int sign = Math.Sign(Math.Sin(newstart));
+                int sign = Math.Sign(Math.Sin(newstart - ellrotation));
                 // From the ellipse point a line runs parallel to the minor axis (rotation + 90°)
                 // for 1000 units, turned by the sign of the sine of the angle. Where it meets the
                 // circle of radius MajorAxis/2 gives the parametric angle, not the polar one.
@@ -294,7 +294,7 @@ namespace LorveLia
             if (islist.Count > 0)
             {
                 newend = Vector2.Angle(center, islist[0]);
-                int sign = Math.Sign(Math.Sin(newend));
+                int sign = Math.Sign(Math.Sin(newend - ellrotation));
                 List<Vector2> islist2 = FindIntersections(new Line(islist[0], islist[0] + new Vector2(1000 * Math.Cos(ellrotation + MathHelper.HalfPI) * sign, 1000 * Math.Sin(ellrotation + MathHelper.HalfPI) * sign)), c);
                 if (islist2.Count > 0)
                 {
@@ -361,7 +361,7 @@ namespace LorveLia
                     if (FindEllipseFromPoints(arrayofvertex.ToList(), out Vector2 c, out double ma, out double mi, out double ang,1e-3))
                     {
                         // Rotation here is the degree value from FindEllipseFromPoints.
-                        return new Ellipse(c.ToVector3(), ma, mi) { Layer = pl.Layer, Color = pl.Color, Thickness = pl.Thickness, Rotation = ang };
+                        return new Ellipse(c.ToVector3(), 2 * ma, 2 * mi) { Layer = pl.Layer, Color = pl.Color, Thickness = pl.Thickness, Rotation = ang };
                     }
                     else
                     {
@@ -400,6 +400,15 @@ namespace LorveLia
                 return false;
             }
 
+            // The eigenvector's sign is arbitrary; a positive A + C keeps the tests below valid.
+            if (coefficients[0] + coefficients[2] < 0)
+            {
+                for (int i = 0; i < coefficients.Length; i++)
+                {
+                    coefficients[i] = -coefficients[i];
+                }
+            }
+
             double A = coefficients[0];
             double B = coefficients[1];
             double C = coefficients[2];
@@ -411,18 +420,18 @@ namespace LorveLia
             double deltaX = A * C - B * B / 4.0;
             // deltaX = AC - B²/4 is positive only for an ellipse-type conic. Near zero the centre
             // has no stable solution, so the fit is rejected. The tolerance is compared with this
-            // coefficient product, not with point distances.
-            if (Math.Abs(deltaX) < tolerance)
+            // product relative to the squared size of A, B and C, not with point distances.
+            if (Math.Abs(deltaX) < tolerance * (A * A + C * C + B * B / 2.0))
             {
                 return false;
             }
 
             center = new Vector2(
-                (B * E / 2.0 - C * D) / deltaX,
-                (B * D / 2.0 - A * E) / deltaX);
+                (B * E / 2.0 - C * D) / (2 * deltaX),
+                (B * D / 2.0 - A * E) / (2 * deltaX));
 
             // Rotation angle
-            rotation = 0.5 * Math.Atan2(B, A - C) * RadToDeg;
+            rotation = 0.5 * Math.Atan2(-B, C - A) * RadToDeg;
 
             // Semi-major and semi-minor axes
             double num = 2 * (A * E * E / 4.0 + C * D * D / 4.0 + F * B * B / 4.0 - A * C * F - B * D * E / 4.0);
@@ -678,11 +687,9 @@ namespace LorveLia
             }
 
             // Solve the system with null vector
-            double[] solution = new double[6];
-            for (int i = 0; i < 6; i++)
-            {
-                solution[i] = ATA[i, 5]; // Simplified solution based on last row
-            }
+            double[] solution = FindSmallestEigenvector(ATA);
+            // The eigenvector's sign is arbitrary; a positive a + c keeps the axes below in order.
+            if (solution[0] + solution[2] < 0) for (int i = 0; i < 6; i++) solution[i] = -solution[i];
 
             double a = solution[0];
             double b = solution[1];
@@ -705,19 +712,11 @@ namespace LorveLia
             double x0 = numeratorX / denominator;
             double y0 = numeratorY / denominator;
 
-            double numerator = 2 * (a * e * e + c * d * d + f * b * b - 2 * b * d * e - 4 * a * c * f);
-            double axis1Denominator = (b * b - 4 * a * c) * (c - a + Math.Sqrt((a - c) * (a - c) + b * b));
-            double axis2Denominator = (b * b - 4 * a * c) * (c - a - Math.Sqrt((a - c) * (a - c) + b * b));
-
-            // Only an exact zero is caught here.
-            if (axis1Denominator == 0 || axis2Denominator == 0)
-            {
-                return false; // Avoid division by zero
-            }
-
-            double majorAxis = Math.Sqrt(Math.Abs(numerator / axis1Denominator));
-            double minorAxis = Math.Sqrt(Math.Abs(numerator / axis2Denominator));
-            double rotation = 0.5 * Math.Atan2(b, a - c); // Rotation angle in terms of radians
+            double numerator = 2 * (a * e * e + c * d * d - b * d * e + f * denominator);
+            double root = Math.Sqrt((a - c) * (a - c) + b * b);
+            double majorAxis = Math.Sqrt(Math.Abs(numerator * (a + c + root))) / Math.Abs(denominator);
+            double minorAxis = Math.Sqrt(Math.Abs(numerator * (a + c - root))) / Math.Abs(denominator);
+            double rotation = 0.5 * Math.Atan2(-b, c - a); // Rotation angle in terms of radians
 
 
             // Additional verification: Check the maximum error of points relative to the ellipse
@@ -738,12 +737,12 @@ namespace LorveLia
 
             // Ellipse successfully found
             ellipse.Center = new Vector3((float)x0, (float)y0, 0.0);
-            // Max/Min guarantee MajorAxis ≥ MinorAxis whichever denominator gave the larger value.
-            // The values are narrowed to float, and the rotation stored here is in radians, while
-            // FindEllipseFromPoints returns degrees.
-            ellipse.MajorAxis = (float)Math.Max(majorAxis, minorAxis);
-            ellipse.MinorAxis = (float)Math.Min(majorAxis, minorAxis);
-            ellipse.Rotation = (float)rotation;
+            // Max/Min guarantee MajorAxis ≥ MinorAxis, stored as full lengths, twice the semi-axes.
+            // The values are narrowed to float, and the rotation is stored in degrees, as
+            // FindEllipseFromPoints returns.
+            ellipse.MajorAxis = (float)(2 * Math.Max(majorAxis, minorAxis));
+            ellipse.MinorAxis = (float)(2 * Math.Min(majorAxis, minorAxis));
+            ellipse.Rotation = (float)(rotation * RadToDeg);
             return true;
         }
 
@@ -976,7 +975,7 @@ namespace LorveLia
                                 for (int i = 0; i < ptEll.Length; i++)
                                 {
                                     double ang = (i * deltaEll) + startAngEll;
-                                    FindHatchgExtensionFromPoint(RotateAboutAxis(new Vector3((major / 2) * Math.Cos(ang),(major  * el.MinorRatio / 2) * Math.Sin(ang), hatch.Elevation), Vector3.UnitZ, rotationEllDeg * DegToRad));
+                                    FindHatchgExtensionFromPoint(RotateAboutAxis(new Vector3((major / 2) * Math.Cos(ang),(major  * el.MinorRatio / 2) * Math.Sin(ang), hatch.Elevation), Vector3.UnitZ, rotationEllDeg * DegToRad) + new Vector3(el.Center.X, el.Center.Y, 0.0));
                                 }
                                 break;
                             case Entities.HatchBoundaryPath.EdgeType.Spline:
