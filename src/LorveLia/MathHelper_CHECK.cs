@@ -263,14 +263,17 @@ namespace LorveLia
 
                     List<EntityObject> LEsResult = new List<EntityObject>();
 
-                    // LEsResult is overwritten on every iteration, so only the decision for the
-                    // last adjacent pair of the kept list is returned.
-                    for (int i = 0; i < LEsTruncatedToKeep.Count() - 1; i++)
+                    // LEsResult holds the tightest loop found so far and is replaced whenever a
+                    // later kept loop lies inside it.
+                    LEsResult = LEsTruncatedToKeep[0];
+                    List<Vector2> VResult = LVerticesTruncatedToKeep[0];
+                    for (int i = 1; i < LEsTruncatedToKeep.Count(); i++)
                     {
-                        if (PolygonInPolygon(LVerticesTruncatedToKeep[i].ToArray(), LVerticesTruncatedToKeep[i + 1].ToArray()))
-                            LEsResult = LEsTruncatedToKeep[i + 1];
-                        else
+                        if (PolygonInPolygon(VResult.ToArray(), LVerticesTruncatedToKeep[i].ToArray()))
+                        {
                             LEsResult = LEsTruncatedToKeep[i];
+                            VResult = LVerticesTruncatedToKeep[i];
+                        }
                     }
 
                     return LEsResult;
