@@ -164,6 +164,8 @@ namespace LorveLia
 
         private void panel1_MouseUp(object sender, MouseEventArgs e)
         {
+            // The strip right of the 24th column holds no swatch.
+            if (e.X >= this.panel1.Width / 24 * 24) return;
             this.textColorBox.Text = this.cIndex.ToString();
             if (this.cIndex >= 0)
             {
@@ -328,7 +330,8 @@ namespace LorveLia
                 if (IsNumeric(this.textColorBox.Text))
                 {
                     // Only 1 to 255 is accepted as a typed index.
-                    if ((Convert.ToInt32(this.textColorBox.Text.Trim())<1) || Convert.ToInt32(this.textColorBox.Text.Trim()) > 255)
+                    int typedIndex;
+                    if (!int.TryParse(this.textColorBox.Text.Trim(), out typedIndex) || (typedIndex < 1) || typedIndex > 255)
                         this.ButtonOk.Enabled = false;
                     else
                         this.ButtonOk.Enabled = true;
