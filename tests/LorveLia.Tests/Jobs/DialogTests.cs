@@ -131,6 +131,29 @@ namespace LorveLia.Tests.Jobs
         }
 
         [Fact]
+        public void ShowLayers_keeps_the_edits_made_before_a_new_layer_is_added()
+        {
+            var c = Drawing().Control;
+            Drive(() => c.ShowLayers(), f =>
+            {
+                if (f.GetType().Name == "PaletteForm") { PickBasicColor(f, 3); return Host.PressOk(f); }
+                if (f.GetType().Name == "InputDialog") { Find<TextBox>(f).Text = "Doors"; Click(f, "ButtonOk"); return true; }
+                var grid = Find<DataGridView>(f);
+                int walls = Row(grid, 1, "Walls");
+                ClickCell(grid, 6, walls);      // colour -> PaletteForm
+                ClickCell(grid, 2, walls);      // switch off
+                ClickCell(grid, 0, walls);      // make current
+                Click(f, "buttonAddLayer");     // -> InputDialog, after the edits
+                return Host.PressOk(f);
+            });
+            Layer l = c.DXF.Layers["Walls"];
+            Assert.Equal(3, l.Color.Index);
+            Assert.False(l.IsVisible);
+            Assert.Equal("Walls", c.DXF.CurrentLayer);
+            Assert.NotNull(c.DXF.Layers["Doors"]);
+        }
+
+        [Fact]
         public void ShowLayers_Cancel_leaves_the_layers_as_they_were()
         {
             var c = Drawing().Control;
@@ -174,6 +197,35 @@ namespace LorveLia.Tests.Jobs
             Assert.Equal("1", facts["Entities #"]);
             Assert.Equal(c.DXF.Layers.Count.ToString(), facts["Layers #"]);
             Assert.Equal(c.DXF.Linetypes.Count.ToString(), facts["Linetypes #"]);
+        }
+
+        [Fact]
+        public void ShowDrawingInfo_previews_a_block_and_lists_polylines_apart_from_polyface_meshes()
+        {
+            var c = Drawing().Control;
+            c.AddBlock("B1", Vector3.Zero, new List<EntityObject> { new Line(new Vector3(0, 0, 0), new Vector3(10, 0, 0)) { Color = AciColor.ByBlock } });
+            c.AddInsert("B1", new Vector3(50, 50, 0));
+            c.AddPolyline(new List<PolylineVertex> { new PolylineVertex(0, 0, 0), new PolylineVertex(10, 0, 0), new PolylineVertex(10, 10, 0) });
+            c.DXF.AddEntity(new PolyfaceMesh(new[] { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(0, 1, 0) }, new[] { new short[] { 1, 2, 3 } }));
+            var listed = new Dictionary<string, int>();
+            Drive(() => c.ShowDrawingInfo(), f =>
+            {
+                if (f.GetType().Name != "DXFInfoForm") return false;
+                var blocks = Find<DataGridView>(f, "dataGridViewBlocks");
+                ClickCell(blocks, 5, Row(blocks, 0, "B1"));            // the block preview
+                var grid = Find<DataGridView>(f, "dataGridViewEntities");
+                var list = Find<DataGridView>(f, "dataGridEntityList");
+                foreach (var type in new[] { "POLYLINE (Polyface Meshes)", "POLYLINE" })
+                {
+                    ClickCell(grid, 2, Row(grid, 0, type));            // the list of that type
+                    listed[type] = list.Rows.Count;
+                }
+                f.Close();
+                return true;
+            });
+            Assert.True(c.DXF.Blocks["B1"].Entities[0].Color.IsByBlock);
+            Assert.Equal(1, listed["POLYLINE (Polyface Meshes)"]);
+            Assert.Equal(1, listed["POLYLINE"]);
         }
 
         [Fact]
@@ -351,6 +403,25 @@ namespace LorveLia.Tests.Jobs
             });
             Assert.Same(red, picked);
             Assert.Equal(1, red.Index);
+
+            Drive(() => picked = c.ShowPalette(red), f =>
+            {
+                var panel = Find<Panel>(f, "panel1");   // the strip right of the 24 columns holds no swatch
+                var e = new MouseEventArgs(MouseButtons.Left, 1, panel.Width / 24 * 24, panel.Height / 10 * 4 + 2, 0);
+                Raise(panel, "OnMouseMove", e);
+                Raise(panel, "OnMouseUp", e);
+                return Host.PressOk(f);
+            });
+            Assert.Same(red, picked);
+
+            bool okEnabled = true;
+            Drive(() => c.ShowPalette(red), f =>
+            {
+                TypeColorIndex(f, "1.5");
+                okEnabled = Find<Button>(f, "ButtonOk").Enabled;
+                return Host.Press(f, DialogResult.Cancel);
+            });
+            Assert.False(okEnabled);
         }
 
         [Fact]
