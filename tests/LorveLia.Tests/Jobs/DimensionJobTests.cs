@@ -95,6 +95,7 @@ namespace LorveLia.Tests.Jobs
             Check<Angular3PointDimension>(c, c.AddAngularDimension(V(0, 0, 0), V(10, 0, 0), V(0, 10, 0), 8.0, "BIG", 3, "WALLS"), 90, "90");
             var f = Check<Angular3PointDimension>(c, c.AddAngularDimension(V(0, 0, 0), V(10, 0, 0), V(0, 10, 0), V(6, 8, 0), "BIG", 3, "WALLS"), 90, "90");
             Assert.Equal(10, f.Offset, 6);
+            Assert.Equal("DASHED", c.AddAngularDimension(l1, l2, 5.0, "", 256, "", "DASHED").Linetype.Name);
         }
 
         [Fact]
@@ -113,12 +114,27 @@ namespace LorveLia.Tests.Jobs
             Assert.Equal(V(5, 1), rp.ReferencePoint);
             Check<RadialDimension>(c, c.AddRadialDimension(arc, 3.0, 45, "BIG", 3, "WALLS"), 10, "10.0");
             Check<RadialDimension>(c, c.AddRadialDimension(arc, V(0, 20, 0), "BIG", 3, "WALLS"), 10, "10.0");
+            Assert.Equal("DASHED", c.AddRadialDimension(new Circle(V(50, 50, 0), 5), 3, 0, "", 256, "", "DASHED").Linetype.Name);
 
             var dd = Check<DiametricDimension>(c, c.AddDiametricDimension(circle, 1.0, 0, "BIG", 3, "WALLS"), 8, "8.0");
             Assert.Equal(V(9, 5), dd.ReferencePoint);
             Check<DiametricDimension>(c, c.AddDiametricDimension(circle, V(5, 20, 0), "BIG", 3, "WALLS"), 8, "8.0");
             Check<DiametricDimension>(c, c.AddDiametricDimension(arc, 1.0, 45, "BIG", 3, "WALLS"), 20, "20.0");
             Check<DiametricDimension>(c, c.AddDiametricDimension(arc, V(20, 0, 0), "BIG", 3, "WALLS"), 20, "20.0");
+        }
+
+        [Fact]
+        public void The_dimension_adders_return_null_on_a_control_with_no_drawing()
+        {
+            Fresh();                                                // the shared host comes first
+            using (var bare = new LorveLiaControl())
+            {
+                var l1 = new Line(V(0, 0, 0), V(10, 0, 0));
+                var l2 = new Line(V(0, 0, 0), V(10, 10, 0));
+                Assert.Null(bare.AddAngularDimension(l1, l2, 6.0));
+                Assert.Null(bare.AddAngularDimension(l1, l2, V(3, 4, 0)));
+                Assert.Null(bare.AddRadialDimension(new Circle(V(5, 5, 0), 4), 2.0));
+            }
         }
 
         [Fact]

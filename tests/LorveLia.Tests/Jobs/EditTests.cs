@@ -226,6 +226,25 @@ namespace LorveLia.Tests.Jobs
             Assert.Equal(10, a.Radius, 6);
             Assert.Equal(0, a.StartAngle, 3);
             Assert.Equal(30, a.EndAngle, 3);
+
+            var wrap = (Arc)c.AddArc(P(0, 0), 10, 200, 10);                // crosses 0 degrees
+            Assert.True(c.Extend(L(5, -20, 5, 20), wrap, new Vector2(6, -10)));
+            Arc w = c.DXF.Arcs.Single(x => x != a);
+            Assert.Equal(200, w.StartAngle, 3);
+            Assert.Equal(60, w.EndAngle, 3);
+        }
+
+        [Fact]
+        public void Extend_takes_an_arc_to_an_arc_boundary_that_its_circle_crosses_once()
+        {
+            var boundary = c.AddArc(P(0, 0), 10, 180, 360);
+            var arc = (Arc)c.AddArc(P(15, 0), 10, 240, 300);
+            Assert.True(c.Extend(boundary, arc, arc.StartPoint.ToVector2()));
+            Arc a = c.DXF.Arcs.Single(x => x != boundary);
+            Near(15, 0, a.Center);
+            Assert.Equal(10, a.Radius, 6);
+            Assert.Equal(180 + Math.Acos(0.75) * 180 / Math.PI, a.StartAngle, 3);   // the crossing (7.5, -6.61)
+            Assert.Equal(300, a.EndAngle, 3);
         }
 
         [Fact]
@@ -394,6 +413,18 @@ namespace LorveLia.Tests.Jobs
             Assert.Equal(new[] { 0.0, 0, 11, 1 }, pl.Vertexes.SelectMany(v => new[] { v.Position.X, v.Position.Y }));
             pl.IsClosed = true;
             Assert.False(c.Join(pl, l, new Vector2(11, 1.5)));
+
+            // a circle has no end to reach: an open polyline or spline is left as it is
+            var ci = c.AddCircle(P(20, 20), 2);
+            var lw = (LwPolyline)c.AddLightWeightPolyline(new List<LwPolylineVertex> { new LwPolylineVertex(5, 5), new LwPolylineVertex(10, 5) }, false);
+            Assert.False(c.Join(lw, ci, new Vector2(20, 22)));
+            Assert.Equal(new[] { 5.0, 5, 10, 5 }, lw.Vertexes.SelectMany(v => new[] { v.Position.X, v.Position.Y }));
+            var heavy = (Polyline)c.AddPolyline(new List<PolylineVertex> { new PolylineVertex(5, 5, 0), new PolylineVertex(10, 5, 0) }, false);
+            Assert.False(c.Join(heavy, ci, new Vector2(20, 22)));
+            Near(5, 5, heavy.Vertexes[0].Position);
+            var sp = (Spline)c.AddSpline(new List<SplineVertex> { new SplineVertex(5, 5, 0), new SplineVertex(6, 8, 0), new SplineVertex(8, 8, 0), new SplineVertex(10, 5, 0) }, false);
+            Assert.False(c.Join(sp, ci, new Vector2(20, 22)));
+            Near(5, 5, sp.ControlPoints[0].Position);
         }
 
         [Fact]
