@@ -238,6 +238,20 @@ namespace LorveLia.Tests.Jobs
         }
 
         [Fact]
+        public void Painting_one_block_through_inserts_of_two_colours_shows_each_in_its_colour()
+        {
+            Host host = Host.Shared;
+            host.NewDrawing();
+            var c = host.Control;
+            c.AddBlock("B1", Vector3.Zero, new List<EntityObject> { new Line(new Vector3(0, 0, 0), new Vector3(10, 0, 0)) });
+            c.AddInsert("B1", new Vector3(0, 0, 0), 0, new Vector3(1, 1, 1), 1);
+            c.AddInsert("B1", new Vector3(0, 20, 0), 0, new Vector3(1, 1, 1), 3);
+            c.ZoomExtents();
+            Assert.True(NearShown(host, 5, 0, Red) && NearShown(host, 5, 20, Green), "each insert in its colour");
+            Assert.True(c.DXF.Blocks["B1"].Entities[0].Color.IsByLayer);
+        }
+
+        [Fact]
         public void RecoverDXFFile_keeps_the_layers_and_entities_before_the_damage()
         {
             string full = File.ReadAllText(Files.Dxf(

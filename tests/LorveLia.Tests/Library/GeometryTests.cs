@@ -191,6 +191,54 @@ namespace LorveLia.Tests.Library
         }
 
         [Fact]
+        public void CoincidentEntities_keeps_shapes_that_share_only_their_points()
+        {
+            Host.Shared.NewDrawing();
+            Func<EntityObject, EntityObject, List<EntityObject>> coincident = (a, b) =>
+            {
+                Host.Shared.Control.DXF.AddEntity(a); Host.Shared.Control.DXF.AddEntity(b);
+                return MathHelper.CoincidentEntities(new List<EntityObject> { a, b });
+            };
+            Func<double, bool, LwPolyline> bulged = (b, closed) => new LwPolyline(new[] { new LwPolylineVertex(0, 0, b), new LwPolylineVertex(10, 0) }, closed);
+            // an arc below the chord (-1,0)-(1,0) and a polyline segment bulging above it
+            Assert.Empty(coincident(new Arc(new Vector2(0, 1), Math.Sqrt(2), 225, 315), new LwPolyline(new[] { new LwPolylineVertex(-1, 0, -0.41421356), new LwPolylineVertex(1, 0) })));
+            Assert.Empty(coincident(bulged(0.5, false), bulged(-0.5, false)));
+            Func<bool, LwPolyline> square = closed => new LwPolyline(new[] { new LwPolylineVertex(0, 0), new LwPolylineVertex(10, 0), new LwPolylineVertex(10, 10), new LwPolylineVertex(0, 10) }, closed);
+            Assert.Empty(coincident(square(false), square(true)));
+        }
+
+        [Fact]
+        public void EllipsePolyline2Ellipse_finds_the_rotated_ellipse_through_the_vertices()
+        {
+            Host.Shared.NewDrawing();
+            double r = 30 * Math.PI / 180;
+            List<Vector2> pts = Enumerable.Range(0, 24).Select(i => i * Math.PI / 12)
+                .Select(t => new Vector2(3 + 10 * Math.Cos(t) * Math.Cos(r) - 5 * Math.Sin(t) * Math.Sin(r), 4 + 10 * Math.Cos(t) * Math.Sin(r) + 5 * Math.Sin(t) * Math.Cos(r))).ToList();
+            foreach (EntityObject pl in new EntityObject[] { new Polyline(pts.Select(p => new PolylineVertex(p)), true), new LwPolyline(pts.Select(p => new LwPolylineVertex(p)), true) })
+            {
+                Ellipse e = MathHelper.EllipsePolyline2Ellipse(pl);
+                Assert.NotNull(e);
+                Near(V(3, 4, 0), e.Center, 1e-4);
+                Assert.Equal(20, e.MajorAxis, 4);
+                Assert.Equal(10, e.MinorAxis, 4);
+                Assert.Equal(30, e.Rotation % 180, 4);
+            }
+        }
+
+        [Fact]
+        public void EntitiesExtensions_maps_each_polyline_with_its_own_normal()
+        {
+            Host.Shared.NewDrawing();
+            // the first polyline faces -Z: OCS x maps to world -x, so its half circle reaches x = -25
+            LwPolyline down = new LwPolyline(new[] { new LwPolylineVertex(10, 0), new LwPolylineVertex(20, 0, 1.0), new LwPolylineVertex(20, 10), new LwPolylineVertex(10, 10) }, true) { Normal = V(0, 0, -1) };
+            LwPolyline up = new LwPolyline(new[] { new LwPolylineVertex(100, 100), new LwPolylineVertex(110, 100), new LwPolylineVertex(110, 110), new LwPolylineVertex(100, 110) }, true);
+            MathHelper.EntitiesExtensions(new List<EntityObject> { down, up }, out Vector3 min, out Vector3 max);
+            Assert.Equal(-25, min.X, 1);
+            Assert.Equal(0, min.Y, 3);
+            Assert.Equal(110, max.X, 3);
+        }
+
+        [Fact]
         public void PolyfaceMesh_ExplodeUsesOneBasedIndexesAndNegativeOnesHideEdges()
         {
             Vector3[] v = { V(0, 0, 0), V(1, 0, 0), V(1, 1, 0), V(0, 1, 0), V(0, 0, 1) };
