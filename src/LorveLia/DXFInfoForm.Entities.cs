@@ -174,8 +174,8 @@ namespace LorveLia
                                     // Arc angles are stored in degrees, while ToFormattedAngle
                                     // receives radians, as at the bulge angle above. For example,
                                     // 90° × π/180 = π/2.
-                                    hatchdata += " Start angle: " + LorveLiaControl.DXF.ToFormattedAngle((double)(arc.StartAngle * (Math.PI / 180)));
-                                    hatchdata += " End angle: " + LorveLiaControl.DXF.ToFormattedAngle((double)(arc.EndAngle * (Math.PI / 180)));
+                                    hatchdata += " Start angle: " + LorveLiaControl.DXF.ToFormattedAngle(arc.StartAngle * (Math.PI / 180));
+                                    hatchdata += " End angle: " + LorveLiaControl.DXF.ToFormattedAngle(arc.EndAngle * (Math.PI / 180));
                                     hatchdata += Environment.NewLine;
                                     break;
                                 case HatchBoundaryPath.EdgeType.Ellipse:
@@ -188,8 +188,8 @@ namespace LorveLia
                                     hatchdata += " Minor axis ratio: " + LorveLiaControl.DXF.ToFormattedUnit(ellipse.MinorRatio);
                                     // Ellipse angles are converted from degrees to radians in the
                                     // same way as arc angles.
-                                    hatchdata += " Start angle: " + LorveLiaControl.DXF.ToFormattedAngle((double)(ellipse.StartAngle * (Math.PI / 180)));
-                                    hatchdata += " End angle: " + LorveLiaControl.DXF.ToFormattedAngle((double)(ellipse.EndAngle * (Math.PI / 180)));
+                                    hatchdata += " Start angle: " + LorveLiaControl.DXF.ToFormattedAngle(ellipse.StartAngle * (Math.PI / 180));
+                                    hatchdata += " End angle: " + LorveLiaControl.DXF.ToFormattedAngle(ellipse.EndAngle * (Math.PI / 180));
                                     hatchdata += Environment.NewLine;
                                     break;
                                 case HatchBoundaryPath.EdgeType.Line:

@@ -33,7 +33,7 @@ namespace LorveLia
             // length of this call from the drawing's linear unit precision. With LUprec 4 it
             // becomes 10^-4 = 0.0001, and with LUprec 0 it becomes 1. It is set back to 1E-06 at
             // the end of the method.
-            Epsilon = Math.Pow(10.0, (double)(-(double)LorveLiaControl.myDXF.DXF.DrawingVariables.LUprec));
+            Epsilon = Math.Pow(10.0, -LorveLiaControl.myDXF.DXF.DrawingVariables.LUprec);
             // XLines and Rays are replaced by finite lines that reach this far from their origin.
             // Crossings beyond that distance are not found. An XLine through (0,0) becomes a
             // segment 20000 units long centred on the origin. A Ray from (0,0) becomes a segment
