@@ -448,7 +448,7 @@ namespace LorveLia
                             }
                             OnDrawingChanged();
                         }
-                        // remove tiny segments, issue #182 2020/06/15
+                        // remove tiny segments
                         var _zerolenghtentities = MathHelper.ZeroLenghtEntities(m_DXFdoc.Entities, null);
                         if (_zerolenghtentities.Count > 0)
                         {
