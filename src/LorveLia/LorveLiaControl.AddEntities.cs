@@ -22,7 +22,7 @@ namespace LorveLia
                 return null;
             if (Radius <= 0.0)
                 return null;
-            EntityObject t_2 = null;
+            EntityObject result = null;
             if (m_DXFdoc == null) return null;
             if (LayerName == "" || LayerName == null) LayerName = m_DXFdoc.CurrentLayer;
             if (LineTypeName == "" || LineTypeName == null) LineTypeName = m_DXFdoc.CurrentLineTypeName;
@@ -38,8 +38,8 @@ namespace LorveLia
             }
             if (m_DXFdoc != null)
             {
-                LwPolyline t_1;
-                List<LwPolylineVertex> t_LSTvert = new List<LwPolylineVertex>();
+                LwPolyline newEntity;
+                List<LwPolylineVertex> vertexes = new List<LwPolylineVertex>();
                 // Angle between neighbouring vertices in radians, 60° for a hexagon; Rotation is
                 // taken in degrees and converted below.
                 double t_deltaAngle = 360.0 / Sides * MathHelper.DegToRad;
@@ -59,11 +59,11 @@ namespace LorveLia
 
                 for (double i = 0; i < Sides; i++)
                 {
-                    t_LSTvert.Add(new LwPolylineVertex(new Vector2(Center.X + Radius * Math.Cos((t_deltaAngle * i) + Rotation),
+                    vertexes.Add(new LwPolylineVertex(new Vector2(Center.X + Radius * Math.Cos((t_deltaAngle * i) + Rotation),
                                                                    Center.Y + Radius * Math.Sin((t_deltaAngle * i) + Rotation))));
                 }
 
-                t_1 = new LwPolyline(t_LSTvert)
+                newEntity = new LwPolyline(vertexes)
                 {
                     Elevation = m_DXFdoc.CurrentElevation,
                     Thickness = m_DXFdoc.CurrentThickness,
@@ -77,9 +77,9 @@ namespace LorveLia
                 };
                 // A zero-length outline is dropped before any listener is told, and null comes
                 // back even when AddToDrawing is false.
-                if (t_1.Lenght == 0)
-                    return t_2;
-                t_2 = t_1;
+                if (newEntity.Lenght == 0)
+                    return result;
+                result = newEntity;
                 // With AddToDrawing false the polyline is returned unattached and no events fire.
                 if (AddToDrawing)
                 {
@@ -88,18 +88,18 @@ namespace LorveLia
                     // after the add.
                     if (!Global.StopBeforeDrawingChangedEvent)
                         myDXF.OnBeforeDrawingChanged();
-                    m_DXFdoc.AddEntity(t_1);
+                    m_DXFdoc.AddEntity(newEntity);
                     OnDrawingChanged();
                 }
             }
-            return t_2;
+            return result;
         }
 
         public EntityObject AddPolygon(Vector2 SideStartPoint, Vector2 SideEndPoint, short Sides, short ACIColor = 256, string LayerName = "", string LineTypeName = "", bool AddToDrawing = true)
         {
             if (Sides <= 2)
                 return null;
-            EntityObject t_2 = null;
+            EntityObject result = null;
             if (m_DXFdoc == null) return null;
             if (LayerName == "" || LayerName == null) LayerName = m_DXFdoc.CurrentLayer;
             if (LineTypeName == "" || LineTypeName == null) LineTypeName = m_DXFdoc.CurrentLineTypeName;
@@ -123,8 +123,8 @@ namespace LorveLia
                 // The centre sits 90° counterclockwise from t_Rotation, so the polygon lies to the
                 // left when walking from SideStartPoint to SideEndPoint.
                 Vector2 t_Center = t_VtxMidPoint + new Vector2(t_DeltaMPtoCenter * Math.Cos(t_Rotation + (Math.PI / 2.0)), t_DeltaMPtoCenter * Math.Sin(t_Rotation + (Math.PI / 2.0)));
-                LwPolyline t_1;
-                List<LwPolylineVertex> t_LSTvert = new List<LwPolylineVertex>();
+                LwPolyline newEntity;
+                List<LwPolylineVertex> vertexes = new List<LwPolylineVertex>();
                 // The circumradius is measured from the computed centre, so every vertex passes
                 // through both given points' circle.
                 double t_RadiusFinal = Vector2.Distance(SideStartPoint, t_Center);
@@ -139,11 +139,11 @@ namespace LorveLia
 
                 for (double i = 0; i < Sides; i++)
                 {
-                    t_LSTvert.Add(new LwPolylineVertex(new Vector2(t_Center.X + t_RadiusFinal * Math.Cos((t_deltaAngle * i) + t_Rotation),
+                    vertexes.Add(new LwPolylineVertex(new Vector2(t_Center.X + t_RadiusFinal * Math.Cos((t_deltaAngle * i) + t_Rotation),
                                                                    t_Center.Y + t_RadiusFinal * Math.Sin((t_deltaAngle * i) + t_Rotation))));
                 }
 
-                t_1 = new LwPolyline(t_LSTvert)
+                newEntity = new LwPolyline(vertexes)
                 {
                     Elevation = m_DXFdoc.CurrentElevation,
                     Thickness = m_DXFdoc.CurrentThickness,
@@ -155,23 +155,23 @@ namespace LorveLia
                     Linetype = m_DXFdoc.Linetypes[LineTypeName],
                     IsClosed = true
                 };
-                if (t_1.Lenght == 0)
-                    return t_2;
-                t_2 = t_1;
+                if (newEntity.Lenght == 0)
+                    return result;
+                result = newEntity;
                 if (AddToDrawing)
                 {
                     if (!Global.StopBeforeDrawingChangedEvent)
                         myDXF.OnBeforeDrawingChanged();
-                    m_DXFdoc.AddEntity(t_1);
+                    m_DXFdoc.AddEntity(newEntity);
                     OnDrawingChanged();
                 }
             }
-            return t_2;
+            return result;
         }
 
         public TextStyle AddTextStyle(string TextStyleName, string FontFileName)
         {
-            TextStyle t_1 = null;
+            TextStyle result = null;
             if (m_DXFdoc != null)
             {
                 // A duplicate name raises an error event and returns null, leaving the existing
@@ -179,13 +179,13 @@ namespace LorveLia
                 if (m_DXFdoc.TextStyles.Contains(TextStyleName))
                 {
                     OnError(new ErrorEventArgs((int)DxfErrorEventCodes.TextStyleAlreadeExist, "Text style already exists."));
-                    return t_1;
+                    return result;
                 }
-                TextStyle t_2 = new TextStyle(TextStyleName, FontFileName);
-                m_DXFdoc.TextStyles.Add(t_2);
-                t_1 = t_2;
+                TextStyle newTextStyle = new TextStyle(TextStyleName, FontFileName);
+                m_DXFdoc.TextStyles.Add(newTextStyle);
+                result = newTextStyle;
             }
-            return t_1;
+            return result;
         }
 
         /// <summary>
@@ -193,7 +193,7 @@ namespace LorveLia
         /// </summary>
         public Layer AddLayer(string LayerName, short AciColor = 7)
         {
-            Layer t_1 = null;
+            Layer result = null;
             if (m_DXFdoc != null)
             {
                 // A duplicate name raises an error event and returns null, leaving the existing
@@ -201,13 +201,13 @@ namespace LorveLia
                 if (m_DXFdoc.Layers.Contains(LayerName))
                 {
                     OnError(new ErrorEventArgs((int)DxfErrorEventCodes.LayerAlreadeExist, "Layer already exists."));
-                    return t_1;
+                    return result;
                 }
-                Layer t_2 = new Layer(LayerName) { Color = LorveLia.AciColor.FromCadIndex(AciColor) };
-                m_DXFdoc.Layers.Add(t_2);
-                t_1 = t_2;
+                Layer newLayer = new Layer(LayerName) { Color = LorveLia.AciColor.FromCadIndex(AciColor) };
+                m_DXFdoc.Layers.Add(newLayer);
+                result = newLayer;
             }
-            return t_1;
+            return result;
         }
 
         /// <summary>
@@ -216,7 +216,7 @@ namespace LorveLia
         /// </summary>
         public Block AddBlock(string BlockName, Vector3 Origin, List<EntityObject> Entities, string LayerName = "")
         {
-            Block t_bloque = null;
+            Block result = null;
             if (Entities == null)
                 return null;
             if (m_DXFdoc == null) return null;
@@ -227,7 +227,7 @@ namespace LorveLia
             }
             if (m_DXFdoc != null)
             {
-                Block t_2 = new Block(BlockName)
+                Block newBlock = new Block(BlockName)
                 {
                     Origin = Origin,
                     Layer = m_DXFdoc.Layers[LayerName]
@@ -238,40 +238,40 @@ namespace LorveLia
                 {
                     if (item.Name == m_DXFdoc.ActiveLayout)
                     {
-                        t_2.Record.Layout = item;
+                        newBlock.Record.Layout = item;
                         break;
                     }
                 }
                 // Handles start at a random value from 10000 to 99999 and each cloned entity and
                 // each polyline vertex takes the next one, written in hex: a start of 10000 gives
                 // the first entity "2711".
-                long t_handle = new Random().Next(10000, 100000);
-                t_2.Entities.Clear();
+                long handleValue = new Random().Next(10000, 100000);
+                newBlock.Entities.Clear();
                 foreach (EntityObject item in Entities)
                 {
                     // Handles are set on the clones, not on the listed entities.
-                    EntityObject t_ent = (EntityObject)item.Clone();
-                    t_handle++;
-                    t_ent.Handle = t_handle.ToString("X");
-                    if (t_ent.Type == EntityType.Polyline)
+                    EntityObject entityClone = (EntityObject)item.Clone();
+                    handleValue++;
+                    entityClone.Handle = handleValue.ToString("X");
+                    if (entityClone.Type == EntityType.Polyline)
                     {
-                        Polyline t_pol = (Polyline)t_ent;
-                        foreach (PolylineVertex vertex in t_pol.Vertexes)
+                        Polyline polyline = (Polyline)entityClone;
+                        foreach (PolylineVertex vertex in polyline.Vertexes)
                         {
-                            t_handle++;
-                            vertex.Handle = t_handle.ToString("X");
+                            handleValue++;
+                            vertex.Handle = handleValue.ToString("X");
                         }
                     }
-                    t_2.Entities.Add(t_ent);
+                    newBlock.Entities.Add(entityClone);
                 }
                 // The flag is raised only around Blocks.Add, so code reached from it that checks
                 // the flag skips the before-change event; it is cleared right after.
                 Global.StopBeforeDrawingChangedEvent = true;
-                m_DXFdoc.Blocks.Add(t_2);
+                m_DXFdoc.Blocks.Add(newBlock);
                 Global.StopBeforeDrawingChangedEvent = false;
-                t_bloque = t_2;
+                result = newBlock;
             }
-            return t_bloque;
+            return result;
         }
 
         /// <summary>
@@ -279,7 +279,7 @@ namespace LorveLia
         /// </summary>
         public EntityObject AddPoint(Vector3 Position, short ACIColor = 256, string LayerName = "")
         {
-            EntityObject t_1_1 = null;
+            EntityObject result = null;
             if (m_DXFdoc == null) return null;
             if (LayerName == "" || LayerName == null) LayerName = m_DXFdoc.CurrentLayer;
             if (m_DXFdoc.Layers[LayerName] == null)
@@ -288,7 +288,7 @@ namespace LorveLia
             }
             if (m_DXFdoc != null)
             {
-                Point point1 = new Point
+                Point newEntity = new Point
                 {
                     Position = Position,
                     Color = AciColor.FromCadIndex(ACIColor),
@@ -296,16 +296,16 @@ namespace LorveLia
                 };
                 if (!Global.StopBeforeDrawingChangedEvent)
                     myDXF.OnBeforeDrawingChanged();
-                m_DXFdoc.AddEntity(point1);
-                t_1_1 = point1;
+                m_DXFdoc.AddEntity(newEntity);
+                result = newEntity;
                 OnDrawingChanged();
             }
-            return t_1_1;
+            return result;
         }
 
         public EntityObject AddSlot(Vector2 StartPoint, Vector2 EndPoint, short ACIColor = 256, string LayerName = "", string LineTypeName = "", bool AddToDrawing = true)
         {
-            EntityObject t_ranura = null;
+            EntityObject result = null;
             if (m_DXFdoc == null) return null;
             if (LayerName == "" || LayerName == null) LayerName = m_DXFdoc.CurrentLayer;
             if (LineTypeName == "" || LineTypeName == null) LineTypeName = m_DXFdoc.CurrentLineTypeName;
@@ -317,29 +317,29 @@ namespace LorveLia
             {
                 LineTypeName = m_DXFdoc.CurrentLineTypeName;
             }
-            Vector2 t_pini = StartPoint;
-            Vector2 t_pfin = EndPoint;
-            if (m_DXFdoc != null && t_pini != t_pfin)
+            Vector2 slotStart = StartPoint;
+            Vector2 slotEnd = EndPoint;
+            if (m_DXFdoc != null && slotStart != slotEnd)
             {
                 //Radio he inverse (solo el signo)
-                double t_radioinverse = Math.Sign((t_pfin.X - t_pini.X) * (t_pfin.Y - t_pini.Y));
+                double bulge = Math.Sign((slotEnd.X - slotStart.X) * (slotEnd.Y - slotStart.Y));
 
                 // The slot always runs horizontally: |ΔY| is its width and half of it the end-arc
                 // radius. StartPoint (0,0), EndPoint (10,4): radius 2, straight edges from x 2 to
                 // x 8 at y 0 and y 4, arcs centred at (2,2) and (8,2).
-                double t_radio = Math.Abs((t_pfin.Y - t_pini.Y) / 2.0);
-                Vector2 p1 = new Vector2(t_pini.X + t_radio, t_pini.Y);
-                Vector2 p2 = new Vector2(t_pfin.X - t_radio, t_pini.Y);
-                Vector2 p3 = new Vector2(t_pini.X + t_radio, t_pfin.Y);
-                Vector2 p4 = new Vector2(t_pfin.X - t_radio, t_pfin.Y);
+                double radius = Math.Abs((slotEnd.Y - slotStart.Y) / 2.0);
+                Vector2 p1 = new Vector2(slotStart.X + radius, slotStart.Y);
+                Vector2 p2 = new Vector2(slotEnd.X - radius, slotStart.Y);
+                Vector2 p3 = new Vector2(slotStart.X + radius, slotEnd.Y);
+                Vector2 p4 = new Vector2(slotEnd.X - radius, slotEnd.Y);
 
-                if ((t_pfin.X - t_pini.X) > 0) //hacia la derecha
+                if ((slotEnd.X - slotStart.X) > 0) //hacia la derecha
                 {
                     // When the length is less than the width, all four points collapse to one
                     // point, leaving a single vertex.
-                    if (Math.Abs(t_pfin.X - t_pini.X) < 2 * t_radio)
+                    if (Math.Abs(slotEnd.X - slotStart.X) < 2 * radius)
                     {
-                        p1 = new Vector2(t_pini.X + t_radio, t_pfin.Y - t_radio);
+                        p1 = new Vector2(slotStart.X + radius, slotEnd.Y - radius);
                         p2 = p1;
                         p3 = p1;
                         p4 = p3;
@@ -347,9 +347,9 @@ namespace LorveLia
                 }
                 else //hacia la izquierda
                 {
-                    if (Math.Abs(t_pfin.X - t_pini.X) < 2 * t_radio)
+                    if (Math.Abs(slotEnd.X - slotStart.X) < 2 * radius)
                     {
-                        p1 = new Vector2(t_pini.X - t_radio, t_pfin.Y - t_radio);
+                        p1 = new Vector2(slotStart.X - radius, slotEnd.Y - radius);
                         p2 = p1;
                         p3 = p1;
                         p4 = p3;
@@ -358,27 +358,27 @@ namespace LorveLia
                     {
                         // Leftward slots mirror the offsets so the straight edges still stay
                         // between the two end arcs.
-                        p1 = new Vector2(t_pini.X - t_radio, t_pini.Y);
-                        p2 = new Vector2(t_pfin.X + t_radio, t_pini.Y);
-                        p3 = new Vector2(t_pini.X - t_radio, t_pfin.Y);
-                        p4 = new Vector2(t_pfin.X + t_radio, t_pfin.Y);
+                        p1 = new Vector2(slotStart.X - radius, slotStart.Y);
+                        p2 = new Vector2(slotEnd.X + radius, slotStart.Y);
+                        p3 = new Vector2(slotStart.X - radius, slotEnd.Y);
+                        p4 = new Vector2(slotEnd.X + radius, slotEnd.Y);
                     }
                 }
-                List<LwPolylineVertex> t_LSTvert = new List<LwPolylineVertex>();
-                t_LSTvert.Add(new LwPolylineVertex(p1.X, p1.Y));
+                List<LwPolylineVertex> vertexes = new List<LwPolylineVertex>();
+                vertexes.Add(new LwPolylineVertex(p1.X, p1.Y));
                 // Coincident points are skipped so no zero-length segment carries a bulge.
                 if (Vector2.Distance(p1, p2) != 0)
-                    t_LSTvert.Add(new LwPolylineVertex(p2.X, p2.Y));
+                    vertexes.Add(new LwPolylineVertex(p2.X, p2.Y));
                 // A vertex's bulge shapes the segment to the next vertex, here the arc from p2 to
                 // p4; it goes on the last vertex added so it still applies when p2 merged with p1.
-                t_LSTvert[t_LSTvert.Count - 1].Bulge = t_radioinverse;
+                vertexes[vertexes.Count - 1].Bulge = bulge;
                 if (Vector2.Distance(p2, p4) != 0)
-                    t_LSTvert.Add(new LwPolylineVertex(p4.X, p4.Y));
+                    vertexes.Add(new LwPolylineVertex(p4.X, p4.Y));
                 if (Vector2.Distance(p4, p3) != 0)
-                    t_LSTvert.Add(new LwPolylineVertex(p3.X, p3.Y));
+                    vertexes.Add(new LwPolylineVertex(p3.X, p3.Y));
                 // This bulge shapes the closing segment from p3 back to p1.
-                t_LSTvert[t_LSTvert.Count - 1].Bulge = t_radioinverse;
-                LwPolyline t_2d = new LwPolyline(t_LSTvert)
+                vertexes[vertexes.Count - 1].Bulge = bulge;
+                LwPolyline newEntity = new LwPolyline(vertexes)
                 {
                     Elevation = m_DXFdoc.CurrentElevation,
                     Thickness = m_DXFdoc.CurrentThickness,
@@ -390,23 +390,23 @@ namespace LorveLia
                     Linetype = m_DXFdoc.Linetypes[LineTypeName],
                     IsClosed = true
                 };
-                if (t_2d.Lenght == 0)
-                    return t_ranura;
-                t_ranura = t_2d;
+                if (newEntity.Lenght == 0)
+                    return result;
+                result = newEntity;
                 if (AddToDrawing)
                 {
                     if (!Global.StopBeforeDrawingChangedEvent)
                         myDXF.OnBeforeDrawingChanged();
-                    m_DXFdoc.AddEntity(t_2d);
+                    m_DXFdoc.AddEntity(newEntity);
                     OnDrawingChanged();
                 }
             }
-            return t_ranura;
+            return result;
         }
 
         public EntityObject AddRectangle(Vector2 StartPoint, Vector2 EndPoint, double FilletRadius = 0, short ACIColor = 256, string LayerName = "", string LineTypeName = "", bool AddToDrawing = true)
         {
-            EntityObject t_2 = null;
+            EntityObject result = null;
             if (m_DXFdoc == null) return null;
             if (LayerName == "" || LayerName == null) LayerName = m_DXFdoc.CurrentLayer;
             if (LineTypeName == "" || LineTypeName == null) LineTypeName = m_DXFdoc.CurrentLineTypeName;
@@ -420,7 +420,7 @@ namespace LorveLia
             }
             if (m_DXFdoc != null)
             {
-                List<LwPolylineVertex> t_LSTvert = new List<LwPolylineVertex>();
+                List<LwPolylineVertex> vertexes = new List<LwPolylineVertex>();
 
                 var p1 = StartPoint;
                 var p2 = EndPoint;
@@ -430,10 +430,10 @@ namespace LorveLia
                 if (FilletRadius == 0 || Math.Abs(p2.X - p1.X) <= Math.Abs(FilletRadius * 2) ||
                     Math.Abs(p2.Y - p1.Y) <= Math.Abs(FilletRadius * 2))
                 {
-                    t_LSTvert.Add(new LwPolylineVertex(p1.X, p1.Y));
-                    t_LSTvert.Add(new LwPolylineVertex(p1.X, p2.Y));
-                    t_LSTvert.Add(new LwPolylineVertex(p2.X, p2.Y));
-                    t_LSTvert.Add(new LwPolylineVertex(p2.X, p1.Y));
+                    vertexes.Add(new LwPolylineVertex(p1.X, p1.Y));
+                    vertexes.Add(new LwPolylineVertex(p1.X, p2.Y));
+                    vertexes.Add(new LwPolylineVertex(p2.X, p2.Y));
+                    vertexes.Add(new LwPolylineVertex(p2.X, p1.Y));
                 }
                 else
                 {
@@ -460,20 +460,20 @@ namespace LorveLia
                     // Each side is a straight run ending on a bulged vertex whose arc turns the
                     // corner. (0,0)-(10,6), radius 1: (1,0), (9,0)b, (10,1), (10,5)b, (9,6),
                     // (1,6)b, (0,5), (0,1)b, the last arc closing back to (1,0).
-                    t_LSTvert.Add(new LwPolylineVertex(p1.X + deltaX, p1.Y, 0));
-                    t_LSTvert.Add(new LwPolylineVertex(p2.X - deltaX, p1.Y, bulge));
+                    vertexes.Add(new LwPolylineVertex(p1.X + deltaX, p1.Y, 0));
+                    vertexes.Add(new LwPolylineVertex(p2.X - deltaX, p1.Y, bulge));
 
-                    t_LSTvert.Add(new LwPolylineVertex(p2.X, p1.Y + deltaY, 0));
-                    t_LSTvert.Add(new LwPolylineVertex(p2.X, p2.Y - deltaY, bulge));
+                    vertexes.Add(new LwPolylineVertex(p2.X, p1.Y + deltaY, 0));
+                    vertexes.Add(new LwPolylineVertex(p2.X, p2.Y - deltaY, bulge));
 
-                    t_LSTvert.Add(new LwPolylineVertex(p2.X - deltaX, p2.Y, 0));
-                    t_LSTvert.Add(new LwPolylineVertex(p1.X + deltaX, p2.Y, bulge));
+                    vertexes.Add(new LwPolylineVertex(p2.X - deltaX, p2.Y, 0));
+                    vertexes.Add(new LwPolylineVertex(p1.X + deltaX, p2.Y, bulge));
 
-                    t_LSTvert.Add(new LwPolylineVertex(p1.X, p2.Y - deltaY, 0));
-                    t_LSTvert.Add(new LwPolylineVertex(p1.X, p1.Y + deltaY, bulge));
+                    vertexes.Add(new LwPolylineVertex(p1.X, p2.Y - deltaY, 0));
+                    vertexes.Add(new LwPolylineVertex(p1.X, p1.Y + deltaY, bulge));
                 }
 
-                LwPolyline t_1 = new LwPolyline(t_LSTvert)
+                LwPolyline newEntity = new LwPolyline(vertexes)
                 {
                     Elevation = m_DXFdoc.CurrentElevation,
                     Thickness = m_DXFdoc.CurrentThickness,
@@ -486,35 +486,35 @@ namespace LorveLia
                     IsClosed = true
                 };
                 //Si la distancia recorrida es 0.0 no se añade al documento
-                if (t_1.Lenght == 0)
-                    return t_2;
+                if (newEntity.Lenght == 0)
+                    return result;
                 if (AddToDrawing)
                 {
                     if (!Global.StopBeforeDrawingChangedEvent)
                         myDXF.OnBeforeDrawingChanged();
-                    m_DXFdoc.AddEntity(t_1);
+                    m_DXFdoc.AddEntity(newEntity);
                     OnDrawingChanged();
                 }
-                t_2 = t_1;
+                result = newEntity;
             }
-            return t_2;
+            return result;
         }
 
         public EntityObject AddInsert(string BlockName, Vector3 Position, double Rotation = 0, Vector3 Scale = default(Vector3), short ACIColor = 256, string LayerName = "", string LineTypeName = "", bool AddToDrawing = true)
         {
-            EntityObject t_1 = null;
+            EntityObject result = null;
             // BlockName must not be null; a blank name returns null without an error event.
-            if (BlockName.Trim() == "") return t_1;
+            if (BlockName.Trim() == "") return result;
             if (m_DXFdoc != null)
             {
                 // default(Vector3) is zero, so an omitted Scale becomes unit scale.
                 if (Scale == Vector3.Zero)
                     Scale = Vector3.Unit;
-                Block t_found = m_DXFdoc.Blocks[BlockName];
+                Block tableBlock = m_DXFdoc.Blocks[BlockName];
                 // The insert is built on a clone of the block, not the table entry; a missing
                 // block raises BlockNotFound and returns null.
-                Block t_2 = t_found == null ? null : (Block)t_found.Clone();
-                if (t_2 == null)
+                Block blockClone = tableBlock == null ? null : (Block)tableBlock.Clone();
+                if (blockClone == null)
                 {
                     OnError(new ErrorEventArgs((int)DxfErrorEventCodes.BlockNotFound, "Block not found"));
                     return null;
@@ -529,7 +529,7 @@ namespace LorveLia
                 {
                     LineTypeName = m_DXFdoc.CurrentLineTypeName;
                 }
-                Insert t_3 = new Insert(t_2)
+                Insert newEntity = new Insert(blockClone)
                 {
                     Position = Position,
                     Scale = Scale,
@@ -542,12 +542,12 @@ namespace LorveLia
                 {
                     if (!Global.StopBeforeDrawingChangedEvent)
                         myDXF.OnBeforeDrawingChanged();
-                    m_DXFdoc.AddEntity(t_3);
+                    m_DXFdoc.AddEntity(newEntity);
                     OnDrawingChanged();
                 }
-                t_1 = t_3;
+                result = newEntity;
             }
-            return t_1;
+            return result;
         }
 
         /// <summary>
@@ -555,7 +555,7 @@ namespace LorveLia
         /// </summary>
         public EntityObject AddFace3D(Vector3 FirstVertex,Vector3 SecondVertex,Vector3 ThirdVertex,Vector3 FourthVertex, short ACIColor = 256, string LayerName = "", string LineTypeName = "")
         {
-            EntityObject t_1 = null;
+            EntityObject result = null;
             if (m_DXFdoc != null)
             {
                 if (LayerName == "" || LayerName == null) LayerName = m_DXFdoc.CurrentLayer;
@@ -568,7 +568,7 @@ namespace LorveLia
                 {
                     LineTypeName = m_DXFdoc.CurrentLineTypeName;
                 }
-                Face3D t_3 = new Face3D
+                Face3D newEntity = new Face3D
                 {
                     FirstVertex = FirstVertex,
                     SecondVertex = SecondVertex,
@@ -580,18 +580,18 @@ namespace LorveLia
                 };
                 if (!Global.StopBeforeDrawingChangedEvent)
                     myDXF.OnBeforeDrawingChanged();
-                m_DXFdoc.AddEntity(t_3);
+                m_DXFdoc.AddEntity(newEntity);
                 OnDrawingChanged();
-                t_1 = t_3;
+                result = newEntity;
             }
-            return t_1;
+            return result;
         }
 
         public EntityObject AddText(string Text, Vector3 Position, Vector3 AlignmentPoint, double Height = 2.5, double Rotation = 0, TextAlignment TextAlignment = TextAlignment.BaselineLeft, string StyleName = "", short ACIColor = 256, string LayerName = "", string LineTypeName = "")
         {
-            EntityObject t_1 = null;
+            EntityObject result = null;
             // Text must not be null; blank text returns null and adds nothing.
-            if (Text.Trim() == "") return t_1;
+            if (Text.Trim() == "") return result;
             if (m_DXFdoc != null)
             {
                 if (LayerName == "" || LayerName == null) LayerName = m_DXFdoc.CurrentLayer;
@@ -606,11 +606,11 @@ namespace LorveLia
                 }
                 if (StyleName == "" || StyleName == null) StyleName = m_DXFdoc.CurrentTextStyle;
                 // An unknown style falls back to the current text style.
-                if (!m_DXFdoc.TextStyles.TryGetValue(StyleName, out TextStyle t_2))
+                if (!m_DXFdoc.TextStyles.TryGetValue(StyleName, out TextStyle textStyle))
                 {
-                    t_2 = m_DXFdoc.TextStyles[m_DXFdoc.CurrentTextStyle];
+                    textStyle = m_DXFdoc.TextStyles[m_DXFdoc.CurrentTextStyle];
                 }
-                Text t_3 = new Text
+                Text newEntity = new Text
                 {
                     Value = Text,
                     Position = Position,
@@ -618,7 +618,7 @@ namespace LorveLia
                     Height = Height,
                     Rotation = Rotation,
                     Color = AciColor.FromCadIndex(ACIColor),
-                    Style = t_2,
+                    Style = textStyle,
                     Alignment = TextAlignment,
                     Layer = m_DXFdoc.Layers[LayerName],
                     Linetype = m_DXFdoc.Linetypes[LineTypeName],
@@ -627,15 +627,15 @@ namespace LorveLia
                 // AlignmentPoint; otherwise it equals Position.
                 if (TextAlignment == TextAlignment.Aligned || TextAlignment == TextAlignment.Fit)
                 {
-                    t_3.AlignmentPoint = AlignmentPoint;
+                    newEntity.AlignmentPoint = AlignmentPoint;
                 }
                 if (!Global.StopBeforeDrawingChangedEvent)
                     myDXF.OnBeforeDrawingChanged();
-                m_DXFdoc.AddEntity(t_3);
+                m_DXFdoc.AddEntity(newEntity);
                 OnDrawingChanged();
-                t_1 = t_3;
+                result = newEntity;
             }
-            return t_1;
+            return result;
         }
 
         /// <summary>
@@ -644,8 +644,8 @@ namespace LorveLia
         /// </summary>
         public EntityObject AddMText(string Text, Vector3 Position, double RectangleWidth, MTextAttachmentPoint AttachmentPoint = MTextAttachmentPoint.TopLeft, double Height = 2.5, double Rotation = 0, string StyleName = "", short ACIColor = 256, string LayerName = "")
         {
-            EntityObject t_1 = null;
-            if (Text.Trim() == "") return t_1;
+            EntityObject result = null;
+            if (Text.Trim() == "") return result;
             if (m_DXFdoc != null)
             {
                 if (LayerName == "" || LayerName == null) LayerName = m_DXFdoc.CurrentLayer;
@@ -654,11 +654,11 @@ namespace LorveLia
                     LayerName = m_DXFdoc.CurrentLayer;
                 }
                 if (StyleName == "" || StyleName == null) StyleName = m_DXFdoc.CurrentTextStyle;
-                if (!m_DXFdoc.TextStyles.TryGetValue(StyleName, out TextStyle t_2))
+                if (!m_DXFdoc.TextStyles.TryGetValue(StyleName, out TextStyle textStyle))
                 {
-                    t_2 = m_DXFdoc.TextStyles[m_DXFdoc.CurrentTextStyle];
+                    textStyle = m_DXFdoc.TextStyles[m_DXFdoc.CurrentTextStyle];
                 }
-                MText t_3 = new MText
+                MText newEntity = new MText
                 {
                     Value = Text,
                     Position = Position,
@@ -667,22 +667,22 @@ namespace LorveLia
                     Height = Height,
                     Rotation = Rotation,
                     Color = AciColor.FromCadIndex(ACIColor),
-                    Style = t_2,
+                    Style = textStyle,
                     Layer = m_DXFdoc.Layers[LayerName],
                 };
 
                 if (!Global.StopBeforeDrawingChangedEvent)
                     myDXF.OnBeforeDrawingChanged();
-                m_DXFdoc.AddEntity(t_3);
+                m_DXFdoc.AddEntity(newEntity);
                 OnDrawingChanged();
-                t_1 = t_3;
+                result = newEntity;
             }
-            return t_1;
+            return result;
         }
 
         public EntityObject AddRay(Vector3 Origin, Vector3 Direction, short ACIColor = 256, string LayerName = "", string LineTypeName = "")
         {
-            EntityObject t_1 = null;
+            EntityObject result = null;
             if (m_DXFdoc != null)
             {
                 if (LayerName == "" || LayerName == null) LayerName = m_DXFdoc.CurrentLayer;
@@ -695,7 +695,7 @@ namespace LorveLia
                 {
                     LineTypeName = m_DXFdoc.CurrentLineTypeName;
                 }
-                Ray t_2 = new Ray
+                Ray newEntity = new Ray
                 {
                     Origin = Origin,
                     Direction = Direction,
@@ -705,16 +705,16 @@ namespace LorveLia
                 };
                 if (!Global.StopBeforeDrawingChangedEvent)
                     myDXF.OnBeforeDrawingChanged();
-                m_DXFdoc.AddEntity(t_2);
+                m_DXFdoc.AddEntity(newEntity);
                 OnDrawingChanged();
-                t_1 = t_2;
+                result = newEntity;
             }
-            return t_1;
+            return result;
         }
 
         public EntityObject AddXLine(Vector3 Origin, Vector3 Direction, short ACIColor = 256, string LayerName = "", string LineTypeName = "")
         {
-            EntityObject t_1 = null;
+            EntityObject result = null;
             if (m_DXFdoc != null)
             {
                 if (LayerName == "" || LayerName == null) LayerName = m_DXFdoc.CurrentLayer;
@@ -727,7 +727,7 @@ namespace LorveLia
                 {
                     LineTypeName = m_DXFdoc.CurrentLineTypeName;
                 }
-                XLine t_2 = new XLine
+                XLine newEntity = new XLine
                 {
                     Origin = Origin,
                     Direction = Direction,
@@ -737,19 +737,19 @@ namespace LorveLia
                 };
                 if (!Global.StopBeforeDrawingChangedEvent)
                     myDXF.OnBeforeDrawingChanged();
-                m_DXFdoc.AddEntity(t_2);
+                m_DXFdoc.AddEntity(newEntity);
                 OnDrawingChanged();
-                t_1 = t_2;
+                result = newEntity;
             }
-            return t_1;
+            return result;
         }
 
         public EntityObject AddLine(Vector3 StartPoint, Vector3 EndPoint, short ACIColor = 256, string LayerName = "", string LineTypeName = "")
         {
-            EntityObject t_1 = null;
+            EntityObject result = null;
             // Zero-length lines are rejected before any handle is taken or listener told.
             if (Vector3.Distance(StartPoint, EndPoint) == 0.0)
-                return t_1;
+                return result;
 
             if (m_DXFdoc != null)
             {
@@ -766,7 +766,7 @@ namespace LorveLia
                 // Global.handleValue is a shared counter; each call that gets this far consumes
                 // one value, written in hex.
                 Global.handleValue++;
-                Line t_2 = new Line
+                Line newEntity = new Line
                 {
                     Handle = Global.handleValue.ToString("X"),
                     StartPoint = StartPoint,
@@ -781,20 +781,20 @@ namespace LorveLia
                 if (!Global.StopBeforeDrawingChangedEvent)
                     myDXF.OnBeforeDrawingChanged();
 
-                if (t_2.Lenght == 0)
-                    return t_1;
+                if (newEntity.Lenght == 0)
+                    return result;
 
-                m_DXFdoc.AddEntity(t_2);
-                t_1 = t_2;
+                m_DXFdoc.AddEntity(newEntity);
+                result = newEntity;
 
                 OnDrawingChanged();
             }
-            return t_1;
+            return result;
         }
 
         public EntityObject AddMline(List<Vector2> Vertexes, bool Closed = true, double Scale = 20.0, short ACIColor = 256, string LayerName = "", string LineTypeName = "")
         {
-            EntityObject t_2 = null;
+            EntityObject result = null;
             if (m_DXFdoc == null) return null;
             if (LayerName == "" || LayerName == null) LayerName = m_DXFdoc.CurrentLayer;
             if (LineTypeName == "" || LineTypeName == null) LineTypeName = m_DXFdoc.CurrentLineTypeName;
@@ -808,7 +808,7 @@ namespace LorveLia
             }
             if (m_DXFdoc != null)
             {
-                MLine t_1 = new MLine(Vertexes, Scale, Closed)
+                MLine newEntity = new MLine(Vertexes, Scale, Closed)
                 {
                     Elevation = m_DXFdoc.CurrentElevation,
                     Color = AciColor.FromCadIndex(ACIColor),
@@ -819,15 +819,15 @@ namespace LorveLia
                     IsClosed = Closed
                 };
                 //Si la distancia recorrida es 0.0 no se añade al documento
-                if (t_1.Lenght == 0)
-                    return t_2;
+                if (newEntity.Lenght == 0)
+                    return result;
                 if (!Global.StopBeforeDrawingChangedEvent)
                     myDXF.OnBeforeDrawingChanged();
-                m_DXFdoc.AddEntity(t_1);
+                m_DXFdoc.AddEntity(newEntity);
                 OnDrawingChanged();
-                t_2 = t_1;
+                result = newEntity;
             }
-            return t_2;
+            return result;
         }
 
         #endregion
