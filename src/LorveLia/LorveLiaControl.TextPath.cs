@@ -20,18 +20,18 @@ namespace LorveLia
 				return null;
 			}
 			// Only used by Aligned and Fit. A zero width factor leaves the distance undivided.
-			double num = Vector3.Distance(posizione, alignmentpoint);
+			double fitDistance = Vector3.Distance(posizione, alignmentpoint);
 			if (fattoreLarghezza != 0.0)
 			{
-				num /= fattoreLarghezza;
+				fitDistance /= fattoreLarghezza;
 			}
 			string text = testo;
 			FontFamily fontFamily = null;
 			fontFamily = stile.fontFamily;
-			int num2 = 0;
+			int fontStyle = 0;
 			if (IsUnicode(text))
 			{
-				num2 = 0;
+				fontStyle = 0;
 			}
 			StringFormat stringFormat = StringFormat.GenericTypographic;
 			switch (allineamento)
@@ -77,15 +77,15 @@ namespace LorveLia
 			{
 				num4 = 1f;
 			}
-			float num6 = (float)altezzaTesto * num3 / num4;
+			float emSize = (float)altezzaTesto * num3 / num4;
 			// Keeps the em size positive for AddString and for the Font constructor, which rejects
 			// sizes of zero or less.
-			if (num6 <= 0f)
+			if (emSize <= 0f)
 			{
-				num6 = 1f;
+				emSize = 1f;
 			}
 			// Keeps the untransformed insertion point for the normal transform at the end.
-			Vector3 vector = posizione;
+			Vector3 insertionPoint = posizione;
 			if (TrasformPoint)
 			{
 				posizione = _PointTransform(posizione, normal);
@@ -94,14 +94,14 @@ namespace LorveLia
 			{
 				alignmentpoint = _PointTransform(alignmentpoint, normal);
 			}
-			PointF pointF = posizione.ToPointF();
+			PointF anchor = posizione.ToPointF();
 			// The Top alignments anchor on the alignment point, the others on the insertion point.
 			switch (allineamento)
 			{
 			case TextAlignment.TopLeft:
 			case TextAlignment.TopRight:
 			case TextAlignment.TopCenter:
-				pointF = alignmentpoint.ToPointF();
+				anchor = alignmentpoint.ToPointF();
 				break;
 			}
 			text = _AcadChars(text);
@@ -110,13 +110,13 @@ namespace LorveLia
 			// FontStyle.Underline and FontStyle.Strikeout.
 			if (text.StartsWith("%%u") || text.StartsWith("%%U"))
 			{
-				num2 += 4;
+				fontStyle += 4;
 				text = text.Replace("%%u", "");
 				text = text.Replace("%%U", "");
 			}
 			if (text.StartsWith("%%o") || text.StartsWith("%%O"))
 			{
-				num2 += 8;
+				fontStyle += 8;
 				text = text.Replace("%%o", "");
 				text = text.Replace("%%O", "");
 			}
@@ -127,137 +127,137 @@ namespace LorveLia
 			System.Drawing.Drawing2D.Matrix matrix = new System.Drawing.Drawing2D.Matrix(1f, 0f, 0f, -1f, 0f, 0f);
 			float dx = 0f;
 			float dy = 0f;
-			float num7 = 1f;
-			float num8 = 1f;
+			float scaleX = 1f;
+			float scaleY = 1f;
 			if (isBlockEntity)
 			{
-				num7 = (float)BlockScale.X;
-				num8 = (float)BlockScale.Y;
+				scaleX = (float)BlockScale.X;
+				scaleY = (float)BlockScale.Y;
 			}
-			num7 *= (float)fattoreLarghezza;
+			scaleX *= (float)fattoreLarghezza;
 			switch (allineamento)
 			{
 			default:
-				dy = 0f - pointF.Y * 2f - num6;
+				dy = 0f - anchor.Y * 2f - emSize;
 				break;
 			case TextAlignment.MiddleLeft:
 			case TextAlignment.MiddleRight:
-				dy = 0f - pointF.Y * 2f - num6 / 1.5f;
+				dy = 0f - anchor.Y * 2f - emSize / 1.5f;
 				break;
 			case TextAlignment.MiddleCenter:
 				if (posizione == alignmentpoint)
 				{
-					dy = 0f - pointF.Y * 2f - (float)((double)num6 / 1.5);
+					dy = 0f - anchor.Y * 2f - (float)((double)emSize / 1.5);
 				}
 				else
 				{
-					dy = 0f - (float)(pointF.Y * 2f - (pointF.Y - alignmentpoint.Y) / num8) - (float)((double)num6 / 1.5);
+					dy = 0f - (float)(anchor.Y * 2f - (anchor.Y - alignmentpoint.Y) / scaleY) - (float)((double)emSize / 1.5);
 					// The shift is applied before the scale, so it is divided by the X scale and
 					// arrives at the true distance after scaling.
-					dx = 0f - (float)(pointF.X - alignmentpoint.X) / num7;
+					dx = 0f - (float)(anchor.X - alignmentpoint.X) / scaleX;
 				}
 				break;
 			case TextAlignment.Middle:
 				if (posizione == alignmentpoint)
 				{
-					dy = 0f - pointF.Y * 2f - (float)((double)num6 / 1.5);
+					dy = 0f - anchor.Y * 2f - (float)((double)emSize / 1.5);
 				}
 				else
 				{
-					dy = 0f - (float)(pointF.Y * 2f - (pointF.Y - alignmentpoint.Y) / num8) - (float)((double)num6 / 1.5);
-					dx = 0f - (float)(pointF.X - alignmentpoint.X) / num7;
+					dy = 0f - (float)(anchor.Y * 2f - (anchor.Y - alignmentpoint.Y) / scaleY) - (float)((double)emSize / 1.5);
+					dx = 0f - (float)(anchor.X - alignmentpoint.X) / scaleX;
 				}
 				break;
 			case TextAlignment.TopLeft:
-				dy = 0f - pointF.Y * 2f - (float)(altezzaTesto - num4 * num5);
+				dy = 0f - anchor.Y * 2f - (float)(altezzaTesto - num4 * num5);
 				break;
 			case TextAlignment.TopRight:
-				dy = 0f - pointF.Y * 2f - (float)(altezzaTesto - num4 * num5);
+				dy = 0f - anchor.Y * 2f - (float)(altezzaTesto - num4 * num5);
 				break;
 			case TextAlignment.TopCenter:
 				if (posizione == alignmentpoint)
 				{
-					dy = 0f - pointF.Y * 2f - (float)(altezzaTesto - num4 * num5);
+					dy = 0f - anchor.Y * 2f - (float)(altezzaTesto - num4 * num5);
 				}
 				else
 				{
-					dy = 0f - (float)(pointF.Y * 2f - (pointF.Y - alignmentpoint.Y)) - num4 / 1.5f;
-					dx = 0f - (float)(pointF.X - alignmentpoint.X);
+					dy = 0f - (float)(anchor.Y * 2f - (anchor.Y - alignmentpoint.Y)) - num4 / 1.5f;
+					dx = 0f - (float)(anchor.X - alignmentpoint.X);
 				}
 				break;
 			case TextAlignment.BaselineCenter:
 				if (posizione == alignmentpoint)
 				{
-					dy = 0f - pointF.Y * 2f - num6 * 1.01f;
+					dy = 0f - anchor.Y * 2f - emSize * 1.01f;
 				}
 				else
 				{
-					dy = 0f - (float)(pointF.Y * 2f - (pointF.Y - alignmentpoint.Y) / num8) - (float)num6;
-					dx = 0f - (float)(pointF.X - alignmentpoint.X) / num7;
+					dy = 0f - (float)(anchor.Y * 2f - (anchor.Y - alignmentpoint.Y) / scaleY) - (float)emSize;
+					dx = 0f - (float)(anchor.X - alignmentpoint.X) / scaleX;
 				}
 				break;
 			case TextAlignment.BaselineRight:
 				// This alignment takes its Y from the alignment point, not from the anchor.
-				dy = 0f - (float)(alignmentpoint.Y * 2.0) - num6 * 1.01f;
+				dy = 0f - (float)(alignmentpoint.Y * 2.0) - emSize * 1.01f;
 				break;
 			case TextAlignment.BaselineLeft:
-				dy = 0f - pointF.Y * 2f - num6 * 1.01f;
+				dy = 0f - anchor.Y * 2f - emSize * 1.01f;
 				break;
 			case TextAlignment.BottomLeft:
-				dy = 0f - pointF.Y * 2f - num6 - num4 / 1.5f;
+				dy = 0f - anchor.Y * 2f - emSize - num4 / 1.5f;
 				break;
 			case TextAlignment.BottomRight:
-				dy = 0f - pointF.Y * 2f - num6 - num4 / 1.5f;
+				dy = 0f - anchor.Y * 2f - emSize - num4 / 1.5f;
 				break;
 			case TextAlignment.BottomCenter:
 				if (posizione == alignmentpoint)
 				{
-					dy = 0f - pointF.Y * 2f - num6 - num4 / 1.5f;
+					dy = 0f - anchor.Y * 2f - emSize - num4 / 1.5f;
 				}
 				else
 				{
-					dy = 0f - (float)(pointF.Y * 2f - (pointF.Y - alignmentpoint.Y) / num8) - num6 - num4 / 1.5f;
-					dx = 0f - (float)(pointF.X - alignmentpoint.X) / num7;
+					dy = 0f - (float)(anchor.Y * 2f - (anchor.Y - alignmentpoint.Y) / scaleY) - emSize - num4 / 1.5f;
+					dx = 0f - (float)(anchor.X - alignmentpoint.X) / scaleX;
 				}
 				break;
 			case TextAlignment.Aligned:
 			case TextAlignment.Fit:
 			{
-				dy = 0f - pointF.Y * 2f - num6;
-				SizeF sizeF = MeasureString(ctlGraphics, testo, new Font(fontFamily, num6), num6);
+				dy = 0f - anchor.Y * 2f - emSize;
+				SizeF textSize = MeasureString(ctlGraphics, testo, new Font(fontFamily, emSize), emSize);
 				// Stretches the text so its measured width, times 1.4, spans the distance between
-				// the two points. num was divided by the width factor and num7 was multiplied by
-				// it, so the factor cancels. For example, distance 50, factor 1 and measured width
-				// 35 give num7 = 2.
-				num7 *= (float)(num * 1.4 / (double)sizeF.Width);
+				// the two points. fitDistance was divided by the width factor and scaleX was
+				// multiplied by it, so the factor cancels. For example, distance 50, factor 1 and
+				// measured width 35 give scaleX = 2.
+				scaleX *= (float)(fitDistance * 1.4 / (double)textSize.Width);
 				break;
 			}
 			}
-			if (num7 != 1f || num8 != 1f)
+			if (scaleX != 1f || scaleY != 1f)
 			{
 				// Scales about the anchor as it sits before the mirror (X, -Y), so width factor
 				// and block scale stretch the text without moving the anchor.
-				matrix.Translate(pointF.X, 0f - pointF.Y);
-				matrix.Scale(num7, num8);
-				matrix.Translate(0f - pointF.X, pointF.Y);
+				matrix.Translate(anchor.X, 0f - anchor.Y);
+				matrix.Scale(scaleX, scaleY);
+				matrix.Translate(0f - anchor.X, anchor.Y);
 			}
 			matrix.Translate(dx, dy);
-			AddString(graphicsPath, text, fontFamily, num2, num6, pointF, stringFormat);
+			AddString(graphicsPath, text, fontFamily, fontStyle, emSize, anchor, stringFormat);
 			graphicsPath.Transform(matrix);
 			// Aligned text is never rotated. Middle turns about the alignment point, the rest
 			// about the anchor. RotateAt takes degrees and acts after the mirror.
 			if (rotazioneTesto != 0.0 && allineamento != TextAlignment.Aligned)
 			{
-				System.Drawing.Drawing2D.Matrix matrix2 = new System.Drawing.Drawing2D.Matrix(1f, 0f, 0f, 1f, 0f, 0f);
+				System.Drawing.Drawing2D.Matrix rotation = new System.Drawing.Drawing2D.Matrix(1f, 0f, 0f, 1f, 0f, 0f);
 				if (allineamento == TextAlignment.Middle)
 				{
-					matrix2.RotateAt((float)rotazioneTesto, alignmentpoint.ToPointF());
+					rotation.RotateAt((float)rotazioneTesto, alignmentpoint.ToPointF());
 				}
 				else
 				{
-					matrix2.RotateAt((float)rotazioneTesto, pointF);
+					rotation.RotateAt((float)rotazioneTesto, anchor);
 				}
-				graphicsPath.Transform(matrix2);
+				graphicsPath.Transform(rotation);
 			}
 			// Applied only when a view transform or a non-Z normal is present. The 2x2 part of
 			// trans·ArbitraryAxis is passed as M11, M21, M12, M22 to suit GDI+'s row-vector
@@ -265,12 +265,12 @@ namespace LorveLia
 			// v) + v, so the text turns about its transformed insertion point.
 			if (TrasformPoint && (trans != Matrix.Identity || normal != Vector3.UnitZ))
 			{
-				Vector3 vector2 = vector;
-				vector2 = _PointTransform(vector2, normal);
-				Matrix matrix3 = trans * MathHelper.ArbitraryAxis(normal);
-				System.Drawing.Drawing2D.Matrix matrix4 = new System.Drawing.Drawing2D.Matrix((float)matrix3.M11, (float)matrix3.M21, (float)matrix3.M12, (float)matrix3.M22, (float)vector2.X, (float)vector2.Y);
-				matrix4.Translate((float)(-vector2.X), (float)(-vector2.Y));
-				graphicsPath.Transform(matrix4);
+				Vector3 pivot = insertionPoint;
+				pivot = _PointTransform(pivot, normal);
+				Matrix axisMatrix = trans * MathHelper.ArbitraryAxis(normal);
+				System.Drawing.Drawing2D.Matrix axisTransform = new System.Drawing.Drawing2D.Matrix((float)axisMatrix.M11, (float)axisMatrix.M21, (float)axisMatrix.M12, (float)axisMatrix.M22, (float)pivot.X, (float)pivot.Y);
+				axisTransform.Translate((float)(-pivot.X), (float)(-pivot.Y));
+				graphicsPath.Transform(axisTransform);
 			}
 			return graphicsPath;
 		}
@@ -285,18 +285,18 @@ namespace LorveLia
 			{
 				return null;
 			}
-			double num = Math.Sqrt((posizione.X - alignmentpoint.X) * (posizione.X - alignmentpoint.X) + (posizione.Y - alignmentpoint.Y) * (posizione.Y - alignmentpoint.Y));
+			double fitDistance = Math.Sqrt((posizione.X - alignmentpoint.X) * (posizione.X - alignmentpoint.X) + (posizione.Y - alignmentpoint.Y) * (posizione.Y - alignmentpoint.Y));
 			if (fattoreLarghezza != 0.0)
 			{
-				num /= fattoreLarghezza;
+				fitDistance /= fattoreLarghezza;
 			}
 			string text = testo;
 			FontFamily fontFamily = null;
 			fontFamily = stile.fontFamily;
-			int num2 = 0;
+			int fontStyle = 0;
 			if (IsUnicode(text))
 			{
-				num2 = 0;
+				fontStyle = 0;
 			}
 			StringFormat stringFormat = StringFormat.GenericTypographic;
 			switch (allineamento)
@@ -339,163 +339,163 @@ namespace LorveLia
 			{
 				num4 = 1f;
 			}
-			float num6 = (float)altezzaTesto * num3 / num4;
-			if (num6 <= 0f)
+			float emSize = (float)altezzaTesto * num3 / num4;
+			if (emSize <= 0f)
 			{
-				num6 = 1f;
+				emSize = 1f;
 			}
-			PointF empty = posizione;
+			PointF anchor = posizione;
 			switch (allineamento)
 			{
 			case TextAlignment.TopLeft:
 			case TextAlignment.TopRight:
 			case TextAlignment.TopCenter:
-				empty = alignmentpoint;
+				anchor = alignmentpoint;
 				break;
 			}
 			text = _AcadChars(text);
 			if (text.StartsWith("%%u") || text.StartsWith("%%U"))
 			{
-				num2 += 4;
+				fontStyle += 4;
 				text = text.Replace("%%u", "");
 				text = text.Replace("%%U", "");
 			}
 			if (text.StartsWith("%%o") || text.StartsWith("%%O"))
 			{
-				num2 += 8;
+				fontStyle += 8;
 				text = text.Replace("%%o", "");
 				text = text.Replace("%%O", "");
 			}
 			GraphicsPath graphicsPath = new GraphicsPath();
 			System.Drawing.Drawing2D.Matrix matrix = new System.Drawing.Drawing2D.Matrix(1f, 0f, 0f, -1f, 0f, 0f);
-			float num7 = 0f;
-			float num8 = 0f;
-			float num9 = 1f;
-			float num10 = 1f;
+			float dy = 0f;
+			float dx = 0f;
+			float scaleX = 1f;
+			float scaleY = 1f;
 			if (isBlockEntity)
 			{
-				num9 = (float)BlockScale.X;
-				num10 = (float)BlockScale.Y;
+				scaleX = (float)BlockScale.X;
+				scaleY = (float)BlockScale.Y;
 			}
-			num9 *= (float)fattoreLarghezza;
+			scaleX *= (float)fattoreLarghezza;
 			switch (allineamento)
 			{
 			default:
-				num7 = 0f - empty.Y * 2f - num6;
+				dy = 0f - anchor.Y * 2f - emSize;
 				break;
 			case TextAlignment.MiddleLeft:
 			case TextAlignment.MiddleRight:
-				num7 = 0f - empty.Y * 2f - num6 / 1.5f;
+				dy = 0f - anchor.Y * 2f - emSize / 1.5f;
 				break;
 			case TextAlignment.MiddleCenter:
 				if (posizione == alignmentpoint)
 				{
-					num7 = 0f - empty.Y * 2f - (float)((double)num6 / 1.5);
+					dy = 0f - anchor.Y * 2f - (float)((double)emSize / 1.5);
 				}
 				else
 				{
-					num7 = 0f - (empty.Y * 2f - (empty.Y - alignmentpoint.Y) / num10) - (float)((double)num6 / 1.5);
-					num8 = 0f - (empty.X - alignmentpoint.X) / num9;
+					dy = 0f - (anchor.Y * 2f - (anchor.Y - alignmentpoint.Y) / scaleY) - (float)((double)emSize / 1.5);
+					dx = 0f - (anchor.X - alignmentpoint.X) / scaleX;
 				}
 				break;
 			case TextAlignment.Middle:
 				if (posizione == alignmentpoint)
 				{
-					num7 = 0f - empty.Y * 2f - (float)((double)num6 / 1.5);
+					dy = 0f - anchor.Y * 2f - (float)((double)emSize / 1.5);
 				}
 				else
 				{
-					num7 = 0f - (empty.Y * 2f - (empty.Y - alignmentpoint.Y) / num10) - (float)((double)num6 / 1.5);
-					num8 = 0f - (empty.X - alignmentpoint.X) / num9;
+					dy = 0f - (anchor.Y * 2f - (anchor.Y - alignmentpoint.Y) / scaleY) - (float)((double)emSize / 1.5);
+					dx = 0f - (anchor.X - alignmentpoint.X) / scaleX;
 				}
 				break;
 			case TextAlignment.TopLeft:
-				num7 = 0f - empty.Y * 2f - (float)(altezzaTesto - (double)num4 * num5);
+				dy = 0f - anchor.Y * 2f - (float)(altezzaTesto - (double)num4 * num5);
 				break;
 			case TextAlignment.TopRight:
-				num7 = 0f - empty.Y * 2f - (float)(altezzaTesto - (double)num4 * num5);
+				dy = 0f - anchor.Y * 2f - (float)(altezzaTesto - (double)num4 * num5);
 				break;
 			case TextAlignment.TopCenter:
 				if (posizione == alignmentpoint)
 				{
-					num7 = 0f - empty.Y * 2f - (float)(altezzaTesto - (double)num4 * num5);
+					dy = 0f - anchor.Y * 2f - (float)(altezzaTesto - (double)num4 * num5);
 				}
 				else
 				{
-					num7 = 0f - (empty.Y * 2f - (empty.Y - alignmentpoint.Y)) - num4 / 1.5f;
-					num8 = 0f - (empty.X - alignmentpoint.X);
+					dy = 0f - (anchor.Y * 2f - (anchor.Y - alignmentpoint.Y)) - num4 / 1.5f;
+					dx = 0f - (anchor.X - alignmentpoint.X);
 				}
 				break;
 			case TextAlignment.BaselineCenter:
 				if (posizione == alignmentpoint)
 				{
-					num7 = 0f - empty.Y * 2f - num6 * 1.01f;
+					dy = 0f - anchor.Y * 2f - emSize * 1.01f;
 				}
 				else
 				{
-					num7 = 0f - (empty.Y * 2f - (empty.Y - alignmentpoint.Y) / num10) - (float)num6;
-					num8 = 0f - (empty.X - alignmentpoint.X) / num9;
+					dy = 0f - (anchor.Y * 2f - (anchor.Y - alignmentpoint.Y) / scaleY) - (float)emSize;
+					dx = 0f - (anchor.X - alignmentpoint.X) / scaleX;
 				}
 				break;
 			case TextAlignment.BaselineRight:
-				num7 = 0f - (float)((double)alignmentpoint.Y * 2.0) - num6 * 1.01f;
+				dy = 0f - (float)((double)alignmentpoint.Y * 2.0) - emSize * 1.01f;
 				break;
 			case TextAlignment.BaselineLeft:
-				num7 = 0f - empty.Y * 2f - num6 * 1.01f;
+				dy = 0f - anchor.Y * 2f - emSize * 1.01f;
 				break;
 			case TextAlignment.BottomLeft:
-				num7 = 0f - empty.Y * 2f - num6 - num4 / 1.5f;
+				dy = 0f - anchor.Y * 2f - emSize - num4 / 1.5f;
 				break;
 			case TextAlignment.BottomRight:
-				num7 = 0f - empty.Y * 2f - num6 - num4 / 1.5f;
+				dy = 0f - anchor.Y * 2f - emSize - num4 / 1.5f;
 				break;
 			case TextAlignment.BottomCenter:
 				if (posizione == alignmentpoint)
 				{
-					num7 = 0f - empty.Y * 2f - num6 - num4 / 1.5f;
+					dy = 0f - anchor.Y * 2f - emSize - num4 / 1.5f;
 				}
 				else
 				{
-					num7 = 0f - (empty.Y * 2f - (empty.Y - alignmentpoint.Y) / num10) - num6 - num4 / 1.5f;
-					num8 = 0f - (empty.X - alignmentpoint.X) / num9;
+					dy = 0f - (anchor.Y * 2f - (anchor.Y - alignmentpoint.Y) / scaleY) - emSize - num4 / 1.5f;
+					dx = 0f - (anchor.X - alignmentpoint.X) / scaleX;
 				}
 				break;
 			case TextAlignment.Aligned:
 			case TextAlignment.Fit:
 			{
-				num7 = 0f - empty.Y * 2f - num6;
-				SizeF sizeF = MeasureString(ctlGraphics, testo, new Font(fontFamily, num6), num6);
-				num9 *= (float)(num * 1.4 / (double)sizeF.Width);
+				dy = 0f - anchor.Y * 2f - emSize;
+				SizeF textSize = MeasureString(ctlGraphics, testo, new Font(fontFamily, emSize), emSize);
+				scaleX *= (float)(fitDistance * 1.4 / (double)textSize.Width);
 				break;
 			}
 			}
-			if (num9 != 1f || num10 != 1f)
+			if (scaleX != 1f || scaleY != 1f)
 			{
-				matrix.Translate(empty.X, 0f - empty.Y);
-				matrix.Scale(num9, num10);
-				matrix.Translate(0f - empty.X, empty.Y);
+				matrix.Translate(anchor.X, 0f - anchor.Y);
+				matrix.Scale(scaleX, scaleY);
+				matrix.Translate(0f - anchor.X, anchor.Y);
 			}
 			// Together with the flip set at construction, this second Y mirror about the anchor
 			// leaves glyphs in GDI+ orientation. For the default alignment the net move is up by
 			// the font size.
-			matrix.Translate(empty.X, 0f - empty.Y);
+			matrix.Translate(anchor.X, 0f - anchor.Y);
 			matrix.Scale(1f, -1f);
-			matrix.Translate(0f - empty.X, empty.Y);
-			matrix.Translate(num8, num7);
-			AddString(graphicsPath, text, fontFamily, num2, num6, empty, stringFormat);
+			matrix.Translate(0f - anchor.X, anchor.Y);
+			matrix.Translate(dx, dy);
+			AddString(graphicsPath, text, fontFamily, fontStyle, emSize, anchor, stringFormat);
 			graphicsPath.Transform(matrix);
 			if (rotazioneTesto != 0.0 && allineamento != TextAlignment.Aligned)
 			{
-				System.Drawing.Drawing2D.Matrix matrix2 = new System.Drawing.Drawing2D.Matrix(1f, 0f, 0f, 1f, 0f, 0f);
+				System.Drawing.Drawing2D.Matrix rotation = new System.Drawing.Drawing2D.Matrix(1f, 0f, 0f, 1f, 0f, 0f);
 				if (allineamento == TextAlignment.Middle)
 				{
-					matrix2.RotateAt((float)rotazioneTesto, alignmentpoint);
+					rotation.RotateAt((float)rotazioneTesto, alignmentpoint);
 				}
 				else
 				{
-					matrix2.RotateAt((float)rotazioneTesto, empty);
+					rotation.RotateAt((float)rotazioneTesto, anchor);
 				}
-				graphicsPath.Transform(matrix2);
+				graphicsPath.Transform(rotation);
 			}
 			return graphicsPath;
 		}
@@ -506,9 +506,9 @@ namespace LorveLia
 		/// </summary>
 		private static bool IsUnicode(string input)
 		{
-			int byteCount = System.Text.Encoding.ASCII.GetByteCount(input);
-			int byteCount2 = System.Text.Encoding.UTF8.GetByteCount(input);
-			return byteCount != byteCount2;
+			int asciiByteCount = System.Text.Encoding.ASCII.GetByteCount(input);
+			int utf8ByteCount = System.Text.Encoding.UTF8.GetByteCount(input);
+			return asciiByteCount != utf8ByteCount;
 		}
 
 		private void DrawArc(Arc arc)
@@ -519,77 +519,77 @@ namespace LorveLia
 				return;
 			}
 			double startAngle = arc.StartAngle;
-			double num = arc.EndAngle;
+			double endAngle = arc.EndAngle;
 			// Start and end both zero is drawn as a single point-sized square at angle 0,
 			// transformed with UnitZ rather than the arc normal.
-			if (startAngle == 0.0 && num == 0.0)
+			if (startAngle == 0.0 && endAngle == 0.0)
 			{
-				Vector3 vector = arc.Center + new Vector3(arc.Radius, 0.0, 0.0);
-				_FindDrawingExtensionHeader(vector);
-				vector = _PointTransform(vector, Vector3.UnitZ);
+				Vector3 point = arc.Center + new Vector3(arc.Radius, 0.0, 0.0);
+				_FindDrawingExtensionHeader(point);
+				point = _PointTransform(point, Vector3.UnitZ);
 				SolidBrush brush = new SolidBrush(myPen.Color);
-				ctlGraphics.FillRectangle(brush, (float)vector.X, (float)vector.Y, psize, psize);
-				_FindDrawingExtensionFromPoint(vector, false);
+				ctlGraphics.FillRectangle(brush, (float)point.X, (float)point.Y, psize, psize);
+				_FindDrawingExtensionFromPoint(point, false);
 				return;
 			}
 			// Any other equal pair of angles draws nothing.
-			if (startAngle == num)
+			if (startAngle == endAngle)
 			{
 				return;
 			}
 			// Handles sweeps across 0°. For example, 350→10 becomes 350→370, a 20° sweep.
-			if (num < startAngle)
+			if (endAngle < startAngle)
 			{
-				num += 360.0;
+				endAngle += 360.0;
 			}
-			int num2 = 36;
+			int pointCount = 36;
 			// Point count grows with the radius relative to the visible width and is clamped to
 			// 3..36. For example, radius 1 on width 100 gives 36 points, and radius 0.05 gives 3.
-			double num3 = arc.Radius / VisibleClipBoundsWidth * 360.0;
-			num2 = (int)(num3 * 10.0);
-			if (num2 < 3)
+			double relativeRadius = arc.Radius / VisibleClipBoundsWidth * 360.0;
+			pointCount = (int)(relativeRadius * 10.0);
+			if (pointCount < 3)
 			{
-				num2 = 3;
+				pointCount = 3;
 			}
-			if (num2 > 36)
+			if (pointCount > 36)
 			{
-				num2 = 36;
+				pointCount = 36;
 			}
 			// Dividing by count-1 makes the first and last points land exactly on the start and
 			// end angles.
-			double num4 = (num - startAngle) / (double)(num2 - 1);
-			PointF[] array = new PointF[num2];
-			PointF[] array2 = new PointF[num2];
-			Vector3[] array3 = new Vector3[num2];
-			Vector3[] array4 = new Vector3[num2];
-			for (int i = 0; i < array.Length; i++)
+			double angleStep = (endAngle - startAngle) / (double)(pointCount - 1);
+			PointF[] points = new PointF[pointCount];
+			PointF[] extrudedPoints = new PointF[pointCount];
+			Vector3[] vertices = new Vector3[pointCount];
+			Vector3[] extrudedVertices = new Vector3[pointCount];
+			for (int i = 0; i < points.Length; i++)
 			{
-				double num5 = (double)i * num4 + startAngle;
-				Vector3 vector2 = new Vector3(arc.Center.X + arc.Radius * Math.Cos(num5 * (Math.PI / 180.0)), arc.Center.Y + arc.Radius * Math.Sin(num5 * (Math.PI / 180.0)), arc.Center.Z);
-				_FindDrawingExtensionHeader(vector2);
-				Vector3 vector3 = _PointTransform(vector2, arc.Normal);
-				array[i].X = (float)vector3.X;
-				array[i].Y = (float)vector3.Y;
-				array3[i] = vector3;
-				_FindDrawingExtensionFromPoint(vector3, true);
-				if ((OnHighLight || m_HighlightSquares) && (i == 0 || i == array.Length - 1))
+				double angle = (double)i * angleStep + startAngle;
+				Vector3 arcPoint = new Vector3(arc.Center.X + arc.Radius * Math.Cos(angle * (Math.PI / 180.0)), arc.Center.Y + arc.Radius * Math.Sin(angle * (Math.PI / 180.0)), arc.Center.Z);
+				_FindDrawingExtensionHeader(arcPoint);
+				Vector3 point = _PointTransform(arcPoint, arc.Normal);
+				points[i].X = (float)point.X;
+				points[i].Y = (float)point.Y;
+				vertices[i] = point;
+				_FindDrawingExtensionFromPoint(point, true);
+				if ((OnHighLight || m_HighlightSquares) && (i == 0 || i == points.Length - 1))
 				{
-					_AddSmallSquare((float)vector3.X, (float)vector3.Y, false);
+					_AddSmallSquare((float)point.X, (float)point.Y, false);
 				}
 				if (arc.Thickness != 0.0)
 				{
 					// Thickness extrudes along Z before the transform, so it follows the arc
 					// normal.
-					Vector3 vector4 = vector2 + new Vector3(0.0, 0.0, arc.Thickness);
-					Vector3 vector5 = _PointTransform(vector4, arc.Normal);
-					array2[i].X = (float)vector5.X;
-					array2[i].Y = (float)vector5.Y;
-					array4[i] = vector5;
+					Vector3 extrudedArcPoint = arcPoint + new Vector3(0.0, 0.0, arc.Thickness);
+					Vector3 extrudedPoint = _PointTransform(extrudedArcPoint, arc.Normal);
+					extrudedPoints[i].X = (float)extrudedPoint.X;
+					extrudedPoints[i].Y = (float)extrudedPoint.Y;
+					extrudedVertices[i] = extrudedPoint;
 					if (m_Rendering != RenderingType.Shaded)
 					{
 						try
 						{
-							ctlGraphics.DrawLine(myPen, array[i].X, array[i].Y, array2[i].X, array2[i].Y);
+							ctlGraphics.DrawLine(myPen, points[i].X, points[i].Y, extrudedPoints[i].X, extrudedPoints[i].Y);
 						}
 						catch
 						{
@@ -598,15 +598,15 @@ namespace LorveLia
 				}
 			}
 			// DrawCurve draws a cardinal spline through the sampled points.
-			DrawCurve(ctlGraphics, myPen, array);
+			DrawCurve(ctlGraphics, myPen, points);
 			if (arc.Thickness != 0.0)
 			{
-				DrawCurve(ctlGraphics, myPen, array2);
+				DrawCurve(ctlGraphics, myPen, extrudedPoints);
 			}
 			if (OnHighLight || m_HighlightSquares)
 			{
-				Vector3 vector6 = _PointTransform(arc.Center, arc.Normal);
-				_AddSmallSquare((float)vector6.X, (float)vector6.Y, true);
+				Vector3 center = _PointTransform(arc.Center, arc.Normal);
+				_AddSmallSquare((float)center.X, (float)center.Y, true);
 			}
 			// Faces are filled only for thick arcs in a non-Normal rendering mode, one quad per
 			// pair of adjacent samples.
@@ -614,9 +614,9 @@ namespace LorveLia
 			{
 				return;
 			}
-			for (int j = 0; j < array.Length - 1; j++)
+			for (int j = 0; j < points.Length - 1; j++)
 			{
-				DrawRenderedPolygon(array3[j], array3[j + 1], array4[j + 1], array4[j]);
+				DrawRenderedPolygon(vertices[j], vertices[j + 1], extrudedVertices[j + 1], extrudedVertices[j]);
 			}
 		}
 	}
