@@ -40,14 +40,14 @@ namespace LorveLia
 
             // Here d is always above zero: concentric circles with different radii return at the
             // containment check and equal ones at the identity check. Example: centers (0,0) and
-            // (8,0), both radius 5, give num 4 and half-chord num2 3, so the points are (4,-3) and
+            // (8,0), both radius 5, give centerToChord 4 and halfChord 3, so the points are (4,-3) and
             // (4,3).
-            double num = (circle0.Radius * circle0.Radius - circle1.Radius * circle1.Radius + d * d) / (2.0 * d);
-            double num2 = System.Math.Sqrt(circle0.Radius * circle0.Radius - num * num);
-            double x = circle0.Center.X + num * (circle1.Center.X - circle0.Center.X) / d;
-            double y = circle0.Center.Y + num * (circle1.Center.Y - circle0.Center.Y) / d;
-            intersection1 = new Vector2(x + num2 * (circle1.Center.Y - circle0.Center.Y) / d, y - num2 * (circle1.Center.X - circle0.Center.X) / d);
-            intersection2 = new Vector2(x - num2 * (circle1.Center.Y - circle0.Center.Y) / d, y + num2 * (circle1.Center.X - circle0.Center.X) / d);
+            double centerToChord = (circle0.Radius * circle0.Radius - circle1.Radius * circle1.Radius + d * d) / (2.0 * d);
+            double halfChord = System.Math.Sqrt(circle0.Radius * circle0.Radius - centerToChord * centerToChord);
+            double x = circle0.Center.X + centerToChord * (circle1.Center.X - circle0.Center.X) / d;
+            double y = circle0.Center.Y + centerToChord * (circle1.Center.Y - circle0.Center.Y) / d;
+            intersection1 = new Vector2(x + halfChord * (circle1.Center.Y - circle0.Center.Y) / d, y - halfChord * (circle1.Center.X - circle0.Center.X) / d);
+            intersection2 = new Vector2(x - halfChord * (circle1.Center.Y - circle0.Center.Y) / d, y + halfChord * (circle1.Center.X - circle0.Center.X) / d);
             return 2;
         }
 
@@ -79,14 +79,14 @@ namespace LorveLia
                 return 0;
             }
 
-            double num = (Arc0.Radius * Arc0.Radius - Arc1.Radius * Arc1.Radius + d * d) / (2.0 * d);
+            double centerToChord = (Arc0.Radius * Arc0.Radius - Arc1.Radius * Arc1.Radius + d * d) / (2.0 * d);
             // Only Arc0's radius is rounded to LUprec before the half-chord root.
-            double a = System.Math.Round(Arc0.Radius, (int)myDXF.DXF.DrawingVariables.LUprec);
-            double num2 = System.Math.Sqrt(System.Math.Max(0.0, a * a - num * num));
-            double x = Arc0.Center.X + num * (Arc1.Center.X - Arc0.Center.X) / d;
-            double y = Arc0.Center.Y + num * (Arc1.Center.Y - Arc0.Center.Y) / d;
-            Intersection1 = new Vector2(x + num2 * (Arc1.Center.Y - Arc0.Center.Y) / d, y - num2 * (Arc1.Center.X - Arc0.Center.X) / d);
-            Intersection2 = new Vector2(x - num2 * (Arc1.Center.Y - Arc0.Center.Y) / d, y + num2 * (Arc1.Center.X - Arc0.Center.X) / d);
+            double roundedRadius = System.Math.Round(Arc0.Radius, (int)myDXF.DXF.DrawingVariables.LUprec);
+            double halfChord = System.Math.Sqrt(System.Math.Max(0.0, roundedRadius * roundedRadius - centerToChord * centerToChord));
+            double x = Arc0.Center.X + centerToChord * (Arc1.Center.X - Arc0.Center.X) / d;
+            double y = Arc0.Center.Y + centerToChord * (Arc1.Center.Y - Arc0.Center.Y) / d;
+            Intersection1 = new Vector2(x + halfChord * (Arc1.Center.Y - Arc0.Center.Y) / d, y - halfChord * (Arc1.Center.X - Arc0.Center.X) / d);
+            Intersection2 = new Vector2(x - halfChord * (Arc1.Center.Y - Arc0.Center.Y) / d, y + halfChord * (Arc1.Center.X - Arc0.Center.X) / d);
             if (Intersection1 == Intersection2)
             {
                 return 1;
@@ -110,19 +110,19 @@ namespace LorveLia
         {
             // There is no distance pre-check. Separated or nested circles show up as NaN from the
             // square root below, and both points then fail the NaN test.
-            double d = arc.Center.X - circle.Center.X;
-            double d2 = arc.Center.Y - circle.Center.Y;
-            double num = System.Math.Sqrt(System.Math.Pow(d, 2.0) + System.Math.Pow(d2, 2.0));
-            double num2 = (arc.Radius * arc.Radius - circle.Radius * circle.Radius + num * num) / (2.0 * num);
+            double dx = arc.Center.X - circle.Center.X;
+            double dy = arc.Center.Y - circle.Center.Y;
+            double d = System.Math.Sqrt(System.Math.Pow(dx, 2.0) + System.Math.Pow(dy, 2.0));
+            double centerToChord = (arc.Radius * arc.Radius - circle.Radius * circle.Radius + d * d) / (2.0 * d);
             // Rounding the chord offset and the radius to LUprec lets a near-tangent pair give
             // exactly zero under the root instead of a tiny negative value and NaN.
-            num2 = System.Math.Round(num2, (int)myDXF.DXF.DrawingVariables.LUprec);
-            double b = System.Math.Round(arc.Radius, (int)myDXF.DXF.DrawingVariables.LUprec);
-            double num3 = System.Math.Sqrt(System.Math.Pow(b, 2.0) - System.Math.Pow(num2, 2.0));
-            double x = arc.Center.X + num2 * (circle.Center.X - arc.Center.X) / num;
-            double y = arc.Center.Y + num2 * (circle.Center.Y - arc.Center.Y) / num;
-            intersection1 = new Vector2(x + num3 * (circle.Center.Y - arc.Center.Y) / num, y - num3 * (circle.Center.X - arc.Center.X) / num);
-            intersection2 = new Vector2(x - num3 * (circle.Center.Y - arc.Center.Y) / num, y + num3 * (circle.Center.X - arc.Center.X) / num);
+            centerToChord = System.Math.Round(centerToChord, (int)myDXF.DXF.DrawingVariables.LUprec);
+            double roundedRadius = System.Math.Round(arc.Radius, (int)myDXF.DXF.DrawingVariables.LUprec);
+            double halfChord = System.Math.Sqrt(System.Math.Pow(roundedRadius, 2.0) - System.Math.Pow(centerToChord, 2.0));
+            double x = arc.Center.X + centerToChord * (circle.Center.X - arc.Center.X) / d;
+            double y = arc.Center.Y + centerToChord * (circle.Center.Y - arc.Center.Y) / d;
+            intersection1 = new Vector2(x + halfChord * (circle.Center.Y - arc.Center.Y) / d, y - halfChord * (circle.Center.X - arc.Center.X) / d);
+            intersection2 = new Vector2(x - halfChord * (circle.Center.Y - arc.Center.Y) / d, y + halfChord * (circle.Center.X - arc.Center.X) / d);
             if (double.IsNaN(intersection1.X) && double.IsNaN(intersection2.X))
             {
                 return 0;
@@ -149,37 +149,37 @@ namespace LorveLia
         /// </summary>
         internal static int _FindLineCircleIntersections(Circle circle, Line line, out Vector2 intersection1, out Vector2 intersection2)
         {
-            double a = line.EndPoint.X - line.StartPoint.X;
-            double num = line.EndPoint.Y - line.StartPoint.Y;
-            double num2 = a * a + num * num;
-            double num3 = 2.0 * (a * (line.StartPoint.X - circle.Center.X) + num * (line.StartPoint.Y - circle.Center.Y));
-            double num4 = (line.StartPoint.X - circle.Center.X) * (line.StartPoint.X - circle.Center.X) + (line.StartPoint.Y - circle.Center.Y) * (line.StartPoint.Y - circle.Center.Y) - circle.Radius * circle.Radius;
+            double dx = line.EndPoint.X - line.StartPoint.X;
+            double dy = line.EndPoint.Y - line.StartPoint.Y;
+            double a = dx * dx + dy * dy;
+            double b = 2.0 * (dx * (line.StartPoint.X - circle.Center.X) + dy * (line.StartPoint.Y - circle.Center.Y));
+            double c = (line.StartPoint.X - circle.Center.X) * (line.StartPoint.X - circle.Center.X) + (line.StartPoint.Y - circle.Center.Y) * (line.StartPoint.Y - circle.Center.Y) - circle.Radius * circle.Radius;
             // The discriminant is rounded to 4 decimals so a line that grazes the circle within
             // that tolerance counts as a single tangent point.
-            double num5 = System.Math.Round(num3 * num3 - 4.0 * num2 * num4, 4);
+            double discriminant = System.Math.Round(b * b - 4.0 * a * c, 4);
             // A start and end closer than about 3E-4 make a degenerate line. It reports no
-            // intersection, which also keeps the division by 2*num2 below from dividing by zero.
-            if (num2 <= 1E-07 || num5 < 0.0)
+            // intersection, which also keeps the division by 2*a below from dividing by zero.
+            if (a <= 1E-07 || discriminant < 0.0)
             {
                 intersection1 = Vector2.NaN;
                 intersection2 = Vector2.NaN;
                 return 0;
             }
 
-            if (num5 == 0.0)
+            if (discriminant == 0.0)
             {
-                double num6 = -num3 / (2.0 * num2);
-                intersection1 = new Vector2(line.StartPoint.X + num6 * a, line.StartPoint.Y + num6 * num);
+                double tangentT = -b / (2.0 * a);
+                intersection1 = new Vector2(line.StartPoint.X + tangentT * dx, line.StartPoint.Y + tangentT * dy);
                 intersection2 = Vector2.NaN;
                 return 1;
             }
 
             // The parameter t passes through float, so returned points carry single-precision
             // rounding.
-            double num7 = (float)((0.0 - num3 + System.Math.Sqrt(num5)) / (2.0 * num2));
-            intersection1 = new Vector2(line.StartPoint.X + num7 * a, line.StartPoint.Y + num7 * num);
-            num7 = (float)((0.0 - num3 - System.Math.Sqrt(num5)) / (2.0 * num2));
-            intersection2 = new Vector2(line.StartPoint.X + num7 * a, line.StartPoint.Y + num7 * num);
+            double t = (float)((0.0 - b + System.Math.Sqrt(discriminant)) / (2.0 * a));
+            intersection1 = new Vector2(line.StartPoint.X + t * dx, line.StartPoint.Y + t * dy);
+            t = (float)((0.0 - b - System.Math.Sqrt(discriminant)) / (2.0 * a));
+            intersection2 = new Vector2(line.StartPoint.X + t * dx, line.StartPoint.Y + t * dy);
             return 2;
         }
 
@@ -190,61 +190,61 @@ namespace LorveLia
 
         internal static int _FindLineEllipseIntersections(Ellipse ellipse, Line line, out Vector2 intersection1, out Vector2 intersection2, bool edgeLine = true, bool edgeArc = true)
         {
-            double num = line.EndPoint.X - line.StartPoint.X;
-            double num2 = line.EndPoint.Y - line.StartPoint.Y;
-            double num3 = num * num + num2 * num2;
-            double num4 = 2.0 * (num * (line.StartPoint.X - ellipse.Center.X) + num2 * (line.StartPoint.Y - ellipse.Center.Y));
-            double num5 = (line.StartPoint.X - ellipse.Center.X) * (line.StartPoint.X - ellipse.Center.X) + (line.StartPoint.Y - ellipse.Center.Y) * (line.StartPoint.Y - ellipse.Center.Y) - ellipse.MajorAxis * ellipse.MajorAxis;
-            double num6 = System.Math.Round(num4 * num4 - 4.0 * num3 * num5, 4);
-            if (num3 <= 1E-07 || num6 < 0.0)
+            double dx = line.EndPoint.X - line.StartPoint.X;
+            double dy = line.EndPoint.Y - line.StartPoint.Y;
+            double a = dx * dx + dy * dy;
+            double b = 2.0 * (dx * (line.StartPoint.X - ellipse.Center.X) + dy * (line.StartPoint.Y - ellipse.Center.Y));
+            double c = (line.StartPoint.X - ellipse.Center.X) * (line.StartPoint.X - ellipse.Center.X) + (line.StartPoint.Y - ellipse.Center.Y) * (line.StartPoint.Y - ellipse.Center.Y) - ellipse.MajorAxis * ellipse.MajorAxis;
+            double discriminant = System.Math.Round(b * b - 4.0 * a * c, 4);
+            if (a <= 1E-07 || discriminant < 0.0)
             {
                 intersection1 = Vector2.NaN;
                 intersection2 = Vector2.NaN;
                 return 0;
             }
 
-            if (num6 == 0.0)
+            if (discriminant == 0.0)
             {
-                double num7 = -num4 / (2.0 * num3);
-                intersection1 = new Vector2(line.StartPoint.X + num7 * num, line.StartPoint.Y + num7 * num2);
+                double tangentT = -b / (2.0 * a);
+                intersection1 = new Vector2(line.StartPoint.X + tangentT * dx, line.StartPoint.Y + tangentT * dy);
                 intersection2 = Vector2.NaN;
                 return 1;
             }
 
-            double num8 = (float)((0.0 - num4 + System.Math.Sqrt(num6)) / (2.0 * num3));
-            intersection1 = new Vector2(line.StartPoint.X + num8 * num, line.StartPoint.Y + num8 * num2);
-            num8 = (float)((0.0 - num4 - System.Math.Sqrt(num6)) / (2.0 * num3));
-            intersection2 = new Vector2(line.StartPoint.X + num8 * num, line.StartPoint.Y + num8 * num2);
+            double t = (float)((0.0 - b + System.Math.Sqrt(discriminant)) / (2.0 * a));
+            intersection1 = new Vector2(line.StartPoint.X + t * dx, line.StartPoint.Y + t * dy);
+            t = (float)((0.0 - b - System.Math.Sqrt(discriminant)) / (2.0 * a));
+            intersection2 = new Vector2(line.StartPoint.X + t * dx, line.StartPoint.Y + t * dy);
             return 2;
         }
 
         internal static int _FindLineArcIntersections(Arc arc, Line line, out Vector2 intersection1, out Vector2 intersection2, bool edgeLine = true, bool edgeArc = true)
         {
-            double num = line.EndPoint.X - line.StartPoint.X;
-            double num2 = line.EndPoint.Y - line.StartPoint.Y;
-            double num3 = num * num + num2 * num2;
-            double num4 = 2.0 * (num * (line.StartPoint.X - arc.Center.X) + num2 * (line.StartPoint.Y - arc.Center.Y));
-            double num5 = (line.StartPoint.X - arc.Center.X) * (line.StartPoint.X - arc.Center.X) + (line.StartPoint.Y - arc.Center.Y) * (line.StartPoint.Y - arc.Center.Y) - arc.Radius * arc.Radius;
-            double num6 = System.Math.Round(num4 * num4 - 4.0 * num3 * num5, 4);
-            if (num3 <= 1E-07 || num6 < 0.0)
+            double dx = line.EndPoint.X - line.StartPoint.X;
+            double dy = line.EndPoint.Y - line.StartPoint.Y;
+            double a = dx * dx + dy * dy;
+            double b = 2.0 * (dx * (line.StartPoint.X - arc.Center.X) + dy * (line.StartPoint.Y - arc.Center.Y));
+            double c = (line.StartPoint.X - arc.Center.X) * (line.StartPoint.X - arc.Center.X) + (line.StartPoint.Y - arc.Center.Y) * (line.StartPoint.Y - arc.Center.Y) - arc.Radius * arc.Radius;
+            double discriminant = System.Math.Round(b * b - 4.0 * a * c, 4);
+            if (a <= 1E-07 || discriminant < 0.0)
             {
                 intersection1 = Vector2.NaN;
                 intersection2 = Vector2.NaN;
                 return 0;
             }
 
-            if (num6 == 0.0)
+            if (discriminant == 0.0)
             {
-                double num7 = -num4 / (2.0 * num3);
-                intersection1 = new Vector2(line.StartPoint.X + num7 * num, line.StartPoint.Y + num7 * num2);
+                double tangentT = -b / (2.0 * a);
+                intersection1 = new Vector2(line.StartPoint.X + tangentT * dx, line.StartPoint.Y + tangentT * dy);
                 intersection2 = Vector2.NaN;
                 return 1;
             }
 
-            double num8 = (float)((0.0 - num4 + System.Math.Sqrt(num6)) / (2.0 * num3));
-            intersection1 = new Vector2(line.StartPoint.X + num8 * num, line.StartPoint.Y + num8 * num2);
-            num8 = (float)((0.0 - num4 - System.Math.Sqrt(num6)) / (2.0 * num3));
-            intersection2 = new Vector2(line.StartPoint.X + num8 * num, line.StartPoint.Y + num8 * num2);
+            double t = (float)((0.0 - b + System.Math.Sqrt(discriminant)) / (2.0 * a));
+            intersection1 = new Vector2(line.StartPoint.X + t * dx, line.StartPoint.Y + t * dy);
+            t = (float)((0.0 - b - System.Math.Sqrt(discriminant)) / (2.0 * a));
+            intersection2 = new Vector2(line.StartPoint.X + t * dx, line.StartPoint.Y + t * dy);
             if (double.IsNaN(intersection1.X) && double.IsNaN(intersection2.X))
             {
                 return 0;
@@ -300,185 +300,185 @@ namespace LorveLia
         /// </summary>
         internal static List<EntityObject> Contour(IEnumerable<EntityObject> Entities, EntityObject Entity)
         {
-            List<EntityObject> list = new List<EntityObject>();
+            List<EntityObject> chain = new List<EntityObject>();
             if (Entity == null)
             {
-                return list;
+                return chain;
             }
 
             // A collection of exactly one returns that element without comparing it to Entity.
             if (Entities.Count() == 1)
             {
-                list.Add(Entities.First());
-                return list;
+                chain.Add(Entities.First());
+                return chain;
             }
 
             if (Entity == null)
             {
-                return list;
+                return chain;
             }
 
-            int num = (int)myDXF.DXF.DrawingVariables.LUprec;
+            int precision = (int)myDXF.DXF.DrawingVariables.LUprec;
             // During the chain walk the shared Epsilon follows the drawing's linear-unit
             // precision, for example LUprec 4 gives 0.0001, and it is set back to 1E-06 once the
             // walk finishes.
-            Epsilon = System.Math.Pow(10.0, -num);
-            Vector3 vector3 = default(Vector3);
-            Vector3 vector2 = default(Vector3);
-            // vector3 and vector2 track the chain's two free ends. Closed or full shapes, circles
+            Epsilon = System.Math.Pow(10.0, -precision);
+            Vector3 chainStart = default(Vector3);
+            Vector3 chainEnd = default(Vector3);
+            // chainStart and chainEnd track the chain's two free ends. Closed or full shapes, circles
             // and MLines are complete on their own and return straight away, and unsupported types
             // return an empty list.
             switch (Entity.Type)
             {
                 case EntityType.Line:
                 {
-                    vector3 = ((Line)Entity).StartPoint;
-                    vector2 = ((Line)Entity).EndPoint;
-                    list.Add(Entity);
+                    chainStart = ((Line)Entity).StartPoint;
+                    chainEnd = ((Line)Entity).EndPoint;
+                    chain.Add(Entity);
                     break;
                 }
                 case EntityType.Arc:
                 {
-                    vector3 = ((Arc)Entity).StartPoint;
-                    vector2 = ((Arc)Entity).EndPoint;
-                    list.Add(Entity);
+                    chainStart = ((Arc)Entity).StartPoint;
+                    chainEnd = ((Arc)Entity).EndPoint;
+                    chain.Add(Entity);
                     break;
                 }
                 case EntityType.Circle:
-                    list.Add(Entity);
-                    return list;
+                    chain.Add(Entity);
+                    return chain;
                 case EntityType.Ellipse:
                     if (((Ellipse)Entity).IsFullEllipse)
                     {
-                        list.Add(Entity);
-                        return list;
+                        chain.Add(Entity);
+                        return chain;
                     }
 
-                    vector3 = ((Ellipse)Entity).StartPoint;
-                    vector2 = ((Ellipse)Entity).EndPoint;
-                    list.Add(Entity);
+                    chainStart = ((Ellipse)Entity).StartPoint;
+                    chainEnd = ((Ellipse)Entity).EndPoint;
+                    chain.Add(Entity);
                     break;
                 case EntityType.LightWeightPolyline:
                     if (((LwPolyline)Entity).IsClosed)
                     {
-                        list.Add(Entity);
-                        return list;
+                        chain.Add(Entity);
+                        return chain;
                     }
 
-                    list.Add(Entity);
-                    vector3 = ((LwPolyline)Entity).Vertexes[0].Position.ToVector3();
-                    vector2 = ((LwPolyline)Entity).Vertexes[^1].Position.ToVector3();
+                    chain.Add(Entity);
+                    chainStart = ((LwPolyline)Entity).Vertexes[0].Position.ToVector3();
+                    chainEnd = ((LwPolyline)Entity).Vertexes[^1].Position.ToVector3();
                     break;
                 case EntityType.Polyline:
                     if (((Polyline)Entity).IsClosed)
                     {
-                        list.Add(Entity);
-                        return list;
+                        chain.Add(Entity);
+                        return chain;
                     }
 
-                    list.Add(Entity);
-                    vector3 = ((Polyline)Entity).Vertexes[0].Position;
-                    vector2 = ((Polyline)Entity).Vertexes[^1].Position;
+                    chain.Add(Entity);
+                    chainStart = ((Polyline)Entity).Vertexes[0].Position;
+                    chainEnd = ((Polyline)Entity).Vertexes[^1].Position;
                     break;
                 case EntityType.Spline:
                     if (((Spline)Entity).IsClosed)
                     {
-                        list.Add(Entity);
-                        return list;
+                        chain.Add(Entity);
+                        return chain;
                     }
 
-                    list.Add(Entity);
-                    vector3 = ((Spline)Entity).ControlPoints[0].Position;
-                    vector2 = ((Spline)Entity).ControlPoints[^1].Position;
+                    chain.Add(Entity);
+                    chainStart = ((Spline)Entity).ControlPoints[0].Position;
+                    chainEnd = ((Spline)Entity).ControlPoints[^1].Position;
                     break;
                 case EntityType.MLine:
-                    list.Add(Entity);
-                    return list;
+                    chain.Add(Entity);
+                    return chain;
                 default:
-                    return list;
+                    return chain;
             }
 
             // Free ends are rounded to LUprec decimals so endpoints that agree at drawing
             // precision compare equal with ==. With precision 2, 1.004 and 0.996 both become 1.00.
-            vector3 = new Vector3(System.Math.Round(vector3.X, num), System.Math.Round(vector3.Y, num), System.Math.Round(vector3.Z, num));
-            vector2 = new Vector3(System.Math.Round(vector2.X, num), System.Math.Round(vector2.Y, num), System.Math.Round(vector2.Z, num));
-            List<EntityObject> list2 = new List<EntityObject>();
+            chainStart = new Vector3(System.Math.Round(chainStart.X, precision), System.Math.Round(chainStart.Y, precision), System.Math.Round(chainStart.Z, precision));
+            chainEnd = new Vector3(System.Math.Round(chainEnd.X, precision), System.Math.Round(chainEnd.Y, precision), System.Math.Round(chainEnd.Z, precision));
+            List<EntityObject> visibleEntities = new List<EntityObject>();
             foreach (EntityObject allEntity in Entities)
             {
                 // Only visible entities can join the chain.
                 if (isEntityVisible(allEntity))
                 {
-                    list2.Add(allEntity);
+                    visibleEntities.Add(allEntity);
                 }
             }
 
-            int num2 = 0;
+            int passes = 0;
             // Sweeps repeat until ClosedLoop reports a closed chain or 1000 passes have run. A
             // pass that adds nothing does not end the loop, so an open chain always costs the full
             // 1000 passes.
-            while (!ClosedLoop(list) && num2 < 1000)
+            while (!ClosedLoop(chain) && passes < 1000)
             {
-                num2++;
-                foreach (EntityObject item in list2)
+                passes++;
+                foreach (EntityObject candidate in visibleEntities)
                 {
-                    Vector3? vector4 = null;
-                    Vector3? vector5 = null;
-                    switch (item.Type)
+                    Vector3? candidateStart = null;
+                    Vector3? candidateEnd = null;
+                    switch (candidate.Type)
                     {
                         case EntityType.Line:
                         {
-                            Line line = (Line)item;
-                            vector4 = Vector3.Round(line.StartPoint, num);
-                            vector5 = Vector3.Round(line.EndPoint, num);
+                            Line line = (Line)candidate;
+                            candidateStart = Vector3.Round(line.StartPoint, precision);
+                            candidateEnd = Vector3.Round(line.EndPoint, precision);
                             break;
                         }
                         case EntityType.Arc:
                         {
-                            Arc arc = (Arc)item;
-                            vector4 = Vector3.Round(arc.StartPoint, num);
-                            vector5 = Vector3.Round(arc.EndPoint, num);
+                            Arc arc = (Arc)candidate;
+                            candidateStart = Vector3.Round(arc.StartPoint, precision);
+                            candidateEnd = Vector3.Round(arc.EndPoint, precision);
                             break;
                         }
                         case EntityType.Ellipse:
                         {
-                            Ellipse ellipse = (Ellipse)item;
+                            Ellipse ellipse = (Ellipse)candidate;
                             if (!ellipse.IsFullEllipse)
                             {
-                                vector4 = Vector3.Round(ellipse.StartPoint, num);
-                                vector5 = Vector3.Round(ellipse.EndPoint, num);
+                                candidateStart = Vector3.Round(ellipse.StartPoint, precision);
+                                candidateEnd = Vector3.Round(ellipse.EndPoint, precision);
                             }
 
                             break;
                         }
                         case EntityType.LightWeightPolyline:
                         {
-                            LwPolyline lwPolyline = (LwPolyline)item;
+                            LwPolyline lwPolyline = (LwPolyline)candidate;
                             if (!lwPolyline.IsClosed && lwPolyline.Vertexes.Count > 1)
                             {
-                                vector4 = Vector3.Round(lwPolyline.Vertexes[0].Position.ToVector3(), num);
-                                vector5 = Vector3.Round(lwPolyline.Vertexes.Last().Position.ToVector3(), num);
+                                candidateStart = Vector3.Round(lwPolyline.Vertexes[0].Position.ToVector3(), precision);
+                                candidateEnd = Vector3.Round(lwPolyline.Vertexes.Last().Position.ToVector3(), precision);
                             }
 
                             break;
                         }
                         case EntityType.Polyline:
                         {
-                            Polyline polyline = (Polyline)item;
+                            Polyline polyline = (Polyline)candidate;
                             if (!polyline.IsClosed && polyline.Vertexes.Count > 1)
                             {
-                                vector4 = Vector3.Round(polyline.Vertexes[0].Position, num);
-                                vector5 = Vector3.Round(polyline.Vertexes.Last().Position, num);
+                                candidateStart = Vector3.Round(polyline.Vertexes[0].Position, precision);
+                                candidateEnd = Vector3.Round(polyline.Vertexes.Last().Position, precision);
                             }
 
                             break;
                         }
                         case EntityType.Spline:
                         {
-                            Spline spline = (Spline)item;
+                            Spline spline = (Spline)candidate;
                             if (!spline.IsClosed && spline.ControlPoints.Count > 1)
                             {
-                                vector4 = Vector3.Round(spline.ControlPoints[0].Position, num);
-                                vector5 = Vector3.Round(spline.ControlPoints.Last().Position, num);
+                                candidateStart = Vector3.Round(spline.ControlPoints[0].Position, precision);
+                                candidateEnd = Vector3.Round(spline.ControlPoints.Last().Position, precision);
                             }
 
                             break;
@@ -488,37 +488,37 @@ namespace LorveLia
                     // Contains keeps the seed and already chained members from joining twice.
                     // Entities without two free ends, such as closed polylines, full ellipses,
                     // circles and MLines, never match.
-                    if (vector4.HasValue && vector5.HasValue && !list.Contains(item))
+                    if (candidateStart.HasValue && candidateEnd.HasValue && !chain.Contains(candidate))
                     {
                         // Only the first matching end is used. The matched free end moves to the
                         // candidate's far end, and the candidate is added in its own orientation,
                         // never reversed.
-                        if (vector3 == vector4.Value)
+                        if (chainStart == candidateStart.Value)
                         {
-                            vector3 = vector5.Value;
-                            list.Add(item);
+                            chainStart = candidateEnd.Value;
+                            chain.Add(candidate);
                         }
-                        else if (vector3 == vector5.Value)
+                        else if (chainStart == candidateEnd.Value)
                         {
-                            vector3 = vector4.Value;
-                            list.Add(item);
+                            chainStart = candidateStart.Value;
+                            chain.Add(candidate);
                         }
-                        else if (vector2 == vector4.Value)
+                        else if (chainEnd == candidateStart.Value)
                         {
-                            vector2 = vector5.Value;
-                            list.Add(item);
+                            chainEnd = candidateEnd.Value;
+                            chain.Add(candidate);
                         }
-                        else if (vector2 == vector5.Value)
+                        else if (chainEnd == candidateEnd.Value)
                         {
-                            vector2 = vector4.Value;
-                            list.Add(item);
+                            chainEnd = candidateStart.Value;
+                            chain.Add(candidate);
                         }
                     }
                 }
             }
 
             Epsilon = 1E-06;
-            return list;
+            return chain;
         }
 
         /// <summary>
@@ -527,10 +527,10 @@ namespace LorveLia
         public static Circle CirclePolyline2Circle(EntityObject Polyline)
         {
             // Radius comparisons use at most 2 decimals, so LUprec 4 is compared at 2.
-            int num = (int)myDXF.DXF.DrawingVariables.LUprec;
-            if (num > 2)
+            int precision = (int)myDXF.DXF.DrawingVariables.LUprec;
+            if (precision > 2)
             {
-                num = 2;
+                precision = 2;
             }
 
             if (Polyline.Type == EntityType.LightWeightPolyline)
@@ -542,8 +542,8 @@ namespace LorveLia
                 if (lwPolyline.Vertexes.Count == 2 && System.Math.Abs(lwPolyline.Vertexes[0].Bulge) == 1.0 && System.Math.Abs(lwPolyline.Vertexes[1].Bulge) == 1.0)
                 {
                     double radius = Vector2.Distance(lwPolyline.Vertexes[0].ToVector2(), lwPolyline.Vertexes[1].ToVector2()) / 2.0;
-                    Vector2 vector = Vector2.MidPoint(lwPolyline.Vertexes[0].ToVector2(), lwPolyline.Vertexes[1].ToVector2());
-                    return new Circle(vector.ToVector3(), radius);
+                    Vector2 center = Vector2.MidPoint(lwPolyline.Vertexes[0].ToVector2(), lwPolyline.Vertexes[1].ToVector2());
+                    return new Circle(center.ToVector3(), radius);
                 }
 
                 // Only closed outlines with more than 12 vertices are tested vertex by vertex.
@@ -555,25 +555,25 @@ namespace LorveLia
                         return null;
                     }
 
-                    Vector2[] array = new Vector2[lwPolyline.Vertexes.Count];
+                    Vector2[] points = new Vector2[lwPolyline.Vertexes.Count];
                     for (int i = 0; i < lwPolyline.Vertexes.Count; i++)
                     {
-                        array[i] = lwPolyline.Vertexes[i].Position;
+                        points[i] = lwPolyline.Vertexes[i].Position;
                     }
 
-                    Vector2 vector2 = PolygonCenter(array);
-                    double num2 = Vector2.Distance(vector2, lwPolyline.Vertexes[0].ToVector2());
+                    Vector2 center = PolygonCenter(points);
+                    double radius = Vector2.Distance(center, lwPolyline.Vertexes[0].ToVector2());
                     for (int j = 0; j < lwPolyline.Vertexes.Count; j++)
                     {
                         // Every vertex must lie at the first vertex's distance from the polygon
-                        // center, compared at num decimals.
-                        if (System.Math.Round(Vector2.Distance(lwPolyline.Vertexes[j].ToVector2(), vector2), num) != System.Math.Round(num2, num))
+                        // center, compared at precision decimals.
+                        if (System.Math.Round(Vector2.Distance(lwPolyline.Vertexes[j].ToVector2(), center), precision) != System.Math.Round(radius, precision))
                         {
                             return null;
                         }
                     }
 
-                    return new Circle(vector2.ToVector3(), num2)
+                    return new Circle(center.ToVector3(), radius)
                     {
                         Layer = lwPolyline.Layer,
                         Color = lwPolyline.Color,
@@ -587,9 +587,9 @@ namespace LorveLia
                 Polyline polyline = (Polyline)Polyline;
                 if (polyline.Vertexes.Count == 2 && System.Math.Abs(polyline.Vertexes[0].Bulge) == 1.0 && System.Math.Abs(polyline.Vertexes[1].Bulge) == 1.0)
                 {
-                    double radius2 = Vector2.Distance(polyline.Vertexes[0].Position.ToVector2(), polyline.Vertexes[1].Position.ToVector2()) / 2.0;
-                    Vector2 vector3 = Vector2.MidPoint(polyline.Vertexes[0].Position.ToVector2(), polyline.Vertexes[1].Position.ToVector2());
-                    return new Circle(vector3.ToVector3(), radius2);
+                    double radius = Vector2.Distance(polyline.Vertexes[0].Position.ToVector2(), polyline.Vertexes[1].Position.ToVector2()) / 2.0;
+                    Vector2 center = Vector2.MidPoint(polyline.Vertexes[0].Position.ToVector2(), polyline.Vertexes[1].Position.ToVector2());
+                    return new Circle(center.ToVector3(), radius);
                 }
 
                 if (polyline.Vertexes.Count > 12)
@@ -599,45 +599,45 @@ namespace LorveLia
                         return null;
                     }
 
-                    Vector2[] array2 = new Vector2[polyline.Vertexes.Count];
+                    Vector2[] points = new Vector2[polyline.Vertexes.Count];
                     for (int k = 0; k < polyline.Vertexes.Count; k++)
                     {
-                        array2[k] = polyline.Vertexes[k].Position.ToVector2();
+                        points[k] = polyline.Vertexes[k].Position.ToVector2();
                     }
 
-                    Vector2 vector4 = Vector2.Round(PolygonCenter(array2), num);
-                    double value = Vector2.Distance(vector4, polyline.Vertexes[0].Position.ToVector2());
+                    Vector2 center = Vector2.Round(PolygonCenter(points), precision);
+                    double radius = Vector2.Distance(center, polyline.Vertexes[0].Position.ToVector2());
                     // Off-radius vertices are tolerated here as long as all their distance ratios
-                    // to the first radius agree at num decimals. No mismatches at all also passes.
-                    int num3 = 0;
-                    double num4 = 1E+20;
-                    double num5 = 1E-20;
+                    // to the first radius agree at precision decimals. No mismatches at all also passes.
+                    int mismatchCount = 0;
+                    double minRatio = 1E+20;
+                    double maxRatio = 1E-20;
                     for (int l = 0; l < polyline.Vertexes.Count; l++)
                     {
-                        double num6 = Vector2.Distance(polyline.Vertexes[l].Position.ToVector2(), vector4);
-                        if (System.Math.Round(num6, num) != System.Math.Round(value, num))
+                        double distance = Vector2.Distance(polyline.Vertexes[l].Position.ToVector2(), center);
+                        if (System.Math.Round(distance, precision) != System.Math.Round(radius, precision))
                         {
-                            double num7 = System.Math.Round(num6, num) / System.Math.Round(value, num);
-                            if (num7 < num4)
+                            double ratio = System.Math.Round(distance, precision) / System.Math.Round(radius, precision);
+                            if (ratio < minRatio)
                             {
-                                num4 = num7;
+                                minRatio = ratio;
                             }
 
-                            if (num7 > num5)
+                            if (ratio > maxRatio)
                             {
-                                num5 = num7;
+                                maxRatio = ratio;
                             }
 
-                            num3++;
+                            mismatchCount++;
                         }
                     }
 
-                    if (System.Math.Round(num5 - num4, num) != 0.0 && num3 > 0)
+                    if (System.Math.Round(maxRatio - minRatio, precision) != 0.0 && mismatchCount > 0)
                     {
                         return null;
                     }
 
-                    return new Circle(vector4.ToVector3(), value)
+                    return new Circle(center.ToVector3(), radius)
                     {
                         Layer = polyline.Layer,
                         Color = polyline.Color,
@@ -657,11 +657,11 @@ namespace LorveLia
         public static LwPolyline Circle2CirclePolyline(Circle circle)
         {
             LwPolyline lwPolyline = new LwPolyline();
-            List<LwPolylineVertex> list = new List<LwPolylineVertex>();
+            List<LwPolylineVertex> vertexes = new List<LwPolylineVertex>();
             lwPolyline.IsClosed = true;
-            list.Add(new LwPolylineVertex(circle.Center.X - circle.Radius, circle.Center.Y, -1.0));
-            list.Add(new LwPolylineVertex(circle.Center.X + circle.Radius, circle.Center.Y, -1.0));
-            lwPolyline.Vertexes = list;
+            vertexes.Add(new LwPolylineVertex(circle.Center.X - circle.Radius, circle.Center.Y, -1.0));
+            vertexes.Add(new LwPolylineVertex(circle.Center.X + circle.Radius, circle.Center.Y, -1.0));
+            lwPolyline.Vertexes = vertexes;
             return lwPolyline;
         }
 
@@ -671,17 +671,17 @@ namespace LorveLia
         /// </summary>
         public static Arc ArcPolyline2Arc(EntityObject Polyline)
         {
-            List<Vector2> list = new List<Vector2>();
-            int item = 0;
+            List<Vector2> points = new List<Vector2>();
+            int vertexCount = 0;
             if (Polyline.Type == EntityType.LightWeightPolyline)
             {
                 LwPolyline lwPolyline = (LwPolyline)Polyline;
                 for (int i = 0; i < lwPolyline.Vertexes.Count; i++)
                 {
-                    list.Add(lwPolyline.Vertexes[i].Position);
+                    points.Add(lwPolyline.Vertexes[i].Position);
                 }
 
-                item = list.Count;
+                vertexCount = points.Count;
             }
 
             if (Polyline.Type == EntityType.Polyline)
@@ -689,15 +689,15 @@ namespace LorveLia
                 Polyline polyline = (Polyline)Polyline;
                 for (int j = 0; j < polyline.Vertexes.Count; j++)
                 {
-                    list.Add(polyline.Vertexes[j].Position.ToVector2());
+                    points.Add(polyline.Vertexes[j].Position.ToVector2());
                 }
 
-                item = list.Count;
+                vertexCount = points.Count;
             }
 
-            if (item > 3)
+            if (vertexCount > 3)
             {
-                if (PointsOnArc(list, out var center, out var radius, out var startAngle, out var sweepAngle))
+                if (PointsOnArc(points, out var center, out var radius, out var startAngle, out var sweepAngle))
                 {
                     return new Arc(center.ToVector3(), radius, startAngle, sweepAngle)
                     {
@@ -725,14 +725,14 @@ namespace LorveLia
 
             if (Polyline.Type == EntityType.LightWeightPolyline)
             {
-                List<Vector2> list = new List<Vector2>();
+                List<Vector2> points = new List<Vector2>();
                 LwPolyline lwPolyline = (LwPolyline)Polyline;
                 for (int i = 0; i < lwPolyline.Vertexes.Count(); i++)
                 {
-                    list.Add(lwPolyline.Vertexes[i].Position);
+                    points.Add(lwPolyline.Vertexes[i].Position);
                 }
 
-                if (IsSelfIntersectingPolyline(list))
+                if (IsSelfIntersectingPolyline(points))
                 {
                     lwPolyline = NormalizeEntLwPolyline(lwPolyline);
                 }
@@ -743,13 +743,13 @@ namespace LorveLia
             if (Polyline.Type == EntityType.Polyline)
             {
                 Polyline polyline = (Polyline)Polyline;
-                List<Vector2> list2 = new List<Vector2>();
+                List<Vector2> points = new List<Vector2>();
                 for (int j = 0; j < polyline.Vertexes.Count(); j++)
                 {
-                    list2.Add(polyline.Vertexes[j].Position.ToVector2());
+                    points.Add(polyline.Vertexes[j].Position.ToVector2());
                 }
 
-                if (IsSelfIntersectingPolyline(list2))
+                if (IsSelfIntersectingPolyline(points))
                 {
                     polyline = NormalizeEntPolyline(polyline);
                 }
@@ -803,25 +803,25 @@ namespace LorveLia
 
             if (lw.Vertexes.Count > 2)
             {
-                List<EntityObject> list = new List<EntityObject>();
-                list = lw.Explode();
+                List<EntityObject> pieces = new List<EntityObject>();
+                pieces = lw.Explode();
                 // Handles are consecutive from a random start and written in hex, so the pieces
                 // from one call all differ. A start of 10000 gives 2710, 2711 and so on.
-                long num = new Random().Next(10000, 100000);
-                foreach (EntityObject item in list)
+                long handle = new Random().Next(10000, 100000);
+                foreach (EntityObject piece in pieces)
                 {
-                    item.Handle = $"{num:X}";
-                    num++;
+                    piece.Handle = $"{handle:X}";
+                    handle++;
                 }
 
                 // Coincident pieces are removed before the outline is rebuilt from the remaining
                 // segments.
-                foreach (EntityObject item2 in CoincidentEntities(list))
+                foreach (EntityObject coincident in CoincidentEntities(pieces))
                 {
-                    list.Remove(item2);
+                    pieces.Remove(coincident);
                 }
 
-                lw = new LwPolyline(list, true, 100);
+                lw = new LwPolyline(pieces, true, 100);
             }
 
             return lw;
