@@ -51,9 +51,9 @@ namespace LorveLia
                 int arccount = 0;
                 // 1e20 is a start value that any real segment length undercuts.
                 double linelength = 1e20;
-                foreach (EntityObject otherentity in entities)
+                foreach (EntityObject segment in entities)
                 {
-                    EntityType type = otherentity.Type;
+                    EntityType type = segment.Type;
                     if (type != EntityType.Line)
                     {
                         
@@ -64,7 +64,7 @@ namespace LorveLia
                     }
                     else
                     {
-                        Line line = (Line)otherentity;
+                        Line line = (Line)segment;
                         if(line.Lenght < linelength)
                         {
                             linelength = line.Lenght;
@@ -124,234 +124,235 @@ namespace LorveLia
             if (Entity1.Type == EntityType.Line && Entity2.Type ==EntityType.Arc||
                 Entity1.Type == EntityType.Arc && Entity2.Type ==EntityType.Line)
             {
-                Line x;
-                Arc x_s;
-                // The pair is normalised so x is always the line and x_s the arc, whatever order
+                Line line;
+                Arc arc;
+                // The pair is normalised so line always holds the line and arc the arc, whatever order
                 // they were passed in.
                 if (Entity1.Type == EntityType.Line && Entity2.Type ==EntityType.Arc)
                 {
-                    x = (Line)Entity1;
-                    x_s = (Arc)Entity2;
+                    line = (Line)Entity1;
+                    arc = (Arc)Entity2;
                 }
                 else
                 {
-                    x = (Line)Entity2;
-                    x_s = (Arc)Entity1;
+                    line = (Line)Entity2;
+                    arc = (Arc)Entity1;
                 }
 
                 // Colour and layer come from Entity1, which may be the arc.
-                AciColor XColor = Entity1.Color;
-                string XLayer = Entity1.Layer.Name;
+                AciColor color = Entity1.Color;
+                string layer = Entity1.Layer.Name;
 
 
-                double angle1 = Vector2.Angle(x.StartPoint.ToVector2(), x.EndPoint.ToVector2());
-                double Xoffsetx = 0;
-                double XoffSety = 0;
-                Line line1 = new Line(x_s.StartPoint, x_s.EndPoint);
+                double lineAngle = Vector2.Angle(line.StartPoint.ToVector2(), line.EndPoint.ToVector2());
+                double offsetX = 0;
+                double offsetY = 0;
+                Line chord = new Line(arc.StartPoint, arc.EndPoint);
 
 
-                // The arc's chord is intersected with the line to get a reference point e. Of the
-                // two line-arc intersections, the one nearer e is taken as the corner v.
-                Vector2 e = MathHelper._FindLineLineIntersection(x, line1);
+                // The arc's chord is intersected with the line to get a reference point chordCrossing.
+                // Of the two line-arc intersections, the one nearer chordCrossing is taken as the
+                // corner.
+                Vector2 chordCrossing = MathHelper._FindLineLineIntersection(line, chord);
 
-                Vector2 t_p;
-                Vector2 t1_p;
-                MathHelper._FindLineArcIntersections(x_s, x, out t_p, out t1_p, true, true);
+                Vector2 corner1;
+                Vector2 corner2;
+                MathHelper._FindLineArcIntersections(arc, line, out corner1, out corner2, true, true);
 
-                Vector2 v;
-                if (Vector2.Distance(t_p, e) < Vector2.Distance(t1_p, e))
+                Vector2 corner;
+                if (Vector2.Distance(corner1, chordCrossing) < Vector2.Distance(corner2, chordCrossing))
                 {
-                    v = t_p;
+                    corner = corner1;
                 }
                 else
                 {
-                    v = t1_p;
+                    corner = corner2;
                 }
-                Vector2 ver = v;
+                Vector2 refPoint = corner;
 
-                Vector2 tem = x_s.StartPoint.ToVector2();
-                if (tem == ver)
+                Vector2 tangent1 = arc.StartPoint.ToVector2();
+                if (tangent1 == refPoint)
                 {
-                    tem = x_s.EndPoint.ToVector2();
+                    tangent1 = arc.EndPoint.ToVector2();
                 }
 
-                Vector2 tem2 = x.StartPoint.ToVector2();
-                if (tem2 == ver)
+                Vector2 tangent2 = line.StartPoint.ToVector2();
+                if (tangent2 == refPoint)
                 {
-                    tem2 = x.EndPoint.ToVector2();
+                    tangent2 = line.EndPoint.ToVector2();
                 }
-                ver = Vector2.MidPoint(tem, tem2);
-                ver = x_s.MidPoint.ToVector2();
+                refPoint = Vector2.MidPoint(tangent1, tangent2);
+                refPoint = arc.MidPoint.ToVector2();
                 // If the arc midpoint is NaN the offset stays zero and the shifted line coincides
                 // with the original.
-                if (double.IsNaN(ver.X) == false)
+                if (double.IsNaN(refPoint.X) == false)
                 {
                     // The line is shifted by Radius perpendicular to its direction, toward the
                     // side holding the arc midpoint, and the fillet centre lies on the shifted
                     // line. Example: a line along +X with the arc above it and Radius 2 gives the
                     // offset (0, 2).
-                    if (this.IsLeft(x.StartPoint.ToVector2(), x.EndPoint.ToVector2(), ver))
+                    if (this.IsLeft(line.StartPoint.ToVector2(), line.EndPoint.ToVector2(), refPoint))
                     {
-                        Xoffsetx = Radius * Math.Cos(angle1 + 0.5 * Math.PI);
-                        XoffSety = Radius * Math.Sin(angle1 + 0.5 * Math.PI);
+                        offsetX = Radius * Math.Cos(lineAngle + 0.5 * Math.PI);
+                        offsetY = Radius * Math.Sin(lineAngle + 0.5 * Math.PI);
                     }
                     else
                     {
-                        Xoffsetx = Radius * Math.Cos(angle1 - 0.5 * Math.PI);
-                        XoffSety = Radius * Math.Sin(angle1 - 0.5 * Math.PI);
+                        offsetX = Radius * Math.Cos(lineAngle - 0.5 * Math.PI);
+                        offsetY = Radius * Math.Sin(lineAngle - 0.5 * Math.PI);
                     }
                 }
-                Vector3 Xoffset = new Vector3(Xoffsetx, XoffSety, 0);
-                Line nLine1 = new Line(x.StartPoint + Xoffset, x.EndPoint + Xoffset);
+                Vector3 offset = new Vector3(offsetX, offsetY, 0);
+                Line offsetLine = new Line(line.StartPoint + offset, line.EndPoint + offset);
 
-                ver = Vector2.MidPoint(x.StartPoint.ToVector2(), x.EndPoint.ToVector2());
+                refPoint = Vector2.MidPoint(line.StartPoint.ToVector2(), line.EndPoint.ToVector2());
 
-                double nRadius = 0;
+                double offsetRadius = 0;
                 // The fillet centre also lies on a circle concentric with the arc. Its radius
                 // shrinks by Radius when the line midpoint is inside the arc's circle or left of
                 // its chord, and grows otherwise. Example: arc radius 10 with Radius 2 gives 8 or
                 // 12.
-                if (Vector3.Distance(x_s.Center, ver.ToVector3()) <= x_s.Radius)
+                if (Vector3.Distance(arc.Center, refPoint.ToVector3()) <= arc.Radius)
                 {
-                    nRadius = x_s.Radius - Radius;
+                    offsetRadius = arc.Radius - Radius;
                 }
                 else
                 {
-                    if (this.IsLeft(x_s.StartPoint.ToVector2(), x_s.EndPoint.ToVector2(), ver))
+                    if (this.IsLeft(arc.StartPoint.ToVector2(), arc.EndPoint.ToVector2(), refPoint))
                     {
-                        nRadius = x_s.Radius - Radius;
+                        offsetRadius = arc.Radius - Radius;
                     }
                     else
                     {
-                        nRadius = x_s.Radius + Radius;
+                        offsetRadius = arc.Radius + Radius;
                     }
                 }
 
-                Vector2 ve;
-                Vector2 ve1;
+                Vector2 center1;
+                Vector2 center2;
                 // The centre is where the shifted line meets the offset arc. With two distinct
-                // hits the one nearer v is kept, and a NaN first hit falls back to the second.
-                var num3 = MathHelper._FindLineArcIntersections(new Arc(x_s.Center, nRadius, x_s.StartAngle, x_s.EndAngle), nLine1, out ve, out ve1, true, true);
+                // hits the one nearer corner is kept, and a NaN first hit falls back to the second.
+                var centerCount = MathHelper._FindLineArcIntersections(new Arc(arc.Center, offsetRadius, arc.StartAngle, arc.EndAngle), offsetLine, out center1, out center2, true, true);
 
-                Vector2 ver2 = ve;
-                if (num3 == 2 && ve != ve1)
+                Vector2 center = center1;
+                if (centerCount == 2 && center1 != center2)
                 {
-                    if (Vector2.Distance(ve, v) < Vector2.Distance(ve1, v))
+                    if (Vector2.Distance(center1, corner) < Vector2.Distance(center2, corner))
                     {
-                        ver2 = ve;
+                        center = center1;
                     }
                     else
                     {
-                        ver2 = ve1;
+                        center = center2;
                     }
                 }
-                if (double.IsNaN(ver2.X))
+                if (double.IsNaN(center.X))
                 {
-                    ver2 = ve1;
+                    center = center2;
                 }
                 // If no centre was found the branch ends and the method returns false.
-                if (double.IsNaN(ver2.X) == false)
+                if (double.IsNaN(center.X) == false)
                 {
-                    Circle cir = new Circle(ver2.ToVector3(), Radius);
-                    Vector2 p, p1;
+                    Circle cir = new Circle(center.ToVector3(), Radius);
+                    Vector2 hit1, hit2;
                     // The tangent point on the line is the circle hit nearest the corner. With no
-                    // hit, tem keeps its earlier value.
-                    var num  = MathHelper._FindLineCircleIntersections(cir, x, out p, out p1);
-                    if (num == 1)
+                    // hit, tangent1 keeps its earlier value.
+                    var hitCount  = MathHelper._FindLineCircleIntersections(cir, line, out hit1, out hit2);
+                    if (hitCount == 1)
                     {
-                        tem = p;
+                        tangent1 = hit1;
                     }
-                    if (num == 2)
+                    if (hitCount == 2)
                     {
-                        if (p == p1)
+                        if (hit1 == hit2)
                         {
-                            tem = p;
+                            tangent1 = hit1;
                         }
-                        else if (Vector2.Distance(p, v) < Vector2.Distance(p1, v))
+                        else if (Vector2.Distance(hit1, corner) < Vector2.Distance(hit2, corner))
                         {
-                            tem = p;
+                            tangent1 = hit1;
                         }
                         else
                         {
-                            tem = p1;
+                            tangent1 = hit2;
                         }
                     }
-                    MathHelper._FindArcCircleIntersections(cir, x_s, out p, out p1);
-                    if (p == p1)
+                    MathHelper._FindArcCircleIntersections(cir, arc, out hit1, out hit2);
+                    if (hit1 == hit2)
                     {
-                        tem2 = p;
+                        tangent2 = hit1;
                     }
-                    else if (Vector2.Distance(p, v) < Vector2.Distance(p1, v))
+                    else if (Vector2.Distance(hit1, corner) < Vector2.Distance(hit2, corner))
                     {
-                        tem2 = p;
+                        tangent2 = hit1;
                     }
                     else
                     {
-                        tem2 = p1;
+                        tangent2 = hit2;
                     }
-                    Vector2 vert;
+                    Vector2 nearEnd;
                     // The line endpoint nearest the corner is the one moved to the tangent point.
-                    if (Vector2.Distance(x.StartPoint.ToVector2(), v) < Vector2.Distance(x.EndPoint.ToVector2(), v))
+                    if (Vector2.Distance(line.StartPoint.ToVector2(), corner) < Vector2.Distance(line.EndPoint.ToVector2(), corner))
                     {
-                        vert = x.StartPoint.ToVector2();
+                        nearEnd = line.StartPoint.ToVector2();
                     }
                     else
                     {
-                        vert = x.EndPoint.ToVector2();
+                        nearEnd = line.EndPoint.ToVector2();
                     }
                     // A tangent point already on the segment (within 0.01) means the line runs
                     // past it and is trimmed. Otherwise the line stops short and is extended to
                     // the fillet circle.
-                    if (MathHelper.IsZero(MathHelper.PointOnLine2D(tem.ToVector3(), x.StartPoint, x.EndPoint), 0.01))
+                    if (MathHelper.IsZero(MathHelper.PointOnLine2D(tangent1.ToVector3(), line.StartPoint, line.EndPoint), 0.01))
                     {
-                        this.Trim(cir, x, vert);
+                        this.Trim(cir, line, nearEnd);
                     }
                     else
                     {
-                        this.Extend(cir, x, vert, false);
+                        this.Extend(cir, line, nearEnd, false);
                     }
 
-                    if (Vector2.Distance(x_s.StartPoint.ToVector2(), v) < Vector2.Distance(x_s.EndPoint.ToVector2(), v))
+                    if (Vector2.Distance(arc.StartPoint.ToVector2(), corner) < Vector2.Distance(arc.EndPoint.ToVector2(), corner))
                     {
-                        vert = x_s.StartPoint.ToVector2();
+                        nearEnd = arc.StartPoint.ToVector2();
                     }
                     else
                     {
-                        vert = x_s.EndPoint.ToVector2();
+                        nearEnd = arc.EndPoint.ToVector2();
                     }
-                    if (MathHelper.IsZero(MathHelper.PointOnArc2D(tem2, x_s.Center.ToVector2(), x_s.Radius, x_s.StartPoint.ToVector2(), x_s.EndPoint.ToVector2(), 0), 0.01))
+                    if (MathHelper.IsZero(MathHelper.PointOnArc2D(tangent2, arc.Center.ToVector2(), arc.Radius, arc.StartPoint.ToVector2(), arc.EndPoint.ToVector2(), 0), 0.01))
                     {
-                        this.Trim(cir, x_s, vert);
+                        this.Trim(cir, arc, nearEnd);
                     }
                     else
                     {
-                        this.Extend(cir, x_s, vert, false);
+                        this.Extend(cir, arc, nearEnd, false);
                     }
-                    Vector2 af = ver2;
-                    Vector2 ag = tem;
-                    Vector2 ah = tem2;
+                    Vector2 filletCenter = center;
+                    Vector2 filletStart = tangent1;
+                    Vector2 filletEnd = tangent2;
                     // 57.29577951308232 is 180/π, which converts radians to degrees for AddArc.
-                    double num9 = Vector2.Angle(af, ag) * 57.29577951308232;
-                    double num10 = Vector2.Angle(af, ah) * 57.29577951308232;
+                    double startAngle = Vector2.Angle(filletCenter, filletStart) * 57.29577951308232;
+                    double endAngle = Vector2.Angle(filletCenter, filletEnd) * 57.29577951308232;
                     //获取线段夹角
-                    double angle = Vector2.Angle(af, v) * 57.29577951308232;
-                    if (num10 > 360.0)
+                    double cornerAngle = Vector2.Angle(filletCenter, corner) * 57.29577951308232;
+                    if (endAngle > 360.0)
                     {
-                        num10 -= 360.0;
+                        endAngle -= 360.0;
                     }
-                    if (num9 > 360.0)
+                    if (startAngle > 360.0)
                     {
-                        num9 -= 360.0;
+                        startAngle -= 360.0;
                     }
                     //计算夹角是不是在图形内部
-                    if (!MathHelper.IsAngleInsideArc(angle, num9, num10))
+                    if (!MathHelper.IsAngleInsideArc(cornerAngle, startAngle, endAngle))
                     {
-                        double num11 = num10;
-                        num10 = num9;
-                        num9 = num11;
+                        double swap = endAngle;
+                        endAngle = startAngle;
+                        startAngle = swap;
                     }
                     //添加生成的圆弧
-                    this.AddArc(af.ToVector3(), Radius, num9, num10, XColor.Index, XLayer, string.Empty);
+                    this.AddArc(filletCenter.ToVector3(), Radius, startAngle, endAngle, color.Index, layer, string.Empty);
                     Global.StopBeforeDrawingChangedEvent = false;
                     return true;
                 }
@@ -361,43 +362,43 @@ namespace LorveLia
             {
                 Circle c1 = (Circle)Entity1;
                 Circle c2 = (Circle)Entity2;
-                AciColor PolyColor = Entity1.Color;
-                string PolyLayer = Entity1.Layer.Name;
+                AciColor color = Entity1.Color;
+                string layer = Entity1.Layer.Name;
                 // l joins the two centres. p2 and p3 are where it meets c1 and c2, taking
                 // whichever intersection the helper returns first.
                 Line l = new Line(c1.Center, c2.Center);
-                Vector2 e, e1;
-                MathHelper.FindLineCircleIntersections(l, c1, out e, out e1);
+                Vector2 hit1, hit2;
+                MathHelper.FindLineCircleIntersections(l, c1, out hit1, out hit2);
 
 
 
-                Vector2 p2 = e;
-                MathHelper.FindLineCircleIntersections(l, c2, out e, out e1);
-                Vector2 p3 = e;
+                Vector2 p2 = hit1;
+                MathHelper.FindLineCircleIntersections(l, c2, out hit1, out hit2);
+                Vector2 p3 = hit1;
                 Circle CirThis = new Circle(p2.ToVector3(), Radius);
                 Circle CirOther = new Circle(p3.ToVector3(), Radius);
-                MathHelper.FindLineCircleIntersections(l, CirThis, out e, out e1);
-                Vector2 Tp1 = e;
-                Vector2 Tp2 = e1;
-                MathHelper.FindLineCircleIntersections(l, CirOther, out e, out e1);
-                Vector2 Tp3 = e;
-                Vector2 Tp4 = e1;
+                MathHelper.FindLineCircleIntersections(l, CirThis, out hit1, out hit2);
+                Vector2 Tp1 = hit1;
+                Vector2 Tp2 = hit2;
+                MathHelper.FindLineCircleIntersections(l, CirOther, out hit1, out hit2);
+                Vector2 Tp3 = hit1;
+                Vector2 Tp4 = hit2;
 
                 // Of the two points Radius away from p2 along l, Tp is the one nearer c2, so
                 // THISCIR holds the centres lying Radius from c1 on that side. Example: c1 radius
                 // 5 with Tp outside it gives THISCIR radius 7.
-                double num3 = Vector2.Distance(p3, Tp1);
+                double firstDistance = Vector2.Distance(p3, Tp1);
                 Vector2 Tp = Tp1;
-                if (Vector2.Distance(p3, Tp2) < num3)
+                if (Vector2.Distance(p3, Tp2) < firstDistance)
                 {
                     Tp = Tp2;
                 }
 
                 Circle THISCIR = new Circle(c1.Center, Vector2.Distance(c1.Center.ToVector2(), Tp));
 
-                num3 = Vector2.Distance(p2, Tp3);
+                firstDistance = Vector2.Distance(p2, Tp3);
                 Vector2 Tp_O = Tp3;
-                if (Vector2.Distance(p2, Tp4) < num3)
+                if (Vector2.Distance(p2, Tp4) < firstDistance)
                 {
                     Tp_O = Tp4;
                 }
@@ -405,50 +406,50 @@ namespace LorveLia
                 Circle OTHERCIR = new Circle(c2.Center, Vector2.Distance(c2.Center.ToVector2(), Tp_O));
                 // The fillet centre lies on both offset circles, and their two crossings are the
                 // two candidate fillets.
-                MathHelper.FindCircleCircleIntersections(THISCIR, OTHERCIR, out e, out e1);
-                Vector2 Vp1 = e;
-                Vector2 Vp2 = e1;
+                MathHelper.FindCircleCircleIntersections(THISCIR, OTHERCIR, out hit1, out hit2);
+                Vector2 center1 = hit1;
+                Vector2 center2 = hit2;
 
 
                 // Of the two candidates, the one nearer the current unsnapped cursor position is
                 // used, so where the user points decides which fillet is drawn.
-                Vector2 TernimalPoint = m_CurrentWCSpointNoSnap;
-                Vector2 p;
-                num3 = Vector2.Distance(TernimalPoint, Vp1);
-                p = Vp1;
-                if (Vector2.Distance(TernimalPoint, Vp2) < num3)
+                Vector2 cursor = m_CurrentWCSpointNoSnap;
+                Vector2 center;
+                firstDistance = Vector2.Distance(cursor, center1);
+                center = center1;
+                if (Vector2.Distance(cursor, center2) < firstDistance)
                 {
-                    p = Vp2;
+                    center = center2;
                 }
-                Line THISNLINE = new Line(c1.Center.ToVector2(), p);
-                Line OTHERLine = new Line(c2.Center.ToVector2(), p);
-                // The tangent points are where the lines from each centre toward p meet the
+                Line THISNLINE = new Line(c1.Center.ToVector2(), center);
+                Line OTHERLine = new Line(c2.Center.ToVector2(), center);
+                // The tangent points are where the lines from each centre toward center meet the
                 // original circles.
-                MathHelper.FindLineCircleIntersections(THISNLINE, c1, out e, out e1);
-                Vector2 Vpth = e;
-                MathHelper.FindLineCircleIntersections(OTHERLine, c2, out e, out e1);
-                Vector2 Vpth1 = e;
+                MathHelper.FindLineCircleIntersections(THISNLINE, c1, out hit1, out hit2);
+                Vector2 tangent1 = hit1;
+                MathHelper.FindLineCircleIntersections(OTHERLine, c2, out hit1, out hit2);
+                Vector2 tangent2 = hit1;
                 // If either tangent point is missing, the branch falls through and the method
                 // returns false.
-                if (!double.IsNaN(Vpth.X) && !double.IsNaN(Vpth1.X))
+                if (!double.IsNaN(tangent1.X) && !double.IsNaN(tangent2.X))
                 {
-                    double Start = Vector2.Angle(p, Vpth);
-                    double End = Vector2.Angle(p, Vpth1);
+                    double Start = Vector2.Angle(center, tangent1);
+                    double End = Vector2.Angle(center, tangent2);
 
-                    // Start and End are the angles from p to the two tangent points. The order of
+                    // Start and End are the angles from center to the two tangent points. The order of
                     // points handed to AddArc decides which of the two sweeps is drawn.
                     if (Start < End && End > 1.5 * Math.PI && Start > 0)
                     {
-                        Start = Vector2.Angle(p, Vpth1);
-                        End = Vector2.Angle(p, Vpth);
+                        Start = Vector2.Angle(center, tangent2);
+                        End = Vector2.Angle(center, tangent1);
                     }
                     if (Start > End)
                     {
-                        this.AddArc(p.ToVector3(), Radius, Vpth.ToVector3(), Vpth1.ToVector3(), c1.Color.Index, c1.Layer.Name, c1.Linetype.Name);
+                        this.AddArc(center.ToVector3(), Radius, tangent1.ToVector3(), tangent2.ToVector3(), c1.Color.Index, c1.Layer.Name, c1.Linetype.Name);
                     }
                     else
                     {
-                        this.AddArc(p.ToVector3(), Radius, Vpth1.ToVector3(), Vpth.ToVector3(), c1.Color.Index, c1.Layer.Name, c1.Linetype.Name);
+                        this.AddArc(center.ToVector3(), Radius, tangent2.ToVector3(), tangent1.ToVector3(), c1.Color.Index, c1.Layer.Name, c1.Linetype.Name);
                     }
                     Global.StopBeforeDrawingChangedEvent = false;
                     return true;
@@ -456,205 +457,205 @@ namespace LorveLia
             }
             else if (Entity1.Type == EntityType.Arc && Entity2.Type == EntityType.Arc)
             {
-                Arc ar = (Arc)Entity1;
-                Arc ar2 = (Arc)Entity2;
-                AciColor PolyColor = Entity1.Color;
-                string PolyLayer = Entity1.Layer.Name;
-                double angle1 = Vector2.Angle(ar.StartPoint.ToVector2(), ar.EndPoint.ToVector2());
-                Line line1 = new Line(ar.StartPoint, ar.EndPoint);
-                Line line2 = new Line(ar2.StartPoint, ar2.EndPoint);
+                Arc arc1 = (Arc)Entity1;
+                Arc arc2 = (Arc)Entity2;
+                AciColor color = Entity1.Color;
+                string layer = Entity1.Layer.Name;
+                double chordAngle = Vector2.Angle(arc1.StartPoint.ToVector2(), arc1.EndPoint.ToVector2());
+                Line chord1 = new Line(arc1.StartPoint, arc1.EndPoint);
+                Line chord2 = new Line(arc2.StartPoint, arc2.EndPoint);
 
-                // The chords of both arcs are intersected to get a reference i, and the arc-arc
-                // intersection nearer i becomes the corner v.
-                Vector2 i = MathHelper._FindLineLineIntersection(line1, line2);
-                Vector2 t_p;
-                Vector2 t1_p;
-                MathHelper._FindArcArcIntersections(ar, ar2, out t_p, out t1_p);
+                // The chords of both arcs are intersected to get a reference chordCrossing, and the
+                // arc-arc intersection nearer chordCrossing becomes the corner.
+                Vector2 chordCrossing = MathHelper._FindLineLineIntersection(chord1, chord2);
+                Vector2 corner1;
+                Vector2 corner2;
+                MathHelper._FindArcArcIntersections(arc1, arc2, out corner1, out corner2);
 
-                Vector2 v;
-                if (Vector2.Distance(t_p, i) < Vector2.Distance(t1_p, i))
+                Vector2 corner;
+                if (Vector2.Distance(corner1, chordCrossing) < Vector2.Distance(corner2, chordCrossing))
                 {
-                    v = t_p;
+                    corner = corner1;
                 }
                 else
                 {
-                    v = t1_p;
+                    corner = corner2;
                 }
-                // The side to offset ar is decided by ar2's chord midpoint, and the side for ar2
-                // by ar's chord midpoint. Each offset arc keeps its original centre and angles.
-                Vector2 ver = Vector2.MidPoint(ar2.StartPoint.ToVector2(), ar2.EndPoint.ToVector2());
+                // The side to offset arc1 is decided by arc2's chord midpoint, and the side for arc2
+                // by arc1's chord midpoint. Each offset arc keeps its original centre and angles.
+                Vector2 refPoint = Vector2.MidPoint(arc2.StartPoint.ToVector2(), arc2.EndPoint.ToVector2());
 
-                double offset = 0;
-                if (Vector3.Distance(ar.Center, ver.ToVector3()) <= ar.Radius)
+                double offsetRadius1 = 0;
+                if (Vector3.Distance(arc1.Center, refPoint.ToVector3()) <= arc1.Radius)
                 {
-                    offset = ar.Radius - Radius;
+                    offsetRadius1 = arc1.Radius - Radius;
                 }
                 else
                 {
-                    if (this.IsLeft(ar.StartPoint.ToVector2(), ar.EndPoint.ToVector2(), ver))
+                    if (this.IsLeft(arc1.StartPoint.ToVector2(), arc1.EndPoint.ToVector2(), refPoint))
                     {
-                        offset = ar.Radius - Radius;
+                        offsetRadius1 = arc1.Radius - Radius;
                     }
                     else
                     {
-                        offset = ar.Radius + Radius;
+                        offsetRadius1 = arc1.Radius + Radius;
                     }
                 }
 
-                Arc arc = new Arc(ar.Center, offset, ar.StartAngle, ar.EndAngle);
-                ver = Vector2.MidPoint(ar.StartPoint.ToVector2(), ar.EndPoint.ToVector2());
+                Arc offsetArc1 = new Arc(arc1.Center, offsetRadius1, arc1.StartAngle, arc1.EndAngle);
+                refPoint = Vector2.MidPoint(arc1.StartPoint.ToVector2(), arc1.EndPoint.ToVector2());
 
-                double offset2 = 0;
-                if (Vector3.Distance(ar2.Center, ver.ToVector3()) <= ar2.Radius)
+                double offsetRadius2 = 0;
+                if (Vector3.Distance(arc2.Center, refPoint.ToVector3()) <= arc2.Radius)
                 {
-                    offset2 = ar2.Radius - Radius;
+                    offsetRadius2 = arc2.Radius - Radius;
                 }
                 else
                 {
-                    if (this.IsLeft(ar2.StartPoint.ToVector2(), ar2.EndPoint.ToVector2(), ver))
+                    if (this.IsLeft(arc2.StartPoint.ToVector2(), arc2.EndPoint.ToVector2(), refPoint))
                     {
-                        offset2 = ar2.Radius - Radius;
+                        offsetRadius2 = arc2.Radius - Radius;
                     }
                     else
                     {
-                        offset2 = ar2.Radius + Radius;
+                        offsetRadius2 = arc2.Radius + Radius;
                     }
                 }
 
-                Arc arc2 = new Arc(ar2.Center, offset2, ar2.StartAngle, ar2.EndAngle);
+                Arc offsetArc2 = new Arc(arc2.Center, offsetRadius2, arc2.StartAngle, arc2.EndAngle);
 
 
-                Vector2 tem = ar.StartPoint.ToVector2();
-                if (tem == ver)
+                Vector2 tangent1 = arc1.StartPoint.ToVector2();
+                if (tangent1 == refPoint)
                 {
-                    tem = ar.EndPoint.ToVector2();
+                    tangent1 = arc1.EndPoint.ToVector2();
                 }
 
-                Vector2 tem2 = ar2.StartPoint.ToVector2();
-                if (tem2 == ver)
+                Vector2 tangent2 = arc2.StartPoint.ToVector2();
+                if (tangent2 == refPoint)
                 {
-                    tem2 = ar2.EndPoint.ToVector2();
+                    tangent2 = arc2.EndPoint.ToVector2();
                 }
-                Vector2 ve;
-                Vector2 ve1;
-                // The centre is where the two offset arcs cross, taking the crossing nearer v. A
+                Vector2 center1;
+                Vector2 center2;
+                // The centre is where the two offset arcs cross, taking the crossing nearer corner. A
                 // NaN first result falls back to the second.
-                int num = MathHelper._FindArcArcIntersections(arc, arc2, out ve, out ve1);
-                Vector2 ver2 = ve;
-                if (num == 2 && ve != ve1)
+                int hitCount = MathHelper._FindArcArcIntersections(offsetArc1, offsetArc2, out center1, out center2);
+                Vector2 center = center1;
+                if (hitCount == 2 && center1 != center2)
                 {
-                    if (Vector2.Distance(ve, v) < Vector2.Distance(ve1, v))
+                    if (Vector2.Distance(center1, corner) < Vector2.Distance(center2, corner))
                     {
-                        ver2 = ve;
+                        center = center1;
                     }
                     else
                     {
-                        ver2 = ve1;
+                        center = center2;
                     }
                 }
-                if (double.IsNaN(ver2.X))
+                if (double.IsNaN(center.X))
                 {
-                    ver2 = ve1;
+                    center = center2;
                 }
-                Vector2 e;
-                Vector2 e1;
-                if (double.IsNaN(ver2.X) == false)
+                Vector2 hit1;
+                Vector2 hit2;
+                if (double.IsNaN(center.X) == false)
                 {
-                    Circle cir = new Circle(ver2.ToVector3(), Radius);
+                    Circle cir = new Circle(center.ToVector3(), Radius);
 
-                    num = MathHelper._FindArcCircleIntersections(cir, ar, out e, out e1);
-                    if (num == 1)
+                    hitCount = MathHelper._FindArcCircleIntersections(cir, arc1, out hit1, out hit2);
+                    if (hitCount == 1)
                     {
-                        tem = e;
+                        tangent1 = hit1;
                     }
-                    if (num == 2)
+                    if (hitCount == 2)
                     {
-                        if (e == e1)
+                        if (hit1 == hit2)
                         {
-                            tem = e;
+                            tangent1 = hit1;
                         }
-                        else if (Vector2.Distance(e, v) < Vector2.Distance(e1, v))
+                        else if (Vector2.Distance(hit1, corner) < Vector2.Distance(hit2, corner))
                         {
-                            tem = e;
+                            tangent1 = hit1;
                         }
                         else
                         {
-                            tem = e1;
+                            tangent1 = hit2;
                         }
                     }
-                    MathHelper._FindArcCircleIntersections(cir, ar2, out e, out e1);
-                    if (e == e1)
+                    MathHelper._FindArcCircleIntersections(cir, arc2, out hit1, out hit2);
+                    if (hit1 == hit2)
                     {
-                        tem2 = e;
+                        tangent2 = hit1;
                     }
-                    else if (Vector2.Distance(e, v) < Vector2.Distance(e1, v))
+                    else if (Vector2.Distance(hit1, corner) < Vector2.Distance(hit2, corner))
                     {
-                        tem2 = e;
-                    }
-                    else
-                    {
-                        tem2 = e1;
-                    }
-                    Vector2 vert;
-                    if (Vector2.Distance(ar.StartPoint.ToVector2(), v) < Vector2.Distance(ar.EndPoint.ToVector2(), v))
-                    {
-                        vert = ar.StartPoint.ToVector2();
+                        tangent2 = hit1;
                     }
                     else
                     {
-                        vert = ar.EndPoint.ToVector2();
+                        tangent2 = hit2;
+                    }
+                    Vector2 nearEnd;
+                    if (Vector2.Distance(arc1.StartPoint.ToVector2(), corner) < Vector2.Distance(arc1.EndPoint.ToVector2(), corner))
+                    {
+                        nearEnd = arc1.StartPoint.ToVector2();
+                    }
+                    else
+                    {
+                        nearEnd = arc1.EndPoint.ToVector2();
                     }
                     // The same trim-or-extend rule as for lines applies, using the on-arc test
                     // within 0.01.
-                    if (MathHelper.IsZero(MathHelper.PointOnArc2D(tem, ar.Center.ToVector2(), ar.Radius, ar.StartPoint.ToVector2(), ar.EndPoint.ToVector2(), 0), 0.01))
+                    if (MathHelper.IsZero(MathHelper.PointOnArc2D(tangent1, arc1.Center.ToVector2(), arc1.Radius, arc1.StartPoint.ToVector2(), arc1.EndPoint.ToVector2(), 0), 0.01))
                     {
-                        this.Trim(cir, ar, vert);
+                        this.Trim(cir, arc1, nearEnd);
                     }
                     else
                     {
-                        this.Extend(cir, ar, vert, false);
+                        this.Extend(cir, arc1, nearEnd, false);
                     }
 
-                    if (Vector2.Distance(ar2.StartPoint.ToVector2(), v) < Vector2.Distance(ar2.EndPoint.ToVector2(), v))
+                    if (Vector2.Distance(arc2.StartPoint.ToVector2(), corner) < Vector2.Distance(arc2.EndPoint.ToVector2(), corner))
                     {
-                        vert = ar2.StartPoint.ToVector2();
+                        nearEnd = arc2.StartPoint.ToVector2();
                     }
                     else
                     {
-                        vert = ar2.EndPoint.ToVector2();
+                        nearEnd = arc2.EndPoint.ToVector2();
                     }
-                    if (MathHelper.IsZero(MathHelper.PointOnArc2D(tem2, ar2.Center.ToVector2(), ar2.Radius, ar2.StartPoint.ToVector2(), ar2.EndPoint.ToVector2(), 0), 0.01))
+                    if (MathHelper.IsZero(MathHelper.PointOnArc2D(tangent2, arc2.Center.ToVector2(), arc2.Radius, arc2.StartPoint.ToVector2(), arc2.EndPoint.ToVector2(), 0), 0.01))
                     {
-                        this.Trim(cir, ar2, vert);
+                        this.Trim(cir, arc2, nearEnd);
                     }
                     else
                     {
-                        this.Extend(cir, ar2, vert, false);
+                        this.Extend(cir, arc2, nearEnd, false);
                     }
-                    Vector2 af = ver2;
-                    Vector2 ag = tem;
-                    Vector2 ah = tem2;
-                    double num9 = Vector2.Angle(af, ag) * 57.29577951308232;
-                    double num10 = Vector2.Angle(af, ah) * 57.29577951308232;
+                    Vector2 filletCenter = center;
+                    Vector2 filletStart = tangent1;
+                    Vector2 filletEnd = tangent2;
+                    double startAngle = Vector2.Angle(filletCenter, filletStart) * 57.29577951308232;
+                    double endAngle = Vector2.Angle(filletCenter, filletEnd) * 57.29577951308232;
                     //获取线段夹角
-                    double angle = Vector2.Angle(af, v) * 57.29577951308232;
-                    if (num10 > 360.0)
+                    double cornerAngle = Vector2.Angle(filletCenter, corner) * 57.29577951308232;
+                    if (endAngle > 360.0)
                     {
-                        num10 -= 360.0;
+                        endAngle -= 360.0;
                     }
-                    if (num9 > 360.0)
+                    if (startAngle > 360.0)
                     {
-                        num9 -= 360.0;
+                        startAngle -= 360.0;
                     }
                     //计算夹角是不是在图形内部
-                    if (!MathHelper.IsAngleInsideArc(angle, num9, num10))
+                    if (!MathHelper.IsAngleInsideArc(cornerAngle, startAngle, endAngle))
                     {
-                        double num11 = num10;
-                        num10 = num9;
-                        num9 = num11;
+                        double swap = endAngle;
+                        endAngle = startAngle;
+                        startAngle = swap;
                     }
                     //添加生成的圆弧
-                    this.AddArc(af.ToVector3(), Radius, num9, num10, PolyColor.Index, PolyLayer, string.Empty);
+                    this.AddArc(filletCenter.ToVector3(), Radius, startAngle, endAngle, color.Index, layer, string.Empty);
                     Global.StopBeforeDrawingChangedEvent = false;
                     return true;
                 }
@@ -662,189 +663,189 @@ namespace LorveLia
             //线段之间的倒角
             else if (Entity1.Type == EntityType.Line && Entity2.Type == EntityType.Line)
             {
-                Line x = (Line)Entity1;
-                Line x_s = (Line)Entity2;
-                AciColor XColor = Entity1.Color;
-                string XLayer = Entity1.Layer.Name;
+                Line line1 = (Line)Entity1;
+                Line line2 = (Line)Entity2;
+                AciColor color = Entity1.Color;
+                string layer = Entity1.Layer.Name;
 
 
-                double angle1 = Vector2.Angle(x.StartPoint.ToVector2(), x.EndPoint.ToVector2());
+                double lineAngle = Vector2.Angle(line1.StartPoint.ToVector2(), line1.EndPoint.ToVector2());
 
 
-                double Xoffsetx = 0;
-                double XoffSety = 0;
-                double Yoffsetx = 0;
-                double YoffSety = 0;
+                double offset1X = 0;
+                double offset1Y = 0;
+                double offset2X = 0;
+                double offset2Y = 0;
 
 
-                // e is the corner where the two lines meet. Tangent points and the ends to move
+                // corner is where the two lines meet. Tangent points and the ends to move
                 // are picked by their distance to it.
-                Vector2 e = MathHelper._FindLineLineIntersection(x, x_s);
+                Vector2 corner = MathHelper._FindLineLineIntersection(line1, line2);
 
-                Vector2 tem = default(Vector2);
-                Vector2 tem2 = default(Vector2);
-                // ver2, the midpoint of the two segment midpoints, serves as a point inside the
-                // corner, and each line is shifted by Radius toward it. Example: for (0,0)-(10,0)
-                // and (0,0)-(0,10) with Radius 2, ver2 is (2.5,2.5), the shifted lines are y=2 and
-                // x=2, the centre is (2,2) and the tangent points are (2,0) and (0,2).
-                Vector2 ver = Vector2.MidPoint(x.StartPoint.ToVector2(), x.EndPoint.ToVector2());
-                Vector2 ver1 = Vector2.MidPoint(x_s.StartPoint.ToVector2(), x_s.EndPoint.ToVector2());
+                Vector2 tangent1 = default(Vector2);
+                Vector2 tangent2 = default(Vector2);
+                // insidePoint, the midpoint of the two segment midpoints, serves as a point inside
+                // the corner, and each line is shifted by Radius toward it. Example: for
+                // (0,0)-(10,0) and (0,0)-(0,10) with Radius 2, insidePoint is (2.5,2.5), the shifted
+                // lines are y=2 and x=2, the centre is (2,2) and the tangent points are (2,0) and (0,2).
+                Vector2 mid1 = Vector2.MidPoint(line1.StartPoint.ToVector2(), line1.EndPoint.ToVector2());
+                Vector2 mid2 = Vector2.MidPoint(line2.StartPoint.ToVector2(), line2.EndPoint.ToVector2());
 
-                Vector2 ver2 = Vector2.MidPoint(ver, ver1);
+                Vector2 insidePoint = Vector2.MidPoint(mid1, mid2);
 
-                if (double.IsNaN(ver2.X) == false)
+                if (double.IsNaN(insidePoint.X) == false)
                 {
-                    if (this.IsLeft(x.StartPoint.ToVector2(), x.EndPoint.ToVector2(), ver2))
+                    if (this.IsLeft(line1.StartPoint.ToVector2(), line1.EndPoint.ToVector2(), insidePoint))
                     {
-                        Xoffsetx = Radius * Math.Cos(angle1 + 0.5 * Math.PI);
-                        XoffSety = Radius * Math.Sin(angle1 + 0.5 * Math.PI);
+                        offset1X = Radius * Math.Cos(lineAngle + 0.5 * Math.PI);
+                        offset1Y = Radius * Math.Sin(lineAngle + 0.5 * Math.PI);
                     }
                     else
                     {
-                        Xoffsetx = Radius * Math.Cos(angle1 - 0.5 * Math.PI);
-                        XoffSety = Radius * Math.Sin(angle1 - 0.5 * Math.PI);
+                        offset1X = Radius * Math.Cos(lineAngle - 0.5 * Math.PI);
+                        offset1Y = Radius * Math.Sin(lineAngle - 0.5 * Math.PI);
                     }
                 }
-                Vector3 Xoffset = new Vector3(Xoffsetx, XoffSety, 0);
+                Vector3 offset1 = new Vector3(offset1X, offset1Y, 0);
 
 
 
 
-                angle1 = Vector2.Angle(x_s.StartPoint.ToVector2(), x_s.EndPoint.ToVector2());
+                lineAngle = Vector2.Angle(line2.StartPoint.ToVector2(), line2.EndPoint.ToVector2());
 
-                if (double.IsNaN(ver2.X) == false)
+                if (double.IsNaN(insidePoint.X) == false)
                 {
-                    if (this.IsLeft(x_s.StartPoint.ToVector2(), x_s.EndPoint.ToVector2(), ver2))
+                    if (this.IsLeft(line2.StartPoint.ToVector2(), line2.EndPoint.ToVector2(), insidePoint))
                     {
-                        Yoffsetx = Radius * Math.Cos(angle1 + 0.5 * Math.PI);
-                        YoffSety = Radius * Math.Sin(angle1 + 0.5 * Math.PI);
+                        offset2X = Radius * Math.Cos(lineAngle + 0.5 * Math.PI);
+                        offset2Y = Radius * Math.Sin(lineAngle + 0.5 * Math.PI);
                     }
                     else
                     {
-                        Yoffsetx = Radius * Math.Cos(angle1 - 0.5 * Math.PI);
-                        YoffSety = Radius * Math.Sin(angle1 - 0.5 * Math.PI);
+                        offset2X = Radius * Math.Cos(lineAngle - 0.5 * Math.PI);
+                        offset2Y = Radius * Math.Sin(lineAngle - 0.5 * Math.PI);
                     }
                 }
-                Vector3 Yoffset = new Vector3(Yoffsetx, YoffSety, 0);
+                Vector3 offset2 = new Vector3(offset2X, offset2Y, 0);
 
 
-                Line nLine1 = new Line(x.StartPoint + Xoffset, x.EndPoint + Xoffset);
-                Line nLine2 = new Line(x_s.StartPoint + Yoffset, x_s.EndPoint + Yoffset);
-                Vector2 ver3;
-                Vector2 ce;
-                Vector2 ce1;
+                Line offsetLine1 = new Line(line1.StartPoint + offset1, line1.EndPoint + offset1);
+                Line offsetLine2 = new Line(line2.StartPoint + offset2, line2.EndPoint + offset2);
+                Vector2 center;
+                Vector2 hit1;
+                Vector2 hit2;
                 
 
                 // The fillet centre is where the shifted lines cross. If that is NaN nothing
                 // changes and false is returned.
-                ver3 = MathHelper._FindLineLineIntersection(nLine1, nLine2);
+                center = MathHelper._FindLineLineIntersection(offsetLine1, offsetLine2);
 
 
-                if (double.IsNaN(ver3.X) == false)
+                if (double.IsNaN(center.X) == false)
                 {
-                    Circle cir = new Circle(ver3.ToVector3(), Radius);
+                    Circle cir = new Circle(center.ToVector3(), Radius);
 
-                    int num = MathHelper._FindLineCircleIntersections(cir, x, out ce, out ce1);
-                    if (num == 1)
+                    int hitCount = MathHelper._FindLineCircleIntersections(cir, line1, out hit1, out hit2);
+                    if (hitCount == 1)
                     {
-                        tem = ce;
+                        tangent1 = hit1;
                     }
-                    if (num == 2)
+                    if (hitCount == 2)
                     {
-                        if (ce == ce1)
+                        if (hit1 == hit2)
                         {
-                            tem = ce;
+                            tangent1 = hit1;
                         }
-                        else if (Vector2.Distance(ce, e) < Vector2.Distance(ce1, e))
+                        else if (Vector2.Distance(hit1, corner) < Vector2.Distance(hit2, corner))
                         {
-                            tem = ce;
+                            tangent1 = hit1;
                         }
                         else
                         {
-                            tem = ce1;
+                            tangent1 = hit2;
                         }
                     }
 
-                    num = MathHelper._FindLineCircleIntersections(cir, x_s, out ce, out ce1);
-                    if (num == 1)
+                    hitCount = MathHelper._FindLineCircleIntersections(cir, line2, out hit1, out hit2);
+                    if (hitCount == 1)
                     {
-                        tem2 = ce;
+                        tangent2 = hit1;
                     }
-                    if (num == 2)
+                    if (hitCount == 2)
                     {
-                        if (ce == ce1)
+                        if (hit1 == hit2)
                         {
-                            tem2 = ce;
+                            tangent2 = hit1;
                         }
-                        else if (Vector2.Distance(ce, e) < Vector2.Distance(ce1, e))
+                        else if (Vector2.Distance(hit1, corner) < Vector2.Distance(hit2, corner))
                         {
-                            tem2 = ce;
+                            tangent2 = hit1;
                         }
                         else
                         {
-                            tem2 = ce1;
+                            tangent2 = hit2;
                         }
                     }
-                    Vector2 vert;
-                    // The endpoint of each line nearest e is the end trimmed or extended to its
+                    Vector2 nearEnd;
+                    // The endpoint of each line nearest corner is the end trimmed or extended to its
                     // tangent point.
-                    if (Vector2.Distance(x.StartPoint.ToVector2(), e) < Vector2.Distance(x.EndPoint.ToVector2(), e))
+                    if (Vector2.Distance(line1.StartPoint.ToVector2(), corner) < Vector2.Distance(line1.EndPoint.ToVector2(), corner))
                     {
-                        vert = x.StartPoint.ToVector2();
+                        nearEnd = line1.StartPoint.ToVector2();
                     }
                     else
                     {
-                        vert = x.EndPoint.ToVector2();
+                        nearEnd = line1.EndPoint.ToVector2();
                     }
-                    if (MathHelper.IsZero(MathHelper.PointOnLine2D(tem.ToVector3(), x.StartPoint, x.EndPoint), 0.01))
+                    if (MathHelper.IsZero(MathHelper.PointOnLine2D(tangent1.ToVector3(), line1.StartPoint, line1.EndPoint), 0.01))
                     {
-                        this.Trim(cir, x, vert);
+                        this.Trim(cir, line1, nearEnd);
                     }
                     else
                     {
-                        this.Extend(cir, x, vert, false);
+                        this.Extend(cir, line1, nearEnd, false);
                     }
-                    if (Vector2.Distance(x_s.StartPoint.ToVector2(), e) < Vector2.Distance(x_s.EndPoint.ToVector2(), e))
+                    if (Vector2.Distance(line2.StartPoint.ToVector2(), corner) < Vector2.Distance(line2.EndPoint.ToVector2(), corner))
                     {
-                        vert = x_s.StartPoint.ToVector2();
+                        nearEnd = line2.StartPoint.ToVector2();
                     }
                     else
                     {
-                        vert = x_s.EndPoint.ToVector2();
+                        nearEnd = line2.EndPoint.ToVector2();
                     }
-                    if (MathHelper.IsZero(MathHelper.PointOnLine2D(tem2.ToVector3(), x_s.StartPoint, x_s.EndPoint), 0.01))
+                    if (MathHelper.IsZero(MathHelper.PointOnLine2D(tangent2.ToVector3(), line2.StartPoint, line2.EndPoint), 0.01))
                     {
-                        this.Trim(cir, x_s, vert);
+                        this.Trim(cir, line2, nearEnd);
                     }
                     else
                     {
-                        this.Extend(cir, x_s, vert, false);
+                        this.Extend(cir, line2, nearEnd, false);
                     }
-                    Vector2 af = ver3;
-                    Vector2 ag = tem;
-                    Vector2 ah = tem2;
-                    double num9 = Vector2.Angle(af, ag) * 57.29577951308232;
-                    double num10 = Vector2.Angle(af, ah) * 57.29577951308232;
+                    Vector2 filletCenter = center;
+                    Vector2 filletStart = tangent1;
+                    Vector2 filletEnd = tangent2;
+                    double startAngle = Vector2.Angle(filletCenter, filletStart) * 57.29577951308232;
+                    double endAngle = Vector2.Angle(filletCenter, filletEnd) * 57.29577951308232;
                     //获取线段夹角
-                    double angle = Vector2.Angle(af, e) * 57.29577951308232;
+                    double cornerAngle = Vector2.Angle(filletCenter, corner) * 57.29577951308232;
 
-                    if (num10 > 360.0)
+                    if (endAngle > 360.0)
                     {
-                        num10 -= 360.0;
+                        endAngle -= 360.0;
                     }
-                    if (num9 > 360.0)
+                    if (startAngle > 360.0)
                     {
-                        num9 -= 360.0;
+                        startAngle -= 360.0;
                     }
                     //计算夹角是不是在图形内部
-                    if (!MathHelper.IsAngleInsideArc(angle, num9, num10))
+                    if (!MathHelper.IsAngleInsideArc(cornerAngle, startAngle, endAngle))
                     {
-                        double num11 = num10;
-                        num10 = num9;
-                        num9 = num11;
+                        double swap = endAngle;
+                        endAngle = startAngle;
+                        startAngle = swap;
                     }
                     //添加生成的圆弧
-                    this.AddArc(af.ToVector3(), Radius, num9, num10, XColor.Index, XLayer, string.Empty);
+                    this.AddArc(filletCenter.ToVector3(), Radius, startAngle, endAngle, color.Index, layer, string.Empty);
                     Global.StopBeforeDrawingChangedEvent = false;
                     return true;
                 }
