@@ -394,19 +394,19 @@ namespace LorveLia
         {
             // A zero radius draws nothing and leaves the extents untouched.
             if (MathHelper.IsZero(circle.Radius))  return;
-            int num = 36;
+            int segmentCount = 36;
             // The segment count scales with the circle's share of the visible width, clamped to
             // 3..36. A radius of 0.5 in a width of 100 gives 18; a radius of 2 gives 72, clamped
             // to 36.
-            num = (int)((circle.Radius / (double)VisibleClipBoundsWidth) * 360 * 10);
-            if (num < 3) num = 3;
-            if (num > 36) num = 36;
+            segmentCount = (int)((circle.Radius / (double)VisibleClipBoundsWidth) * 360 * 10);
+            if (segmentCount < 3) segmentCount = 3;
+            if (segmentCount > 36) segmentCount = 36;
             // This is integer division; with 36 segments the step is exactly 10 degrees.
-            double angle = 360 / num;
-            PointF[] l = new PointF[num];
-            PointF[] l2 = new PointF[num];
-            Vector3[] p3 = new Vector3[num];
-            Vector3[] p4 = new Vector3[num];
+            double angle = 360 / segmentCount;
+            PointF[] l = new PointF[segmentCount];
+            PointF[] l2 = new PointF[segmentCount];
+            Vector3[] p3 = new Vector3[segmentCount];
+            Vector3[] p4 = new Vector3[segmentCount];
 
             for (int i = 0; i < l.Length; i++)
             {
@@ -422,7 +422,7 @@ namespace LorveLia
                 // vertex, and every vertex at lower counts, uses its default.
                 if ((i == 0) || (i == 9) || (i == 18) || (i == 27))
                 {
-                    if (num == 36)
+                    if (segmentCount == 36)
                     {
                         _FindDrawingExtensionHeader(offsetPoint);
                         _FindDrawingExtensionFromPoint(p2c, false);
