@@ -28,43 +28,43 @@ namespace LorveLia
                     Line l = (Line)boundary;
                     Vector2 interseP1 = Vector2.NaN;
                     Vector2 interseP2 = Vector2.NaN;
-                    // num is the number of intersections found. inters defaults to the first one,
-                    // so it is NaN when none is found.
-                    int num = MathHelper._FindLineArcIntersections(arc, l, out interseP1, out interseP2, Edge, true);
+                    // intersectionCount is the number of intersections found. inters defaults to the
+                    // first one, so it is NaN when none is found.
+                    int intersectionCount = MathHelper._FindLineArcIntersections(arc, l, out interseP1, out interseP2, Edge, true);
                     Vector2 inters = interseP1;
-                    if (num == 2)
+                    if (intersectionCount == 2)
                     {
                         // An intersection for which PointOnArc2D returns within 0.01 of zero is
-                        // dropped, and the other one is kept. If both are dropped, num reaches 0
-                        // and nothing changes.
+                        // dropped, and the other one is kept. If both are dropped, intersectionCount
+                        // reaches 0 and nothing changes.
                         if (MathHelper.IsZero(MathHelper.PointOnArc2D(interseP1, arc.Center.ToVector2(), arc.Radius, arc.StartPoint.ToVector2(), arc.EndPoint.ToVector2(), 0), 0.01))
                         {
                             interseP1 = Vector2.NaN;
                             inters = interseP2;
-                            num--;
+                            intersectionCount--;
                         }
                         if (MathHelper.IsZero(MathHelper.PointOnArc2D(interseP2, arc.Center.ToVector2(), arc.Radius, arc.StartPoint.ToVector2(), arc.EndPoint.ToVector2(), 0), 0.01))
                         {
                             interseP2 = Vector2.NaN;
                             inters = interseP1;
-                            num--;
+                            intersectionCount--;
                         }
-                        if (num == 2)
+                        if (intersectionCount == 2)
                         {
                             // When both intersections remain, the one nearer the click wins. On a
                             // tie, interseP2 is used.
                             if (Vector2.Distance(Position, interseP1) < Vector2.Distance(Position, interseP2))
                             {
-                                num = 1;
+                                intersectionCount = 1;
                             }
                             else
                             {
                                 inters = interseP2;
-                                num = 1;
+                                intersectionCount = 1;
                             }
                         }
                     }
-                    if (num == 1)
+                    if (intersectionCount == 1)
                     {
                         // 57.29577951308232 is 180/π and converts radians to degrees.
                         double ap = Vector2.Angle(arc.Center.ToVector2(), inters) * 57.29577951308232;
