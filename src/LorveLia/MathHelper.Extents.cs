@@ -33,7 +33,7 @@ namespace LorveLia
             // the normal of the piece being measured. Each polyline or spline case overwrites it
             // and records it in mNs once for every piece it adds. With no polyline or spline it
             // stays UnitZ and mEs stays empty.
-            Vector3 vector3 = Vector3.UnitZ;
+            Vector3 normal = Vector3.UnitZ;
             // These are sentinels. Any coordinate strictly between -1.0E+20 and 1.0E+20 replaces
             // them on first sight, so the first point measured sets both the min and the max on
             // each axis. If no visible entity adds a point, the method returns ExtMin with every
@@ -577,28 +577,28 @@ namespace LorveLia
                                 // Only the normal is kept here, once for each piece in mNs. The
                                 // pieces from Explode are measured in the second pass with that
                                 // normal.
-                                vector3 = ((LorveLia.Entities.LwPolyline)Entitie).Normal;
+                                normal = ((LorveLia.Entities.LwPolyline)Entitie).Normal;
                                 mEs.AddRange(((LorveLia.Entities.LwPolyline)Entitie).Explode());
-                                while (mNs.Count < mEs.Count) mNs.Add(vector3);
+                                while (mNs.Count < mEs.Count) mNs.Add(normal);
                                 break;
                             }
                         case LorveLia.Entities.EntityType.Polyline:
                             {
-                                // A Polyline is handled like a LwPolyline: its normal replaces
-                                // vector3 and its exploded pieces go to mEs.
-                                vector3 = ((LorveLia.Entities.Polyline)Entitie).Normal;
+                                // A Polyline is handled like a LwPolyline: its normal goes to
+                                // normal and its exploded pieces go to mEs.
+                                normal = ((LorveLia.Entities.Polyline)Entitie).Normal;
                                 mEs.AddRange(((LorveLia.Entities.Polyline)Entitie).Explode());
-                                while (mNs.Count < mEs.Count) mNs.Add(vector3);
+                                while (mNs.Count < mEs.Count) mNs.Add(normal);
                                 break;
                             }
                         case LorveLia.Entities.EntityType.Spline:
                             {
-                                vector3 = ((LorveLia.Entities.Spline)Entitie).Normal;
+                                normal = ((LorveLia.Entities.Spline)Entitie).Normal;
                                 // The spline is first turned into a polyline with Precision, and
                                 // that polyline is then exploded. Its pieces go to mEs like
                                 // polyline pieces and are measured with the spline's normal.
                                 mEs.AddRange(((LorveLia.Entities.Spline)Entitie).ToPolyline(Precision).Explode());
-                                while (mNs.Count < mEs.Count) mNs.Add(vector3);
+                                while (mNs.Count < mEs.Count) mNs.Add(normal);
                                 break;
                             }
                         case LorveLia.Entities.EntityType.Ole2Frame:
@@ -1329,14 +1329,14 @@ namespace LorveLia
                 }
             }
             // This second pass measures the pieces collected from polylines and splines. It runs
-            // only after the first loop has ended, and vector3 is set from mNs to the normal of
+            // only after the first loop has ended, and normal is set from mNs to the normal of
             // each piece's source. Only Arc and Line pieces add
             // points, and a piece of any other type is passed over. No visibility check is made
             // here, since each piece came from an entity that already passed one.
             int pieceIndex = 0;
             foreach (LorveLia.Entities.EntityObject entity in mEs)
             {
-                vector3 = mNs[pieceIndex++];
+                normal = mNs[pieceIndex++];
                 switch (entity.Type)
                 {
                     case LorveLia.Entities.EntityType.Arc:
@@ -1349,8 +1349,8 @@ namespace LorveLia
                             {
                                 vectori = vertexes[i].ToVector2().ToVector3();
                                 // Exploded pieces go from object to world coordinates with
-                                // vector3, not with the piece's own Normal.
-                                vectori = Transform(vectori, vector3, CoordinateSystem.Object, CoordinateSystem.World);
+                                // normal, not with the piece's own Normal.
+                                vectori = Transform(vectori, normal, CoordinateSystem.Object, CoordinateSystem.World);
                                 if (vectori.X < X_min)
                                 {
                                     X_min = vectori.X;
