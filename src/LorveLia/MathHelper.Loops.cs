@@ -301,12 +301,12 @@ namespace LorveLia
             }
 
             List<List<EntityObject>> insideLoops = new List<List<EntityObject>>();
-            int num = loopContours.Count;
-            var pts = new Vector2[num][];
-            var bounds = new (double Xmin, double Ymin, double Xmax, double Ymax)[num];
+            int loopCount = loopContours.Count;
+            var pts = new Vector2[loopCount][];
+            var bounds = new (double Xmin, double Ymin, double Xmax, double Ymax)[loopCount];
 
-            var areaAbs = new double[num];
-            for (int i = 0; i < num; i++)
+            var areaAbs = new double[loopCount];
+            for (int i = 0; i < loopCount; i++)
             {
                 var loop = loopContours[i];
 
@@ -321,9 +321,9 @@ namespace LorveLia
                 areaAbs[i] = Math.Abs(SignedArea(arr));
             }
             var insideIndices = new HashSet<int>();
-            for (int A = 0; A < num; A++)
+            for (int A = 0; A < loopCount; A++)
             {
-                for (int B = 0; B < num; B++)
+                for (int B = 0; B < loopCount; B++)
                 {
                     // A loop can only contain loops whose absolute area is no larger than its own.
                     // The bounding-box test is a cheaper filter run before PolygonInPolygon.
