@@ -122,11 +122,11 @@ public partial class LorveLiaControl : UserControl
                             for (int j = 1; j <= polyline2.Vertexes.Count; j++)
                             {
                                 int k = j - 1;
-                                int num = j;
+                                int next = j;
                                 if (j == polyline2.Vertexes.Count)
                                 {
                                     k = polyline2.Vertexes.Count - 1;
-                                    num = 0;
+                                    next = 0;
                                 }
 
                                 vert = new Vector3(polyline2.Vertexes[k].Position.X, polyline2.Vertexes[k].Position.Y,
@@ -135,7 +135,7 @@ public partial class LorveLiaControl : UserControl
                                 point = _PointTransform(vert, hatch.Normal);
                                 _FindDrawingExtensionFromPoint(point, false);
                                 vert1 = point.ToPointF();
-                                vert = new Vector3(polyline2.Vertexes[num].Position.X, polyline2.Vertexes[num].Position.Y,
+                                vert = new Vector3(polyline2.Vertexes[next].Position.X, polyline2.Vertexes[next].Position.Y,
                                     hatch.Elevation);
                                 _FindDrawingExtensionHeader(vert);
                                 point = _PointTransform(vert, hatch.Normal);
@@ -171,8 +171,8 @@ public partial class LorveLiaControl : UserControl
                                     {
                                         Vector3 ve1 = new Vector3(polyline2.Vertexes[k].Position.X,
                                             polyline2.Vertexes[k].Position.Y, hatch.Elevation);
-                                        Vector3 ve2 = new Vector3(polyline2.Vertexes[num].Position.X,
-                                            polyline2.Vertexes[num].Position.Y, hatch.Elevation);
+                                        Vector3 ve2 = new Vector3(polyline2.Vertexes[next].Position.X,
+                                            polyline2.Vertexes[next].Position.Y, hatch.Elevation);
                                         if (isOuter)
                                             AddBulge(ve1, ve2, polyline2.Vertexes[k].Bulge, hatch.Normal, 0,
                                                 PathAreaOuter[areaOuter], 0, 0);
