@@ -434,20 +434,20 @@ namespace LorveLia
             rotation = 0.5 * Math.Atan2(-B, C - A) * RadToDeg;
 
             // Semi-major and semi-minor axes
-            double num = 2 * (A * E * E / 4.0 + C * D * D / 4.0 + F * B * B / 4.0 - A * C * F - B * D * E / 4.0);
+            double numerator = 2 * (A * E * E / 4.0 + C * D * D / 4.0 + F * B * B / 4.0 - A * C * F - B * D * E / 4.0);
             double d1 = deltaX * (C + A - Math.Sqrt((A - C) * (A - C) + B * B));
             double d2 = deltaX * (C + A + Math.Sqrt((A - C) * (A - C) + B * B));
 
             // Both denominators must be positive, or the square roots below would take negative or
-            // infinite values. With deltaX > 0, d1 ≤ d2, so majorAxis ≥ minorAxis whenever num is
-            // positive.
+            // infinite values. With deltaX > 0, d1 ≤ d2, so majorAxis ≥ minorAxis whenever numerator
+            // is positive.
             if (d1 <= 0 || d2 <= 0)
             {
                 return false;
             }
 
-            majorAxis = Math.Sqrt(num / d1);
-            minorAxis = Math.Sqrt(num / d2);
+            majorAxis = Math.Sqrt(numerator / d1);
+            minorAxis = Math.Sqrt(numerator / d2);
 
             return true;
         }
