@@ -66,12 +66,11 @@ namespace LorveLia
                     }
                     if (intersectionCount == 1)
                     {
-                        // 57.29577951308232 is 180/π and converts radians to degrees.
-                        double ap = Vector2.Angle(arc.Center.ToVector2(), inters) * 57.29577951308232;
+                        double ap = Vector2.Angle(arc.Center.ToVector2(), inters) * MathHelper.RadToDeg;
                         double spA = arc.StartAngle;
                         double epA = arc.EndAngle;
 
-                        double Angle = Vector2.Angle(arc.Center.ToVector2(), Position) * 57.29577951308232;
+                        double Angle = Vector2.Angle(arc.Center.ToVector2(), Position) * MathHelper.RadToDeg;
                         // mid is the angle halfway between the stored start and end angles. For
                         // example, spA 30 and epA 90 give mid 60.
                         double mid = spA + Math.Abs(epA - spA) / 2;
@@ -200,7 +199,7 @@ namespace LorveLia
                         {
                             return false;
                         }
-                        double Angle = Vector2.Angle(arcto2.Center.ToVector2(), Position) * 57.29577951308232;
+                        double Angle = Vector2.Angle(arcto2.Center.ToVector2(), Position) * MathHelper.RadToDeg;
                         // angm is the arc's sweep in degrees. For a wrapping arc from 300 to 60,
                         // it is 360 - 300 + 60 = 120.
                         double angm = Math.Abs(aspp - aepp);
@@ -215,10 +214,10 @@ namespace LorveLia
                         // adm is 70 and angm2 is 20, so the click is nearer the end and the end
                         // moves.
                         double angm2 = angm - adm;
-                        double ta11 = (Vector2.Angle(arcto2.Center.ToVector2(), interseP1) * 57.29577951308232 - arcto2.StartAngle);
-                        double ta12 = (Vector2.Angle(arcto2.Center.ToVector2(), interseP2) * 57.29577951308232 - arcto2.StartAngle);
-                        double ta21 = (Vector2.Angle(arcto2.Center.ToVector2(), interseP1) * 57.29577951308232 - arcto2.EndAngle);
-                        double ta22 = (Vector2.Angle(arcto2.Center.ToVector2(), interseP2) * 57.29577951308232 - arcto2.EndAngle);
+                        double ta11 = (Vector2.Angle(arcto2.Center.ToVector2(), interseP1) * MathHelper.RadToDeg - arcto2.StartAngle);
+                        double ta12 = (Vector2.Angle(arcto2.Center.ToVector2(), interseP2) * MathHelper.RadToDeg - arcto2.StartAngle);
+                        double ta21 = (Vector2.Angle(arcto2.Center.ToVector2(), interseP1) * MathHelper.RadToDeg - arcto2.EndAngle);
+                        double ta22 = (Vector2.Angle(arcto2.Center.ToVector2(), interseP2) * MathHelper.RadToDeg - arcto2.EndAngle);
                         // Negative offsets are shifted by 360 so that they can be compared.
                         if (ta21 < 0)
                         {

@@ -331,11 +331,10 @@ namespace LorveLia
                     Vector2 filletCenter = center;
                     Vector2 filletStart = tangent1;
                     Vector2 filletEnd = tangent2;
-                    // 57.29577951308232 is 180/π, which converts radians to degrees for AddArc.
-                    double startAngle = Vector2.Angle(filletCenter, filletStart) * 57.29577951308232;
-                    double endAngle = Vector2.Angle(filletCenter, filletEnd) * 57.29577951308232;
+                    double startAngle = Vector2.Angle(filletCenter, filletStart) * MathHelper.RadToDeg;
+                    double endAngle = Vector2.Angle(filletCenter, filletEnd) * MathHelper.RadToDeg;
                     //获取线段夹角
-                    double cornerAngle = Vector2.Angle(filletCenter, corner) * 57.29577951308232;
+                    double cornerAngle = Vector2.Angle(filletCenter, corner) * MathHelper.RadToDeg;
                     if (endAngle > 360.0)
                     {
                         endAngle -= 360.0;
@@ -635,10 +634,10 @@ namespace LorveLia
                     Vector2 filletCenter = center;
                     Vector2 filletStart = tangent1;
                     Vector2 filletEnd = tangent2;
-                    double startAngle = Vector2.Angle(filletCenter, filletStart) * 57.29577951308232;
-                    double endAngle = Vector2.Angle(filletCenter, filletEnd) * 57.29577951308232;
+                    double startAngle = Vector2.Angle(filletCenter, filletStart) * MathHelper.RadToDeg;
+                    double endAngle = Vector2.Angle(filletCenter, filletEnd) * MathHelper.RadToDeg;
                     //获取线段夹角
-                    double cornerAngle = Vector2.Angle(filletCenter, corner) * 57.29577951308232;
+                    double cornerAngle = Vector2.Angle(filletCenter, corner) * MathHelper.RadToDeg;
                     if (endAngle > 360.0)
                     {
                         endAngle -= 360.0;
@@ -824,10 +823,10 @@ namespace LorveLia
                     Vector2 filletCenter = center;
                     Vector2 filletStart = tangent1;
                     Vector2 filletEnd = tangent2;
-                    double startAngle = Vector2.Angle(filletCenter, filletStart) * 57.29577951308232;
-                    double endAngle = Vector2.Angle(filletCenter, filletEnd) * 57.29577951308232;
+                    double startAngle = Vector2.Angle(filletCenter, filletStart) * MathHelper.RadToDeg;
+                    double endAngle = Vector2.Angle(filletCenter, filletEnd) * MathHelper.RadToDeg;
                     //获取线段夹角
-                    double cornerAngle = Vector2.Angle(filletCenter, corner) * 57.29577951308232;
+                    double cornerAngle = Vector2.Angle(filletCenter, corner) * MathHelper.RadToDeg;
 
                     if (endAngle > 360.0)
                     {
