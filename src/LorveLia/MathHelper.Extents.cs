@@ -30,9 +30,8 @@ namespace LorveLia
             }
             Vector3 vectori = new Vector3();
             // Holds the normal of the polyline or spline being collected, and in the second pass
-            // the normal of the piece being measured. Each polyline or spline case overwrites it
-            // and records it in mNs once for every piece it adds. With no polyline or spline it
-            // stays UnitZ and mEs stays empty.
+            // the normal of the piece being measured, which Explode copies from the piece's source.
+            // With no polyline or spline it stays UnitZ and mEs stays empty.
             Vector3 normal = Vector3.UnitZ;
             // These are sentinels. Any coordinate strictly between -1.0E+20 and 1.0E+20 replaces
             // them on first sight, so the first point measured sets both the min and the max on
@@ -49,7 +48,6 @@ namespace LorveLia
             // Holds the pieces exploded from polylines and splines. They are measured only after
             // the first loop, in the second foreach.
             List<LorveLia.Entities.EntityObject> mEs = new List<LorveLia.Entities.EntityObject>();
-            List<Vector3> mNs = new List<Vector3>();
             List<LorveLia.Entities.LwPolylineVertex> vertexes;
             // These locals are shared by the Ole2Frame and Image cases, and each case assigns all
             // four corners before reading them.
@@ -574,12 +572,10 @@ namespace LorveLia
                             }
                         case LorveLia.Entities.EntityType.LightWeightPolyline:
                             {
-                                // Only the normal is kept here, once for each piece in mNs. The
-                                // pieces from Explode are measured in the second pass with that
-                                // normal.
+                                // Only the normal is kept here. The pieces from Explode carry it
+                                // and are measured in the second pass with it.
                                 normal = ((LorveLia.Entities.LwPolyline)Entitie).Normal;
                                 mEs.AddRange(((LorveLia.Entities.LwPolyline)Entitie).Explode());
-                                while (mNs.Count < mEs.Count) mNs.Add(normal);
                                 break;
                             }
                         case LorveLia.Entities.EntityType.Polyline:
@@ -588,7 +584,6 @@ namespace LorveLia
                                 // normal and its exploded pieces go to mEs.
                                 normal = ((LorveLia.Entities.Polyline)Entitie).Normal;
                                 mEs.AddRange(((LorveLia.Entities.Polyline)Entitie).Explode());
-                                while (mNs.Count < mEs.Count) mNs.Add(normal);
                                 break;
                             }
                         case LorveLia.Entities.EntityType.Spline:
@@ -598,7 +593,6 @@ namespace LorveLia
                                 // that polyline is then exploded. Its pieces go to mEs like
                                 // polyline pieces and are measured with the spline's normal.
                                 mEs.AddRange(((LorveLia.Entities.Spline)Entitie).ToPolyline(Precision).Explode());
-                                while (mNs.Count < mEs.Count) mNs.Add(normal);
                                 break;
                             }
                         case LorveLia.Entities.EntityType.Ole2Frame:
@@ -1329,14 +1323,13 @@ namespace LorveLia
                 }
             }
             // This second pass measures the pieces collected from polylines and splines. It runs
-            // only after the first loop has ended, and normal is set from mNs to the normal of
-            // each piece's source. Only Arc and Line pieces add
+            // only after the first loop has ended, and normal is set to each piece's Normal, which
+            // Explode copies from the piece's source. Only Arc and Line pieces add
             // points, and a piece of any other type is passed over. No visibility check is made
             // here, since each piece came from an entity that already passed one.
-            int pieceIndex = 0;
             foreach (LorveLia.Entities.EntityObject entity in mEs)
             {
-                normal = mNs[pieceIndex++];
+                normal = entity.Normal;
                 switch (entity.Type)
                 {
                     case LorveLia.Entities.EntityType.Arc:
@@ -1349,7 +1342,7 @@ namespace LorveLia
                             {
                                 vectori = vertexes[i].ToVector2().ToVector3();
                                 // Exploded pieces go from object to world coordinates with
-                                // normal, not with the piece's own Normal.
+                                // their own Normal.
                                 vectori = Transform(vectori, normal, CoordinateSystem.Object, CoordinateSystem.World);
                                 if (vectori.X < X_min)
                                 {
