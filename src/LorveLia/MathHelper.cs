@@ -400,15 +400,6 @@ namespace LorveLia
                 return false;
             }
 
-            // The eigenvector's sign is arbitrary; a positive A + C keeps the tests below valid.
-            if (coefficients[0] + coefficients[2] < 0)
-            {
-                for (int i = 0; i < coefficients.Length; i++)
-                {
-                    coefficients[i] = -coefficients[i];
-                }
-            }
-
             double A = coefficients[0];
             double B = coefficients[1];
             double C = coefficients[2];
@@ -478,7 +469,16 @@ namespace LorveLia
             }
 
             // Solve (D^T * D) * S = 0
-            return SolveNormalEquations(D);
+            double[] coefficients = SolveNormalEquations(D);
+            // The eigenvector's sign is arbitrary; a positive A + C keeps the callers' tests valid.
+            if (coefficients[0] + coefficients[2] < 0)
+            {
+                for (int i = 0; i < coefficients.Length; i++)
+                {
+                    coefficients[i] = -coefficients[i];
+                }
+            }
+            return coefficients;
         }
 
         private static double[] SolveNormalEquations(double[,] D)
@@ -660,36 +660,8 @@ namespace LorveLia
                 return false;
             }
 
-            // Coefficients matrix for points
-            double[,] matrix = new double[points.Count, 6];
-            for (int i = 0; i < points.Count; i++)
-            {
-                Vector2 point = points[i];
-                matrix[i, 0] = point.X * point.X;
-                matrix[i, 1] = point.X * point.Y;
-                matrix[i, 2] = point.Y * point.Y;
-                matrix[i, 3] = point.X;
-                matrix[i, 4] = point.Y;
-                matrix[i, 5] = 1;
-            }
-
-            // Solve for conic fit, if not solvable, return false
-            double[,] ATA = new double[6, 6];
-            for (int i = 0; i < 6; i++)
-            {
-                for (int j = 0; j < 6; j++)
-                {
-                    for (int k = 0; k < points.Count; k++)
-                    {
-                        ATA[i, j] += matrix[k, i] * matrix[k, j];
-                    }
-                }
-            }
-
-            // Solve the system with null vector
-            double[] solution = FindSmallestEigenvector(ATA);
-            // The eigenvector's sign is arbitrary; a positive a + c keeps the axes below in order.
-            if (solution[0] + solution[2] < 0) for (int i = 0; i < 6; i++) solution[i] = -solution[i];
+            // Fit conic section to points using least squares
+            double[] solution = FitEllipse(points);
 
             double a = solution[0];
             double b = solution[1];
