@@ -204,13 +204,8 @@ namespace LorveLia
 
     private void dataGridViewHeader_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
     {
-      // Uses the sender, so any grid wired to this handler copies the double-clicked row as
-      // "name: value".
-      if (e.RowIndex < 0)
-        return;
-      DataGridViewRow row = ((DataGridView)sender).Rows[e.RowIndex];
-      Clipboard.SetText(Convert.ToString(row.Cells[0].Value) + ": " + Convert.ToString(row.Cells[1].Value));
-      ShowToolTip("Data copied to clipoard");
+      // The drawing grid's handler copies the double-clicked row of the sender as "name: value".
+      dataGridViewDrawing_CellDoubleClick(sender, e);
     }
     private void TabControl1_SelectedIndexChanged(object sender, EventArgs e)
     {
