@@ -347,8 +347,37 @@ namespace LorveLia
                         }
                         else if (_sortedcrossingpoints.Count > 2)
                         {
+                            // Each point is measured by its parameter counter-clockwise from the
+                            // click, so the nearest crossings on either side bound the span that
+                            // is dropped. A partial ellipse has its own ends among the points; a
+                            // click outside its sweep leaves it whole.
+                            double _click = _ellipse.ParameterAt(cp1 - _ellipse.Center.ToVector2());
+                            double _after = MathHelper.TwoPI, _before = 0;
+                            foreach (Vector2 _point in _sortedcrossingpoints)
+                            {
+                                if (_point == cp1) continue;
+                                double _v = EntityGeometry.NormalizeRad(_ellipse.ParameterAt(_point - _ellipse.Center.ToVector2()) - _click);
+                                _after = Math.Min(_after, _v);
+                                _before = Math.Max(_before, _v);
+                            }
+                            double _tostart = EntityGeometry.NormalizeRad(_ellipse.StartAngle - _click), _toend = EntityGeometry.NormalizeRad(_ellipse.EndAngle - _click);
+                            if (!_ellipse.IsFullEllipse && _toend > _tostart) break;
+
                             // Clear entity drwing 2020/06/15
                             m_DXFdoc.RemoveEntity(Entity);
+                            // A full ellipse keeps the one piece round from the next crossing to
+                            // the one before the click; a partial one keeps the pieces towards its
+                            // ends that are not empty.
+                            if (_ellipse.IsFullEllipse)
+                                _entityunder = AddEllipse(_ellipse.Center, _ellipse.MajorAxis, _ellipse.MinorAxis, _ellipse.Rotation, EntityGeometry.NormalizeRad(_click + _after), EntityGeometry.NormalizeRad(_click + _before), _ellipse.Color.Index, _ellipse.Layer.Name, _ellipse.Linetype.Name);
+                            else
+                            {
+                                if (_after < _toend - 1e-9)
+                                    _entityunder = AddEllipse(_ellipse.Center, _ellipse.MajorAxis, _ellipse.MinorAxis, _ellipse.Rotation, EntityGeometry.NormalizeRad(_click + _after), _ellipse.EndAngle, _ellipse.Color.Index, _ellipse.Layer.Name, _ellipse.Linetype.Name);
+                                if (_before > _tostart + 1e-9)
+                                    _entityunder = AddEllipse(_ellipse.Center, _ellipse.MajorAxis, _ellipse.MinorAxis, _ellipse.Rotation, _ellipse.StartAngle, EntityGeometry.NormalizeRad(_click + _before), _ellipse.Color.Index, _ellipse.Layer.Name, _ellipse.Linetype.Name);
+                            }
+                            return true;
                         }
                         break;
                     }
@@ -416,11 +445,14 @@ namespace LorveLia
                         // The recursive call runs while the polyline is still in the document, so
                         // the polyline is among the entities the piece is tested against. The piece
                         // is added first, so that its own ends bound the spans as for any entity.
+                        // With no piece under the click the polyline is left as it is.
                         if (_entitytogoback != null)
                         {
                             m_DXFdoc.AddEntity(_entitytogoback);
                             Trim(_entitytogoback, Position);
                         }
+                        else
+                            return false;
                         _separate.RemoveAt(_entityindextoremove);
                         m_DXFdoc.RemoveEntity(Entity);
 

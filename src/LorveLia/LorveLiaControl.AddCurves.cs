@@ -138,12 +138,10 @@ namespace LorveLia
                 img.Layer = m_DXFdoc.Layers[LayerName];
                 img.Linetype = m_DXFdoc.Linetypes[LineTypeName];
 
-                Random rnd = new Random();
                 // ImageDefinition takes a file path, so the bitmap is first written to the temp
-                // folder. Random.Next's upper bound is exclusive, so the number has five digits,
-                // for example "image48213.bmp". The file is not deleted here, because the
-                // definition points to it.
-                string Filename = Path.GetTempPath() + "image" + rnd.Next(10000, 100000).ToString() + ".bmp";
+                // folder under a name of its own, for example "image3f2a….bmp". The file is not
+                // deleted here, because the definition points to it.
+                string Filename = Path.GetTempPath() + "image" + Guid.NewGuid().ToString("N") + ".bmp";
                 Image.Save(Filename, System.Drawing.Imaging.ImageFormat.Bmp);
 
                 img.Definition = new ImageDefinition(Filename);

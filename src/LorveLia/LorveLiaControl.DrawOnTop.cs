@@ -506,11 +506,6 @@ namespace LorveLia
 			Vector3 P3 = new(Position.X, Position.Y + Height, 0);
 			Vector3 P4 = new(Position.X + Width, Position.Y, 0);
 
-			P1 = _PointTransform(P1, Vector3.UnitZ);
-			P2 = _PointTransform(P2, Vector3.UnitZ);
-			P3 = _PointTransform(P3, Vector3.UnitZ);
-			P4 = _PointTransform(P4, Vector3.UnitZ);
-
 			if (Rotation != 0)
 			{
 				if (Position != Vector2.Zero)
@@ -550,6 +545,11 @@ namespace LorveLia
 					P4 += Position.ToVector3();
 				}
 			}
+
+			P1 = _PointTransform(P1, Vector3.UnitZ);
+			P2 = _PointTransform(P2, Vector3.UnitZ);
+			P3 = _PointTransform(P3, Vector3.UnitZ);
+			P4 = _PointTransform(P4, Vector3.UnitZ);
 
 			// Graphics.DrawImage reads three points as the destination's upper-left, upper-right
 			// and lower-left corners. Here these are the drawing's top-left, top-right and

@@ -27,18 +27,13 @@ namespace LorveLia
 
                     if (imageObj.Boundary == null)
                     {
-                        // Corners are built in drawing units from Position, Width and Height, then
-                        // mapped to control coordinates by _PointTransform.
+                        // Corners are built in drawing units from Position, Width and Height, turned
+                        // about Position, then mapped by _PointTransform.
                         Vector3 insPtLL = new Vector3(imageObj.Position.X, imageObj.Position.Y, 0);
                         Vector3 insPtUR = new Vector3(imageObj.Position.X + imageObj.Width, imageObj.Position.Y + imageObj.Height, 0);
                         Vector3 insPtUL = new Vector3(imageObj.Position.X, imageObj.Position.Y + imageObj.Height, 0);
                         Vector3 insPtLR = new Vector3(imageObj.Position.X + imageObj.Width, imageObj.Position.Y, 0);
                         
-                        insPtLL = _PointTransform(insPtLL, Vector3.UnitZ);
-                        insPtUR = _PointTransform(insPtUR, Vector3.UnitZ);
-                        insPtUL = _PointTransform(insPtUL, Vector3.UnitZ);
-                        insPtLR = _PointTransform(insPtLR, Vector3.UnitZ);
-
                         if (imageObj.Rotation != 0f)
                         {
                             // Rotation is taken about Position. When Position is the origin, the
@@ -69,6 +64,11 @@ namespace LorveLia
                             if (imageObj.Position != new PointF(0, 0))
                                 insPtLR += new Vector3(imageObj.Position.X, imageObj.Position.Y, 0);
                         }
+
+                        insPtLL = _PointTransform(insPtLL, Vector3.UnitZ);
+                        insPtUR = _PointTransform(insPtUR, Vector3.UnitZ);
+                        insPtUL = _PointTransform(insPtUL, Vector3.UnitZ);
+                        insPtLR = _PointTransform(insPtLR, Vector3.UnitZ);
 
                         // DrawImage with three points needs them in the order upper-left,
                         // upper-right, lower-left. The fourth corner is implied, so insPtLR is

@@ -334,6 +334,7 @@ namespace LorveLia
                                         // Line start is outside the circle, line end inside
                                         if (MathHelper.PointInSegment(i1.ToVector3(), le.StartPoint, le.EndPoint) == 0)
                                         {
+                                            le.EndPoint = i2.ToVector3();
                                             m_DXFdoc.Modified = true;
                                             return true;
                                         }

@@ -130,12 +130,11 @@ namespace LorveLia
                             List<string> datael = block.blockLines;
                             // The drawing was already replaced by NewDrawing, so returning here
                             // leaves a drawing that is new and only partly built.
-                            if (datael.Count == 0) return false;
+                            if (datael.Count < 3) return false;
                             else
                             {
                                 // The ST block's last three lines are read from the end, so it
-                                // needs at least three lines. With one or two lines the index goes
-                                // negative and throws ArgumentOutOfRangeException.
+                                // needs at least three lines.
                                 IYB = datael[datael.Count - 1].Trim();
                                 Qty = datael[datael.Count - 2].Trim();
                                 name = datael[datael.Count - 3].Trim();
@@ -146,7 +145,7 @@ namespace LorveLia
                     case "B":
                         {
                             List<string> datael = block.blockLines;
-                            if (datael.Count < 5) return false;
+                            if (datael.Count < 8) return false;
                             else
                             {
                                 string[] coords = datael[0].Trim().Split(new char[] { ' ', '\t', ',' }, StringSplitOptions.RemoveEmptyEntries);
@@ -577,187 +576,192 @@ namespace LorveLia
             if (file[0].Trim().ToUpper() != "#~1") return false;
 
             NewDrawing(Header.DxfVersion.AutoCad2018);
-            // This suppresses the change event while entities are added. It is cleared again just
-            // before the method returns true.
+            // This suppresses the change event while entities are added. It is cleared again when
+            // the method ends, also when a malformed record throws.
             Global.StopBeforeDrawingChangedEvent = true;
-            DXF.DrawingVariables.LUprec = Precision;
-
-            List<Vector3> vectors = new List<Vector3>();
-            // Index 0 is a placeholder so that the first P record becomes index 1. The LIN, ARC,
-            // CIR and TXT records index vectors directly with the numbers they carry.
-            vectors.Add(new Vector3(0, 0, 0));
-            List<EntityObject> contur = new List<EntityObject>();
-            List<LwPolyline> allpolylines = new List<LwPolyline>();
-            for (int i = 0; i < file.Length; i++)
+            try
             {
-               string str = file[i].Trim();
-               if(str=="P")
-                {
-                    // P coordinates are on the second line after the keyword. Fields must be
-                    // separated by exactly one space, because Split(' ') keeps empty tokens.
-                    string coordStr = file[i+2].Trim();
-                    Vector3 point = new Vector3(double.Parse(coordStr.Split(' ')[0], CultureInfo.InvariantCulture), double.Parse(coordStr.Split(' ')[1], CultureInfo.InvariantCulture), double.Parse(coordStr.Split(' ')[2], CultureInfo.InvariantCulture));
-                    vectors.Add(point);
+                DXF.DrawingVariables.LUprec = Precision;
 
-                }
-               // "#~331" starts a new contour. Elements are collected until "#~KONT_END" turns
-               // them into a polyline.
-               if(str=="#~331") contur = new List<EntityObject>();
+                List<Vector3> vectors = new List<Vector3>();
+                // Index 0 is a placeholder so that the first P record becomes index 1. The LIN, ARC,
+                // CIR and TXT records index vectors directly with the numbers they carry.
+                vectors.Add(new Vector3(0, 0, 0));
+                List<EntityObject> contur = new List<EntityObject>();
+                List<LwPolyline> allpolylines = new List<LwPolyline>();
+                for (int i = 0; i < file.Length; i++)
+                {
+                   string str = file[i].Trim();
+                   if(str=="P")
+                    {
+                        // P coordinates are on the second line after the keyword. Fields must be
+                        // separated by exactly one space, because Split(' ') keeps empty tokens.
+                        string coordStr = file[i+2].Trim();
+                        Vector3 point = new Vector3(double.Parse(coordStr.Split(' ')[0], CultureInfo.InvariantCulture), double.Parse(coordStr.Split(' ')[1], CultureInfo.InvariantCulture), double.Parse(coordStr.Split(' ')[2], CultureInfo.InvariantCulture));
+                        vectors.Add(point);
+
+                    }
+                   // "#~331" starts a new contour. Elements are collected until "#~KONT_END" turns
+                   // them into a polyline.
+                   if(str=="#~331") contur = new List<EntityObject>();
             
-                if (str=="LIN")
-                {
-                    string coordStr = file[i+2].Trim();
-                    int start = int.Parse(coordStr.Split(' ')[0], CultureInfo.InvariantCulture);
-                    int end= int.Parse(coordStr.Split(' ')[1], CultureInfo.InvariantCulture);
-                    // Every line is kept for the contour. When polylines are off, it is also added
-                    // as a separate Line.
-                    contur.Add(new Line(vectors[start],vectors[end]));
-                    if (ContoursToPolylines==false)
+                    if (str=="LIN")
                     {
-                        Line line = new Line { StartPoint = vectors[start], EndPoint = vectors[end]};
-                        m_DXFdoc.AddEntity(line);
-                    }
+                        string coordStr = file[i+2].Trim();
+                        int start = int.Parse(coordStr.Split(' ')[0], CultureInfo.InvariantCulture);
+                        int end= int.Parse(coordStr.Split(' ')[1], CultureInfo.InvariantCulture);
+                        // Every line is kept for the contour. When polylines are off, it is also added
+                        // as a separate Line.
+                        contur.Add(new Line(vectors[start],vectors[end]));
+                        if (ContoursToPolylines==false)
+                        {
+                            Line line = new Line { StartPoint = vectors[start], EndPoint = vectors[end]};
+                            m_DXFdoc.AddEntity(line);
+                        }
      
-                }
-
-                if (str== "ARC")
-                {
-                    string coordStr = file[i + 2].Trim();
-                    int C = int.Parse(coordStr.Split(' ')[0], CultureInfo.InvariantCulture);
-                    int A= int.Parse(coordStr.Split(' ')[1], CultureInfo.InvariantCulture);
-                    int B = int.Parse(coordStr.Split(' ')[2], CultureInfo.InvariantCulture);
-                    // The direction flag is on the line after the three point indices.
-                    int reg = int.Parse(file[i + 3].Trim());
-                    double startAngle = Vector2.Angle(new Vector2(vectors[C].X, vectors[C].Y), new Vector2(vectors[A].X, vectors[A].Y));
-                    double endAngle = Vector2.Angle(new Vector2(vectors[C].X, vectors[C].Y), new Vector2(vectors[B].X, vectors[B].Y));
-
-                    // DXF arcs always sweep counterclockwise from start angle to end angle.
-                    // Swapping the two angles here therefore selects the other arc through A and
-                    // B. The radius is always taken from C to A.
-                    if(reg != 1)
-                    {
-                        if(ContoursToPolylines==false)
-                        {
-                            double start = Vector2.Angle(new Vector2(vectors[C].X, vectors[C].Y), new Vector2(vectors[B].X, vectors[B].Y))*MathHelper.RadToDeg;
-                            double end = Vector2.Angle(new Vector2(vectors[C].X, vectors[C].Y), new Vector2(vectors[A].X, vectors[A].Y)) * MathHelper.RadToDeg;
-                            Arc arc = new Arc { Handle = Global.handleValue.ToString("X"), Center = vectors[C], Radius = Vector3.Distance(vectors[C], vectors[A]), StartAngle = start, EndAngle = end };
-                            m_DXFdoc.AddEntity(arc);
-                        }
-
-                        startAngle = Vector2.Angle(new Vector2(vectors[C].X, vectors[C].Y), new Vector2(vectors[B].X, vectors[B].Y));
-                        endAngle = Vector2.Angle(new Vector2(vectors[C].X, vectors[C].Y), new Vector2(vectors[A].X, vectors[A].Y));
-
-                    }
-                    else
-                    {
-                        if (ContoursToPolylines == false)
-                        {
-                                double start = Vector2.Angle(new Vector2(vectors[C].X, vectors[C].Y), new Vector2(vectors[A].X, vectors[A].Y)) * MathHelper.RadToDeg;
-                                double end = Vector2.Angle(new Vector2(vectors[C].X, vectors[C].Y), new Vector2(vectors[B].X, vectors[B].Y)) * MathHelper.RadToDeg;
-                            Arc arc = new Arc { Handle = Global.handleValue.ToString("X"), Center = vectors[C], Radius = Vector3.Distance(vectors[C], vectors[A]), StartAngle = start, EndAngle = end };
-                            m_DXFdoc.AddEntity(arc);
-                        }
                     }
 
-                    contur.Add(new Arc(vectors[C],Vector3.Distance(vectors[C],vectors[A]), startAngle*MathHelper.RadToDeg, endAngle * MathHelper.RadToDeg));
-
-                }
-
-                // Circles are added directly and never join a contour, whatever
-                // ContoursToPolylines is set to.
-                if (str == "CIR")
-                {
-                    int center = int.Parse(file[i + 2].Trim().Split(' ')[0], CultureInfo.InvariantCulture);
-                    double radius= double.Parse(file[i + 3].Trim(), CultureInfo.InvariantCulture);
-                    
-                    Circle circle = new Circle { Center=vectors[center], Radius = radius};
-                    m_DXFdoc.AddEntity(circle);
-
-                }
-
-                // Position index on line i+2, height on i+3, rotation as the second token of i+4,
-                // and the text itself on i+6.
-                if (str == "TXT")
-                {
-                    int center = int.Parse(file[i + 2].Trim().Split(' ')[0], CultureInfo.InvariantCulture);
-                    double height = double.Parse(file[i + 3].Trim().Split(' ')[0], CultureInfo.InvariantCulture);
-                    double rotation = double.Parse(file[i + 4].Trim().Split(' ')[1], CultureInfo.InvariantCulture);
-                    string txt = file[i + 6].Trim();
-                    Text text= new Text { Value=txt,Position=vectors[center],AlignmentPoint=vectors[center],Height=height,Rotation=rotation};
-                    m_DXFdoc.AddEntity(text);
-                }
-
-                if (str == "#~KONT_END")
-                {
-                    if(contur.Count>0)
+                    if (str== "ARC")
                     {
-                        if (ContoursToPolylines == true)
+                        string coordStr = file[i + 2].Trim();
+                        int C = int.Parse(coordStr.Split(' ')[0], CultureInfo.InvariantCulture);
+                        int A= int.Parse(coordStr.Split(' ')[1], CultureInfo.InvariantCulture);
+                        int B = int.Parse(coordStr.Split(' ')[2], CultureInfo.InvariantCulture);
+                        // The direction flag is on the line after the three point indices.
+                        int reg = int.Parse(file[i + 3].Trim());
+                        double startAngle = Vector2.Angle(new Vector2(vectors[C].X, vectors[C].Y), new Vector2(vectors[A].X, vectors[A].Y));
+                        double endAngle = Vector2.Angle(new Vector2(vectors[C].X, vectors[C].Y), new Vector2(vectors[B].X, vectors[B].Y));
+
+                        // DXF arcs always sweep counterclockwise from start angle to end angle.
+                        // Swapping the two angles here therefore selects the other arc through A and
+                        // B. The radius is always taken from C to A.
+                        if(reg != 1)
                         {
-                            LwPolyline polyline = new LwPolyline(contur, true, 18);
-                            Vector3 min = new Vector3();
-                            Vector3 max = new Vector3();
-                            MathHelper.EntitiesExtensions(new List<EntityObject>() { polyline },out min,out max);
-                            double maxDist= Vector3.Distance(min, max);
-                            if(polyline.IsClosed==false)
+                            if(ContoursToPolylines==false)
                             {
-                                // An open contour whose ends are closer than a thousandth of its
-                                // extents diagonal is closed. A diagonal of 500 gives a tolerance
-                                // of 0.5. Only open contours with more than one element are kept
-                                // for gap bridging, but every polyline is added to the drawing.
-                                if (Vector2.Distance(polyline.Vertexes[0].ToVector2(), polyline.Vertexes[polyline.Vertexes.Count-1].ToVector2()) < maxDist/1000.0)
-                                    polyline.IsClosed = true;
-                                else
-                                    if (contur.Count > 1)
-                                        allpolylines.Add(polyline);
+                                double start = Vector2.Angle(new Vector2(vectors[C].X, vectors[C].Y), new Vector2(vectors[B].X, vectors[B].Y))*MathHelper.RadToDeg;
+                                double end = Vector2.Angle(new Vector2(vectors[C].X, vectors[C].Y), new Vector2(vectors[A].X, vectors[A].Y)) * MathHelper.RadToDeg;
+                                Arc arc = new Arc { Handle = Global.handleValue.ToString("X"), Center = vectors[C], Radius = Vector3.Distance(vectors[C], vectors[A]), StartAngle = start, EndAngle = end };
+                                m_DXFdoc.AddEntity(arc);
                             }
-                            m_DXFdoc.AddEntity(polyline);
+
+                            startAngle = Vector2.Angle(new Vector2(vectors[C].X, vectors[C].Y), new Vector2(vectors[B].X, vectors[B].Y));
+                            endAngle = Vector2.Angle(new Vector2(vectors[C].X, vectors[C].Y), new Vector2(vectors[A].X, vectors[A].Y));
+
                         }
-                    }
-                }
-
-
-            }
-
-            List<Vector2> noconnectedLines = MathHelper.NotConnectedPoints(allpolylines);
-
-            if(noconnectedLines.Count>0)
-            {
-                List<int> conected = new List<int>();
-                int id1 = -1;
-                int id2 = -1;
-                // Pairing is greedy. Each free end is joined to its nearest later end, and only
-                // when neither end has been used yet. If that nearest end is already taken, this
-                // one stays unjoined.
-                for (int i = 0; i < noconnectedLines.Count; i++)
-                {
-                    double minDist = 1E20;
-                    // When no later end remains, id1 and id2 keep the previous pair. That pair
-                    // already has at least one member in conected, so nothing is drawn.
-                    for (int j = i+1; j < noconnectedLines.Count; j++)
-                    {
-                        double dist= Vector2.Distance(noconnectedLines[i], noconnectedLines[j]);
-                        if(dist< minDist)
+                        else
                         {
-                            id1 = i;
-                            id2 = j;
-                            minDist = dist;
+                            if (ContoursToPolylines == false)
+                            {
+                                    double start = Vector2.Angle(new Vector2(vectors[C].X, vectors[C].Y), new Vector2(vectors[A].X, vectors[A].Y)) * MathHelper.RadToDeg;
+                                    double end = Vector2.Angle(new Vector2(vectors[C].X, vectors[C].Y), new Vector2(vectors[B].X, vectors[B].Y)) * MathHelper.RadToDeg;
+                                Arc arc = new Arc { Handle = Global.handleValue.ToString("X"), Center = vectors[C], Radius = Vector3.Distance(vectors[C], vectors[A]), StartAngle = start, EndAngle = end };
+                                m_DXFdoc.AddEntity(arc);
+                            }
+                        }
+
+                        contur.Add(new Arc(vectors[C],Vector3.Distance(vectors[C],vectors[A]), startAngle*MathHelper.RadToDeg, endAngle * MathHelper.RadToDeg));
+
+                    }
+
+                    // Circles are added directly and never join a contour, whatever
+                    // ContoursToPolylines is set to.
+                    if (str == "CIR")
+                    {
+                        int center = int.Parse(file[i + 2].Trim().Split(' ')[0], CultureInfo.InvariantCulture);
+                        double radius= double.Parse(file[i + 3].Trim(), CultureInfo.InvariantCulture);
+                    
+                        Circle circle = new Circle { Center=vectors[center], Radius = radius};
+                        m_DXFdoc.AddEntity(circle);
+
+                    }
+
+                    // Position index on line i+2, height on i+3, rotation as the second token of i+4,
+                    // and the text itself on i+6.
+                    if (str == "TXT")
+                    {
+                        int center = int.Parse(file[i + 2].Trim().Split(' ')[0], CultureInfo.InvariantCulture);
+                        double height = double.Parse(file[i + 3].Trim().Split(' ')[0], CultureInfo.InvariantCulture);
+                        double rotation = double.Parse(file[i + 4].Trim().Split(' ')[1], CultureInfo.InvariantCulture);
+                        string txt = file[i + 6].Trim();
+                        Text text= new Text { Value=txt,Position=vectors[center],AlignmentPoint=vectors[center],Height=height,Rotation=rotation};
+                        m_DXFdoc.AddEntity(text);
+                    }
+
+                    if (str == "#~KONT_END")
+                    {
+                        if(contur.Count>0)
+                        {
+                            if (ContoursToPolylines == true)
+                            {
+                                LwPolyline polyline = new LwPolyline(contur, true, 18);
+                                Vector3 min = new Vector3();
+                                Vector3 max = new Vector3();
+                                MathHelper.EntitiesExtensions(new List<EntityObject>() { polyline },out min,out max);
+                                double maxDist= Vector3.Distance(min, max);
+                                if(polyline.IsClosed==false)
+                                {
+                                    // An open contour whose ends are closer than a thousandth of its
+                                    // extents diagonal is closed. A diagonal of 500 gives a tolerance
+                                    // of 0.5. Only open contours with more than one element are kept
+                                    // for gap bridging, but every polyline is added to the drawing.
+                                    if (Vector2.Distance(polyline.Vertexes[0].ToVector2(), polyline.Vertexes[polyline.Vertexes.Count-1].ToVector2()) < maxDist/1000.0)
+                                        polyline.IsClosed = true;
+                                    else
+                                        if (contur.Count > 1)
+                                            allpolylines.Add(polyline);
+                                }
+                                m_DXFdoc.AddEntity(polyline);
+                            }
                         }
                     }
 
-                    if(conected.Contains(id1)==false && conected.Contains(id2)==false)
-                    {
-                        Line line = new Line { StartPoint = noconnectedLines[id1].ToVector3(), EndPoint = noconnectedLines[id2].ToVector3()};
-                        m_DXFdoc.AddEntity(line);
 
-                        conected.Add(id1);
-                        conected.Add(id2);
+                }
+
+                List<Vector2> noconnectedLines = MathHelper.NotConnectedPoints(allpolylines);
+
+                if(noconnectedLines.Count>0)
+                {
+                    List<int> conected = new List<int>();
+                    int id1 = -1;
+                    int id2 = -1;
+                    // Pairing is greedy. Each free end is joined to its nearest later end, and only
+                    // when neither end has been used yet. If that nearest end is already taken, this
+                    // one stays unjoined.
+                    for (int i = 0; i < noconnectedLines.Count; i++)
+                    {
+                        double minDist = 1E20;
+                        // When no later end remains, id1 and id2 keep the previous pair. That pair
+                        // already has at least one member in conected, so nothing is drawn.
+                        for (int j = i+1; j < noconnectedLines.Count; j++)
+                        {
+                            double dist= Vector2.Distance(noconnectedLines[i], noconnectedLines[j]);
+                            if(dist< minDist)
+                            {
+                                id1 = i;
+                                id2 = j;
+                                minDist = dist;
+                            }
+                        }
+
+                        if(conected.Contains(id1)==false && conected.Contains(id2)==false)
+                        {
+                            Line line = new Line { StartPoint = noconnectedLines[id1].ToVector3(), EndPoint = noconnectedLines[id2].ToVector3()};
+                            m_DXFdoc.AddEntity(line);
+
+                            conected.Add(id1);
+                            conected.Add(id2);
+                        }
                     }
                 }
+
+                return true;
             }
-
-            Global.StopBeforeDrawingChangedEvent = false;
-
-            return true;
+            finally
+            {
+                Global.StopBeforeDrawingChangedEvent = false;
+            }
         }
 
         /// <summary>

@@ -133,7 +133,7 @@ namespace LorveLia
                 } while (vertex < EndLTYPEClass);
 
                 LTYPE = Array.IndexOf(fileLines, "ENTITIES");
-                EndLTYPEClass = Array.IndexOf(fileLines, "ENDSEC", LTYPE);
+                EndLTYPEClass = LTYPE == -1 ? -1 : Array.IndexOf(fileLines, "ENDSEC", LTYPE);
 
                 // A file cut off inside ENTITIES has no closing ENDSEC. A "0"/ENDSEC pair is
                 // appended so the scan below stops at it, and the end index points to that last

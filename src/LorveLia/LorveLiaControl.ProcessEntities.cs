@@ -22,8 +22,11 @@ namespace LorveLia
         {
             var removeEntities = new List<EntityObject>();
 
-            // Normalizing first means the conversions below read world coordinates.
+            // Normalizing first means the conversions below read world coordinates. The entities
+            // it replaces leave the list, and their replacements join it.
+            var before = m_DXFdoc.Entities.ToList();
             myDXF.NormalizeEntities(entities);
+            entities = entities.Where(m_DXFdoc.Entities.Contains).Concat(m_DXFdoc.Entities.Except(before)).ToList();
 
             foreach (var entity in entities)
             {

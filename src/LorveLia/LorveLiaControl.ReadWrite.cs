@@ -260,7 +260,7 @@ namespace LorveLia
             }
             if (m_FileName != "")
             {
-                bool b1 = System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(m_FileName));
+                bool b1 = System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(m_FileName)));
                 FileInfo fi = new FileInfo(m_FileName);
                 if (!b1)
                 {
@@ -274,7 +274,7 @@ namespace LorveLia
                 }
                 try
                 {
-                    if (!Global.IsBinary(DXFFileName))
+                    if (!Global.IsBinary(m_FileName))
                     {
                         try
                         {

@@ -268,13 +268,12 @@ namespace LorveLia
                                 }
                             }
 
-                            //remove arc
-                            this.m_DXFdoc.RemoveEntity(Entity);
-
-                            // Pieces are added only when a span held the pick. The two pieces
+                            // The arc is replaced only when a span held the pick. The two pieces
                             // outside the picked span are kept.
                             if (idx1 < idx2)
                             {
+                                //remove arc
+                                this.m_DXFdoc.RemoveEntity(Entity);
                                 added = AddArc(arc.Center, arc.Radius, results[0].ToVector3(), results[idx1].ToVector3(), arc.Color.Index, arc.Layer.Name, arc.Linetype.Name);
                                 added = AddArc(arc.Center, arc.Radius, results[idx2].ToVector3(), results[results.Count() - 1].ToVector3(), arc.Color.Index, arc.Layer.Name, arc.Linetype.Name);
                                 ret = true;
@@ -317,8 +316,9 @@ namespace LorveLia
                                 }
                             }
 
-                            //remove arc
-                            this.m_DXFdoc.RemoveEntity(Entity);
+                            //remove arc, unless the pick lies in neither span
+                            if (idx1 >= 0)
+                                this.m_DXFdoc.RemoveEntity(Entity);
 
                             // idx1 == 0 means the first span was picked, so the span from the
                             // crossing to the end is kept. For an arc from 0° to 180° crossed at
@@ -333,7 +333,7 @@ namespace LorveLia
                             {
                                 added = AddArc(arc.Center, arc.Radius, results[0].ToVector3(), results[1].ToVector3(), arc.Color.Index, arc.Layer.Name, arc.Linetype.Name);
                             }
-                            ret = true;
+                            ret = idx1 >= 0;
                         }
                     }
                     MathHelper.Epsilon = 1e-6;
@@ -383,17 +383,18 @@ namespace LorveLia
                                 idx2 = 0;
                             }
 
-                            //remove circle
-                            this.m_DXFdoc.RemoveEntity(Entity);
-
                             // The new arc runs from results[idx2] round to results[idx1], covering
                             // everything except the picked span. With crossings at 0°, 90°, 180°
                             // and 270° and a pick near 45°, idx1 = 0 and idx2 = 1, so the arc runs
-                            // from 90° to 0°.
+                            // from 90° to 0°. A circle with no span picked, as with a single
+                            // crossing, is left whole.
                             if (idx2 >= 0 & idx1 >= 0)
+                            {
+                                //remove circle
+                                this.m_DXFdoc.RemoveEntity(Entity);
                                 added = AddArc(circle.Center, circle.Radius, results[idx2].ToVector3(), results[idx1].ToVector3(), circle.Color.Index, circle.Layer.Name, circle.Linetype.Name);
-
-                            ret = true;
+                                ret = true;
+                            }
                         }
                     }
                     break;

@@ -604,9 +604,13 @@ namespace LorveLia
                                 if (hatch.BoundaryPaths.Count == otherHatch.BoundaryPaths.Count)
                                 {
                                     bool b = false;
+                                    // Hatches with as many edges in their first path are copies
+                                    // when they also cover the same extents.
                                     if (hatch.BoundaryPaths.Count > 0 && otherHatch.BoundaryPaths.Count > 0 && hatch.BoundaryPaths[0].Edges.Count == otherHatch.BoundaryPaths[0].Edges.Count)
                                     {
-                                        b = true;
+                                        EntitiesExtensions(new List<EntityObject> { hatch }, out Vector3 min, out Vector3 max);
+                                        EntitiesExtensions(new List<EntityObject> { otherHatch }, out Vector3 otherMin, out Vector3 otherMax);
+                                        b = min == otherMin && max == otherMax;
                                     }
                                     if (b && !coincidentEntities.Contains(otherHatch) && hatch.Handle != otherHatch.Handle)
                                     {

@@ -192,9 +192,14 @@ namespace LorveLia
         {
             double dx = line.EndPoint.X - line.StartPoint.X;
             double dy = line.EndPoint.Y - line.StartPoint.Y;
-            double a = dx * dx + dy * dy;
-            double b = 2.0 * (dx * (line.StartPoint.X - ellipse.Center.X) + dy * (line.StartPoint.Y - ellipse.Center.Y));
-            double c = (line.StartPoint.X - ellipse.Center.X) * (line.StartPoint.X - ellipse.Center.X) + (line.StartPoint.Y - ellipse.Center.Y) * (line.StartPoint.Y - ellipse.Center.Y) - ellipse.MajorAxis * ellipse.MajorAxis;
+            // The line is taken into the ellipse's axes, scaled so that the ellipse becomes a circle
+            // of half the major axis. The parameter t along the line is the same in both.
+            double cos = Math.Cos(ellipse.Rotation * DegToRad), sin = Math.Sin(ellipse.Rotation * DegToRad), scale = ellipse.MajorAxis / ellipse.MinorAxis;
+            double sx = line.StartPoint.X - ellipse.Center.X, sy = line.StartPoint.Y - ellipse.Center.Y;
+            double ex = sx * cos + sy * sin, ey = (sy * cos - sx * sin) * scale, ldx = dx * cos + dy * sin, ldy = (dy * cos - dx * sin) * scale;
+            double a = ldx * ldx + ldy * ldy;
+            double b = 2.0 * (ldx * ex + ldy * ey);
+            double c = ex * ex + ey * ey - ellipse.MajorAxis * ellipse.MajorAxis / 4.0;
             double discriminant = System.Math.Round(b * b - 4.0 * a * c, 4);
             if (a <= 1E-07 || discriminant < 0.0)
             {

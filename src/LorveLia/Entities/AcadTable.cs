@@ -467,14 +467,14 @@ namespace LorveLia.Entities
             // ellipse is turned 90 degrees to keep its direction.
             if (minor > major)
             {
-                major = ellipse.MajorAxis*scale.Y;
-                minor = ellipse.MinorAxis*scale.X;
+                major = ellipse.MinorAxis*scale.Y;
+                minor = ellipse.MajorAxis*scale.X;
                 rotation += 90;
             }
             entity.Center = (trans * ellipse.Center) + pos;
             entity.MajorAxis = major;
             entity.MinorAxis = minor;
-            entity.Rotation = rotation;
+            entity.Rotation = ellipse.Rotation + rotation;
             entity.Normal = trans * ellipse.Normal;
             return entity;
         }
@@ -626,10 +626,11 @@ namespace LorveLia.Entities
             else
             {
                 // For non-uniform scale a fresh MText is built. Its height follows scale.X only,
-                // and only position, rotation and the listed style properties are carried over
-                // from the source.
+                // and only the value, position, rotation and the listed style properties are
+                // carried over from the source.
                 return new MText
                 {
+                    Value = text.Value,
                     Position = (trans * text.Position) + pos,
                     Height = text.Height*scale.X,
                     Rotation = rotation,
@@ -658,6 +659,7 @@ namespace LorveLia.Entities
             // position and the alignment point are transformed.
             return new Text
             {
+                Value = text.Value,
                 Position = (trans * text.Position) + pos,
                 Height = text.Height*scale.X,
                 Rotation = rotation,

@@ -116,6 +116,13 @@ namespace LorveLia.Entities
             return new Vector2(x * c - y * s, x * s + y * c);
         }
 
+        /// <summary>Parameter in radians of a point given relative to the centre, in OCS; the inverse of LocalPoint.</summary>
+        internal double ParameterAt(Vector2 p)
+        {
+            double r = rotation * MathHelper.DegToRad, c = Math.Cos(r), s = Math.Sin(r);
+            return EntityGeometry.NormalizeRad(Math.Atan2((p.Y * c - p.X * s) / minorAxis, (p.X * c + p.Y * s) / majorAxis));
+        }
+
         /// <summary>Start point in OCS.</summary>
         public Vector3 StartPoint
         {

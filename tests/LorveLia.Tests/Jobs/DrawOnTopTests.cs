@@ -95,6 +95,30 @@ namespace LorveLia.Tests.Jobs
         }
 
         [Fact]
+        public void DrawImage_turns_the_image_about_its_position_as_the_view_shows_it()
+        {
+            var c = Blank();
+            try
+            {
+                // seen from below, x runs the other way: the image turned half round about (40, 10) lies right of and below it
+                c.DisplayPredefinedView(PredefinedViewType.Bottom);
+                c.ZoomWindow(new Vector2(-100, -75), new Vector2(100, 75));
+                Host.Shared.Snapshot().Dispose();
+                Point p = c.WorldToCoords(new Vector2(-40, 10));
+                Rectangle turned = new Rectangle(p.X + 2, p.Y + 2, 15, 5), unturned = new Rectangle(p.X - 18, p.Y - 8, 15, 5);
+                c.DrawImage(Solid(Orange), new Vector2(40, 10), 20, 10, 180, 0);
+                Assert.True(Count(c.Image, Orange, turned) > 0 && Count(c.Image, Orange, unturned) == 0, "drawn");
+                c.DrawImage(Solid(Orange), new Vector2(40, 10), 20, 10, 180, 0, true);
+                Assert.True(Shown(Orange, turned) > 0 && Shown(Orange, unturned) == 0, "stored and repainted");
+            }
+            finally
+            {
+                c.ClearDrawnElements(DrawElementsType.All);
+                c.DisplayPredefinedView(PredefinedViewType.Top);
+            }
+        }
+
+        [Fact]
         public void Elements_drawn_without_Store_and_DrawEntity_go_on_the_current_picture_until_the_next_repaint()
         {
             var c = Blank();

@@ -56,6 +56,24 @@ namespace LorveLia.Tests.Jobs
         }
 
         [Fact]
+        public void Trim_by_picking_keeps_the_parts_of_an_ellipse_outside_the_picked_span()
+        {
+            var full = (Ellipse)c.AddEllipse(P(0, 0), 20, 10);
+            L(-5, -10, -5, 10); L(5, -10, 5, 10);                         // they cross the ellipse at 60, 120, 240 and 300 degrees
+            Assert.True(c.Trim(full, new Vector2(1, 6)));
+            Ellipse rest = Assert.Single(c.DXF.Ellipses);
+            Assert.Equal(120, rest.StartAngle * 180 / Math.PI, 1);
+            Assert.Equal(60, rest.EndAngle * 180 / Math.PI, 1);
+
+            var half = (Ellipse)c.AddEllipse(P(50, 0), 20, 10, 0, 0, Math.PI);
+            L(50, -10, 50, 10);
+            Assert.True(c.Trim(half, new Vector2(56, 3)));
+            Ellipse piece = Assert.Single(c.DXF.Ellipses, e => e != rest);
+            Assert.Equal(90, piece.StartAngle * 180 / Math.PI, 1);
+            Assert.Equal(180, piece.EndAngle * 180 / Math.PI, 1);
+        }
+
+        [Fact]
         public void Trim_by_picking_a_polyline_trims_the_picked_segment_and_keeps_the_others_as_pieces()
         {
             var pl = c.AddLightWeightPolyline(new List<LwPolylineVertex> { new LwPolylineVertex(0, 0), new LwPolylineVertex(10, 0), new LwPolylineVertex(10, 10) }, false);
@@ -101,6 +119,10 @@ namespace LorveLia.Tests.Jobs
             Assert.Equal(10, a.Radius, 6);
             Assert.Equal(90, a.StartAngle, 3);
             Assert.Equal(0, a.EndAngle % 360, 3);
+
+            var whole = (Circle)c.AddCircle(P(50, 0), 10);
+            Assert.False(c.Trim(new List<EntityObject> { L(50, 0, 50, 20) }, whole, new Vector2(38, 0)));   // one crossing bounds no span
+            Assert.Same(whole, c.DXF.Circles.Single());
         }
 
         private Line Ray(double deg) => L(0, 0, 20 * Math.Cos(deg * Math.PI / 180), 20 * Math.Sin(deg * Math.PI / 180));

@@ -165,6 +165,8 @@ namespace LorveLia.Tests.Jobs
             Assert.Equal("Walls", line.Layer.Name);
             Assert.Equal(5, host.Control.DXF.Layers["Walls"].Color.Index);
             Assert.True(NearShown(host, 15.5, 21, Color.FromArgb(0, 0, 255)), "blue line of its layer");
+            Assert.True(Host.WithDialogs(() => host.Control.ReadDXF()));   // read again by the FileName it keeps
+            Assert.Single(host.Control.DXF.Lines);
         }
 
         [Fact]
@@ -187,6 +189,13 @@ namespace LorveLia.Tests.Jobs
                 string junk = Files.Dxf(0, "JUNK", 1, "x");
                 Assert.False(Host.WithDialogs(() => c.ReadDXF(junk)));
                 Assert.Equal(new[] { (int)ErrorType.ReadError }, codes);
+
+                // a file named without its folder is looked for in the current one
+                string red = RedLineFile(), cwd = Environment.CurrentDirectory;
+                Environment.CurrentDirectory = Path.GetDirectoryName(red);
+                try { Assert.True(Host.WithDialogs(() => c.ReadDXF(Path.GetFileName(red)))); }
+                finally { Environment.CurrentDirectory = cwd; }
+                Assert.Single(c.DXF.Lines);
             }
             finally { c.Error -= h; }
         }
@@ -282,6 +291,13 @@ namespace LorveLia.Tests.Jobs
                 Assert.Equal(new Vector3(50, 50, 0), Assert.Single(c.DXF.Circles).Center);
                 Assert.True(Assert.Single(c.DXF.LwPolylines).Color.IsByLayer);
                 Assert.True(NearShown(host, 50, 0, Red) && NearShown(host, 50, 70, Green));
+
+                // a file without an ENTITIES section still gives its layers
+                string tables = Files.Dxf(0, "SECTION", 2, "TABLES", 0, "TABLE", 2, "LAYER", 70, 1,
+                    0, "LAYER", 2, "Roof", 70, 0, 62, 2, 6, "CONTINUOUS", 0, "ENDTAB", 0, "ENDSEC", 0, "EOF");
+                Assert.True(Host.WithDialogs(() => c.RecoverDXFFile(tables)));
+                Assert.Equal(2, c.DXF.Layers["Roof"].Color.Index);
+                Assert.Empty(c.DXF.Entities);
 
                 codes.Clear();
                 Assert.False(c.RecoverDXFFile(Files.Temp(".dxf")));

@@ -52,6 +52,15 @@ namespace LorveLia.Tests.Jobs
             Circle round = c.DXF.Circles.Single(x => x != ci);
             EditTests.Near(80, 0, round.Center);
             Assert.Equal(4, round.Radius);
+
+            // a polyline facing -Z is brought into world coordinates first, and its replacement becomes the line
+            var tilted = c.AddLightWeightPolyline(new List<LwPolylineVertex> { V(1, 2), V(6, 2) }, false);
+            tilted.Normal = new Vector3(0, 0, -1);
+            Assert.Equal(1, c.OptimizeEntities(new List<EntityObject> { tilted }));
+            Line l = c.DXF.Lines.Single();
+            EditTests.Near(-1, 2, l.StartPoint); EditTests.Near(-6, 2, l.EndPoint);
+            Assert.Empty(c.DXF.Polylines);
+            Assert.Equal(2, c.DXF.LwPolylines.Count);
         }
 
         [Fact]

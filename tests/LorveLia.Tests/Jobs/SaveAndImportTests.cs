@@ -198,6 +198,8 @@ namespace LorveLia.Tests.Jobs
 
             Assert.False(c.ReadNC1(Write(".nc1")));
             Assert.False(c.ReadNC1(Write(".nc1", "XX", "EN")));
+            Assert.False(Host.WithDialogs(() => c.ReadNC1(Write(".nc1", "ST", "o", "d", "P", "1", "I", "B", "200", "100", "0", "0", "5", "EN"))));   // a B block short of its 8 lines
+            Assert.False(Host.WithDialogs(() => c.ReadNC1(Write(".nc1", "ST", "1", "B", "200", "100", "0", "0", "5", "0", "0", "0", "EN"))));   // an ST block short of its 3
             Assert.Throws<FileNotFoundException>(() => c.ReadNC1(Files.Temp(".nc1")));
         }
 
@@ -253,6 +255,19 @@ namespace LorveLia.Tests.Jobs
             Assert.All(c.DXF.LwPolylines, p => Assert.False(p.IsClosed));
             Assert.Equal(2, c.DXF.Lines.Count);
             Assert.All(c.DXF.Lines, l => Assert.Equal(2, Vector3.Distance(l.StartPoint, l.EndPoint), 6));
+
+            // a malformed number stops the read, and later edits still raise BeforeDrawingChanged
+            int before = 0;
+            EventHandler h = (s, e) => before++;
+            c.BeforeDrawingChanged += h;
+            try
+            {
+                Assert.Throws<FormatException>(() => Host.WithDialogs(() => c.ReadGEO(Write(".geo", "#~1", "P", "1", "0 x 0"))));
+                before = 0;
+                c.AddLine(new Vector3(0, 0, 0), new Vector3(1, 1, 0));
+                Assert.Equal(1, before);
+            }
+            finally { c.BeforeDrawingChanged -= h; }
         }
 
         [Fact]

@@ -205,6 +205,26 @@ namespace LorveLia.Tests.Library
             Assert.Empty(coincident(bulged(0.5, false), bulged(-0.5, false)));
             Func<bool, LwPolyline> square = closed => new LwPolyline(new[] { new LwPolylineVertex(0, 0), new LwPolylineVertex(10, 0), new LwPolylineVertex(10, 10), new LwPolylineVertex(0, 10) }, closed);
             Assert.Empty(coincident(square(false), square(true)));
+            // hatches with a rectangle each, in different places
+            Func<double, Hatch> hatch = x => new Hatch(HatchPattern.Solid, new[] { new HatchBoundaryPath(new[] { new LwPolyline(new[] { new LwPolylineVertex(x, 0), new LwPolylineVertex(x + 10, 0), new LwPolylineVertex(x + 10, 5), new LwPolylineVertex(x, 5) }, true) }) }, true);
+            Assert.Empty(coincident(hatch(0), hatch(50)));
+            Assert.Single(coincident(hatch(0), hatch(0)));
+        }
+
+        [Fact]
+        public void AcadTable_ExplodeKeepsTextAndTurnsAndScalesEllipseAxes()
+        {
+            var block = new Blocks.Block("T1", new EntityObject[] { new Text("Hi", V(1, 1, 0), 2), new MText("Note", V(2, 2, 0), 2),
+                new Ellipse(V(0, 0, 0), 4, 2), new Ellipse(V(0, 0, 0), 4, 1) { Rotation = 30 } });
+            // an unequal scale builds new texts; Y scaled past the major axis makes the minor axis the major one
+            List<EntityObject> parts = new AcadTable(block, V(10, 0, 0)) { Scale = V(1, 3, 1) }.Explode();
+            Assert.Equal("Hi", parts.OfType<Text>().Single().Value);
+            Assert.Equal("Note", parts.OfType<MText>().Single().Value);
+            Ellipse swapped = parts.OfType<Ellipse>().First();
+            Assert.Equal(6, swapped.MajorAxis, 9); Assert.Equal(4, swapped.MinorAxis, 9); Assert.Equal(90, swapped.Rotation, 9);
+            // a turned table turns each ellipse on from its own rotation
+            Ellipse turned = new AcadTable(block, V(0, 0, 0)) { Scale = V(2, 2, 2), Rotation = 45 }.Explode().OfType<Ellipse>().Last();
+            Assert.Equal(8, turned.MajorAxis, 9); Assert.Equal(2, turned.MinorAxis, 9); Assert.Equal(75, turned.Rotation, 9);
         }
 
         [Fact]
