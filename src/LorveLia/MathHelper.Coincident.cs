@@ -595,6 +595,7 @@ namespace LorveLia
                         break;
                     case EntityType.Hatch:
                         Hatch hatch = (Hatch)entity;
+                        EntitiesExtensions(new List<EntityObject> { hatch }, out Vector3 min, out Vector3 max);
                         foreach (var otherEntity in Entities)
                         {
                             if (otherEntity != entity && otherEntity.Type == EntityType.Hatch)
@@ -608,7 +609,6 @@ namespace LorveLia
                                     // when they also cover the same extents.
                                     if (hatch.BoundaryPaths.Count > 0 && otherHatch.BoundaryPaths.Count > 0 && hatch.BoundaryPaths[0].Edges.Count == otherHatch.BoundaryPaths[0].Edges.Count)
                                     {
-                                        EntitiesExtensions(new List<EntityObject> { hatch }, out Vector3 min, out Vector3 max);
                                         EntitiesExtensions(new List<EntityObject> { otherHatch }, out Vector3 otherMin, out Vector3 otherMax);
                                         b = min == otherMin && max == otherMax;
                                     }
