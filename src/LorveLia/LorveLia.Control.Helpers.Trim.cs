@@ -361,6 +361,7 @@ namespace LorveLia
                                 _before = Math.Max(_before, _v);
                             }
                             double _tostart = EntityGeometry.NormalizeRad(_ellipse.StartAngle - _click), _toend = EntityGeometry.NormalizeRad(_ellipse.EndAngle - _click);
+                            double _from = EntityGeometry.NormalizeRad(_click + _after), _to = EntityGeometry.NormalizeRad(_click + _before);
                             if (!_ellipse.IsFullEllipse && _toend > _tostart) break;
 
                             // Clear entity drwing 2020/06/15
@@ -369,13 +370,13 @@ namespace LorveLia
                             // the one before the click; a partial one keeps the pieces towards its
                             // ends that are not empty.
                             if (_ellipse.IsFullEllipse)
-                                _entityunder = AddEllipse(_ellipse.Center, _ellipse.MajorAxis, _ellipse.MinorAxis, _ellipse.Rotation, EntityGeometry.NormalizeRad(_click + _after), EntityGeometry.NormalizeRad(_click + _before), _ellipse.Color.Index, _ellipse.Layer.Name, _ellipse.Linetype.Name);
+                                _entityunder = AddEllipse(_ellipse.Center, _ellipse.MajorAxis, _ellipse.MinorAxis, _ellipse.Rotation, _from, _to, _ellipse.Color.Index, _ellipse.Layer.Name, _ellipse.Linetype.Name);
                             else
                             {
                                 if (_after < _toend - 1e-9)
-                                    _entityunder = AddEllipse(_ellipse.Center, _ellipse.MajorAxis, _ellipse.MinorAxis, _ellipse.Rotation, EntityGeometry.NormalizeRad(_click + _after), _ellipse.EndAngle, _ellipse.Color.Index, _ellipse.Layer.Name, _ellipse.Linetype.Name);
+                                    _entityunder = AddEllipse(_ellipse.Center, _ellipse.MajorAxis, _ellipse.MinorAxis, _ellipse.Rotation, _from, _ellipse.EndAngle, _ellipse.Color.Index, _ellipse.Layer.Name, _ellipse.Linetype.Name);
                                 if (_before > _tostart + 1e-9)
-                                    _entityunder = AddEllipse(_ellipse.Center, _ellipse.MajorAxis, _ellipse.MinorAxis, _ellipse.Rotation, _ellipse.StartAngle, EntityGeometry.NormalizeRad(_click + _before), _ellipse.Color.Index, _ellipse.Layer.Name, _ellipse.Linetype.Name);
+                                    _entityunder = AddEllipse(_ellipse.Center, _ellipse.MajorAxis, _ellipse.MinorAxis, _ellipse.Rotation, _ellipse.StartAngle, _to, _ellipse.Color.Index, _ellipse.Layer.Name, _ellipse.Linetype.Name);
                             }
                             return true;
                         }
