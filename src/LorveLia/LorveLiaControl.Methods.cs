@@ -44,11 +44,11 @@ namespace LorveLia
                     return false;
                 }
                 // Only the first line is checked: after trimming it must be "0" or "999", the
-                // comment group. If that line cannot be read, the check is skipped and recovery
-                // continues.
+                // comment group, so an empty file is not valid. If the file cannot be read, the
+                // check is skipped and recovery continues.
                 try
                 {
-                    string line = File.ReadLines(m_FileName).First().Trim();
+                    string line = File.ReadLines(m_FileName).FirstOrDefault()?.Trim();
                     if (!((line == "0") || (line == "999")))
                     {
                         myDXF.OnError(new ErrorEventArgs(21, "File not valid"));
@@ -225,6 +225,7 @@ namespace LorveLia
                             listZ = new List<double>();
                             listB = new List<double>();
                             bool isFirstItem = true;
+                            bool isVertex = false;
 
                             // Línea
                             startX = 0.0;
@@ -374,8 +375,14 @@ namespace LorveLia
                                         colorN = short.Parse(_line);
                                         break;
 
+                                    // A VERTEX record's own group 70 flags leave the
+                                    // POLYLINE's flag alone.
+                                    case "0":
+                                        isVertex = true;
+                                        break;
+
                                     case "70":
-                                        FlagLW = int.Parse(_line);
+                                        if (!isVertex) FlagLW = int.Parse(_line);
                                         break;
 
                                     case "72":
@@ -474,8 +481,8 @@ namespace LorveLia
                                     }
 
                                     FlagArc = false;
-                                    // The closed flag is set only when group 70 equals exactly 1.
-                                    if (FlagLW == 1)
+                                    // The closed flag is bit 1 of group 70.
+                                    if ((FlagLW & 1) == 1)
                                     {
                                         FlagArc = true;
                                     }
@@ -502,7 +509,7 @@ namespace LorveLia
                                     }
 
                                     FlagArc = false;
-                                    if (FlagLW == 1)
+                                    if ((FlagLW & 1) == 1)
                                     {
                                         FlagArc = true;
                                     }

@@ -210,9 +210,9 @@ namespace LorveLia
                 if (ent.Normal != new Vector3(0, 0, 1))
                 {
                     var isPlanar = false;
-                    // A normal with a component of exactly ±1 points along an axis, so a circle
-                    // keeps its shape once moved to world coordinates and can stay a circle.
-                    if (Math.Abs(ent.Normal.X) == 1.0 || Math.Abs(ent.Normal.Y) == 1.0 || Math.Abs(ent.Normal.Z) == 1.0)
+                    // A normal of exactly ±Z keeps a circle flat in the XY plane once moved to world
+                    // coordinates, so it can stay a circle.
+                    if (Math.Abs(ent.Normal.Z) == 1.0)
                         isPlanar = true;
                     switch (ent.Type)
                     {

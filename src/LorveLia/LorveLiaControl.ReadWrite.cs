@@ -394,7 +394,7 @@ namespace LorveLia
         {
             try
             {
-                var sr = new StreamReader(OBJFileName);
+                using var sr = new StreamReader(OBJFileName);
                 List<Vector3> Pts = new List<Vector3>();
 
                 bool nf = false;

@@ -564,14 +564,25 @@ namespace LorveLia
                     int ito = -1;
 
                     bool found = false;
-                    // ifrom is the nearest crossing at or before the picked span. It stays -1 when
-                    // there is none.
+                    // ifrom is the nearest crossing at or before the picked span. A closed polyline
+                    // wraps round to the end to find it; otherwise it stays -1 when there is none.
                     for (int i = idxf; i >= 0; i--)
                     {
                         if (isInter[i] & !found)
                         {
                             ifrom = i;
                             found = true;
+                        }
+                    }
+                    if (ifrom == -1 & isClosed)
+                    {
+                        for (int i = u.Count - 1; i > idxf; i--)
+                        {
+                            if (isInter[i] & !found)
+                            {
+                                ifrom = i;
+                                found = true;
+                            }
                         }
                     }
                     found = false;

@@ -182,7 +182,8 @@ namespace LorveLia.Entities
         public override object Clone()
         {
             // Layer, linetype, color, transparency and the block are cloned, so the copy does not
-            // share them with this table. Position, scale and rotation are copied by value.
+            // share them with this table. Position, scale, rotation, the row and column counts and
+            // the extensions are copied by value.
             AcadTable entity = new AcadTable
             {
                 //EntityObject properties
@@ -200,6 +201,10 @@ namespace LorveLia.Entities
                 Block = (Blocks.Block)this.block.Clone(),
                 Scale = this.scale,
                 Rotation = this.rotation,
+                ColumnCount = this.columncount,
+                RowCount = this.rowcount,
+                MinExtension = this.MinExtension,
+                MaxExtension = this.MaxExtension,
             };
 
             // Each XData entry is cloned, so changing the copy's extended data leaves this table
@@ -243,10 +248,8 @@ namespace LorveLia.Entities
                     case EntityType.Circle:
                         entities.Add(ProcessCircle((Circle)entity, trans, pos, this.scale, this.rotation));
                         break;
-                    // Linear, radius, three-point angular and two-line angular dimensions are
-                    // moved only by the X and Y of pos. Scale, rotation and the Z offset are not
-                    // applied to them. Aligned, diametric and ordinate dimensions are added as
-                    // they appear in the block.
+                    // Dimensions are moved only by the X and Y of pos. Scale, rotation and the Z
+                    // offset are not applied to them.
                     case EntityType.Dimension:
                         Dimension dimension = (Dimension)entity;
                         switch (dimension.DimensionType)
@@ -254,6 +257,8 @@ namespace LorveLia.Entities
                             case DimensionType.Aligned:
                                 AlignedDimension aDim = new AlignedDimension();
                                 aDim = (AlignedDimension)dimension.Clone();
+                                aDim.FirstReferencePoint += pos.ToVector2();
+                                aDim.SecondReferencePoint += pos.ToVector2();
                                 entities.Add(aDim);
                                 break;
                             case DimensionType.Linear:
@@ -267,11 +272,14 @@ namespace LorveLia.Entities
                                 RadialDimension rDim = new RadialDimension();
                                 rDim = (RadialDimension)dimension.Clone();
                                 rDim.CenterPoint += pos.ToVector2();
+                                rDim.ReferencePoint += pos.ToVector2();
                                 entities.Add(rDim);
                                 break;
                             case DimensionType.Diameter:
                                 DiametricDimension dDim = new DiametricDimension();
                                 dDim = (DiametricDimension)dimension.Clone();
+                                dDim.CenterPoint += pos.ToVector2();
+                                dDim.ReferencePoint += pos.ToVector2();
                                 entities.Add(dDim);
                                 break;
                             case DimensionType.Angular3Point:
@@ -294,6 +302,9 @@ namespace LorveLia.Entities
                             case DimensionType.Ordinate:
                                 OrdinateDimension oDim = new OrdinateDimension();
                                 oDim = (OrdinateDimension)dimension.Clone();
+                                oDim.Origin += pos.ToVector2();
+                                oDim.FeaturePoint += pos.ToVector2();
+                                oDim.LeaderEndPoint += pos.ToVector2();
                                 entities.Add(oDim);
                                 break;
                         }
@@ -305,7 +316,7 @@ namespace LorveLia.Entities
                         entities.Add(ProcessFace3D((Face3D)entity, trans, pos));
                         break;
                     case EntityType.Hatch:
-                        entities.Add(ProcessHatch((Hatch)entity, trans, pos, this.position, this.Normal, this.scale, this.rotation));
+                        entities.Add(ProcessHatch((Hatch)entity, trans, pos, pos, this.Normal, this.scale, this.rotation));
                         break;
                     case EntityType.Helix:
                         break;
@@ -375,21 +386,23 @@ namespace LorveLia.Entities
             {
                 // The non-uniform branch turns the arc into an ellipse whose axes are full
                 // lengths, not radii. For example, radius 5 with scale (2,1) gives major 20 and
-                // minor 10. Here the angles are passed on in radians, while the uniform branch
-                // keeps degrees and adds the rotation.
+                // minor 10. Here the angles are passed on in radians as the ellipse parameters,
+                // while the uniform branch keeps degrees and adds the rotation.
                 double major = 2 * arc.Radius * scale.X;
                 double minor = 2 * arc.Radius * scale.Y;
                 double starAngle = arc.StartAngle * MathHelper.DegToRad;
                 double endAngle = arc.EndAngle * MathHelper.DegToRad;
 
                 // Swaps the axes so the value stored as the major axis is never smaller than the
-                // minor one.
+                // minor one. The major axis then lies along Y, so the ellipse turns 90 degrees and
+                // its parameters are measured a quarter turn later.
                 if (minor > major)
                 {
                     major = 2 * arc.Radius * scale.Y;
                     minor = 2 * arc.Radius * scale.X;
-                    starAngle = arc.StartAngle * MathHelper.DegToRad;
-                    endAngle = arc.EndAngle * MathHelper.DegToRad;
+                    starAngle = arc.StartAngle * MathHelper.DegToRad - Math.PI / 2;
+                    endAngle = arc.EndAngle * MathHelper.DegToRad - Math.PI / 2;
+                    rotation += 90;
                 }
 
                 return new Ellipse
@@ -495,8 +508,9 @@ namespace LorveLia.Entities
             // Line and polyline edges lie in the hatch's own plane. They take only rotation and
             // scale, without the arbitrary-axis mapping that trans carries.
             Matrix trans2 = Matrix.RotationZ(rotation*MathHelper.DegToRad)*Matrix.Scale(scale);
-            // The insertion point is expressed in the object system of the table normal, so that
-            // 2D edges are offset within that plane rather than in world coordinates.
+            // The insertion offset (position less block origin) is expressed in the object system
+            // of the table normal, so that 2D edges are offset within that plane rather than in
+            // world coordinates.
             Vector3 fvector = MathHelper.Transform(insertPos, normal, CoordinateSystem.World, CoordinateSystem.Object);
 
             foreach (HatchBoundaryPath path in hatch.BoundaryPaths)
@@ -508,13 +522,12 @@ namespace LorveLia.Entities
                     switch (edge.Type)
                     {
                         case HatchBoundaryPath.EdgeType.Arc:
-                            // Arc and ellipse edges go through the full transform. A rotation of 0
-                            // is passed, so their angles and the ellipse rotation are not shifted
-                            // by the table rotation.
-                            newEntities.Add(ProcessArc((Arc)edge.ConvertTo(), trans, pos, scale, 0));
+                            // Arc and ellipse edges go through the full transform, and their angles
+                            // and the ellipse rotation turn with the table.
+                            newEntities.Add(ProcessArc((Arc)edge.ConvertTo(), trans, pos, scale, rotation));
                             break;
                         case HatchBoundaryPath.EdgeType.Ellipse:
-                            newEntities.Add(ProcessEllipse((Ellipse)edge.ConvertTo(), trans, pos, scale, 0));
+                            newEntities.Add(ProcessEllipse((Ellipse)edge.ConvertTo(), trans, pos, scale, rotation));
                             break;
                         case HatchBoundaryPath.EdgeType.Line:
                             newEntities.Add(ProcessLine((Line)edge.ConvertTo(), trans2, fvector));
@@ -538,8 +551,8 @@ namespace LorveLia.Entities
             foreach (HatchBoundaryPath path in trueBoundaries)
                 entity.BoundaryPaths.Add((HatchBoundaryPath)path.Clone());
 
-            entity.Pattern.Angle = rotation;
-            // The object-system Z of the insertion point raises the hatch elevation by the table's
+            entity.Pattern.Angle = hatch.Pattern.Angle + rotation;
+            // The object-system Z of the insertion offset raises the hatch elevation by the table's
             // offset out of its plane.
             entity.Elevation = fvector.Z + hatch.Elevation;
             entity.Normal = trans * hatch.Normal;
@@ -620,6 +633,7 @@ namespace LorveLia.Entities
                 MText entity = (MText)text.Clone();
                 entity.Position = (trans * text.Position) + pos;
                 entity.Height = text.Height*scale.X;
+                entity.Rotation = text.Rotation + rotation;
                 entity.Normal = trans * text.Normal;
                 return entity;
             }
@@ -633,7 +647,7 @@ namespace LorveLia.Entities
                     Value = text.Value,
                     Position = (trans * text.Position) + pos,
                     Height = text.Height*scale.X,
-                    Rotation = rotation,
+                    Rotation = text.Rotation + rotation,
                     Color = text.Color,
                     Layer = text.Layer,
                     Linetype = text.Linetype,
@@ -652,6 +666,7 @@ namespace LorveLia.Entities
                 entity.Position = (trans * text.Position) + pos;
                 entity.AlignmentPoint = (trans * text.AlignmentPoint) + pos;
                 entity.Height = text.Height*scale.X;
+                entity.Rotation = text.Rotation + rotation;
                 entity.Normal = trans * text.Normal;
                 return entity;
             }
@@ -662,7 +677,7 @@ namespace LorveLia.Entities
                 Value = text.Value,
                 Position = (trans * text.Position) + pos,
                 Height = text.Height*scale.X,
-                Rotation = rotation,
+                Rotation = text.Rotation + rotation,
                 AlignmentPoint = (trans * text.AlignmentPoint) + pos,
                 Color = text.Color,
                 Layer = text.Layer,

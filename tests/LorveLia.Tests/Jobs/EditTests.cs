@@ -168,6 +168,12 @@ namespace LorveLia.Tests.Jobs
             Assert.Equal(2, pieces.Count);
             Assert.Equal(new[] { 0.0, 0, 5, 0 }, pieces[0].Vertexes.SelectMany(v => new[] { v.Position.X, v.Position.Y }));
             Assert.Equal(new[] { 10.0, 5, 10, 10 }, pieces[1].Vertexes.SelectMany(v => new[] { v.Position.X, v.Position.Y }));
+
+            // a closed polyline picked before its first crossing loses the span round its seam
+            var square = (LwPolyline)c.AddLightWeightPolyline(new List<LwPolylineVertex> { new LwPolylineVertex(100, 0), new LwPolylineVertex(110, 0), new LwPolylineVertex(110, 10), new LwPolylineVertex(100, 10) }, true);
+            Assert.True(c.Trim(new List<EntityObject> { L(105, -5, 105, 15) }, square, new Vector2(102, 0.5)));
+            LwPolyline rest = Assert.Single(c.DXF.LwPolylines, p => p.Vertexes[0].Position.X > 50);
+            Assert.Equal(new[] { 105.0, 0, 110, 0, 110, 10, 105, 10 }, rest.Vertexes.SelectMany(v => new[] { v.Position.X, v.Position.Y }));
         }
 
         [Fact]

@@ -270,6 +270,11 @@ namespace LorveLia.Tests.Jobs
                 0, "LINE", 8, "Walls", 62, 1, 10, 0.0, 20, 0.0, 30, 0.0, 11, 100.0, 21, 0.0, 31, 0.0,
                 0, "CIRCLE", 8, "0", 62, 3, 10, 50.0, 20, 50.0, 30, 0.0, 40, 20.0,
                 0, "LWPOLYLINE", 8, "0", 90, 2, 70, 0, 10, 0.0, 20, 10.0, 10, 100.0, 20, 10.0,
+                // closed with other flag bits set, and closed with flagged VERTEX records
+                0, "LWPOLYLINE", 8, "0", 90, 3, 70, 129, 10, 0.0, 20, 40.0, 10, 10.0, 20, 40.0, 10, 10.0, 20, 50.0,
+                0, "POLYLINE", 8, "0", 66, 1, 10, 0.0, 20, 0.0, 30, 0.0, 70, 1,
+                0, "VERTEX", 8, "0", 10, 0.0, 20, 20.0, 30, 0.0, 70, 0, 0, "VERTEX", 8, "0", 10, 10.0, 20, 20.0, 30, 0.0, 70, 0,
+                0, "VERTEX", 8, "0", 10, 10.0, 20, 30.0, 30, 0.0, 70, 0, 0, "SEQEND", 8, "0",
                 0, "ARC", 8, "0", 10, 5.0, 20, 6.0, 30, 0.0, 40, 3.0, 50, 0.0, 51, 90.0,
                 0, "ENDSEC", 0, "EOF"));
             string cut = Files.Temp(".dxf");
@@ -289,7 +294,11 @@ namespace LorveLia.Tests.Jobs
                 Assert.Equal("Walls", line.Layer.Name);
                 Assert.Equal(new Vector3(100, 0, 0), line.EndPoint);
                 Assert.Equal(new Vector3(50, 50, 0), Assert.Single(c.DXF.Circles).Center);
-                Assert.True(Assert.Single(c.DXF.LwPolylines).Color.IsByLayer);
+                Assert.Equal(2, c.DXF.LwPolylines.Count);
+                Assert.True(c.DXF.LwPolylines[0].Color.IsByLayer);
+                Assert.False(c.DXF.LwPolylines[0].IsClosed);
+                Assert.True(c.DXF.LwPolylines[1].IsClosed);
+                Assert.True(Assert.Single(c.DXF.Polylines).IsClosed);
                 Assert.True(NearShown(host, 50, 0, Red) && NearShown(host, 50, 70, Green));
 
                 // a file without an ENTITIES section still gives its layers
@@ -304,7 +313,10 @@ namespace LorveLia.Tests.Jobs
                 string text = Files.Temp(".dxf");
                 File.WriteAllText(text, "hello\n");
                 Assert.False(c.RecoverDXFFile(text));
-                Assert.Equal(new[] { 10, 21 }, codes);
+                string empty = Files.Temp(".dxf");
+                File.WriteAllText(empty, "");
+                Assert.False(c.RecoverDXFFile(empty));
+                Assert.Equal(new[] { 10, 21, 21 }, codes);
             }
             finally { c.Error -= h; }
         }

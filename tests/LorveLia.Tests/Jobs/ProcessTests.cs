@@ -86,6 +86,13 @@ namespace LorveLia.Tests.Jobs
             Assert.Equal(6, m.MajorAxis, 6);
             Assert.Equal(2, m.MinorAxis, 6);
             Assert.Equal(150, m.Rotation % 180, 6);
+
+            // an upright circle, seen from above, is a line and not a flat circle
+            var upright = c.AddCircle(P(0, 0), 3);
+            upright.Normal = Vector3.UnitX;
+            Assert.Equal(1, c.NormalizeEntities(new List<EntityObject> { upright }));
+            Assert.Same(n, c.DXF.Circles.Single());
+            Assert.All(c.DXF.LwPolylines.Single().Vertexes, v => Assert.Equal(0, v.Position.X, 6));
         }
 
         [Fact]

@@ -283,6 +283,7 @@ namespace LorveLia.Tests.Jobs
             Assert.Equal(new Vector3(0, 1, 1), faces[1].FourthVertex);
             Assert.Equal(new Vector3(0, 1, 1), faces[2].ThirdVertex);   // negative indexes count from the end
             Assert.Single(c.DXF.Lines);   // added to the drawing in use
+            using (new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }   // the file is let go
         }
 
         [Fact]

@@ -215,16 +215,58 @@ namespace LorveLia.Tests.Library
         public void AcadTable_ExplodeKeepsTextAndTurnsAndScalesEllipseAxes()
         {
             var block = new Blocks.Block("T1", new EntityObject[] { new Text("Hi", V(1, 1, 0), 2), new MText("Note", V(2, 2, 0), 2),
-                new Ellipse(V(0, 0, 0), 4, 2), new Ellipse(V(0, 0, 0), 4, 1) { Rotation = 30 } });
+                new Ellipse(V(0, 0, 0), 4, 2), new Ellipse(V(0, 0, 0), 4, 1) { Rotation = 30 }, new Arc(V(0, 0, 0), 2, 0, 90) });
             // an unequal scale builds new texts; Y scaled past the major axis makes the minor axis the major one
             List<EntityObject> parts = new AcadTable(block, V(10, 0, 0)) { Scale = V(1, 3, 1) }.Explode();
             Assert.Equal("Hi", parts.OfType<Text>().Single().Value);
             Assert.Equal("Note", parts.OfType<MText>().Single().Value);
             Ellipse swapped = parts.OfType<Ellipse>().First();
             Assert.Equal(6, swapped.MajorAxis, 9); Assert.Equal(4, swapped.MinorAxis, 9); Assert.Equal(90, swapped.Rotation, 9);
+            // so does an arc, whose ends stay where the scale takes them
+            List<Vector2> ends = parts.OfType<Ellipse>().Last().PolygonalVertexes(2);
+            Assert.Equal(2, ends[0].X, 9); Assert.Equal(0, ends[0].Y, 9); Assert.Equal(0, ends[1].X, 9); Assert.Equal(6, ends[1].Y, 9);
             // a turned table turns each ellipse on from its own rotation
-            Ellipse turned = new AcadTable(block, V(0, 0, 0)) { Scale = V(2, 2, 2), Rotation = 45 }.Explode().OfType<Ellipse>().Last();
+            List<EntityObject> turnedParts = new AcadTable(block, V(0, 0, 0)) { Scale = V(2, 2, 2), Rotation = 45 }.Explode();
+            Ellipse turned = turnedParts.OfType<Ellipse>().Last();
             Assert.Equal(8, turned.MajorAxis, 9); Assert.Equal(2, turned.MinorAxis, 9); Assert.Equal(75, turned.Rotation, 9);
+            // and its texts turn with it
+            Assert.Equal(45, turnedParts.OfType<Text>().Single().Rotation, 9);
+            Assert.Equal(45, turnedParts.OfType<MText>().Single().Rotation, 9);
+        }
+
+        [Fact]
+        public void AcadTable_ExplodeMovesHatchEdgesAndEveryDimensionWithTheTable_AndCloneKeepsItsLayout()
+        {
+            var path = new HatchBoundaryPath(new EntityObject[] { new Line(V(0, 0, 0), V(2, 0, 0)), new Arc(new Vector2(1, 0), 1, 0, 180) });
+            var hatch = new Hatch(HatchPattern.Line, new[] { path }, false);
+            hatch.Pattern.Angle = 30;
+            var block = new Blocks.Block("T2", new EntityObject[] { hatch, new AlignedDimension(new Vector2(0, 0), new Vector2(3, 0), 1),
+                new RadialDimension(new Vector2(0, 0), new Vector2(2, 0), 1), new DiametricDimension(new Vector2(0, 0), new Vector2(2, 0), 1),
+                new OrdinateDimension(new Vector2(0, 0), new Vector2(3, 0), new Vector2(3, 2), OrdinateDimensionAxis.X) }) { Origin = V(1, 0, 0) };
+            var table = new AcadTable(block, V(10, 0, 0)) { Rotation = 90, RowCount = 3, ColumnCount = 2, MaxExtension = V(4, 5, 0) };
+            List<EntityObject> parts = table.Explode();
+
+            // a block point p lands at p turned by 90 degrees, plus the position less the origin, (9, 0)
+            Hatch h = parts.OfType<Hatch>().Single();
+            Assert.Equal(120, h.Pattern.Angle, 9);
+            var edge = (HatchBoundaryPath.Line)h.BoundaryPaths[0].Edges.Single(e => e.Type == HatchBoundaryPath.EdgeType.Line);
+            Assert.Equal(9, edge.Start.X, 9); Assert.Equal(0, edge.Start.Y, 9); Assert.Equal(9, edge.End.X, 9); Assert.Equal(2, edge.End.Y, 9);
+            var arc = (Arc)h.BoundaryPaths[0].Edges.Single(e => e.Type == HatchBoundaryPath.EdgeType.Arc).ConvertTo();
+            Near(V(9, 1, 0), arc.Center);
+            Assert.Equal(90, arc.StartAngle, 9); Assert.Equal(270, arc.EndAngle, 9);
+
+            // dimensions are moved by the position less the origin
+            var aligned = parts.OfType<AlignedDimension>().Single();
+            Assert.Equal(new Vector2(9, 0), aligned.FirstReferencePoint); Assert.Equal(new Vector2(12, 0), aligned.SecondReferencePoint);
+            var radial = parts.OfType<RadialDimension>().Single();
+            Assert.Equal(new Vector2(9, 0), radial.CenterPoint); Assert.Equal(2, radial.Measurement, 9);
+            var diametric = parts.OfType<DiametricDimension>().Single();
+            Assert.Equal(new Vector2(9, 0), diametric.CenterPoint); Assert.Equal(new Vector2(11, 0), diametric.ReferencePoint);
+            var ordinate = parts.OfType<OrdinateDimension>().Single();
+            Assert.Equal(new Vector2(9, 0), ordinate.Origin); Assert.Equal(new Vector2(12, 0), ordinate.FeaturePoint); Assert.Equal(new Vector2(12, 2), ordinate.LeaderEndPoint);
+
+            var copy = (AcadTable)table.Clone();
+            Assert.Equal(3, copy.RowCount); Assert.Equal(2, copy.ColumnCount); Assert.Equal(V(4, 5, 0), copy.MaxExtension);
         }
 
         [Fact]
