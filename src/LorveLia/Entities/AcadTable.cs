@@ -316,7 +316,7 @@ namespace LorveLia.Entities
                         entities.Add(ProcessFace3D((Face3D)entity, trans, pos));
                         break;
                     case EntityType.Hatch:
-                        entities.Add(ProcessHatch((Hatch)entity, trans, pos, pos, this.Normal, this.scale, this.rotation));
+                        entities.Add(ProcessHatch((Hatch)entity, trans, pos, this.Normal, this.scale, this.rotation));
                         break;
                     case EntityType.Helix:
                         break;
@@ -400,8 +400,8 @@ namespace LorveLia.Entities
                 {
                     major = 2 * arc.Radius * scale.Y;
                     minor = 2 * arc.Radius * scale.X;
-                    starAngle = arc.StartAngle * MathHelper.DegToRad - Math.PI / 2;
-                    endAngle = arc.EndAngle * MathHelper.DegToRad - Math.PI / 2;
+                    starAngle -= Math.PI / 2;
+                    endAngle -= Math.PI / 2;
                     rotation += 90;
                 }
 
@@ -502,16 +502,16 @@ namespace LorveLia.Entities
             return entity;
         }
 
-        private static Hatch ProcessHatch(Hatch hatch, Matrix trans, Vector3 pos, Vector3 insertPos, Vector3 normal, Vector3 scale, double rotation)
+        private static Hatch ProcessHatch(Hatch hatch, Matrix trans, Vector3 pos, Vector3 normal, Vector3 scale, double rotation)
         {
             List<HatchBoundaryPath> trueBoundaries = new List<HatchBoundaryPath>();
             // Line and polyline edges lie in the hatch's own plane. They take only rotation and
             // scale, without the arbitrary-axis mapping that trans carries.
             Matrix trans2 = Matrix.RotationZ(rotation*MathHelper.DegToRad)*Matrix.Scale(scale);
-            // The insertion offset (position less block origin) is expressed in the object system
-            // of the table normal, so that 2D edges are offset within that plane rather than in
-            // world coordinates.
-            Vector3 fvector = MathHelper.Transform(insertPos, normal, CoordinateSystem.World, CoordinateSystem.Object);
+            // The insertion offset pos (position less block origin) is expressed in the object
+            // system of the table normal, so that 2D edges are offset within that plane rather
+            // than in world coordinates.
+            Vector3 fvector = MathHelper.Transform(pos, normal, CoordinateSystem.World, CoordinateSystem.Object);
 
             foreach (HatchBoundaryPath path in hatch.BoundaryPaths)
             {
