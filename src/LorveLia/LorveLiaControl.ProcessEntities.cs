@@ -26,7 +26,8 @@ namespace LorveLia
             // it replaces leave the list, and their replacements join it.
             var before = m_DXFdoc.Entities.ToList();
             myDXF.NormalizeEntities(entities);
-            entities = entities.Where(m_DXFdoc.Entities.Contains).Concat(m_DXFdoc.Entities.Except(before)).ToList();
+            var after = new HashSet<EntityObject>(m_DXFdoc.Entities);
+            entities = entities.Where(after.Contains).Concat(m_DXFdoc.Entities.Except(before)).ToList();
 
             foreach (var entity in entities)
             {
